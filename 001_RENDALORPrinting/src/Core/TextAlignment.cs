@@ -1,0 +1,9 @@
+namespace RENDALOR.Printing.Core
+{
+    public enum TextAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace RENDALOR.Printing.Layout
+{
+    public enum LayoutType
+    {
+        Kitchen,
+        Table,
+        Receipt
+    }
+}

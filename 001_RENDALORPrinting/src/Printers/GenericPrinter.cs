@@ -1,0 +1,9 @@
+/*
+ * Declares GenericPrinter, a public class with no members.
+ */
+namespace RENDALOR.Printing.Printers
+{
+	public class GenericPrinter
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace RENDALOR.Printing.Protocols
+{
+    public enum PrinterProtocolEnum
+    {
+        None,
+        Star,
+        ESCPOS,
+        OPOS,
+        ZebraCPCL
+    }
+}

@@ -1,0 +1,7 @@
+namespace Workforce.REST.DTO
+{
+    public class EmployeeAvailableCardRangeDTO
+    {
+        public string Description { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Workforce.REST.DTO
+{
+    public class FingerprintEnrollmentDTO
+    {
+        public int Mask { get; set; }
+    }  
+}

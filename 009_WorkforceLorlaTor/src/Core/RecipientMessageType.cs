@@ -1,0 +1,12 @@
+/*
+ * Message recipient kinds: an employee, an employee type or an area.
+ */
+namespace Workforce.LorlaTor.Core
+{
+    public enum RecipientMessageType
+    {
+        Employee = 0,
+        EmployeeType = 1,
+        Area = 2,
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Roster cycle lengths, each tagged with a StringValue label such as Fortnight.
+ */
+namespace Workforce.LorlaTor.Core
+{
+    public enum RosterCycle
+    {
+        [StringValue("Week")]
+        Weekly = 0,
+        [StringValue("Fortnight")]
+        Fortnightly = 1,
+        [StringValue("Month")]
+        Monthly = 2,
+    }
+}

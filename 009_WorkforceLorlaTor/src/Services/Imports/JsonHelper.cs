@@ -1,0 +1,45 @@
+using System.IO;
+using System.Text;
+using System.Runtime.Serialization.Json;
+
+namespace Workforce.LorlaTor.Services.Imports
+{
+    public static class JsonHelper
+    {
+        #region Serialize
+
+        public static string JsonSerializer<T>(T t)
+        {
+            var ds = new DataContractJsonSerializer(typeof(T));
+            string jsonString = string.Empty;
+            if (t != null)
+            {
+                using (var ms = new MemoryStream())
+                {
+                    ds.WriteObject(ms, t);
+                    jsonString = Encoding.Default.GetString(ms.ToArray());
+                }
+            }
+
+            return jsonString;
+        }
+
+        public static T JsonDeserialize<T>(string jsonString)
+        {
+            if (string.IsNullOrEmpty(jsonString))
+                return default(T);
+
+            var ds = new DataContractJsonSerializer(typeof(T));
+
+            using (var jsonMs = new MemoryStream(Encoding.Default.GetBytes(jsonString)))
+            {
+                T obj = (T)ds.ReadObject(jsonMs);
+                return obj;
+            }
+
+        }
+
+        #endregion
+
+    }
+}

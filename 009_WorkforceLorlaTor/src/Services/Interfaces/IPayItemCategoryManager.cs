@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Workforce.LorlaTor.Core;
+
+namespace Workforce.LorlaTor.Services.Interfaces
+{
+    public interface IPayItemCategoryManager
+    {
+        IEnumerable<PayItemCategory> RetrieveList();
+    }
+}

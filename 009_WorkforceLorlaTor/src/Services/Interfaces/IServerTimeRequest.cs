@@ -1,0 +1,9 @@
+using System;
+
+namespace Workforce.LorlaTor.Services.Interfaces
+{
+    public interface IServerTimeRequest
+    {
+        DateTime CurrentTime { get; }
+    }
+}

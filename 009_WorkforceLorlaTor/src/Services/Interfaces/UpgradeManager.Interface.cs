@@ -1,0 +1,10 @@
+using Workforce.LorlaTor.Core;
+
+namespace Workforce.LorlaTor.Services.Interfaces
+{
+	public interface IApplicationVersionManager
+	{
+		void CreateVersion(ApplicationVersion version);
+		ApplicationVersion RetrieveCurrentVersion();
+	}
+}

@@ -1,0 +1,8 @@
+namespace Workforce.LorlaTor.Services.PayrollEngine
+{
+    public enum PenaltyPaymentType
+    {
+        StandardWages,
+        OvertimeWages
+    }
+}

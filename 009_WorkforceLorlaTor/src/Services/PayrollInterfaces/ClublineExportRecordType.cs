@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace Workforce.LorlaTor.Services.PayrollInterfaces
+{
+   [TypeConverter( typeof ( ClublineExportRecordTypeStringConverter ) )]
+   public enum ClublineExportRecordType
+   {
+      None,
+      In,
+      Out,
+      Break
+   }
+}

@@ -1,0 +1,9 @@
+namespace Workforce.LorlaTor.Services.PayrollInterfaces
+{
+   public enum ImportType
+   {
+      None,
+      ItemCodes,
+      Payroll
+   }
+}

@@ -1,0 +1,8 @@
+namespace Workforce.LorlaTor.Services.Rosters
+{
+   public enum RosterExportMode
+   {
+      Bulk,
+      PerEmployee
+   }
+}

@@ -1,0 +1,11 @@
+namespace Workforce.LorlaTor.Services.Solvevio
+{
+    public enum MappingType
+    {
+        None,
+        User,
+        Location,
+        Site,
+        RevenueGroup
+    }
+}

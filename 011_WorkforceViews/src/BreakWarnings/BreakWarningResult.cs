@@ -1,0 +1,9 @@
+namespace Workforce.Views.BreakWarnings
+{
+    public enum BreakWarningResult
+    {
+        None,
+        Ignore,
+        Force
+    }
+}

@@ -1,0 +1,28 @@
+/*
+ * Contract for a screen that lists payroll break warnings. BreakWarningPresenter attaches itself,
+ * adds detail and warning pairs, shows the screen and then clears it.
+ */
+using Workforce.Views.Core;
+using Workforce.Views.Presenters;
+using Workforce.LorlaTor.Services.PayrollEngine;
+using Workforce.Data;
+
+namespace Workforce.Views.Interfaces
+{
+    public interface IBreakWarningsView
+    {
+        void AttachPresenter(BreakWarningPresenter presenter);
+
+        void RemovePresenter();
+
+        void Display();
+
+        void AddBreakWarning(
+            PayrollDetail detail,
+            PayrollWarning warning);
+
+        void Clear();
+
+        void Dispose();
+    }
+}

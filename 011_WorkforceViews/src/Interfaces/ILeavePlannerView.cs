@@ -1,0 +1,9 @@
+using System;
+namespace Workforce.Views.Interfaces
+{
+    public interface ILeavePlannerView : IDisposable
+    {
+        void Display(Guid forSiteId);
+        bool CanEdit { get; set; }
+    }
+}

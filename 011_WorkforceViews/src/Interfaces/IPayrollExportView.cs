@@ -1,0 +1,8 @@
+using System;
+namespace Workforce.Views.Interfaces
+{
+    public interface IPayrollExportView : IDisposable
+    {
+        bool Display();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Workforce.Views.Presenters
+{
+    public enum BackupMode
+    {
+        Backup,
+        Restore
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Workforce.LorlaTor.Core;
+namespace Workforce.Views.Presenters
+{
+    class CopyBuffer : RosterDateTime
+    {
+        public CopyBuffer()
+        {
+            RosterDetailDate = DateTime.MinValue;
+        }
+        public DateTime RosterDetailDate { get; set; }
+    }
+}

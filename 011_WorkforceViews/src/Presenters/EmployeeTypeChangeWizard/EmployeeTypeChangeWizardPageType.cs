@@ -1,0 +1,9 @@
+namespace Workforce.Views.Presenters.EmployeeTypeChangeWizard
+{
+    public enum EmployeeTypeChangeWizardPageType
+    {
+        SelectApplicableWageAward,
+        SelectNewEmployeeType,
+        ApplyChanges
+    }
+}

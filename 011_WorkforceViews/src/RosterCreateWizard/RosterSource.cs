@@ -1,0 +1,10 @@
+namespace Workforce.Views.RosterCreateWizard
+{
+    public enum RosterSource
+    {
+        New,
+        Shift,
+        TemplateRoster,
+        ExistingRoster
+    }
+}

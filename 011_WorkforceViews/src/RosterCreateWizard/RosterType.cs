@@ -1,0 +1,9 @@
+namespace Workforce.Views.RosterCreateWizard
+{
+    public enum RosterType
+    {
+        Roster,
+        Shift,
+        RosterTemplate
+    }
+}

@@ -1,0 +1,8 @@
+namespace Workforce.Views.TimeAttendanceRosterEditor
+{
+    public enum RosterNavigationMode
+    {
+        Date,
+        weekending
+    }
+}
