@@ -6,6 +6,25 @@
  */
 namespace RENDALOR.Printing.Protocols
 {
+    public interface IPrinterProtocol
+    {
+        string Cut();
+        string Feed(int numberOfLines);
+        string Buzzer(string data);
+        string BarCode(string barcode);
+        string InitalisationCode { get; }
+        string BoldOn { get; }
+        string BoldOff { get; }
+        string UnderlineOn { get; }
+        string UnderlineOff { get; }
+        string DoubleHeightOn { get; }
+        string DoubleHeightOff { get; }
+        string DoubleWidthOn { get;}
+        string DoubleWidthOff { get; }
+        string AlternateColourOn { get; }
+        string AlternateColourOff { get; }
+    }
+
 	public class EmptyProtocol : IPrinterProtocol
 	{
 		#region IPrinterProtocol Members
@@ -90,8 +109,8 @@ namespace RENDALOR.Printing.Protocols
 
 	public partial class EpsonProtocol : IPrinterProtocol
 	{
-		static int Gs = 0x1D;
-		static int Esc = 0x1B;
+		static string Gs = "" + (char)0x1D;
+		static string Esc = "" + (char)0x1B;
 		static int Emphasized = 0x08;
 		static int DoubleHeight = 0x10;
 		static int DoubleWidth = 0x20;
@@ -129,6 +148,22 @@ namespace RENDALOR.Printing.Protocols
 		public string Feed(string data)
 		{
 			return Esc + "d" + data;
+		}
+
+		/// <summary>
+		/// The ESC/POS command set has no buzzer, so nothing is sent.
+		/// </summary>
+		public string Buzzer(string data)
+		{
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// Prints the barcode as CODE39 (system 4), ended by a NUL.
+		/// </summary>
+		public string BarCode(string barcode)
+		{
+			return Gs + "k" + ((char)4) + barcode + ((char)0);
 		}
 		public string InitalisationCode
 		{

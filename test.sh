@@ -1,0 +1,20 @@
+#!/bin/bash
+# Builds every part and runs all tests under Mono; prints "N passed, N failed" and fails on a failure or on no test.
+set -e
+cd "$(dirname "$0")"
+dotnet build Workforce.slnx -nologo -v:q
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+mkdir -p TestResults
+rm -f TestResults/*.xml
+for dll in tests/*/bin/Debug/*.Tests.dll; do
+    mono "$runner" "$dll" -nologo -nocolor -xml "TestResults/$(basename "$dll" .dll).xml" || true
+done
+python3 - <<'PY'
+import glob, sys, xml.etree.ElementTree as ET
+passed = failed = 0
+for f in glob.glob('TestResults/*.xml'):
+    for a in ET.parse(f).getroot().iter('assembly'):
+        passed += int(a.get('passed', 0)); failed += int(a.get('failed', 0)) + int(a.get('errors', 0))
+print(f"{passed} passed, {failed} failed")
+sys.exit(1 if failed or passed == 0 else 0)
+PY
