@@ -11,8 +11,6 @@ using log4net;
 
 namespace RENDALOR.Database.Comparator.Core
 {
-	public delegate void ExecutePlugin(object sender, SkeletonDbPlugin plugin);
-
 	public class DatabaseInstaller
 	{
 		private static readonly ILog log = LogManager.GetLogger(typeof (DatabaseInstaller));

@@ -11,7 +11,7 @@ namespace RENDALOR.Database.Comparator.Interfaces
         /// <summary>
         /// Gets the name of the database type to import.
         /// </summary>
-        string DbName { get; }
+        string DbName { get; set; }
 
         /// <summary>
         /// Imports a database table.
@@ -37,6 +37,14 @@ namespace RENDALOR.Database.Comparator.Interfaces
         /// <param name="columnId">the columnId to search for.</param>
         /// <returns>a collection of referential constraints.</returns>
         Collection<ReferentialConstraint> ColumnForeignKeys(string tableName, int columnId);
+
+        /// <summary>
+        /// Determines the foreign keys of a table that are built on one of its columns.
+        /// </summary>
+        /// <param name="tableName">the name of the table the column exists in.</param>
+        /// <param name="columnName">the column to search for.</param>
+        /// <returns>a collection of referential constraints.</returns>
+        Collection<ReferentialConstraint> TableForeignKeys(string tableName, string columnName);
 
         /// <summary>
         /// Determines if a constraint is named after another element as a foreign key.

@@ -18,7 +18,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
     private DbColumnList m_alteredPrimaryKeys;
     private MSSQLTxtProducer m_producer;
     private MSSQLGenerator m_generator;
-    private MSSQLTableImporter m_importer;
+    private IDbTableImporter m_importer;
     private ColumnWorkList m_columnsToModify;
     private Collection<string> m_droppedConstraints;
     private Collection<string> m_droppedIndexes;
@@ -38,6 +38,12 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
       this.m_droppedConstraints = new Collection<string>();
       this.m_droppedIndexes = new Collection<string>();
       this.m_droppedColumns = new Collection<string>();
+    }
+
+    //MSSQLComparisonProducer constructor - the live database is asked through the given importer
+    public MSSQLComparisonProducer(IDbTableImporter importer) : this(string.Empty)
+    {
+      this.m_importer = importer;
     }
 
     //MSSQLComparisonProducer.DoComparison - check all table metadata comparing new-to-old, write out-of-sync rows to m_alterationSql as ALTER Table  scripts
@@ -567,7 +573,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
           this.RemoveConstraint(referentialConstraint.ForeignKeyTable, referentialConstraint.ConstraintName);
         }
       }
-      this.DropLiveTableReferentialConstraints(tableName, columnName);
+      this.DropLiveTableReferentialConstraints(columnName, tableName);
     }
 
     //MSSQLComparisonProducer.DropLiveColumnIndexes

@@ -17,6 +17,7 @@ using System.Globalization;
 
 using RENDALOR.Database.Comparator.Core;
 using RENDALOR.Database.Comparator.Interfaces;
+using DbColumn = RENDALOR.Database.Comparator.Core.DbColumn;
 
 using log4net;
 
