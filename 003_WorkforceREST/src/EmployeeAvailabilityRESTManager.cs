@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RestSharp;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.REST.DTO;

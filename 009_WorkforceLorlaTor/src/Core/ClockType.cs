@@ -32,5 +32,21 @@ namespace Workforce.LorlaTor.Core
 		Break2Manual = 10,
 
 		Break3Manual = 11,
+
+		StartShift = ClockOn,
+
+		EndShift = ClockOff,
+
+		BreakStart1 = Break1On,
+
+		BreakEnd1 = Break1Off,
+
+		BreakStart2 = Break2On,
+
+		BreakEnd2 = Break2Off,
+
+		BreakStart3 = Break3On,
+
+		BreakEnd3 = Break3Off,
 	}
 }

@@ -29,7 +29,19 @@ namespace Workforce.LorlaTor.Core
 
         Template = 3,
         Schedule = 4,
-        Shift = 5
+        Shift = 5,
+
+        // Names other screens use for the same states.
+        InProgress = BeingWorked,
+        Actuals = BeingWorked,
+        Approved = Completed,
+        Scheduled = Schedule,
+        Draft = Schedule,
+        Locked = Schedule,
+        Pending = Schedule,
+        Inactive = Schedule,
+        Roster = Schedule,
+        ProposedRoster = Schedule
     }
 
     /// <summary>
@@ -275,7 +287,10 @@ namespace Workforce.LorlaTor.Core
     {
         None = 0,
         EmailGateway = 1,
-        ZenGlobal = 2
+        ZenGlobal = 2,
+
+        // Name other screens use for the same provider.
+        SmsEmailGateway = EmailGateway
     }
 
     public enum SyncMode
@@ -283,13 +298,23 @@ namespace Workforce.LorlaTor.Core
         None = 0,
         ServerControlled = 1,
         ClientControlled = 2,
-        Disabled = 3
+        Disabled = 3,
+
+        // Written by the database upgrade for a new synchronised database.
+        AutoSync = 4
     }
 
     public enum TargetType
     {
         Dollar = 0,
-        Percentage = 1
+        Percentage = 1,
+
+        // A cost centre without a target of its own.
+        NotApplicableToShortfall = 2,
+
+        // Names other screens use for the same types.
+        WageCost = Dollar,
+        Percent = Percentage
     }
 
     public enum TimeAttendanceAdjustmentSource
@@ -298,7 +323,9 @@ namespace Workforce.LorlaTor.Core
         RosterEditor = 1,
         TimeAttendanceRosterEditor = 2,
         EmployeeCalendar = 3,
-        LeavePlanner = 4
+        LeavePlanner = 4,
+        SmartRosterTimes = RosterEditor,
+        RosterEdit = TimeAttendanceRosterEditor
     }
 
     [TypeConverter(typeof(TimeAttendanceAdjustmentTypeConverter))]
@@ -308,7 +335,15 @@ namespace Workforce.LorlaTor.Core
         ApprovedRecord = 1,
         UnapprovedRecord = 2,
         DeletedRecord = 3,
-        ChangedArea = 4
+        ChangedArea = 4,
+        ModifyTime = ChangedActuals,
+        Clock = ChangedActuals,
+        Approved = ApprovedRecord,
+        ApprovalYes = ApprovedRecord,
+        Unapproved = UnapprovedRecord,
+        ApprovalNo = UnapprovedRecord,
+        Delete = DeletedRecord,
+        Site = ChangedArea
     }
 
     [TypeConverter(typeof(TimeAttendanceRosterDetailStatusStringConverter))]
@@ -323,7 +358,11 @@ namespace Workforce.LorlaTor.Core
         Changed = 6,
         CalendarConflict = 7,
         RosterDetailUpdateFailed = 8,
-        CalendarEmployeeUpdateFailed = 9
+        CalendarEmployeeUpdateFailed = 9,
+        Scheduled = 10,
+        Approved = 11,
+        Cancelled = 12,
+        Modified = Changed
     }
 
     [TypeConverter(typeof(TimeAttendanceTypeStringConverter))]
@@ -335,7 +374,8 @@ namespace Workforce.LorlaTor.Core
         SecondBreakStart = 3,
         SecondBreakEnd = 4,
         ClockOn = 5,
-        ClockOff = 6
+        ClockOff = 6,
+        BreakBegin = BreakStart
     }
 
     public enum WageRateDerivationMethod
@@ -343,7 +383,14 @@ namespace Workforce.LorlaTor.Core
         None = 0,
         Classification = 54,
         Age = 55,
-        Derived = 56
+        Derived = 56,
+
+        // Names other screens use for the same methods: derived (junior or loaded) rates, and
+        // rates by classification.
+        Specialist = Derived,
+        DerivedForMinors = Derived,
+        DerivedForProfessionals = Derived,
+        NonCasual = Classification
     }
 
     public enum WeeklyRosterStatus
@@ -351,7 +398,14 @@ namespace Workforce.LorlaTor.Core
         Pending = 0,
         Activated = 1,
         Completed = 2,
-        NotStarted = 3
+        NotStarted = 3,
+        TemplateDraft = 4,
+        Scheduling = Pending,
+        BeingScheduled = Pending,
+        BeingWorked = Activated,
+        Complete = Completed,
+        NoRosters = NotStarted,
+        RosterNotCreated = NotStarted
     }
 
     public enum WeeklyStatusCode
@@ -360,7 +414,40 @@ namespace Workforce.LorlaTor.Core
         Rostering = 9,
         BeingProcessed = 10,
         Finalised = 11,
-        SentToPayroll = 12
+        SentToPayroll = 12,
+
+        // Names the payroll interfaces and screens use for the same states.
+        NoRosterCosts = Rostering,
+        Pending = Rostering,
+        SalesLocked = Rostering,
+        PreProcessingCompleted = Rostering,
+        New = BeingProcessed,
+        WagePaymentProcessed = BeingProcessed,
+        ExportPrepared = BeingProcessed,
+        PayrollFinalised = Finalised,
+        Approved = Finalised,
+        ApprovedWaitingPayroll = Finalised,
+        PendingProcessing = Finalised,
+        Processed = Finalised,
+        ProcessedPayroll = Finalised,
+        Verified = Finalised,
+        Locked = Finalised,
+        Closed = Finalised,
+        Completed = Finalised,
+        ArCompleted = Finalised,
+        AdjustmentsLocked = Finalised,
+        ConfirmationSent = Finalised,
+        PayrollAllowancesAndDeductionsFinalised = Finalised,
+        Sent = SentToPayroll,
+        InPayroll = SentToPayroll,
+        Exported = SentToPayroll,
+        PayrollExported = SentToPayroll,
+        PayrollCreated = SentToPayroll,
+        PayrollInterfaceCompleted = SentToPayroll,
+        Created = SentToPayroll,
+        Transmitted = SentToPayroll,
+        StoresPaid = SentToPayroll,
+        ExportCompleted = SentToPayroll
     }
 
     public enum WorkTypeCode
@@ -373,6 +460,12 @@ namespace Workforce.LorlaTor.Core
         PartTime = 2,
         [Description("Full Time")]
         Fulltime = 3,
+        [Description("Full Time")]
+        FullTime = Fulltime,
+        [Description("Full Time")]
+        Full = Fulltime,
+        [Description("Fixed Term")]
+        FixedTerm = 4,
         [Description("All")]
         All = 999
     }
@@ -517,7 +610,12 @@ namespace Workforce.LorlaTor.Core.Penalties
         /// <summary>
         /// The rule or allowance is applied once a week.
         /// </summary>
-        LoadingPerWeek = 3
+        LoadingPerWeek = 3,
+
+        /// <summary>
+        /// The weekly allowance, which is entered by hand and never calculated automatically.
+        /// </summary>
+        SupervisorRemoval = LoadingPerWeek
     }
 
     /// <summary>
@@ -539,7 +637,24 @@ namespace Workforce.LorlaTor.Core.Penalties
         AppliedShiftLoading = 12,
         AnnualLeaveAllowance = 13,
         ManualSalaryAdjustment = 14,
+        HeadcountRemoval = 15,
         All = 99999,
+
+        // Names other screens use for the same classifications.
+        Ordinary = None,
+        BreakTime = BreakTimes,
+        BrokenWorkDay = BrokenWorkday,
+        Broken = BrokenWorkday,
+        Sundry = GeneralAllowance,
+        AttendanceAllowances = GeneralAllowance,
+        Repeatable = GeneralAllowance,
+        Range = HoursPerWeek,
+        OvertimeRemoval = Overtime,
+        SpecialTimeRemoval = SpecialTimes,
+        ShiftRangeSpecial = SpecialTimes,
+        HigherClassification = 11,
+        HigherDuties = HigherClassification,
+        Miscellaneous = ManualSalaryAdjustment,
     }
 
     /// <summary>
@@ -567,7 +682,9 @@ namespace Workforce.LorlaTor.Core.Penalties
         /// <summary>
         /// Allocated Day Off
         /// </summary>
-        RosterDayOff = 1003
+        RosterDayOff = 1003,
+
+        PublicHoliday = PublicHolidayType1
     }
 
 
@@ -595,7 +712,9 @@ namespace Workforce.LorlaTor.Core.Penalties
         /// In a given week, the weeks worked hours are greater or equal to the higher rate 
         ///  hours specified in the penalty.
         /// </summary>
-        HoursPerWeekAtHigherRate = 1
+        HoursPerWeekAtHigherRate = 1,
+
+        Before = HoursPerDayAtHigherRate
     }
 }
 

@@ -11,5 +11,8 @@ namespace Workforce.LorlaTor.Core
         Leave = 3,
         Kiosk=4,
         Liability=5,
+        AllDayTypes = All,
+        KioskLeaveRequest = Kiosk,
+        LeaveRequest = Kiosk,
     }
 }

@@ -11,5 +11,10 @@ namespace Workforce.LorlaTor.Core
         Unsent = 0,
         Sent = 1,
         Retracted = 2,
+
+        /// <summary>
+        /// A draft that has not been sent.
+        /// </summary>
+        NotSent = Unsent,
     }
 }

@@ -15,5 +15,15 @@ namespace Workforce.LorlaTor.Core
         ScheduledRDO = 6,
         InvalidAreaEmployee = 7,
         InvalidAreaEmployeeType = 8,
+
+        /// <summary>
+        /// Names the availability list and the shift auction use: an available employee is the
+        /// preferred and qualified choice, a partially available one is suitable and partially
+        /// qualified.
+        /// </summary>
+        Preferred = Available,
+        Qualified = Available,
+        Suitable = PartiallyAvailable,
+        PartiallyQualified = PartiallyAvailable,
     }
 }

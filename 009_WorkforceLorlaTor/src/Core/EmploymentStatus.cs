@@ -9,5 +9,11 @@ namespace Workforce.LorlaTor.Core
         Current = 2,
         Terminated = 3,
         Pending = 4,
+
+        /// <summary>
+        /// An active employee is a current one; an inactive one has not started yet.
+        /// </summary>
+        Active = Current,
+        InActive = Pending,
     }
 }

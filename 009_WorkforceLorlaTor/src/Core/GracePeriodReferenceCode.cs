@@ -9,5 +9,6 @@ namespace Workforce.LorlaTor.Core
         Kiosk = 1,
         Area = 2,
         Employee = 3,
+        Unused = None,
     }
 }

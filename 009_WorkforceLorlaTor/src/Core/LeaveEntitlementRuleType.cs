@@ -10,5 +10,7 @@ namespace Workforce.LorlaTor.Core
         PercentOfHoursWorked = 2,
         HoursWorkedAboveThreshold = 3,
         HoursWorkedOnPublicHolidays = 4,
+        Accrual = HoursPerYear,
+        OnlyCertainDaysApply = PercentOfHoursWorked,
     }
 }

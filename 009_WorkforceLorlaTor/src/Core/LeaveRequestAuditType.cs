@@ -12,5 +12,9 @@ namespace Workforce.LorlaTor.Core
         Remove = 4,
         LeaveRequest = 5,
         LeaveRequestCancellation = 6,
+        LeaveChangeRecorded = Add,
+        LeaveChangeRemoved = Remove,
+        LeaveRequestApproved = LeaveRequest,
+        LeaveRequestCancelled = LeaveRequestCancellation,
     }
 }

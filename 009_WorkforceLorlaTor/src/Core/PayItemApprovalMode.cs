@@ -8,5 +8,7 @@ namespace Workforce.LorlaTor.Core
 		ApprovedAndLocked = 0,
 		AutoApproval = 1,
 		ManualApproval = 2,
+
+		ApprovalNotRequired = AutoApproval,
 	}
 }

@@ -9,5 +9,9 @@ namespace Workforce.LorlaTor.Core
         Sundry = 1,
         WeeklySundry = 2,
         SalaryAdjustment = 3,
+
+        // Names the weekly financial screen uses: no sundry type, and the weekly sundries.
+        NA = None,
+        PunchDeduction = WeeklySundry,
 	}
 }

@@ -14,5 +14,16 @@ namespace Workforce.LorlaTor.Core
         Normal = 47,
         SpecialWorkingConditions = 48,
         Contractor = 49,
+
+        // Names other screens use: the employees left out of payroll exports (whose pay imports
+        // are generated on their own), and the default for a new employee.
+        DoNotExport = Contractor,
+        Do_Not_Report = Contractor,
+        Excluded = Contractor,
+        NoIntegration = Contractor,
+        CannotBeReported = Contractor,
+        SuperOnly = Contractor,
+        Roster = Normal,
+        Shifts = Normal,
     }
 }

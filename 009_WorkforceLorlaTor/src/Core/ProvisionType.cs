@@ -9,5 +9,8 @@ namespace Workforce.LorlaTor.Core
         Server = 1,
         Group = 2,
         NonSyncedMultiGroupSite = 3,
+
+        // A group that synchronises with a server.
+        Client = Group,
     }
 }

@@ -15,5 +15,8 @@ namespace Workforce.LorlaTor.Core
         NormalDay = 35,
         GeneralPublicHoliday = 36,
         LimitedPublicHoliday = 37,
+
+        // The holiday that lasts the whole day.
+        FullDay = GeneralPublicHoliday,
     }
 }

@@ -8,5 +8,10 @@ namespace Workforce.LorlaTor.Core
         Employee = 0,
         EmployeeType = 1,
         Area = 2,
+
+        /// <summary>
+        /// A single employee (recipient type 0 in the recipient list).
+        /// </summary>
+        IndividualEmployee = Employee,
     }
 }

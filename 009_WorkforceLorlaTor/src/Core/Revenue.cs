@@ -1,7 +1,6 @@
 using System;
 
 using Workforce.LorlaTor.Core;
-using Workforce.LorlaTor.Core.Enums;
 
 namespace Workforce.LorlaTor.Core
 {

@@ -9,5 +9,7 @@ namespace Workforce.LorlaTor.Core
 
         PosImport = 45,
         ManualEntry = 46,
+
+        Unknown = None,
     }
 }

@@ -12,5 +12,7 @@ namespace Workforce.LorlaTor.Core
         WeekSpecified = 43,
         PosImport = 44,
         ManualEntry = 46,
+
+        Unknown = None,
     }
 }

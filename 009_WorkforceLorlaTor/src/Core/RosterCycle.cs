@@ -11,5 +11,11 @@ namespace Workforce.LorlaTor.Core
         Fortnightly = 1,
         [StringValue("Month")]
         Monthly = 2,
+        [StringValue("Week")]
+        OneWeek = Weekly,
+        [StringValue("Fortnight")]
+        TwoWeeks = Fortnightly,
+        [StringValue("Month")]
+        FourWeeks = Monthly,
     }
 }

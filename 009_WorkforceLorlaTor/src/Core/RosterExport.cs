@@ -9,16 +9,6 @@ using System.ComponentModel;
 
 namespace Workforce.LorlaTor.Core
 {
-    [TypeConverter(typeof(RosterExportStatusTypeConverter))]
-    public enum RosterExportStatus
-    {
-        None,
-        NotSent,
-        Sent,
-        Error,
-        NotConfigured,
-    }
-
     public class RosterExportStatusTypeConverter : TypeConverter
     {
         /// <summary>
@@ -41,6 +31,8 @@ namespace Workforce.LorlaTor.Core
                         return "Not Sent" ;
                     case RosterExportStatus.Sent :
                         return "Sent" ;
+                    case RosterExportStatus.Modified :
+                        return "Modified" ;
                     // None, and any numeric value outside the named statuses, both display as
                     // None.
                     default :

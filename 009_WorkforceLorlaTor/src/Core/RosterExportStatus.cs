@@ -1,5 +1,6 @@
 /*
- * Roster export outcomes: NotSent, Sent, NotConfigured or Error, with their own converter.
+ * Roster export outcomes: None, NotSent, Sent, Error, NotConfigured and Modified, with their own
+ * converter (RosterExportStatusTypeConverter in RosterExport.cs). Unsent is another name for NotSent.
  */
 using System.ComponentModel;
 
@@ -8,9 +9,12 @@ namespace Workforce.LorlaTor.Core
     [TypeConverter(typeof(RosterExportStatusTypeConverter))]
     public enum RosterExportStatus
     {
-        NotSent = 0,
-        Sent = 1,
-        NotConfigured = 2,
-        Error = 3,
+        None,
+        NotSent,
+        Sent,
+        Error,
+        NotConfigured,
+        Modified,
+        Unsent = NotSent,
     }
 }

@@ -271,12 +271,19 @@ namespace Workforce.LorlaTor.Core
 
         /// <summary>
         /// None of the generic import keys gets a default. GenericImportTypeCode's key uses the
-        /// prefix "GenericeImports.", unlike the other three.
+        /// prefix "GenericeImports.", unlike the others.
         /// </summary>
         public static readonly string GenericImportRecordType = "GenericImports.RecordType";
         public static readonly string GenericImportTypeCode = "GenericeImports.ImportTypeCode";
         public static readonly string GenericImportFilename = "GenericImports.Filename";
         public static readonly string GenericImportDatabaseSQL = "GenericImports.Database.SQL";
+        public static readonly string GenericImportDataProvider = "GenericImports.Database.Provider";
+        public static readonly string GenericImportPassword = "GenericImports.Database.Password";
+
+        /// <summary>
+        /// When the pay rates were last imported, stored as "yyyy-MM-dd HH:mm:ss".
+        /// </summary>
+        public static readonly string PayratesImportTime = "GenericImports.PayratesImportTime";
     
         /// <summary>
         /// Defaults to false.

@@ -10,6 +10,7 @@ using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Alvoto.Core;
 using RENDALOR.Configuration;
+using RENDALOR.Common.Extensions;
 
 namespace Workforce.Alvoto.FaceID
 {
@@ -63,7 +64,7 @@ namespace Workforce.Alvoto.FaceID
                     string cmd = CommandBuilder.DeviceInfoCommand;
                     string response = device.SendCommand(cmd, true);
 
-                    DeviceInformation info = ResponseParser.ParseDeviceInfoResponse(response);
+                    DeviceInfo info = ResponseParser.ParseDeviceInfoResponse(response);
 
                     // save the current device info to the general device struct
                     device.CurrentDeviceInfo = info;
@@ -389,7 +390,7 @@ namespace Workforce.Alvoto.FaceID
                 }
             }
 
-            Roster roster = m_rosterManager.Retrieve(detail.Area.Id, DateUtilities.Weekending(shiftDate, startDayOfWeek));
+            Roster roster = m_rosterManager.Retrieve(detail.Area.Id, DateExtensions.Weekending(shiftDate, startDayOfWeek));
             if (roster == null)
             {
                 log.WarnFormat("No roster for the week, cannot create roster detail records for the T/A roster record at {0}", record.RecordTime.ToString("dd/MM/yyyy hh:mm:ss"));

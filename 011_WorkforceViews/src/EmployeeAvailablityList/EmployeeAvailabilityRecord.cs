@@ -3,23 +3,6 @@ using Workforce.LorlaTor.Core;
 
 namespace Workforce.Views.EmployeeAvailablityList
 {
-	/// <summary>
-	/// Member order is significant: CompareTo ranks records by the enum's underlying value, so
-	/// Available sorts first and reordering members changes list order.
-	/// </summary>
-	public enum EmployeeSuitability
-	{
-		Available,
-		PartiallyAvailable,
-		InvalidEmployeeTypeWageRatesMatch,
-		InvalidEmployeeType,
-		AlreadyScheduled,
-		ConflictsWithCalendar,
-		ScheduledRDO,
-		InvalidAreaEmployee,
-		InvalidAreaEmployeeType,
-	}
-
 	public class EmployeeAvailabilityRecord : IComparable<EmployeeAvailabilityRecord>
 	{
 		public EmployeeAvailabilityRecord()

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using Workforce.Views.Interfaces;
 using Workforce.LorlaTor.Services.Interfaces;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.Views.Core;
 using Workforce.LorlaTor.Core.Extensions;

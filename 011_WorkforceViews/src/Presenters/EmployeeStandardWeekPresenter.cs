@@ -11,6 +11,7 @@ namespace Workforce.Views.Presenters {
 	using RENDALOR.Security;
 	using RENDALOR.Database.Core;
 	using RENDALOR.Common;
+	using RENDALOR.Common.Extensions;
 	using RENDALOR.Common.Messaging;
 	using log4net;
 	using Workforce.LorlaTor.Core;

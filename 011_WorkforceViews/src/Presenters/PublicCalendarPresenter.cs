@@ -8,6 +8,7 @@ using System.Drawing;
 using log4net;
 using RENDALOR.Security;
 using System.Globalization;
+using Calendar = Workforce.LorlaTor.Core.Calendar;
 
 namespace Workforce.Views.Presenters
 {

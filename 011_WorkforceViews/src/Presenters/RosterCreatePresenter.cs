@@ -2,6 +2,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Interfaces;

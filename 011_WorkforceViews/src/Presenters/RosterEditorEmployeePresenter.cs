@@ -7,12 +7,12 @@ using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollEngine;
 using Workforce.Views.Interfaces;
-using Core = Workforce.LorlaTor.Core;
 using RENDALOR.Configuration;
 using RENDALOR.Security;
 
 namespace Workforce.Views.Presenters
 {
+	using Core = Workforce.LorlaTor.Core;
 	public class RosterEditorEmployeePresenter : IDisposable
 	{
 		#region Fields

@@ -9,6 +9,7 @@ using log4net;
 using XeroApi.OAuth;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces.WFMXero;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Xero;
 using Workforce.Views.Presenters;

@@ -5,6 +5,7 @@ using Workforce.Views.Presenters;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces.WFMXero;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Xero;
 using XeroApi.OAuth;

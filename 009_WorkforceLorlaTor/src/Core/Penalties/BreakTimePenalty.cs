@@ -1,5 +1,4 @@
 #region Using Directives
-using Workforce.LorlaTor.Core.Schema;
 #endregion
 
 namespace Workforce.LorlaTor.Core.Penalties

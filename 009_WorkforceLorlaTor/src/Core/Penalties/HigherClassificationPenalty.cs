@@ -1,6 +1,5 @@
 #region Using Directives
 using System;
-using Workforce.LorlaTor.Core.Schema;
 #endregion
 
 namespace Workforce.LorlaTor.Core.Penalties

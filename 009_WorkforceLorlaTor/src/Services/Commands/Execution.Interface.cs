@@ -42,6 +42,8 @@ namespace Workforce.LorlaTor.Services.Commands
         Cancel = 1,
         Info = 2,
         Warning = 3,
-        Error = 4
+        Error = 4,
+
+        OK = Ok
     }
 }

@@ -509,6 +509,7 @@ namespace Workforce.LorlaTor.Services.Database
 				if (employee != null)
 				{
 					recipient = new EmployeeMessageRecipient();
+					recipient.Id = employee.Id;
 					var simpleEmployee = new SimpleEmployee(employee);
 					recipient.Description = simpleEmployee.ToString();
 					recipient.RecipientType = RecipientMessageType.Employee;

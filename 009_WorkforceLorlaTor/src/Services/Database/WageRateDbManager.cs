@@ -305,7 +305,7 @@ namespace Workforce.LorlaTor.Services.Database
                         }
                         else
                         {
-                            DBUtilities.CreateParameter(cmd, "@JuniorWageRateDetailId", DbType.Guid, DBUtilities.NullIfDefault(wageRate.JuniorWageClassification.Id, 0));
+                            DBUtilities.CreateParameter(cmd, "@JuniorWageRateDetailId", DbType.Guid, DBUtilities.NullIfDefault(wageRate.JuniorWageClassification.Id));
                         }
                         DBUtilities.CreateParameter(cmd, "@DerivedBaseLevelLoading", DbType.Decimal, wageRate.DerivedBaseLevelLoading);
                         DBUtilities.CreateParameter(cmd, "@WageAwardId", DbType.Guid, wageRate.WageAward.Id);
@@ -359,7 +359,7 @@ namespace Workforce.LorlaTor.Services.Database
                         }
                         else
                         {
-                            DBUtilities.CreateParameter(cmd, "@BaseWageRateId", DbType.Guid, DBUtilities.NullIfDefault(wageRate.BaseWageRate.Id, 0));
+                            DBUtilities.CreateParameter(cmd, "@BaseWageRateId", DbType.Guid, DBUtilities.NullIfDefault(wageRate.BaseWageRate.Id));
                         }
                         if (wageRate.JuniorWageClassification == null)
                         {
@@ -367,7 +367,7 @@ namespace Workforce.LorlaTor.Services.Database
                         }
                         else
                         {
-                            DBUtilities.CreateParameter(cmd, "@JuniorWageRateDetailId", DbType.Guid, DBUtilities.NullIfDefault(wageRate.JuniorWageClassification.Id, 0));
+                            DBUtilities.CreateParameter(cmd, "@JuniorWageRateDetailId", DbType.Guid, DBUtilities.NullIfDefault(wageRate.JuniorWageClassification.Id));
                         }
                         DBUtilities.CreateParameter(cmd, "@DerivedBaseLevelLoading", DbType.Decimal, wageRate.DerivedBaseLevelLoading);
                         DBUtilities.CreateParameter(cmd, "@WageAwardId", DbType.Guid, wageRate.WageAward.Id);

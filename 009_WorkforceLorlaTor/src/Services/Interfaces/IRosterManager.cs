@@ -20,12 +20,12 @@ namespace Workforce.LorlaTor.Services.Interfaces
         /// <summary>
         /// Retrieves all of the rosters for an area
         /// </summary>
-        Collection<Roster> RetrieveAreaList(Guid areaId, DateTime weekending, RosterStatus[] status);
+        Collection<Roster> RetrieveAreaList(Guid areaId, DateTime weekending, params RosterStatus[] status);
 
         /// <summary>
         /// Retrieves all of the rosters for an area regardless of weekending
         /// </summary>
-        Collection<Roster> RetrieveAreaList(Guid areaId, RosterStatus[] status);
+        Collection<Roster> RetrieveAreaList(Guid areaId, params RosterStatus[] status);
 
         Collection<Roster> RetrieveList(Guid groupId, DateTime weekending);
         IEnumerable<Roster> RetrieveList(Guid groupId, Guid siteId, DateTime weekending);

@@ -20,7 +20,7 @@ namespace Workforce.LorlaTor.Services.Interfaces
         void            Delete(DateTime weekending, Guid groupId);
         WeeklyStatus    Retrieve(DateTime weekending, Guid groupId);
         IEnumerable<WeeklyStatus>   RetrieveList(Guid groupId);
-        IEnumerable<WeeklyStatus>   RetrieveList(Guid groupId, WeeklyStatusCode[] code);
+        IEnumerable<WeeklyStatus>   RetrieveList(Guid groupId, params WeeklyStatusCode[] code);
         void            Update(DateTime weekending, Guid groupId, WeeklyStatus weeklyStatus);
         bool            Unfinalise(WeeklyStatus weeklyStatus);
         bool            Finalise(WeeklyStatus weeklyStatus);

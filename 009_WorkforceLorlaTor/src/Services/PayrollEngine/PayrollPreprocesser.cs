@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Globalization;
+using Calendar = Workforce.LorlaTor.Core.Calendar;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;

@@ -16,6 +16,17 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         
         ShiftIsAuctioned,
 
-        VisaExpired
+        VisaExpired,
+
+        // More hours scheduled in a week than the employee's visa allows.
+        VisaHoursExceeded,
+
+        // Names the roster screens use for the same warnings.
+        Availability = Unavailable,
+        BreakTime = MinimumBreakTime,
+        BreakExceedsVariationThreshold = MinimumBreakTime,
+        StandardWorkingWeek = StandardWorkingWeekNotSpecified,
+        TooMuchLeave = LeaveExceedStandardHours,
+        Visa = VisaHoursExceeded
     }
 }

@@ -8,6 +8,10 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces
       None,
       In,
       Out,
-      Break
+      Break,
+
+      SignIn = In,
+      SignOut = Out,
+      BreakOut = Break
    }
 }

@@ -6,6 +6,23 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces
       Payroll,
       Employees,
       Departments,
-      Locations
+      Locations,
+
+      // Names the export screens use for the same exports.
+      Invalid = None,
+      PAYROLL = Payroll,
+      PayrollProcess = Payroll,
+      WageEasyPayroll = Payroll,
+      Gross = Payroll,
+      Export = Payroll,
+      Live = Payroll,
+      Processed = Payroll,
+      EMPLOYEES = Employees,
+      Employee = Employees,
+      EmployeeLoad = Employees,
+      Department = Departments,
+      MyobPowerPayDepartment = Departments,
+      Location = Locations,
+      MyobPowerPayLocation = Locations
    }
 }

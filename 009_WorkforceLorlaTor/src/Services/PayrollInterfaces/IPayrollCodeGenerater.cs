@@ -1,3 +1,5 @@
+using Workforce.LorlaTor.Core;
+
 namespace Workforce.LorlaTor.Services.PayrollInterfaces
 {
    /// <summary>

@@ -4,6 +4,9 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces
    {
       None,
       ItemCodes,
-      Payroll
+      Payroll,
+
+      DoNotImport = None,
+      PayrollAdjustments = Payroll
    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 

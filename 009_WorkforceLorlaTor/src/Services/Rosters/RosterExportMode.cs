@@ -3,6 +3,8 @@ namespace Workforce.LorlaTor.Services.Rosters
    public enum RosterExportMode
    {
       Bulk,
-      PerEmployee
+      PerEmployee,
+      Single = Bulk,
+      Composite = PerEmployee
    }
 }

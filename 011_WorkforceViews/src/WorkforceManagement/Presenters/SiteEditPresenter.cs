@@ -5,6 +5,7 @@ using RENDALOR.Configuration;
 using RENDALOR.Database.Core;
 using RENDALOR.Security;
 
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Interfaces;

@@ -7,6 +7,7 @@ using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using System.Globalization;
+using Calendar = Workforce.LorlaTor.Core.Calendar;
 
 namespace Workforce.LorlaTor.Services.Imports.Employees
 {

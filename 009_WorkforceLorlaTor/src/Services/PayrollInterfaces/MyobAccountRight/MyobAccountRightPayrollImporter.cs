@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Linq;
 using RENDALOR.Configuration;
 using RENDALOR.Database.Core;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 

@@ -163,7 +163,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.PaylineInterface
                         }
                     }
 
-                    if (pa.Employee.WorkTypeId != (int)EmployeeWorkType.Casual && (pa.PayItemType.Id == (int)PayItemType.Normal || pa.PayItemType.Id == (int)PayItemType.Overtime || pa.PayItemType.Id == (int)PayItemType.HoursUnder || pa.PayItemType.Id == (int)PayItemType.RosterPattern))
+                    if (pa.Employee.WorkTypeId != (int)WorkTypeCode.Casual && (pa.PayItemType.Id == (int)PayItemType.Normal || pa.PayItemType.Id == (int)PayItemType.Overtime || pa.PayItemType.Id == (int)PayItemType.HoursUnder || pa.PayItemType.Id == (int)PayItemType.RosterPattern))
                     {
                         var payElement = new PayElement
                         {
@@ -182,9 +182,9 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.PaylineInterface
 
                 }
 
-                var employeeList = m_employeeManager.RetrieveActiveEmployeeList(groupId).Where(o => o.WorkType.Id == (int)EmployeeWorkType.Casual && o.DefaultArea.SiteId == siteId && o.IsValidPayrollCycle(payCycle, isDefaultCycle));
+                var employeeList = m_employeeManager.RetrieveActiveEmployeeList(groupId).Where(o => o.WorkType.Id == (int)WorkTypeCode.Casual && o.DefaultArea.SiteId == siteId && o.IsValidPayrollCycle(payCycle, isDefaultCycle));
 
-                var casualActivities = activities.Where(o => o.Employee.WorkTypeId == (int)EmployeeWorkType.Casual);
+                var casualActivities = activities.Where(o => o.Employee.WorkTypeId == (int)WorkTypeCode.Casual);
 
                 foreach (var emp in employeeList)
                 {

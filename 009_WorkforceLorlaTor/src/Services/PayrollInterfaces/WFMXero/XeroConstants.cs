@@ -29,5 +29,21 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.WFMXero
         public const string XeroAuthCodeFileName = "code";
         public const string XeroDateFormat = "yyyy-MM-dd";
         public const string XeroTokenFileName = "access";
+
+        // Payroll (AU) API endpoints, requested with the OAuth1 session in Xero.XeroManager.
+        public const string EmployeesEndpoint = "https://api.xero.com/payroll.xro/1.0/Employees";
+        public const string PayItemsEndpoint = "https://api.xero.com/payroll.xro/1.0/PayItems";
+        public const string PayRunsEndpoint = "https://api.xero.com/payroll.xro/1.0/PayRuns";
+        public const string PayrollCalendarsEndpoint = "https://api.xero.com/payroll.xro/1.0/PayrollCalendars";
+        public const string PayslipEndpoint = "https://api.xero.com/payroll.xro/1.0/Payslip";
+        public const string TimesheetsEndpoint = "https://api.xero.com/payroll.xro/1.0/Timesheets";
+
+        // Scopes asked for when authorising access to each endpoint; several are joined with commas.
+        public const string EmployeesAuthorisationSuffix = "payroll.employees";
+        public const string PayItemsAuthorisationSuffix = "payroll.payitems";
+        public const string PayRunsAuthorisationSuffix = "payroll.payruns";
+        public const string PayrollCalendarsAuthorisationSuffix = "payroll.payrollcalendars";
+        public const string PayslipAuthorisationSuffix = "payroll.payslip";
+        public const string TimesheetsAuthorisationSuffix = "payroll.timesheets";
     }
 }

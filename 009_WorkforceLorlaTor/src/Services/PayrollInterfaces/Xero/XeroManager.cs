@@ -16,6 +16,7 @@ using XeroApi.Model;
 using Workforce.LorlaTor.Core;
 using System.Web;
 using Workforce.LorlaTor.Services.Interfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces.WFMXero;
 
 namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
 {

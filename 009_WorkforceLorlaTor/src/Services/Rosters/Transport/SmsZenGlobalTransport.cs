@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Net;
 using System.Text;
 using RENDALOR.Configuration;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 
 namespace Workforce.LorlaTor.Services.Rosters.Transport

@@ -4,6 +4,7 @@ using Workforce.Views.Interfaces;
 using RENDALOR.Security;
 using Workforce.LorlaTor.Services.Interfaces;
 using System.Collections.ObjectModel;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using System.Transactions;
 using RENDALOR.Database.Core;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Transactions;
 using log4net;
 using Workforce.Alvoto.FaceID;
+using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Core.Rules;

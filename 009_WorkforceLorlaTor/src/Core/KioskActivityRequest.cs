@@ -1,0 +1,22 @@
+/*
+ * A clock on, clock off or break made at a kiosk for a roster detail, as sent to the server.
+ */
+using System;
+
+namespace Workforce.LorlaTor.Core
+{
+    public class KioskActivityRequest
+    {
+        public Guid Id { get; set; }
+        public Guid KioskId { get; set; }
+        public DateTime ActivityTime { get; set; }
+        public TimeAttendanceType ActivityType { get; set; }
+        public Guid RosterDetailId { get; set; }
+        public Guid AuthorisingId { get; set; }
+        public Guid EmployeeId { get; set; }
+        public Guid AreaId { get; set; }
+        public bool IsBreakPaid { get; set; }
+        public Guid DutyCodeId { get; set; }
+        public bool IsOffline { get; set; }
+    }
+}
