@@ -165,7 +165,7 @@ namespace Workforce.REST
         /// Builds a configuration from the key/value pairs returned for the group and name; an
         /// empty list gives an empty configuration.
         /// </summary>
-        public IConfiguration RetrieveConfiguration(Guid groupId, string name)
+        public RENDALOR.Configuration.IConfiguration RetrieveConfiguration(Guid groupId, string name)
         {
             var request = new RestRequest();
             request.RequestFormat = DataFormat.Json;

@@ -37,9 +37,9 @@ namespace Workforce.REST
             restRequest.AddParameter("employeeId", employeeId, ParameterType.UrlSegment);
             // The domain requests are mapped to DTOs before serialisation, so the body carries the
             // DTO shape and string dates.
-            restRequest.AddBody(Mapper.Map<List<EmployeeLeaveRequestDTO>>(request));
-
             WorkforceApi api = new WorkforceApi();
+
+            restRequest.AddBody(Mapper.Map<List<EmployeeLeaveRequestDTO>>(request));
             LeaveRequestResponseDTO response = api.Execute<LeaveRequestResponseDTO>(restRequest);
             
             // The response DTO carries IsError, Message and ErrorCode; callers must check IsError

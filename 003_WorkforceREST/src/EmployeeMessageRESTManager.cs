@@ -123,9 +123,9 @@ namespace Workforce.REST
             // separate employee id.
             request.AddParameter("employeeId", recipient.Id, ParameterType.UrlSegment);
             request.AddParameter("id", message.Id, ParameterType.UrlSegment);
-            request.AddBody(Mapper.Map<EmployeeMessageRecipientDTO>(recipient));
-
             var api = new WorkforceApi();
+
+            request.AddBody(Mapper.Map<EmployeeMessageRecipientDTO>(recipient));
             api.Execute(request);
         }
 

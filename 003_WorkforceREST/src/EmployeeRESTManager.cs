@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using AutoMapper;
 using RestSharp;
 using Workforce.LorlaTor.Core;
@@ -208,6 +209,246 @@ namespace Workforce.REST
             WorkforceApi api = new WorkforceApi();
             var result = api.Execute<List<EmployeeDTO>>(request);
             return Mapper.Map<IEnumerable<Employee>>(result);
+        }
+
+        public IEnumerable<Employee> RetrieveWithoutEmployeeCode(Guid groupId, int applicationId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Guid> RetrieveListByEmployeeType(Guid groupId, Guid employeeTypeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public decimal RetrieveLeavePlannedHours(Employee employee, DayType dayType, DateTime upToDate)
+        {
+            throw new NotSupportedException();
+        }
+
+        public decimal RetrieveLeavePlannedHours(Employee employee, DayType dayType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<EmployeeLeaveBalanceAuditLog> RetrieveLeaveBalanceHistory(EmployeeLeaveBalance balance, DateTime startDate, DateTime endDate)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void AdjustEmployeeLeaveBalance(EmployeeLeaveBalance balance, SecurityUser user, decimal adjustmentAmount, string reason)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeLeaveBalance RetrieveLeaveBalance(Employee employee, DayType dayType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void AddEntitlement(Guid employeeId, EmployeeLeaveEntitlement entitlement)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RemoveEntitlement(Guid id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeLeaveBalance RetrieveLeaveBalance(Guid employeeId, int dayTypeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void InitialiseLeaveBalance(Employee employee, EmployeeLeaveBalance balance)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<EmployeeLeaveBalance> RetrieveLeaveBalances(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Employee RetrieveBySecurityUser(Guid userId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string NextAvailableEmployeeCard(Guid groupId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void IntegrateWithPointOfSale(Guid employeeId, Guid userId, bool isIntegrated)
+        {
+            throw new NotSupportedException();
+        }
+
+        public int RetrieveActiveEmployeeCount(Guid groupId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ChangeEmployeeTypeClassification(Guid employeeId, EmployeeTypeClassification originalClassification, EmployeeTypeClassification newClassification)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void UpdateNonCompletedRostersToNewClassification(Guid employeeId, EmployeeTypeClassification originalClassification, EmployeeTypeClassification newClassification)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetDefaultClassification(Guid employeeId, EmployeeTypeClassification classification)
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool HasClassification(Guid employeeId, EmployeeTypeClassification classification)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeTypeClassification RetrieveDefaultClassification(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeTypeClassification RetrieveClassification(Guid employeeId, Guid employeeTypeId, Guid classificationId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeTypeClassification RetrieveClassification(Guid rosterDetailId, CostType costType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<EmployeeTypeClassification> RetrieveEmployeeClassifications()
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<EmployeeTypeClassification> RetrieveEmployeeClassifications(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<EmployeeTypeClassification> RetrieveEmployeeClassifications(Guid employeeId, int atAge)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void AddEmployeeArea(Guid employeeId, Guid areaId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteEmployeeArea(Guid employeeId, Guid areaId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteEmployeeAreas(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteEmployeeCard(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteEmployeeCard(Guid employeeId, string cardNumber)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Delete(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool EmployeeCardExists(Guid employeeId, string cardNumber)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<string> RetrieveEmployeeCards(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Area> RetrieveEmployeeAreasIgnoreLimitFlag(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeAreaLookupDictionary RetrieveEmployeeAreaLookup(Guid groupId, bool includeTerminated)
+        {
+            throw new NotSupportedException();
+        }
+
+        public EmployeeAreaLookupDictionary RetrieveCurrentEmployeesAreaLookup(Guid groupId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Employee> RetrieveList(Guid groupId, DateTime terminatedAfter)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Employee> RetrieveList(Guid groupId, Guid userId, DateTime terminatedAfter)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Employee> RetrieveList(Guid groupId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Employee> RetrieveList(Guid groupId, bool includeTerminated)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<Employee> RetrieveList(Guid groupId, Guid userId, bool includeTerminated)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<Employee> RetrieveActiveEmployeeList(Guid groupId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Update(Guid id, Employee employee)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Create(Employee employee)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void AddEmployeeClassification(Guid employeeId, EmployeeTypeClassification classification)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void RemoveEmployeeClassification(Guid employeeId, EmployeeTypeClassification classification)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void UpdateEmployeeClassification(Guid employeeId, EmployeeTypeClassification classification)
+        {
+            throw new NotSupportedException();
         }
     }
 }

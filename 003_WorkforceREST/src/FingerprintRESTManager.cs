@@ -23,8 +23,8 @@ namespace Workforce.REST
             // The finger id in the path comes from the fingerprint itself, so the same id in a
             // later PUT targets the same resource.
             request.AddParameter("fingerId", finger.FingerId, ParameterType.UrlSegment);
-            request.AddBody(Mapper.Map<FingerprintDTO>(finger));
             WorkforceApi api = new WorkforceApi();
+            request.AddBody(Mapper.Map<FingerprintDTO>(finger));
             api.Execute(request);
         }
 
@@ -59,6 +59,21 @@ namespace Workforce.REST
             var result = api.Execute<List<FingerprintDTO>>(request);
             // The list is mapped into a Collection<Fingerprint>, with no null check on the result.
             return Mapper.Map<Collection<Fingerprint>>(result);
+        }
+
+        public void Delete(Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Fingerprint Retrieve(Guid employeeId, int fingerId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Fingerprint Retrieve(Guid id)
+        {
+            throw new NotSupportedException();
         }
     }
 }

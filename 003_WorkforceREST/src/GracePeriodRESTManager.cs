@@ -36,5 +36,35 @@ namespace Workforce.REST
             var result = api.Execute<List<GracePeriodDTO>>(request);
             return Mapper.Map<Collection<GracePeriod>>(result);
         }
+
+        public void Create(GracePeriod gracePeriod)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Delete(Guid id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Delete(Guid referenceId, GracePeriodReferenceCode referenceCode)
+        {
+            throw new NotSupportedException();
+        }
+
+        public GracePeriod Retrieve(Guid id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Update(Guid id, GracePeriod gracePeriod)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void LinkGracePeriod(GracePeriod gracePeriod)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -36,9 +36,9 @@ namespace Workforce.REST
             request.AddParameter("breakNumber", breakNumber, ParameterType.UrlSegment);
             // The body is the mapped DTO, not the core object, so the AutoMapper map for
             // KioskBreakRequest must exist before this runs; the WorkforceApi constructor on the
-            // next line does that setup too late for this call.
-            request.AddBody(Mapper.Map<KioskBreakRequestDTO>(breakRequest));
+            // next line does that setup.
             var client = new WorkforceApi();
+            request.AddBody(Mapper.Map<KioskBreakRequestDTO>(breakRequest));
             client.Execute(request);
         }
 
@@ -53,10 +53,10 @@ namespace Workforce.REST
             restRequest.Method = Method.POST;
             restRequest.Resource = "roster_details/{rosterDetailId}/clock_on";
             restRequest.AddParameter("rosterDetailId", request.RosterDetailId, ParameterType.UrlSegment);
-            // The mapping runs before a WorkforceApi is created, so it relies on AutoMapper having
-            // been configured by an earlier WorkforceApi instance.
-            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
+            // The WorkforceApi is created before the mapping, as its constructor configures
+            // AutoMapper.
             var client = new WorkforceApi();
+            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var response = client.Execute(restRequest);
             if (response.ErrorException != null)
             {
@@ -75,8 +75,8 @@ namespace Workforce.REST
             restRequest.Method = Method.POST;
             restRequest.Resource = "roster_details/{rosterDetailId}/clock_off";
             restRequest.AddParameter("rosterDetailId", request.RosterDetailId,ParameterType.UrlSegment);
-            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var client = new WorkforceApi();
+            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var response = client.Execute(restRequest);
             if (response.ErrorException != null)
             {
@@ -95,8 +95,8 @@ namespace Workforce.REST
             restRequest.Method = Method.POST;
             restRequest.Resource = "roster_details/{rosterDetailId}/break_start";
             restRequest.AddParameter("rosterDetailId", request.RosterDetailId, ParameterType.UrlSegment);
-            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var client = new WorkforceApi();
+            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var response = client.Execute(restRequest);
             if (response.ErrorException != null)
             {
@@ -114,8 +114,8 @@ namespace Workforce.REST
             restRequest.Method = Method.POST;
             restRequest.Resource = "roster_details/{rosterDetailId}/break_end";
             restRequest.AddParameter("rosterDetailId", request.RosterDetailId, ParameterType.UrlSegment);
-            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var client = new WorkforceApi();
+            restRequest.AddBody(Mapper.Map<KioskActivityRequestDTO>(request));
             var response = client.Execute(restRequest);
             if (response.ErrorException != null)
             {

@@ -42,7 +42,7 @@ namespace Workforce.REST
             // authentication.
             client.AddDefaultHeader("username", Username);
             client.AddDefaultHeader("password", Password);
-            client.BaseUrl = GetBaseUrl();
+            client.BaseUrl = new Uri(GetBaseUrl());
             // Removing the built-in handlers leaves only application/json, so responses with any
             // other content type are not deserialized.
             client.ClearHandlers();
@@ -59,7 +59,7 @@ namespace Workforce.REST
 
             client.AddDefaultHeader("username", Username);
             client.AddDefaultHeader("password", Password);
-            client.BaseUrl = GetBaseUrl();
+            client.BaseUrl = new Uri(GetBaseUrl());
             client.ClearHandlers();
             client.AddHandler("application/json", new JsonDeserializer());
             var response = client.Execute(request);

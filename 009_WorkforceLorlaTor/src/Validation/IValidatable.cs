@@ -23,6 +23,14 @@ namespace Workforce.LorlaTor.Validation
       /// <param name="error">The error message attributed to the validation failure</param>
       void Error( IValidationError error );
 
+      /// <summary>
+      /// The errors set so far
+      /// </summary>
+      System.Collections.Generic.IList<IValidationError> Errors
+      {
+         get;
+      }
+
       bool IsValid();
    }
 }

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Workforce.LorlaTor.Core;
-using RENDALOR.Common.Messaging.DocumentHandlers;
 using log4net;
 using Workforce.LorlaTor.Services;
 using System.Data;
 using System.Windows.Forms;
-using Workforce.LorlaTor.Services.Csv;
 using System.IO;
 using RENDALOR.Common.Messaging;
 using RENDALOR.Common.Messaging.Transport;
-using Workforce.LorlaTor.Core.Exports;
 using System.Net.Mail;
 using RENDALOR.Configuration;
-using RENDALOR.Common.Messaging.Templating;
 
 namespace Workforce.Views.Core
 {

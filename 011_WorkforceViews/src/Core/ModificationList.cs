@@ -3,7 +3,7 @@
  * once. Insert and Update keep the latest instance in the uncommitted set, and Insert also marks
  * the record as new. Remove either cancels a pending insert or queues an already saved record for
  * deletion. Callers read InsertedRecords, UpdatedRecords and RemovedRecords to write the changes,
- * then call Clear or Commit to reset.
+ * then call Clear or Commit to reset. RequiresSave says whether any change is still pending.
  */
 using System;
 using System.Collections.Generic;
@@ -195,6 +195,14 @@ namespace Workforce.Views.Core
                 {
                     yield return keyValue.Value;
                 }
+            }
+        }
+
+        public bool RequiresSave
+        {
+            get
+            {
+                return (m_uncommittedRecords.Count != 0 || m_removedRecords.Count != 0);
             }
         }
 

@@ -2,14 +2,14 @@
  * Contract for a screen that lists payroll break warnings. BreakWarningPresenter attaches itself,
  * adds detail and warning pairs, shows the screen and then clears it.
  */
+using System;
 using Workforce.Views.Core;
 using Workforce.Views.Presenters;
 using Workforce.LorlaTor.Services.PayrollEngine;
-using Workforce.Data;
 
 namespace Workforce.Views.Interfaces
 {
-    public interface IBreakWarningsView
+    public interface IBreakWarningsView : IDisposable
     {
         void AttachPresenter(BreakWarningPresenter presenter);
 

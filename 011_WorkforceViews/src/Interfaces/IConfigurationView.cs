@@ -3,12 +3,13 @@
  * fill the screen with property groups, switch editing on or off, show validation errors and
  * reorder the groups.
  */
+using System;
 using Workforce.Views.Core;
 using Workforce.Views.Presenters;
 
 namespace Workforce.Views.Interfaces
 {
-    public interface IConfigurationView
+    public interface IConfigurationView : IDisposable
     {
         void AttachPresenter(ConfigurationPresenter presenter);
 
@@ -20,7 +21,7 @@ namespace Workforce.Views.Interfaces
 
         bool RequiresRefresh { get; set; }
 
-        bool AllowEdit { set; }
+        bool AllowEdit { get; set; }
 
         PropertyGroup RetrieveSelectedGroup();
 

@@ -5,7 +5,7 @@ using Workforce.Views.Presenters;
 
 namespace Workforce.Views.Interfaces
 {
-	public interface IRosterEditorEmployeeView
+	public interface IRosterEditorEmployeeView : IDisposable
 	{
 		void InitView(DateTime weekEnding);
 
@@ -20,6 +20,7 @@ namespace Workforce.Views.Interfaces
 
 		void SetSites(IEnumerable<Area> sites, Area currentSite);
 		void SetEmployees(IEnumerable<Employee> employees);
+		void ReSetEmployeesDropdown(IEnumerable<Employee> employees);
 		void SetAreas(IEnumerable<Area> areas);
 		void SetNavigationDate(DateTime date);
 

@@ -10,7 +10,7 @@ using Workforce.LorlaTor.Services.Exceptions;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Reckon;
-using Workforce.LorlaTor.Services.PayrollInterfaces.MYOBAccountRight;
+using Workforce.LorlaTor.Services.PayrollInterfaces.MyobAccountRight;
 using Workforce.Views.Interfaces;
 using RENDALOR.Configuration;
 

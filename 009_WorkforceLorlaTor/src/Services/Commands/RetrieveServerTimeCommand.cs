@@ -57,6 +57,10 @@ namespace Workforce.LorlaTor.Services.Commands {
             this.exception = exception;
         }
 
+        public Status(Severity severityCode, string message)
+            : this(severityCode, message, null) {
+        }
+
         /// <summary>
         /// Initilizes teh status to a specified severity
         /// </summary>

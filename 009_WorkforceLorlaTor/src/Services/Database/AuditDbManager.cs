@@ -8,7 +8,6 @@ using RENDALOR.Database.Core;
 using log4net;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Extensions;
-using Workforce.LorlaTor.Core.Validation;
 using Workforce.LorlaTor.Services.Interfaces;
 using System.Data.Common;
 

@@ -4,8 +4,6 @@ using System.Data;
 using System.Data.Common;
 using RENDALOR.Configuration;
 using RENDALOR.Database.Core;
-using RENDALOR.Database.Core.CachedDatabaseDataReader;
-using RENDALOR.Security.Authentication;
 using log4net;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Extensions;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using log4net;
 using RENDALOR.Database.Core;
-using RENDALOR.Database.Core.Exceptions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Extensions;
 using Workforce.LorlaTor.Services.Interfaces;

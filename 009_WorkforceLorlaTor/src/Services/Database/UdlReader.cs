@@ -1,6 +1,6 @@
 using log4net;
 using System.IO;
-using Workforce.LorlaTor.Core.Reports;
+using RENDALOR.Database.Core;
 
 namespace Workforce.LorlaTor.Services.Database
 {

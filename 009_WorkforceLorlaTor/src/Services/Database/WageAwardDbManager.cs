@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Globalization;
 using log4net;
 using RENDALOR.Database.Core;
-using RENDALOR.Database.Core.Exceptions;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Core.Extensions;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using DataType=RENDALOR.Configuration.ConfigurationManager.DataType;
 using Workforce.LorlaTor.Core;
 
 namespace Workforce.LorlaTor.Services.Interfaces

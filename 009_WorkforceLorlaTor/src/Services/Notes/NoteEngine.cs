@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
 using Workforce.LorlaTor.Core;
-using Workforce.LorlaTor.Core.Common;
-using Workforce.LorlaTor.Core.Logic;
-using Workforce.LorlaTor.Core.Logic.Calculators;
 using Workforce.LorlaTor.Core.Notes;
-using Workforce.LorlaTor.Core.Period;
 using Workforce.LorlaTor.Services.Database;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollEngine;
-using Workforce.LorlaTor.Services.PayrollEngine.Runners;
 using RENDALOR.Configuration;
 using RENDALOR.Database.Core;
 using RENDALOR.Security;
@@ -80,7 +75,7 @@ namespace Workforce.LorlaTor.Services.Notes
                 List<Note> noteList = new List<Note>();
                 foreach (INoteGenerator generator in m_list)
                 {
-                    List<Note> list = generator.GenerateNotes(container);
+                    IEnumerable<Note> list = generator.GenerateNotes(container);
                     noteList.AddRange(list);
                 }
 

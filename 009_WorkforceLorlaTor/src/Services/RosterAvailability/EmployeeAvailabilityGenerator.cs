@@ -128,7 +128,7 @@ namespace Workforce.LorlaTor.Services.RosterAvailability
 
             var sm = new RENDALOR.Security.SecurityManager(new Workforce.LorlaTor.Core.WorkforcePermissionDictionary());;
             sm.SetUserToken(new RENDALOR.Security.UserToken(user.Group.AccessKey));
-            var canSeeWage = sm.HasAccessTo((int)WorkforcePermission.EasWages);
+            var canSeeWage = sm.HasAccessTo(SecurityFlag.LiveWagesHourlyRate);
 
             //Fetch employees of the correct level
             List<EmployeeAvailabilityRecord> results = new List<EmployeeAvailabilityRecord>();

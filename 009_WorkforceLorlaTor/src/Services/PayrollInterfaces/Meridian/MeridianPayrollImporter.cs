@@ -94,7 +94,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
                         {
                             while (reader.Read())
                             {
-                                PayrollExportRecord payrollActivity = default(PayrollExportRecord);
+                                PayrollExportRecord payrollActivity = new PayrollExportRecord();
                                 payrollActivity.PeriodEnding = weekending;
                                 payrollActivity.ProRataTax = false;
 
@@ -208,7 +208,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
                 payActivity = new List<PayrollExportRecord>();
                 foreach (var row in payActivityOut)
                 {
-                    PayrollExportRecord payrollActivity = default(PayrollExportRecord);
+                    PayrollExportRecord payrollActivity = new PayrollExportRecord();
                     payrollActivity.Amount = row.Amount;
                     payrollActivity.Quantity = row.Quantity;
                     payrollActivity.Rate = row.Key.Rate;

@@ -12,7 +12,6 @@ using System.IO;
 using System.Globalization;
 using XeroApi.OAuth;
 using DevDefined.OAuth.Storage.Basic;
-using XeroApi.Model;
 using Workforce.LorlaTor.Core;
 using System.Web;
 using Workforce.LorlaTor.Services.Interfaces;

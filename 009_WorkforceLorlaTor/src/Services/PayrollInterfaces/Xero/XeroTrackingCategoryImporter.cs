@@ -1,11 +1,8 @@
 using System.Xml;
 using Workforce.LorlaTor.Core;
-using Workforce.LorlaTor.Core.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Workforce.LorlaTor.Core.Payroll.DataDelivery;
-using Workforce.LorlaTor.Core.ReportSessionData.ReportData;
 
 namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
 {

@@ -60,6 +60,8 @@ namespace Workforce.LorlaTor.Services.Rosters.Transport {
         public void Send(DateTime weekending, RosterCycle cycle, RosterExportData data) {
             var transport = new SaveToDiskTransport(m_baseDir);
 
+            Directory.CreateDirectory(m_baseDir);
+
             transport.Send(weekending, cycle, data);
             ZipBaseDirectory();
             try {

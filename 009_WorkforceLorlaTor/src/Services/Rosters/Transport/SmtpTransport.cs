@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Net.Mail;
 using System.Text;
+using RENDALOR.Common.Extensions;
 using RENDALOR.Configuration;
 using log4net;
 using Workforce.LorlaTor.Core;

@@ -1,8 +1,12 @@
 using System;
-using Workforce.LorlaTor.Core;
 
-namespace Workforce.Views.EmployeeAvailablityList
+namespace Workforce.LorlaTor.Core
 {
+	/// <summary>
+	/// One line of the employee availability list: an employee in one of their classifications,
+	/// how suitable they are for the shift, and their hours for the week. WageRate is set only
+	/// for users who may see wages.
+	/// </summary>
 	public class EmployeeAvailabilityRecord : IComparable<EmployeeAvailabilityRecord>
 	{
 		public EmployeeAvailabilityRecord()
@@ -10,7 +14,7 @@ namespace Workforce.Views.EmployeeAvailablityList
 			AvailabilityString = String.Empty;
 		}
 
-		public Employee Employee { get; set; }
+		public SimpleEmployee Employee { get; set; }
 
 		public EmployeeAvailability Availability { get; set; }
 
@@ -23,6 +27,8 @@ namespace Workforce.Views.EmployeeAvailablityList
 		public decimal ScheduledHours { get; set; }
 
 		public decimal ActualHours { get; set; }
+
+		public decimal WageRate { get; set; }
 
 		#region IComparable<EmployeeAvailabilityRecord> Members
 
