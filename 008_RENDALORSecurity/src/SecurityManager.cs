@@ -4,6 +4,17 @@ namespace RENDALOR.Security
 {
     public class SecurityManager
     {
+        /// <summary>
+        /// The site editor's functions, numbered as the program's flags for adding, editing and
+        /// deleting departments (Workforce.LorlaTor.Core.SecurityFlag.AdminDepartments...).
+        /// </summary>
+        public enum BusinessFunctions
+        {
+            SiteModelEditSite = 135,
+            SiteModelAddSite = 136,
+            SiteModelDeleteSite = 137
+        }
+
         private IPermissionDictionary m_dict;
         UserToken mToken;
 

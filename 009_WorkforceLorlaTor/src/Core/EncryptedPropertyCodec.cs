@@ -18,6 +18,12 @@ namespace Workforce.LorlaTor.Core
       this.EncryptionIV = System.Text.Encoding.ASCII.GetBytes(WorkforceDefaultConfiguration.EncryptionKey);
     }
 
+    public EncryptedPropertyCodec(string key, string initialisationVector)
+    {
+      this.EncryptionKey = System.Text.Encoding.ASCII.GetBytes(key);
+      this.EncryptionIV = System.Text.Encoding.ASCII.GetBytes(initialisationVector);
+    }
+
     public object Encode(object input)
     {
       if (input == null)

@@ -16,6 +16,8 @@ namespace Workforce.LorlaTor.Core
 
         public string Description { get; set; }
 
+        public bool IsProductiveHours { get; set; }
+
         public object Clone()
         {
             return MemberwiseClone();

@@ -86,11 +86,11 @@ namespace Workforce.LorlaTor.Core
 
         public string Description { get; set; }
 
-        public RosterShift Break1 { get; set; }
+        public RosterTimeSpan Break1 { get; set; }
 
-        public RosterShift Break2 { get; set; }
+        public RosterTimeSpan Break2 { get; set; }
 
-        public RosterShift Break3 { get; set; }
+        public RosterTimeSpan Break3 { get; set; }
 
         public override string ToString()
         {

@@ -13,7 +13,7 @@ namespace Workforce.Views.Interfaces
         void AddWorkType(WorkType workType, bool isSelected);
         void AttachPresenter(EmployeeTypeChangeWizardPresenter presenter);
         void ClearWorkingHours();
-        void DisplayPage(EmployeeTypeChangeWizard.EmployeeTypeChangeWizardPageType pageType);
+        void DisplayPage(Presenters.EmployeeTypeChangeWizard.EmployeeTypeChangeWizardPageType pageType);
         /// <summary>
         /// Gets/Sets whether the apply button is enabled
         /// </summary>

@@ -8,7 +8,6 @@
 using System;
 using System.Globalization;
 using Workforce.LorlaTor.Core.Penalties;
-using Workforce.LorlaTor.Core.Resources;
 
 namespace Workforce.LorlaTor.Core.Notes
 {

@@ -75,7 +75,7 @@ namespace Workforce.LorlaTor.Services.Notes
             rosterDetail.RosterId = detail.RosterId;
             rosterDetail.RosterDetailDate = detail.RosterDetailDate;
             rosterDetail.Employee = employee.Employee;
-            rosterDetail.Area = detail.Area;
+            rosterDetail.Area = new Area(detail.Area);
             return rosterDetail;
         }
     }

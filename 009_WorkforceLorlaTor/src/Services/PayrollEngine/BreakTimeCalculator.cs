@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RENDALOR.Interfaces;
-using RENDALOR.Util;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
-using Workforce.LorlaTor.Infrastructure;
 
 namespace Workforce.LorlaTor.Services.PayrollEngine
 {

@@ -26,7 +26,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         }
         public IEnumerable<Penalty> RetrievePenalties(CalendarPublic publicCalendar, RosterTimeSpan timespan, WorkingHoursCategory standardDayType, EmployeeTypeClassification classification)
         {
-            return classification.EmployeeType.Penalties.Where(o => o.IsActive && o.PenaltyType.Classification == PenaltyClassification.GeneralAllowance && o.Field1 == (double)PenaltyForType.PerDay && o.Field3 == (double)PenaltyApplicationMethod.AutoCalculate);
+            return classification.EmployeeType.Penalties.Where(o => o.IsActive && o.PenaltyType.Classification == PenaltyClassification.GeneralAllowance && o.Field1 == (double)PenaltyAllowanceType.LoadingPerDay && o.Field3 == (double)PenaltyApplicationMethod.AutoCalculate);
         }
         public IEnumerable<PayrollActivity> Calculate(PayrollDetail detail, Penalty penalty)
         {

@@ -4,9 +4,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
     using System.Collections.Generic;
     using System.Linq;
     using Workforce.LorlaTor.Core;
-    using Workforce.LorlaTor.Core.Extension;
     using Workforce.LorlaTor.Core.Penalties;
-    using Workforce.LorlaTor.Core.Penalties.Criteria;
 
     public class GeneralAllowanceShiftCalculator :
         IShiftPenaltyCalculator

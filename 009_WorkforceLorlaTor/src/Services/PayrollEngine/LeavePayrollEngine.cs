@@ -7,11 +7,8 @@ using System.Data;
 using RENDALOR.Database;
 using RENDALOR.Database.Core;
 using RENDALOR.Common;
-using Workforce.LorlaTor.Data;
 using Workforce.LorlaTor.Core;
 using Tpl = System.Threading.Tasks;
-using Workforce.LorlaTor.Services.Specification;
-using Workforce.LorlaTor.Services.Entity;
 using Workforce.LorlaTor.Core.Penalties;
 
 namespace Workforce.LorlaTor.Services.PayrollEngine

@@ -126,11 +126,11 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
 
                 if (range.Rule.ProcessingInstruction == PenaltyRuleProcessingInstruction.WorkingNormalHours)
                 {
-                    payroll.PayItemType.Id = PayItemTypeId.NormalTime;
+                    payroll.PayItemType.Id = PayItemType.Normal;
                 }
                 else
                 {
-                    payroll.PayItemType.Id = PayItemTypeId.Penalty;
+                    payroll.PayItemType.Id = PayItemType.Overtime;
                 }
 
                 if (isOvertime)
@@ -140,7 +140,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 else
                 {
                     payroll.WageClassification = detail.WageClassificationId;
-                    payroll.PayItemType.Id = PayItemTypeId.NormalTime;
+                    payroll.PayItemType.Id = PayItemType.Normal;
                 }
 
                 payroll.ApplicableFrom = procRange.Start;
@@ -152,12 +152,12 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 else
                     payroll.PayItemRate = detail.BaseHourlyRate * (decimal)((double)range.Rule.Loading / 100);
 
-                payroll.ProcessRecord = (int)PayrollSummaryProcessingInstruction.CalculateSummary;
+                payroll.ProcessRecord = (int)HandleActivity.Process;
                 payroll.ExtraIndicator = isOvertime;
 
                 payroll.BaseHourlyRate = detail.BaseHourlyRate;
 
-                payroll.ProcessRecord = (int)PayrollSummaryProcessingInstruction.CalculateSummary;
+                payroll.ProcessRecord = (int)HandleActivity.Process;
                 payroll.Classification = PenaltyClassification.Overtime;
 
                 payroll.Description = penalty.Description;

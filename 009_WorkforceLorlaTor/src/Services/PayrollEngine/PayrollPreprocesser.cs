@@ -378,7 +378,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                         sql.Append(" AND a.GroupId=@GroupId");
                         DBUtilities.CreateParameter(cmd, "@GroupId", DbType.Guid, groupId);
 
-                        DBUtilities.CreateParameter(cmd, "@DutyCodeMasterId", DbType.Guid, DutyCode.MasterCode);
+                        DBUtilities.CreateParameter(cmd, "@DutyCodeMasterId", DbType.Guid, NonStaticCode.Duties);
 
                         cmd.CommandText = sql.ToString();
 
@@ -547,7 +547,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                                         PayrollDetail summary = new PayrollDetail();
                                         int siteStartOfDay = GetSiteStartOfDay(employee.Employee.DefaultArea.SiteId);
                                         summary.StartTime = DateUtilities.EncodeTime(publicPayrollDate.CalendarDate, siteStartOfDay);
-                                        summary.EndTime = summary.StartTime.AddHours(publicPayrollDate.StandardPublicHolidayHours);
+                                        summary.EndTime = summary.StartTime.AddHours((double)publicPayrollDate.StandardPublicHolidayHours);
 
                                         if (employee.Employee.DefaultClassification != null)
                                         {
@@ -912,7 +912,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                     {
                         int mStartOfDay = GetStartOfDay(notAvailable.Area.Id, notAvailable.Area.SiteId);
                         leaveSummary.StartTime = DateUtilities.EncodeTime(date.CalendarDate, mStartOfDay);
-                        leaveSummary.EndTime = leaveSummary.StartTime.AddMinutes(date.StandardLeaveHours * 60);
+                        leaveSummary.EndTime = leaveSummary.StartTime.AddMinutes((double)(date.StandardLeaveHours * 60));
                     }
                     else
                     {
@@ -931,7 +931,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                     {
                         startTime = GetSiteStartOfDay(notAvailable.Area.SiteId);
                         leaveSummary.StartTime = DateUtilities.EncodeTime(date.CalendarDate, startTime);
-                        leaveSummary.EndTime = leaveSummary.StartTime.AddMinutes(date.StandardLeaveHours * 60);
+                        leaveSummary.EndTime = leaveSummary.StartTime.AddMinutes((double)(date.StandardLeaveHours * 60));
                     }
                     else
                     {
@@ -1082,6 +1082,16 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
             overallTimer.Stop();
             log.InfoFormat("PreProcess took {0}ms", overallTimer.ElapsedMilliseconds);
             return container;
+        }
+
+        /// <summary>
+        /// The live roster (isLive), one roster (rosterId), or without a roster the whole cycle.
+        /// </summary>
+        public PayrollContainer Preprocess(Guid userId, DateTime weekending, Guid groupId, Guid rosterId, CostType costType, bool isLive)
+        {
+            if (isLive) return LivePreprocess(rosterId, weekending, groupId, costType);
+            if (rosterId == Guid.Empty) return Preprocess(userId, weekending, groupId, costType);
+            return Preprocess(userId, rosterId, weekending, groupId, costType);
         }
 
         private void CheckEmployeeLoaded(PayrollContainer container)

@@ -116,7 +116,7 @@ namespace Workforce.LorlaTor.Services.Rosters
         private static bool IsInSite(PayrollContainer container, PayrollDetail detail, Guid siteId)
         {
             Roster roster = container.RetrieveRoster(detail.RosterId);
-            Area area = roster != null ? roster.Area : detail.Area;
+            Area area = roster != null ? roster.Area : new Area(detail.Area);
             return area != null && (area.Id == siteId || area.SiteId == siteId);
         }
 

@@ -4,13 +4,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 
-using Workforce.Common;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
-using LorlaTor.Common;
 using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Interfaces;
-using Workforce.LorlaTor.Services.Messages;
 
 namespace WorkforceManagement.Views.PayrollSundries
 {
