@@ -156,6 +156,7 @@ namespace Workforce.LorlaTor.Core
                 case PayrollCycle.Fortnightly:
                     return 2;
                 case PayrollCycle.Monthly:
+                case PayrollCycle.Every4Weeks:
                     return 4;
                 default:
                     return 1;
@@ -164,12 +165,12 @@ namespace Workforce.LorlaTor.Core
 
         /// <summary>
         /// The first day of the cycle of the given number of weeks that holds the week ending on
-        /// weekending, cycles being counted from cycleStartDate.
+        /// weekending, cycles being counted from cycleStartDate: the week that holds it starts a cycle.
         /// </summary>
         private static DateTime CycleStartDate(DateTime weekending, DateTime cycleStartDate, int weeks)
         {
             DateTime weekStart = weekending.AddDays(-6);
-            int week = (int)Math.Floor((weekStart.Date - cycleStartDate.Date).TotalDays / 7);
+            int week = (int)Math.Ceiling((weekStart.Date - cycleStartDate.Date).TotalDays / 7);
             int weekInCycle = ((week % weeks) + weeks) % weeks;
             return weekStart.AddDays(-7 * weekInCycle);
         }
