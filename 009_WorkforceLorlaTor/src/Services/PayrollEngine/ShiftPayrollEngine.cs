@@ -273,13 +273,15 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         }
 
         /// <summary>
-        /// A copy of the shift that starts and ends as the part does.
+        /// A copy of the shift that starts and ends as the part does, with only the breaks within it
+        /// (a calculator counts every break of the detail it is given as taken within it).
         /// </summary>
         private static PayrollDetail Part(PayrollDetail detail, RosterTimeSpan part)
         {
             PayrollDetail result = (PayrollDetail)detail.Clone();
             result.StartTime = part.Start;
             result.EndTime = part.End;
+            result.TruncateBreaks();
             return result;
         }
 
