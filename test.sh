@@ -6,12 +6,17 @@ dotnet build Workforce.slnx -nologo -v:q
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mkdir -p TestResults
 rm -f TestResults/*.xml
+crashed=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
-    mono "$runner" "$dll" -nologo -nocolor -xml "TestResults/$(basename "$dll" .dll).xml" || true
+    xml="TestResults/$(basename "$dll" .dll).xml"
+    timeout 900 mono "$runner" "$dll" -nologo -nocolor -xml "$xml" || true
+    [ -s "$xml" ] || { echo "no results from $dll"; crashed=$((crashed + 1)); }
 done
+export crashed
 python3 - <<'PY'
 import glob, sys, xml.etree.ElementTree as ET
-passed = failed = 0
+import os
+passed, failed = 0, int(os.environ['crashed'])
 for f in glob.glob('TestResults/*.xml'):
     for a in ET.parse(f).getroot().iter('assembly'):
         passed += int(a.get('passed', 0)); failed += int(a.get('failed', 0)) + int(a.get('errors', 0))

@@ -406,6 +406,11 @@ namespace Workforce.REST
             throw new NotSupportedException();
         }
 
+        public IEnumerable<Employee> RetrieveListBySiteId(Guid siteId, Guid groupId, Guid userId, DateTime terminatedAfter)
+        {
+            throw new NotSupportedException();
+        }
+
         public IEnumerable<Employee> RetrieveList(Guid groupId)
         {
             throw new NotSupportedException();

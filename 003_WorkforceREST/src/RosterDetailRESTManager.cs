@@ -117,6 +117,11 @@ namespace Workforce.REST
             throw new NotImplementedException();
         }
 
+        public IEnumerable<RosterDetail> RetrieveRosterDetailStartBased(IEnumerable<Guid> areaList, Employee employee, DateTime rosterDate)
+        {
+            throw new NotImplementedException();
+        }
+
         public void Update(Guid rosterDetailId, RosterDetail rosterDetail)
         {
             throw new NotImplementedException();

@@ -273,6 +273,11 @@ namespace Workforce.REST
             throw new NotImplementedException();
         }
 
+        public void ForceRoster(RosterDetail rosterDetail, RosterStatus rosterStatus)
+        {
+            throw new NotImplementedException();
+        }
+
         public Guid AddRosterSundry(Guid rosterDetailId, Guid penaltyId)
         {
             throw new NotImplementedException();

@@ -21,7 +21,6 @@ using Microsoft.SqlServer.Management.Smo;
 
 using log4net;
 
-using Workforce.Core;
 using Workforce.Views.Interfaces;
 
 namespace Workforce.Views.Presenters

@@ -8,8 +8,6 @@ using Workforce.Views.Core;
 using Workforce.Views.Interfaces;
 using Workforce.Views.Presenters;
 using Workforce.LorlaTor.Services.PayrollEngine;
-using Workforce.LorlaTor.Services.Utilities;
-using Workforce.Data;
 using Workforce.Views.BreakWarnings;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Extensions;

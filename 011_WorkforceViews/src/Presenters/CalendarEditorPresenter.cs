@@ -14,8 +14,6 @@ using RENDALOR.Common.Extensions;
 using Workforce.LorlaTor.Core;
 using Workforce.Views.Core;
 using Workforce.LorlaTor.Core.Extensions;
-using Workforce.LorlaTor.Core.Extensions.InstanceExtensions;
-using Workforce.Data;
 using System.Transactions;
 using RENDALOR.Database.Core;
 using RENDALOR.Security;

@@ -7,7 +7,6 @@ using System.Linq;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
-using Workforce.LorlaTor.Services.Data;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Chris21;

@@ -13,15 +13,11 @@ using System.Text;
 using Workforce.Views.Core;
 using Workforce.Views.Interfaces;
 using Workforce.LorlaTor.Core;
-using Workforce.Data;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.Notes;
 using Microsoft.Win32;
 using System.Xml.Serialization;
-using Workforce.Overlord;
 using RENDALOR.Configuration;
-using RENDALOR.Configuration.Settings;
-using Workforce.Data.Settings;
 using RENDALOR.Security;
 
 namespace Workforce.Views.Presenters

@@ -171,7 +171,7 @@ namespace Workforce.Views.Presenters
                 m_employee.EmployeeStatusCode = EmploymentStatus.Active;
 
             m_employee.PayMethod = string.Empty;
-            m_employee.Salutation.Id = (SalutationCode.Mr as ICode).Id;
+            m_employee.Salutation.Id = m_codeManager.RetrieveActiveList(NonStaticCode.Salutation).Where(o => o.Description == "Mr").Select(o => o.Id).FirstOrDefault();
             m_view.IsClassificationControlsEnabled(false);
             m_view.RequiresSave = true;
         }

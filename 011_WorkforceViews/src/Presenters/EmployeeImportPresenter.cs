@@ -392,9 +392,9 @@ namespace Workforce.Views.Presenters
 
         private void SetupValidationTables()
         {
-            m_salutations.AddRange(m_codeManager.RetrieveActiveList(SalutationCode.MasterCode));
-            m_state.AddRange(m_codeManager.RetrieveActiveList(StateCode.MasterCode));
-            m_superfunds.AddRange(m_codeManager.RetrieveActiveList(Superfund.MasterCode));
+            m_salutations.AddRange(m_codeManager.RetrieveActiveList(NonStaticCode.Salutation));
+            m_state.AddRange(m_codeManager.RetrieveActiveList(NonStaticCode.State));
+            m_superfunds.AddRange(m_codeManager.RetrieveActiveList(NonStaticCode.SuperFunds));
             m_workingHours.AddRange(m_workingHoursManager.RetrieveList());
             m_wageAward.AddRange(m_wageAwardManager.RetrieveList());
             m_employeeType.AddRange(m_employeeTypeManager.RetrieveActiveList());

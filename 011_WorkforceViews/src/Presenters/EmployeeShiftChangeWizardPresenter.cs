@@ -6,7 +6,6 @@ using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollEngine;
 using Workforce.LorlaTor.Core;
-using Workforce.LorlaTor.Services.Presenters.EmployeeAvailabilityForm;
 
 namespace Workforce.Views.Presenters
 {

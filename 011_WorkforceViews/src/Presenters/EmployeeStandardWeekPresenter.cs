@@ -16,19 +16,9 @@ namespace Workforce.Views.Presenters {
 	using log4net;
 	using Workforce.LorlaTor.Core;
 	using Workforce.Views.Interfaces;
-	using Workforce.Views.DTO;
 	using Workforce.LorlaTor.Services.Interfaces;
-	using Workforce.LorlaTor.Services.Messages;
-	using Workforce.LorlaTor.Core.Auxiliary;
-	using Workforce.Views.ValidationRules;
-	using Workforce.Security;
 	using System.ComponentModel.Design;
-	using Workforce.Views.Agents;
-	using Workforce.Views.Presenters.DTO;
-	using Workforce.LorlaTor.Core.Reports;
 	using Workforce.Reports;
-	using Workforce.Reports.Reports;
-	using Workforce.LorlaTor.Services.Search;
 	
 	public class EmployeeStandardWeekPresenter: IDisposable {
 		#region private properties

@@ -24,6 +24,8 @@ namespace Workforce.Views.Presenters
         private Guid m_groupId;
         private Area m_currentSite; // provided at creation
         private Int32 m_maxKioskCount;
+        // the kiosk security flags, under the names this screen checks them by
+        private enum m_FunctionId { KiosksAdd = SecurityFlag.KiosksAdd, KiosksModify = SecurityFlag.KiosksEdit, KiosksRemove = SecurityFlag.KiosksDelete }
 
         // constructor(s)
         public KioskListPresenter

@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Collections.ObjectModel;
 using System.IO;
 using Microsoft.Win32;
-using Workforce.Core;
 using Workforce.Views.Interfaces;
 using Workforce.LorlaTor.Core;
 using log4net;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RENDALOR.Configuration;
-using Workforce.LorlaTor.Core.WeeklyEvents;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Interfaces;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Workforce.LorlaTor.Core;
 using Workforce.Views.Interfaces;
 using Workforce.LorlaTor.Core.Penalties;
-using Workforce.LorlaTor.Core.ReportParameters;
 using Workforce.LorlaTor.Services.Interfaces;
 using RENDALOR.Configuration;
 using System.Collections.ObjectModel;

@@ -18,7 +18,6 @@ using Workforce.Views.Interfaces;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.RevenueEntryEditor;
 using RENDALOR.Configuration;
-using RENDALOR.Configuration.Services;
 using Workforce.LorlaTor.Services.Rosters;
 using RENDALOR.Security;
 using RENDALOR.Database.Core;

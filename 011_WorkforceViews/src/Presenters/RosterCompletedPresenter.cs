@@ -157,7 +157,7 @@ namespace Workforce.Views.Presenters
 
                         record.EmployeeId = rd.Employee.Id;
 
-                        PayrollActivity payroll = payrolls.FirstOrDefault(o => o.WageClassification == rd.ActualClassificationCodeId && o.PayItemType.Id == PayItemTypeIdValues.OrdinaryHours);
+                        PayrollActivity payroll = payrolls.FirstOrDefault(o => o.WageClassification == rd.ActualClassificationCodeId && o.PayItemType.Id == PayItemType.Normal);
 
                         if (payroll != null)
                             record.HourlyBaseRate = payroll.BaseHourlyRate;

@@ -12,7 +12,6 @@ using Workforce.LorlaTor.Core;
 
 using Workforce.LorlaTor.Services.Interfaces;
 
-using Workforce.LorlaTor.Services.RosteringEngine;
 
 using Workforce.LorlaTor.Services.PayrollEngine;
 

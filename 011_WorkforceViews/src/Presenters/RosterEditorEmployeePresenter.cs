@@ -334,7 +334,7 @@ namespace Workforce.Views.Presenters
 				mView.SetDepartments( departmentCodes );
 
 				// Retrive all child areas
-				this.mAreas = mAreaManager.RetrieveAreaListBySiteId( mSite.Id );
+				this.mAreas = mAreaManager.RetrieveAreaList( mSite.Id );
 				this.mView.SetAreas( mAreas );
 
 				AddRosterDetail();
@@ -412,7 +412,7 @@ namespace Workforce.Views.Presenters
 				using ( RecalculateCostsPresenter recalc = IoC.Resolve<RecalculateCostsPresenter>() )
 				{
 					// pay category hours for weekendings between date ranges, recalculate 
-					recalc.CalculateCosts( mCurrentUser, GroupId, Guid.Empty, Weekendings, CostType.Actual );
+					recalc.CalculateCosts( mCurrentUser, GroupId, Weekendings, CostType.Actual );
 					Weekendings.Clear();
 				}
 			}

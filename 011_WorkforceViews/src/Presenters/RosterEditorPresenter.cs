@@ -15,18 +15,10 @@ using RENDALOR.Security;
 using log4net;
 using Workforce.AuctionHouse.REST;
 using Workforce.LorlaTor.Core;
-using Workforce.LorlaTor.Core.Enumerations;
-using Workforce.LorlaTor.Core.Exceptions;
 using Workforce.LorlaTor.Core.Extensions;
-using Workforce.LorlaTor.Core.Payroll;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Services;
-using Workforce.LorlaTor.Services.Alvoto;
-using Workforce.LorlaTor.Services.Alvoto.Messages;
-using Workforce.LorlaTor.Services.BreakWarnings;
 using Workforce.LorlaTor.Services.Database;
-using Workforce.LorlaTor.Services.Documents.CompletionReports;
-using Workforce.LorlaTor.Services.Events;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.Notes;
 using Workforce.LorlaTor.Services.PayrollEngine;
@@ -3447,7 +3439,7 @@ namespace Workforce.Views.Presenters
                 return new List<WageClassification>();
             }
 
-            if (type.WorkType.Id == (int)EmployeeTypeCategory.Duty)
+            if (type.WorkType.Id == (int)WorkType.WorkTypeClassification.Business)
                 return new List<WageClassification>(); // Will get populated from duties
 
             return m_wageRateManager.RetrieveWageClassificationList(type.WageRate.ActualWageRate.Id);

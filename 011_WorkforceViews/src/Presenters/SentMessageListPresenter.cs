@@ -3,7 +3,6 @@ using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Core;
 using Workforce.Views.Interfaces;
 using Workforce.LorlaTor.Services;
-using Workforce.LorlaTor.Core.Services;
 using RENDALOR.Configuration;
 using RENDALOR.Security;
 

@@ -12,7 +12,6 @@ using Workforce.LorlaTor.Services.Rosters;
 
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
-using Workforce.LorlaTor.Core.Enumerations;
 
 using Workforce.Views.Interfaces;
 
@@ -297,7 +296,7 @@ namespace Workforce.Views.Presenters
 
                 if (salaryOnly)
                 {
-                    employees = new Collection<Employee>(employees.Where(o=>o.WorkType.Id==(int)WorkTypes.Salary).ToList());
+                    employees = new Collection<Employee>(employees.Where(o=>o.WorkType.Id==(int)WorkTypeCode.Salary).ToList());
 
                     m_allowanceEmployeeView.Description = "Salary Employees";
                     m_allowanceEmployeeView.IsWorkTypeColumnVisible = false;

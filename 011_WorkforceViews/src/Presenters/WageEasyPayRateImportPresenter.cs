@@ -183,7 +183,7 @@ namespace Workforce.Views.Presenters
 
 			try
 			{
-				_wageRateManager.Create( wageRate, false ); // Not activing the jobs for it.
+				_wageRateManager.Create( wageRate ); // Not activing the jobs for it.
 				wasCreated = true;
 			}
 			catch ( Exception ex )

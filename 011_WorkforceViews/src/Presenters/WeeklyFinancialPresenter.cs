@@ -12,7 +12,6 @@ using Workforce.LorlaTor.Services;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Workforce.LorlaTor.Services.Interfaces;
-using Workforce.LorlaTor.Core.Rosters;
 using Workforce.LorlaTor.Services.PayrollEngine;
 using Workforce.Views.Interfaces;
 using Workforce.Views.WeeklyFinancials;
@@ -826,7 +825,7 @@ namespace Workforce.Views.Presenters
 
         private bool IsUnAllocatted()
         {
-            IEnumerable<PayrollActivity> unallocated = m_payroll.Where(pa => pa.ProcessRecord == (int)ProcessRecord.Accept && pa.Area.Id == Guid.Empty);
+            IEnumerable<PayrollActivity> unallocated = m_payroll.Where(pa => pa.ProcessRecord == (int)Workforce.LorlaTor.Services.PayrollEngine.HandleActivity.Process && pa.Area.Id == Guid.Empty);
             foreach (PayrollActivity unallocatted in unallocated)
             {
                 m_view.HighLight(unallocatted);

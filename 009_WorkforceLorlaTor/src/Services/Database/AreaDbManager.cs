@@ -15,7 +15,7 @@ namespace Workforce.LorlaTor.Services.Database
     public class AreaDbManager : BaseDBManager, IAreaManager
     {
         public static readonly string[] Columns = new string[] { "Id", "SiteId", "SuperAreaId", "GroupId",
-            "Description", "Abbreviation", "IsActive" };
+            "Description", "ADesc", "IsActive" };
 
         public AreaDbManager()
         {
@@ -43,7 +43,7 @@ namespace Workforce.LorlaTor.Services.Database
                 SuperAreaId = DBUtilities.ValueAsUniqueIdentifier(reader, prefix + "SuperAreaId"),
                 GroupId = DBUtilities.ValueAsUniqueIdentifier(reader, prefix + "GroupId"),
                 Description = DBUtilities.ValueAsString(reader, prefix + "Description"),
-                Abbreviation = DBUtilities.ValueAsString(reader, prefix + "Abbreviation"),
+                Abbreviation = DBUtilities.ValueAsString(reader, prefix + "ADesc"),
                 IsActive = DBUtilities.ValueAsBoolean(reader, prefix + "IsActive")
             };
         }

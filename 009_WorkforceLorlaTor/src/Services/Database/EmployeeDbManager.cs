@@ -296,6 +296,11 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
+        public IEnumerable<Employee> RetrieveListBySiteId(Guid siteId, Guid groupId, Guid userId, DateTime terminatedAfter)
+        {
+            throw new NotSupportedException();
+        }
+
         public IEnumerable<Employee> RetrieveList(Guid groupId)
         {
             throw new NotSupportedException();

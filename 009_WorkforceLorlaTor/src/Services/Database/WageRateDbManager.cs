@@ -945,6 +945,100 @@ namespace Workforce.LorlaTor.Services.Database
             }
         }
 
+        /// <summary>
+        /// The id of the wage classification with the given payroll code, Guid.Empty if there is none.
+        /// </summary>
+        public Guid RetrieveWageRateDetailId(string payrollCode)
+        {
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+
+                try
+                {
+                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(connection))
+                    {
+                        cmd.CommandText = "SELECT Id FROM WageRateDetail WHERE PayrollCode=@PayrollCode";
+                        DBUtilities.CreateParameter(cmd, "@PayrollCode", DbType.String, payrollCode);
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            return reader.Read() ? reader.GetGuid(0) : Guid.Empty;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    log.Warn("Error in RetrieveWageRateDetailId:", ex);
+                    throw;
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+        }
+
+        public bool WageRateExists(Guid id)
+        {
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+
+                try
+                {
+                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(connection))
+                    {
+                        cmd.CommandText = "SELECT Id FROM WageRate WHERE Id=@Id";
+                        DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id);
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            return reader.Read();
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    log.Warn(ex.Message, ex);
+                    throw;
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The category that a new classification of the wage rate takes: one past its highest.
+        /// </summary>
+        public int GetNextCategoryForClassification(Guid wageRateId)
+        {
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+
+                try
+                {
+                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(connection))
+                    {
+                        cmd.CommandText = "SELECT MAX(Category) FROM WageRateDetail WHERE WageRateID=@WageRateID";
+                        DBUtilities.CreateParameter(cmd, "@WageRateID", DbType.Guid, wageRateId);
+                        object max = cmd.ExecuteScalar();
+                        return (max == null || max == DBNull.Value) ? 1 : Convert.ToInt32(max) + 1;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    log.Warn(ex.Message, ex);
+                    throw;
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+        }
+
         #endregion
         static WageRateDbManager()
         {

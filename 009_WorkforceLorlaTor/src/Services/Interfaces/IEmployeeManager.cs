@@ -60,6 +60,7 @@ namespace Workforce.LorlaTor.Services.Interfaces
         Employee Retrieve(string cardNumber);
         IEnumerable<Employee> RetrieveList(Guid groupId, DateTime terminatedAfter);
         IEnumerable<Employee> RetrieveList(Guid groupId, Guid userId, DateTime terminatedAfter);
+        IEnumerable<Employee> RetrieveListBySiteId(Guid siteId, Guid groupId, Guid userId, DateTime terminatedAfter);
         IEnumerable<Employee> RetrieveList(Guid groupId);
         IEnumerable<Employee> RetrieveList(Guid groupId, bool includeTerminated);
         IEnumerable<Employee> RetrieveList(Guid groupId, Guid userId, bool includeTerminated);

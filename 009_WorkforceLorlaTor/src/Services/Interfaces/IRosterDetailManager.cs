@@ -41,6 +41,7 @@ namespace Workforce.LorlaTor.Services.Interfaces
         Collection<RosterDetail> Retrieve(Guid rosterId);
         RosterDetail RetrieveRosterDetail(Guid rosterDetailId);
         Collection<RosterDetail> RetrieveRosterDetail(Employee employee, DateTime rosterDate);
+        IEnumerable<RosterDetail> RetrieveRosterDetailStartBased(IEnumerable<Guid> areaList, Employee employee, DateTime rosterDate);
         void Update(Guid rosterDetailId, RosterDetail rosterDetail);
         void Create(Roster roster, RosterDetail rosterDetail);
         void Delete(Guid id);

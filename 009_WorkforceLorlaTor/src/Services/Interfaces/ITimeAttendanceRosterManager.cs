@@ -36,6 +36,7 @@ namespace Workforce.LorlaTor.Services.Interfaces
         bool HasShift(Guid employeeId, DateTime shiftDate, DateTime weekending, PrintSchedule schedule, Guid siteId);
         GracePeriod RetrieveGracePeriod(RosterDetail rosterDetail);
         void CheckRosterExists(RosterDetail rosterDetail);
+        void ForceRoster(RosterDetail rosterDetail, RosterStatus rosterStatus);
         Guid AddRosterSundry(Guid rosterDetailId, Guid penaltyId);
         bool HasSundries(RosterDetail rosterDetail);
         IEnumerable<Guid> RetrieveRecordsWithSundries(Guid groupId, DateTime startDate, DateTime endDate);

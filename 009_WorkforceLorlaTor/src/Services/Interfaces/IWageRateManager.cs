@@ -31,5 +31,8 @@ namespace Workforce.LorlaTor.Services.Interfaces
         Dictionary<Guid, int>  RetrieveEmployeeCounts();
         Dictionary<Guid, int> RetrieveEmployeeCountsForWageClassification();
         Guid RetrieveWageRateDetailId(Guid employeeTypeId, decimal amount);
+        Guid RetrieveWageRateDetailId(string payrollCode);
+        bool WageRateExists(Guid id);
+        int GetNextCategoryForClassification(Guid wageRateId);
     }
 }

@@ -8,6 +8,7 @@ namespace Workforce.LorlaTor.Services.Interfaces
     public interface IWorkingHoursManager
     {
         int EmployeeCount(WorkingHours workingHour);
+        Dictionary<Guid, int> RetrieveEmployeeCounts();
         Dictionary<Guid, Collection<WorkingHoursDetail>> RetrieveWorkingHoursLookup();
         WorkingHoursDetail Retrieve(Employee employee, DateTime rosterDate, WorkingHoursCategory category, int weekCycleId);
         decimal CalculateMinimumHours(Employee employee, DateTime rosterDate, WorkingHoursCategory category, int weekCycleId);

@@ -1,0 +1,28 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Practices.Unity;
+
+namespace Workforce.LorlaTor.Services
+{
+    /// <summary>
+    /// Registers the services of this part (the data managers and the other service classes) under
+    /// each of their Workforce.LorlaTor interfaces. A class that has a parameterless constructor is
+    /// built with it (the managers read the global connection); the others get their parameters
+    /// from the container.
+    /// </summary>
+    public class ServicesConfigurator : IUnityContainerConfigurator
+    {
+        public void Configure(IUnityContainer destination)
+        {
+            destination.RegisterTypes(
+                AllClasses.FromAssemblies(typeof(ServicesConfigurator).Assembly)
+                    .Where(t => t.Namespace != null && t.Namespace.StartsWith("Workforce.LorlaTor.Services", StringComparison.Ordinal)),
+                t => t.GetInterfaces().Where(i => i.Namespace != null && i.Namespace.StartsWith("Workforce.LorlaTor", StringComparison.Ordinal)),
+                WithName.Default,
+                WithLifetime.Transient,
+                t => t.GetConstructor(Type.EmptyTypes) != null ? new InjectionMember[] { new InjectionConstructor() } : new InjectionMember[0],
+                true);
+        }
+    }
+}

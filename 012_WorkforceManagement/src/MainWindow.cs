@@ -1,0 +1,54 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Services;
+using Workforce.Views.Presenters;
+
+namespace WorkforceManagement
+{
+    /// <summary>
+    /// The main window: its menu opens the top-level screens the way the presenters open each
+    /// other; each presenter checks the user's access itself.
+    /// </summary>
+    public class MainWindow : Form
+    {
+        public MainWindow()
+        {
+            var user = IoC.Resolve<SecurityUser>();
+            Text = "Workforce Management - " + user.UserName;
+            ClientSize = new Size(900, 600);
+            StartPosition = FormStartPosition.CenterScreen;
+
+            var file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("E&xit", null, (s, e) => Close());
+
+            var setup = new ToolStripMenuItem("&Setup");
+            setup.DropDownItems.Add("&Registration...", null, (s, e) => Open<RegistrationPresenter>(p => p.Display()));
+
+            var menu = new MenuStrip();
+            menu.Items.AddRange(new ToolStripItem[] { file, setup });
+            MainMenuStrip = menu;
+            Controls.Add(menu);
+
+            var status = new StatusStrip();
+            status.Items.Add("Logged in as " + user.UserName);
+            Controls.Add(status);
+        }
+
+        private void Open<T>(Action<T> display) where T : IDisposable
+        {
+            try
+            {
+                using (var presenter = IoC.Resolve<T>())
+                {
+                    display(presenter);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+    }
+}

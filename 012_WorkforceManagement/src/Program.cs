@@ -1,0 +1,90 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Practices.Unity;
+using RENDALOR.Configuration;
+using RENDALOR.Database.Core;
+using RENDALOR.Security;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Services;
+using Workforce.Views.Presenters;
+
+namespace WorkforceManagement
+{
+    /// <summary>
+    /// The program's start: the database connection, the container of managers and views, the
+    /// login, then the main window.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            // A connection named by the environment (the start script's database) is saved first,
+            // so that the connection is read as always, through the repository.
+            string connection = Environment.GetEnvironmentVariable("WFM_DB_CONNECTION");
+            if (!string.IsNullOrEmpty(connection))
+            {
+                WorkforceConnectionStringRepository.SetConnectionString(false, WorkforceConnectionStringRepository.WorkforceConnection, connection);
+            }
+
+            BaseDBManager.GlobalProvider = ConfigurationManager.AppSettings["DatabaseProvider"];
+            BaseDBManager.GlobalConnectionString = WorkforceConnectionStringRepository.GetConnectionString();
+
+            var container = new UnityContainer();
+            foreach (IUnityContainerConfigurator configurator in new IUnityContainerConfigurator[] { new ServicesConfigurator(), new ViewsConfigurator() })
+            {
+                configurator.Configure(container);
+            }
+
+            IoC.Container = container;
+
+            Guid groupId;
+            SecurityUser user;
+            using (var login = IoC.Resolve<LoginPresenter>())
+            {
+                groupId = login.Login();
+                user = login.ConnectedUser;
+            }
+
+            if (groupId == Guid.Empty || user == null)
+            {
+                return;
+            }
+
+            container.RegisterInstance<IConfiguration>(ReadConfiguration(groupId));
+            container.RegisterInstance(user);
+            var securityManager = new SecurityManager(new WorkforcePermissionDictionary());
+            securityManager.SetUserToken(new UserToken(user.Group.AccessKey, user.Id, user.UserName));
+            container.RegisterInstance(securityManager);
+
+            Application.Run(new MainWindow());
+        }
+
+        /// <summary>
+        /// The logged-in group, the site settings of the group from the database, then the settings
+        /// file beside the program, then the defaults.
+        /// </summary>
+        private static IConfiguration ReadConfiguration(Guid groupId)
+        {
+            var configuration = new CompositeConfiguration();
+            var session = new BaseConfiguration();
+            session.AddProperty(SiteSettingConfigSwitches.GroupId, groupId);
+            configuration.AddConfiguration(session);
+            configuration.AddConfiguration(new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId));
+
+            string settingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WorkforceManagement.ini");
+            if (File.Exists(settingsFile))
+            {
+                configuration.AddConfiguration(new IniConfiguration(settingsFile));
+            }
+
+            configuration.AddConfiguration(WorkforceDefaultConfiguration.DefaultConfiguration());
+            return configuration;
+        }
+    }
+}
