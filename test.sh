@@ -3,6 +3,10 @@
 set -e
 cd "$(dirname "$0")"
 dotnet build Workforce.slnx -nologo -v:q
+# The SQL Server stand-in's private PostgreSQL with the schema; WFM_DB_CONNECTION names it to the tests.
+trap 'stubs/SqlServerStandIn/start-db.sh --stop' EXIT
+db="$(stubs/SqlServerStandIn/start-db.sh 009_WorkforceLorlaTor/Schema/Workforce.sql 009_WorkforceLorlaTor/Schema/Routines.pg.sql)"
+eval "$db"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mkdir -p TestResults
 rm -f TestResults/*.xml

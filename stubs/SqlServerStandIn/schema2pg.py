@@ -5,11 +5,12 @@ CONSTRAINT, CREATE INDEX, batches split by GO) into PostgreSQL, printing it on s
 Types: uniqueidentifier -> uuid, nvarchar/varchar(n) -> varchar(n), (n)varchar(max)/(n)text -> text,
 nchar(n) -> char(n), datetime/datetime2/smalldatetime -> timestamp, money -> numeric(19,4),
 smallmoney -> numeric(10,4), bit/tinyint -> smallint (bit stays a number 0/1 as on SQL Server),
-float -> double precision, varbinary/binary/image -> bytea, IDENTITY(s,i) -> generated identity.
+float -> double precision, varbinary/binary/image -> bytea (0x... literals too), IDENTITY(s,i) -> generated identity.
 Defaults getdate()/getutcdate()/newid() become their PostgreSQL forms. CLUSTERED, ON [PRIMARY],
-index options, COLLATE and ASC/DESC in key lists are dropped. Batches that create procedures,
-functions, triggers or views are skipped (the stand-in's routines are written for PostgreSQL in
-*.pg.sql files) and named on stderr.
+index options, COLLATE and ASC/DESC in key lists are dropped. [Names] lose their brackets; one that
+PostgreSQL reserves ([Group]) is quoted in lower case, and a column named like a type ([DateTime])
+stays a name. Batches that create procedures, functions, triggers or views are skipped (the
+stand-in's routines are written for PostgreSQL in *.pg.sql files) and named on stderr.
 
 Usage: schema2pg.py schema.sql > schema.pg
 """
@@ -27,15 +28,15 @@ TYPES = [
     (r'\bntext\b', 'text'),
     (r'\bnvarchar\b', 'varchar'),
     (r'\bnchar\b', 'char'),
-    (r'\bdatetime2\s*(\(\s*\d+\s*\))?', 'timestamp'),
+    (r'\bdatetime2\b(\s*\(\s*\d+\s*\))?', 'timestamp'),
     (r'\bsmalldatetime\b', 'timestamp'),
     (r'\bdatetime\b', 'timestamp'),
-    (r'\bdatetimeoffset\s*(\(\s*\d+\s*\))?', 'timestamptz'),
+    (r'\bdatetimeoffset\b(\s*\(\s*\d+\s*\))?', 'timestamptz'),
     (r'\bsmallmoney\b', 'numeric(10,4)'),
     (r'\bmoney\b', 'numeric(19,4)'),
     (r'\btinyint\b', 'smallint'),
     (r'\bbit\b', 'smallint'),
-    (r'\bfloat\s*(\(\s*\d+\s*\))?', 'double precision'),
+    (r'\bfloat\b(\s*\(\s*\d+\s*\))?', 'double precision'),
     (r'\bsql_variant\b', 'text'),
     (r'\browversion\b', 'bytea'),
 ]
@@ -52,6 +53,7 @@ OTHER = [
     (r'\bCOLLATE\s+\w+', ''),
     (r'\bWITH\s+(NO)?CHECK\s+ADD\b', 'ADD'),
     (r'\bNOT\s+FOR\s+REPLICATION\b', ''),
+    (r'\b0x([0-9A-Fa-f]+)\b', r"'\\x\1'::bytea"),
 ]
 
 SKIP = re.compile(r'^\s*(CREATE|ALTER)\s+(OR\s+ALTER\s+)?(PROC|PROCEDURE|FUNCTION|TRIGGER|VIEW)\b', I)
@@ -72,12 +74,40 @@ def strip_key_order(code):
     return re.sub(r'(\b(?:PRIMARY\s+KEY|UNIQUE)\s*\()([^()]*)\)', fix, code, flags=I)
 
 
+# PostgreSQL keywords that cannot name a column unquoted; [Group] becomes "group" (lower case, as PostgreSQL
+# folds the unquoted names that refer to it).
+RESERVED = set('''all analyse analyze and any array as asc asymmetric authorization binary both case cast check
+collate collation column concurrently constraint create cross current_catalog current_date current_role
+current_schema current_time current_timestamp current_user default deferrable desc distinct do else end except
+false fetch for foreign freeze from full grant group having ilike in initially inner intersect into is isnull join
+lateral leading left like limit localtime localtimestamp natural not notnull null offset on only or order outer
+overlaps placing primary references returning right select session_user similar some symmetric table tablesample
+then to trailing true union unique user using variadic verbose when where window with'''.split())
+
+
+def unbracket(m):
+    name = m.group(1)
+    return '"%s"' % name.lower() if name.lower() in RESERVED else name
+
+
 def translate_code(code):
+    # Names in name position (a column at the start of its definition, in a key list) are held apart
+    # while types are translated, so that a column [DateTime] stays a name; [types] and ON [PRIMARY] not.
+    names = []
+
+    def hold(m):
+        names.append(m.group(3))
+        return '%s%s\x00%d\x00' % (m.group(1), m.group(2), len(names) - 1)
+
+    code = re.sub(r'(^|[(,])(\s*)(\[[^\[\]]+\])', hold, code, flags=re.M)
     code = re.sub(r'\[([A-Za-z_][A-Za-z0-9_]*)\]', r'\1', code)
     code = re.sub(r'\[([^\[\]]+)\]', r'"\1"', code)
     code = re.sub(r'\bdbo\s*\.\s*', '', code, flags=I)
     for pattern, repl in TYPES + OTHER:
         code = re.sub(pattern, repl, code, flags=I)
+    code = re.sub('\x00(\\d+)\x00', lambda m: names[int(m.group(1))], code)
+    code = re.sub(r'\[([A-Za-z_][A-Za-z0-9_]*)\]', unbracket, code)
+    code = re.sub(r'\[([^\[\]]+)\]', r'"\1"', code)
     code = re.sub(r'\bCREATE\s+(UNIQUE\s+)?\s*INDEX\b', lambda m: 'CREATE ' + (m.group(1) or '') + 'INDEX', code, flags=I)
     return strip_key_order(code)
 

@@ -6,8 +6,9 @@
 # Running it again while the cluster runs reuses it. Prints the line
 #   export WFM_DB_CONNECTION='Host=127.0.0.1;Port=...;Database=workforce;Username=postgres'
 # on stdout (everything else goes to stderr), so use it as
-#   eval "$(stubs/SqlServerStandIn/start-db.sh 009_WorkforceLorlaTor/Database/Schema.sql)"
-# Stop the cluster with: start-db.sh --stop
+#   eval "$(stubs/SqlServerStandIn/start-db.sh 009_WorkforceLorlaTor/Schema/Workforce.sql 009_WorkforceLorlaTor/Schema/Routines.pg.sql)"
+# Stop the cluster with: start-db.sh --stop. With --keep first, the schema files are loaded only
+# into a database that does not exist yet, so the program's data survives a restart.
 # Settings: WFM_DB_DIR (folder for the cluster), WFM_DB_NAME (database, default workforce), PG_BIN.
 set -e
 here="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -29,6 +30,8 @@ if ! as_postgres test -w "$dir"; then
     if [ "$(id -u)" = 0 ]; then chown postgres: "$dir"; fi
 fi
 data="$dir/data"
+keep=
+if [ "$1" = "--keep" ]; then keep=1; shift; fi
 
 if [ "$1" = "--stop" ]; then
     if [ -f "$data/PG_VERSION" ]; then as_postgres "$pgbin/pg_ctl" -D "$data" -m fast -w stop >&2 || true; fi
@@ -62,7 +65,11 @@ run_psql() {
     psql -X -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p "$port" -U postgres "$@"
 }
 
-if [ $# -gt 0 ]; then
+exists() {
+    run_psql -d postgres -tAc "SELECT 1 FROM pg_database WHERE datname = '$db'" | grep -q 1
+}
+
+if [ $# -gt 0 ] && ! { [ -n "$keep" ] && exists; }; then
     run_psql -d postgres -c "DROP DATABASE IF EXISTS \"$db\" WITH (FORCE)" -c "CREATE DATABASE \"$db\"" >&2
     run_psql -d "$db" -f "$here/compat.pg.sql" >&2
     for schema in "$@"; do
@@ -71,7 +78,7 @@ if [ $# -gt 0 ]; then
             *) python3 "$here/schema2pg.py" "$schema" | run_psql -d "$db" >&2 ;;
         esac
     done
-elif ! run_psql -d postgres -tAc "SELECT 1 FROM pg_database WHERE datname = '$db'" | grep -q 1; then
+elif ! exists; then
     run_psql -d postgres -c "CREATE DATABASE \"$db\"" >&2
     run_psql -d "$db" -f "$here/compat.pg.sql" >&2
 fi

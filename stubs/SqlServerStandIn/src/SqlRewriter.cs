@@ -1,7 +1,7 @@
 /*
  * Part of the stand-in for SQL Server (see SqlServerStandInFactory): rewrites the SQL Server forms
  * that the program's SQL uses into PostgreSQL, and leaves everything else as written:
- *   [name]                                  -> name
+ *   [name]                                  -> name ([Group], reserved in PostgreSQL, -> "group")
  *   dbo.Name                                -> Name
  *   WITH (NOLOCK)                           -> (dropped)
  *   GETDATE(), CURRENT_TIMESTAMP            -> LOCALTIMESTAMP
@@ -36,6 +36,16 @@ namespace SqlServerStandIn
         private const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant;
 
         private static readonly Regex Brackets = new Regex(@"\[([^\[\]\u0001\u0002]+)\]", Options);
+
+        // The keywords that PostgreSQL does not take as a bare column name (the names schema2pg.py quotes).
+        private static readonly HashSet<string> Reserved = new HashSet<string>((
+            "all analyse analyze and any array as asc asymmetric authorization binary both case cast check collate collation column "
+            + "concurrently constraint create cross current_catalog current_date current_role current_schema current_time "
+            + "current_timestamp current_user default deferrable desc distinct do else end except false fetch for foreign freeze "
+            + "from full grant group having ilike in initially inner intersect into is isnull join lateral leading left like limit "
+            + "localtime localtimestamp natural not notnull null offset on only or order outer overlaps placing primary references "
+            + "returning right select session_user similar some symmetric table tablesample then to trailing true union unique user "
+            + "using variadic verbose when where window with").Split(' '), StringComparer.OrdinalIgnoreCase);
         private static readonly Regex DboPrefix = new Regex(@"\bdbo\s*\.\s*", Options);
         private static readonly Regex NoLock = new Regex(@"\bWITH\s*\(\s*NOLOCK\s*\)", Options);
         private static readonly Regex CurrentTimestamp = new Regex(@"\bCURRENT_TIMESTAMP\b", Options);
@@ -66,7 +76,9 @@ namespace SqlServerStandIn
             var literals = new List<string>();
             string text = MaskLiterals(sql, literals);
 
-            text = Brackets.Replace(text, m => Regex.IsMatch(m.Groups[1].Value, @"^[A-Za-z_][A-Za-z0-9_]*$") ? m.Groups[1].Value : "\"" + m.Groups[1].Value + "\"");
+            text = Brackets.Replace(text, m => Regex.IsMatch(m.Groups[1].Value, @"^[A-Za-z_][A-Za-z0-9_]*$")
+                ? (Reserved.Contains(m.Groups[1].Value) ? "\"" + m.Groups[1].Value.ToLowerInvariant() + "\"" : m.Groups[1].Value)
+                : "\"" + m.Groups[1].Value + "\"");
             text = DboPrefix.Replace(text, string.Empty);
             text = NoLock.Replace(text, string.Empty);
             text = CurrentTimestamp.Replace(text, "LOCALTIMESTAMP");

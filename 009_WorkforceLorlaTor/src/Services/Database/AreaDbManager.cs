@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Data.Common;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
@@ -225,9 +226,33 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The active groups (areas of type Group), by description.
+        /// </summary>
         public Collection<Area> RetrieveGroupList()
         {
-            throw new NotSupportedException();
+            var groups = new Collection<Area>();
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = connection.CreateDefaultCommand())
+                {
+                    command.CommandText = "SELECT " + "a".ColumnSelectList(Columns) + @" FROM Area a
+                                            WHERE a.AreaType = @AreaType AND a.IsActive = 1 ORDER BY a.Description";
+                    command.CreateParameter("@AreaType", DbType.Int32, (int)AreaType.Group);
+                    using (DbDataReader reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Area group = ReadCurrentAreaRecord("a", reader);
+                            group.AreaType = AreaType.Group;
+                            groups.Add(group);
+                        }
+                    }
+                }
+            }
+
+            return groups;
         }
 
         public void Update(Guid id, Area area)

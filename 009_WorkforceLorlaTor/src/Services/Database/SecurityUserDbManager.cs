@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
@@ -85,7 +86,23 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Create(SecurityUser user)
         {
-            throw new NotSupportedException();
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = connection.CreateDefaultCommand())
+                {
+                    command.CommandText = @"INSERT INTO SecUser (Id, UserName, Password, SecUserGroupId, AreaSecurity, Email, IsActive, UpdateNumber)
+                                            VALUES (@Id, @UserName, @Password, @SecUserGroupId, @AreaSecurity, @Email, @IsActive, 0)";
+                    command.CreateParameter("@Id", DbType.Guid, user.Id);
+                    command.CreateParameter("@UserName", DbType.String, user.UserName);
+                    command.CreateParameter("@Password", DbType.String, user.Password);
+                    command.CreateParameter("@SecUserGroupId", DbType.Guid, user.Group.Id);
+                    command.CreateParameter("@AreaSecurity", DbType.Boolean, user.AreaSecurity);
+                    command.CreateParameter("@Email", DbType.String, user.Email);
+                    command.CreateParameter("@IsActive", DbType.Boolean, user.IsActive);
+                    command.ExecuteNonQuery();
+                }
+            }
         }
 
         public void Delete(Guid id)
@@ -103,14 +120,51 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The user of that name whose stored password is the salted hash of the one given, or null.
+        /// </summary>
         public SecurityUser Retrieve(string userName, string password)
         {
-            throw new NotSupportedException();
+            return RetrieveUser("u.UserName = @UserName AND u.Password = @Password", command =>
+            {
+                command.CreateParameter("@UserName", DbType.String, userName);
+                command.CreateParameter("@Password", DbType.String, (password ?? string.Empty).MD5(SecurityUser.PasswordSalt));
+            });
         }
 
         public SecurityUser Retrieve(Guid id)
         {
-            throw new NotSupportedException();
+            return RetrieveUser("u.Id = @Id", command => command.CreateParameter("@Id", DbType.Guid, id));
+        }
+
+        /// <summary>
+        /// Reads the first user that the condition selects, with its security group and access key.
+        /// </summary>
+        private SecurityUser RetrieveUser(string condition, Action<DbCommand> addParameters)
+        {
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = connection.CreateDefaultCommand())
+                {
+                    command.CommandText = "SELECT " + "u".ColumnSelectList(Columns) + @", g.Description AS GroupDescription, g.AccessKey AS GroupAccessKey
+                                            FROM SecUser u LEFT JOIN SecUserGroup g ON g.Id = u.SecUserGroupId
+                                            WHERE " + condition;
+                    addParameters(command);
+                    using (DbDataReader reader = command.ExecuteReader())
+                    {
+                        if (!reader.Read())
+                        {
+                            return null;
+                        }
+
+                        SecurityUser user = ReadCurrentRow(reader, new DatabaseOrdinalMapping(reader, "u", Columns));
+                        user.Group.Description = reader.ValueAs<string>(reader.GetOrdinal("GroupDescription"), string.Empty);
+                        user.Group.AccessKey = reader.ValueAs<byte[]>(reader.GetOrdinal("GroupAccessKey"), new byte[0]);
+                        return user;
+                    }
+                }
+            }
         }
 
         public SecurityUser RetrieveByPointOfSaleId(Guid id)

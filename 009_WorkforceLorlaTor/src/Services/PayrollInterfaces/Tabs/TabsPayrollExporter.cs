@@ -54,7 +54,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Tabs
                 {
                     m_messages.Add(new PayrollMessage("Payroll Employee code not found", payrollExportRecord.EmployeeName));
                 }
-                if (string.IsNullOrEmpty(payrollExportRecord.ItemCode))
+                if (payrollExportRecord.ItemCode == "ERR")
                 {
                     m_messages.Add(new PayrollMessage("Payroll Code not found for penalty", payrollExportRecord.EmployeeName));
                 }
