@@ -10,6 +10,7 @@ using Workforce.Alvoto.FaceID;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Xunit;
+using Workforce.Tests;
 
 namespace Workforce.Alvoto.Tests
 {

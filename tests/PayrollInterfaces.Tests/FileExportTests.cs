@@ -13,6 +13,7 @@ using Workforce.LorlaTor.Services.PayrollInterfaces.Meridian;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Tabs;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Validator;
 using Xunit;
+using Workforce.Tests;
 
 namespace PayrollInterfaces.Tests
 {

@@ -14,6 +14,7 @@ using Workforce.LorlaTor.Services.PayrollInterfaces.PaylineInterface;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Validator;
 using Workforce.LorlaTor.Services.PayrollInterfaces.WageEasyPayroll;
 using Xunit;
+using Workforce.Tests;
 
 namespace PayrollInterfaces.Tests
 {

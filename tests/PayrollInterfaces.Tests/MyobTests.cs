@@ -10,6 +10,7 @@ using Workforce.LorlaTor.Services.PayrollInterfaces.MyobAccountRight;
 using Workforce.LorlaTor.Services.PayrollInterfaces.MyobPowerPayImporter;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Validator;
 using Xunit;
+using Workforce.Tests;
 
 namespace PayrollInterfaces.Tests
 {

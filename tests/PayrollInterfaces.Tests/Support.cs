@@ -7,6 +7,7 @@ using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
+using Workforce.Tests;
 
 namespace PayrollInterfaces.Tests
 {

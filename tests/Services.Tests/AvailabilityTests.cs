@@ -8,6 +8,7 @@ using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollEngine;
 using Workforce.LorlaTor.Services.RosterAvailability;
 using Xunit;
+using Workforce.Tests;
 
 namespace Services.Tests
 {

@@ -2,6 +2,7 @@ using System;
 using Workforce.LorlaTor.Services.Commands;
 using Workforce.LorlaTor.Services.Interfaces;
 using Xunit;
+using Workforce.Tests;
 
 namespace Services.Tests
 {

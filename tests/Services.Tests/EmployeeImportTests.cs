@@ -11,6 +11,7 @@ using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using Xunit;
 using Calendar = Workforce.LorlaTor.Core.Calendar;
+using Workforce.Tests;
 
 namespace Services.Tests
 {

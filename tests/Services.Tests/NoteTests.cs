@@ -9,6 +9,7 @@ using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.Notes;
 using Workforce.LorlaTor.Services.PayrollEngine;
 using Xunit;
+using Workforce.Tests;
 
 namespace Services.Tests
 {

@@ -5,6 +5,7 @@ using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.Rosters;
 using Xunit;
+using Workforce.Tests;
 
 namespace Services.Tests
 {

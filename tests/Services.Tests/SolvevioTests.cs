@@ -6,6 +6,7 @@ using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.Solvevio;
 using Xunit;
+using Workforce.Tests;
 
 namespace Services.Tests
 {

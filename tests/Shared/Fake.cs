@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
-namespace Workforce.Alvoto.Tests
+namespace Workforce.Tests
 {
     /// <summary>
     /// An interface implementation for tests: answers the methods given by name with On, and throws
