@@ -9,6 +9,8 @@ db="$(stubs/SqlServerStandIn/start-db.sh 009_WorkforceLorlaTor/Schema/Workforce.
 eval "$db"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mkdir -p TestResults
+# The tests keep their registry (the login remembers its last user) apart from the user's own.
+export MONO_REGISTRY_PATH="$PWD/TestResults/registry"
 rm -f TestResults/*.xml
 crashed=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do

@@ -61,7 +61,7 @@ namespace WorkforceManagement.Views.Login
             set { username.Enabled = password.Enabled = value; }
         }
 
-        public new void Display()
+        public void Display()
         {
             ShowDialog();
         }
