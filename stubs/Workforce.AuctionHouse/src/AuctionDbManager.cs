@@ -1,3 +1,4 @@
+// Stand-in for the Workforce.AuctionHouse client library (the outside shift-auction service): only what 011 calls.
 using System;
 using System.Data;
 using System.Data.Common;
