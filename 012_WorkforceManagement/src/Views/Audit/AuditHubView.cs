@@ -39,7 +39,7 @@ namespace WorkforceManagement.Views.Audit
                 new Label { Text = "Interface", AutoSize = true, Margin = new Padding(3, 7, 3, 0) }, types, filtered, purge
             });
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 360 };
+            var split = new SplitContainer { Dock = DockStyle.Fill };
             split.Panel1.Controls.Add(runs);
             split.Panel2.Controls.Add(logs);
 
@@ -50,6 +50,7 @@ namespace WorkforceManagement.Views.Audit
             Controls.Add(top);
             Controls.Add(buttons);
             CancelButton = close;
+            Load += (s, e) => split.SplitterDistance = 360;
 
             types.SelectedIndexChanged += (s, e) => ShowRuns();
             filtered.CheckedChanged += (s, e) =>

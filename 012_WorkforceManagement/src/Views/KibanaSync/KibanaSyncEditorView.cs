@@ -21,13 +21,13 @@ namespace WorkforceManagement.Views.KibanaSync
         private readonly NumericUpDown maxOperations = Number();
         private readonly CheckBox useHttps = new CheckBox { Text = "Use HTTPS", AutoSize = true };
         private readonly NumericUpDown uploadInterval = Number();
-        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
         private KibanaSyncEditorPresenter presenter;
 
         public KibanaSyncEditorView()
         {
             Text = "Kibana Sync";
-            ClientSize = new Size(420, 330);
+            ClientSize = new Size(420, 300);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = false;

@@ -18,6 +18,7 @@ namespace WorkforceManagement.Views.RevenueForecast
         private readonly RadioButton isHourly = new RadioButton { Text = "Hourly", AutoSize = true };
         private readonly FlowLayoutPanel kind = new FlowLayoutPanel { AutoSize = true, Margin = Padding.Empty };
         private readonly TextBox description = new TextBox { Width = 260 };
+        private readonly Label kindCaption = new Label { Text = "Template", AutoSize = true, Anchor = AnchorStyles.Left };
         private readonly ComboBox basedOn = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260, FormattingEnabled = true };
         private readonly DateTimePicker weekending = new DateTimePicker { Format = DateTimePickerFormat.Short, Width = 120 };
         private readonly NumericUpDown chosenAmount = Amount();
@@ -25,7 +26,7 @@ namespace WorkforceManagement.Views.RevenueForecast
         private readonly ComboBox adjustment = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 140 };
         private readonly NumericUpDown adjustmentAmount = Amount();
         private readonly CheckBox[] days = new CheckBox[7];
-        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
         private RevenueForecastEditorPresenter presenter;
         private RevenueForecastDailyConfig dailyConfig;
         private RevenueForecastHourlyConfig hourlyConfig;
@@ -33,7 +34,7 @@ namespace WorkforceManagement.Views.RevenueForecast
         public RevenueForecastEditorView()
         {
             Text = "Revenue Forecast Template";
-            ClientSize = new Size(460, 380);
+            ClientSize = new Size(500, 300);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = false;
@@ -44,16 +45,18 @@ namespace WorkforceManagement.Views.RevenueForecast
                 basedOn.Items.Add(method);
             }
 
+            basedOn.Format += (s, e) => e.Value = System.ComponentModel.TypeDescriptor.GetConverter(e.ListItem).ConvertToString(e.ListItem);
             basedOn.SelectedIndex = 0;
             kind.Controls.AddRange(new Control[] { isDaily, isHourly });
-            var dayPanel = new FlowLayoutPanel { AutoSize = true, Margin = Padding.Empty, MaximumSize = new Size(300, 0) };
+            var dayPanel = new FlowLayoutPanel { AutoSize = true, Margin = Padding.Empty, MaximumSize = new Size(420, 0) };
             for (int i = 0; i < 7; i++)
             {
                 days[i] = new CheckBox { Text = ((DayOfWeek)i).ToString().Substring(0, 3), AutoSize = true };
                 dayPanel.Controls.Add(days[i]);
             }
 
-            Add("Template", kind);
+            fields.Controls.Add(kindCaption);
+            fields.Controls.Add(kind);
             Add("Description", description);
             Add("Based on", basedOn);
             Add("Week ending", weekending);
@@ -139,7 +142,7 @@ namespace WorkforceManagement.Views.RevenueForecast
         public bool IsSolvevioIntegrated
         {
             get { return kind.Visible; }
-            set { kind.Visible = value; }
+            set { kind.Visible = kindCaption.Visible = value; }
         }
 
         public void AttachPresenter(RevenueForecastEditorPresenter presenter)
@@ -154,6 +157,7 @@ namespace WorkforceManagement.Views.RevenueForecast
 
         public bool Display()
         {
+            weekending.Value = DateUtilities.Weekending(weekending.Value.Date, presenter.StartDayOfWeek);
             return ShowDialog() == DialogResult.OK;
         }
 

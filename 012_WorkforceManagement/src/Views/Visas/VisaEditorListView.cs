@@ -21,13 +21,13 @@ namespace WorkforceManagement.Views.Visas
         public VisaEditorListView()
         {
             Text = "Visas";
-            ClientSize = new Size(520, 340);
+            ClientSize = new Size(540, 340);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
-            list.Columns.Add("Description", 260);
-            list.Columns.Add("Expires after (months)", 120);
-            list.Columns.Add("Most hours a week", 110);
+            list.Columns.Add("Description", 230);
+            list.Columns.Add("Expires after (months)", 140);
+            list.Columns.Add("Most hours a week", 130);
 
             var close = new Button { Text = "Close", DialogResult = DialogResult.Cancel };
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
