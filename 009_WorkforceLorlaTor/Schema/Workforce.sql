@@ -236,7 +236,7 @@ GO
 
 CREATE TABLE BreakTimeSetupDetails (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
-    BreakTimeSetupId uniqueidentifier NOT NULL,
+    BreakTimeSetupId uniqueidentifier NOT NULL REFERENCES BreakTimeSetup (Id) ON DELETE CASCADE,
     BreakNumber tinyint NOT NULL DEFAULT 0,
     IsEnabled bit NOT NULL DEFAULT 0,
     MinutesWorked smallint NOT NULL DEFAULT 0,
