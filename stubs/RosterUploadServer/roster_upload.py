@@ -17,16 +17,17 @@ setting; it posts to <RosterUploadURL>/RosterWebsiteExtractor.php). It is a smal
   --port 0 (the default) takes a free port. With --stop-on-stdin-eof it stops when its standard
   input is closed (a test run that started it ends).
 """
-import argparse
 import email.parser
 import email.policy
 import itertools
 import os
 import sys
-import tempfile
 import threading
 import zipfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+
+sys.path.append(os.path.dirname(os.path.dirname(os.path.abspath(__file__))))
+import standin  # noqa: E402
 
 counter = itertools.count(1)
 counter_lock = threading.Lock()
@@ -73,27 +74,11 @@ class Handler(BaseHTTPRequestHandler):
 
 
 def main():
-    ap = argparse.ArgumentParser(description="Roster upload web server stand-in (HTTP, 127.0.0.1)")
-    ap.add_argument("--port", type=int, default=0, help="port (0: a free one)")
-    ap.add_argument("--dir", help="folder for the uploads (default: a new temp folder)")
-    ap.add_argument("--stop-on-stdin-eof", action="store_true",
-                    help="stop when standard input is closed (when started by a test run)")
-    args = ap.parse_args()
-
-    Handler.folder = args.dir or tempfile.mkdtemp(prefix="roster-upload-")
-    os.makedirs(Handler.folder, exist_ok=True)
+    args = standin.arguments("Roster upload web server stand-in (HTTP, 127.0.0.1)", "folder for the uploads")
+    Handler.folder = standin.folder(args, "roster-upload-")
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     server.daemon_threads = True
-    print("READY http://127.0.0.1:%d %s" % (server.server_address[1], Handler.folder), flush=True)
-    if args.stop_on_stdin_eof:
-        def watch():
-            sys.stdin.read()
-            server.shutdown()
-        threading.Thread(target=watch, daemon=True).start()
-    try:
-        server.serve_forever()
-    except KeyboardInterrupt:
-        pass
+    standin.serve(server, "READY http://127.0.0.1:%d %s" % (server.server_address[1], Handler.folder), args.stop_on_stdin_eof)
 
 
 if __name__ == "__main__":

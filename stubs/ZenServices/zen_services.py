@@ -20,16 +20,17 @@ keeps what it receives and sends nothing on.
   --port 0 (the default) takes a free port. With --stop-on-stdin-eof it stops when its standard
   input is closed (a test run that started it ends).
 """
-import argparse
 import base64
 import itertools
 import json
 import os
 import sys
-import tempfile
 import threading
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qsl
+
+sys.path.append(os.path.dirname(os.path.dirname(os.path.abspath(__file__))))
+import standin  # noqa: E402
 
 counter = itertools.count(1)
 counter_lock = threading.Lock()
@@ -77,27 +78,11 @@ class Handler(BaseHTTPRequestHandler):
 
 
 def main():
-    ap = argparse.ArgumentParser(description="Zen SMS and upload services stand-in (HTTP, 127.0.0.1)")
-    ap.add_argument("--port", type=int, default=0, help="port (0: a free one)")
-    ap.add_argument("--dir", help="folder for what is received (default: a new temp folder)")
-    ap.add_argument("--stop-on-stdin-eof", action="store_true",
-                    help="stop when standard input is closed (when started by a test run)")
-    args = ap.parse_args()
-
-    Handler.folder = args.dir or tempfile.mkdtemp(prefix="zen-services-")
-    os.makedirs(Handler.folder, exist_ok=True)
+    args = standin.arguments("Zen SMS and upload services stand-in (HTTP, 127.0.0.1)", "folder for what is received")
+    Handler.folder = standin.folder(args, "zen-services-")
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     server.daemon_threads = True
-    print("READY http://127.0.0.1:%d %s" % (server.server_address[1], Handler.folder), flush=True)
-    if args.stop_on_stdin_eof:
-        def watch():
-            sys.stdin.read()
-            server.shutdown()
-        threading.Thread(target=watch, daemon=True).start()
-    try:
-        server.serve_forever()
-    except KeyboardInterrupt:
-        pass
+    standin.serve(server, "READY http://127.0.0.1:%d %s" % (server.server_address[1], Handler.folder), args.stop_on_stdin_eof)
 
 
 if __name__ == "__main__":
