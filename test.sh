@@ -15,8 +15,13 @@ rm -f TestResults/*.xml
 crashed=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
     xml="TestResults/$(basename "$dll" .dll).xml"
-    timeout 900 mono "$runner" "$dll" -nologo -nocolor -xml "$xml" || true
-    [ -s "$xml" ] || { echo "no results from $dll"; crashed=$((crashed + 1)); }
+    # Mono at times crashes or hangs while it unloads the tests' domain, after the tests: such a run is made once more.
+    for try in 1 2; do
+        timeout 120 mono "$runner" "$dll" -nologo -nocolor -xml "$xml" || true
+        [ -s "$xml" ] && break
+        echo "no results from $dll (run $try)"
+    done
+    [ -s "$xml" ] || crashed=$((crashed + 1))
 done
 export crashed
 python3 - <<'PY'
