@@ -15,9 +15,9 @@ rm -f TestResults/*.xml
 crashed=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
     xml="TestResults/$(basename "$dll" .dll).xml"
-    # Mono at times crashes or hangs while it unloads the tests' domain, after the tests: such a run is made once more.
+    # Mono at times crashes or hangs (less often with one test at a time): a run that gave no results is made once more.
     for try in 1 2; do
-        timeout 120 mono "$runner" "$dll" -nologo -nocolor -xml "$xml" || true
+        timeout 120 mono "$runner" "$dll" -nologo -nocolor -parallel none -xml "$xml" || true
         [ -s "$xml" ] && break
         echo "no results from $dll (run $try)"
     done
