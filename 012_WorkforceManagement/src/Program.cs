@@ -35,13 +35,7 @@ namespace WorkforceManagement
             BaseDBManager.GlobalProvider = ConfigurationManager.AppSettings["DatabaseProvider"];
             BaseDBManager.GlobalConnectionString = WorkforceConnectionStringRepository.GetConnectionString();
 
-            var container = new UnityContainer();
-            foreach (IUnityContainerConfigurator configurator in new IUnityContainerConfigurator[] { new ServicesConfigurator(), new ViewsConfigurator() })
-            {
-                configurator.Configure(container);
-            }
-
-            IoC.Container = container;
+            UnityContainer container = CreateContainer();
 
             Guid groupId;
             SecurityUser user;
@@ -56,13 +50,36 @@ namespace WorkforceManagement
                 return;
             }
 
+            StartSession(container, groupId, user);
+            Application.Run(new MainWindow());
+        }
+
+        /// <summary>
+        /// The container of managers and views that the program and its presenters resolve from,
+        /// handed to IoC.
+        /// </summary>
+        public static UnityContainer CreateContainer()
+        {
+            var container = new UnityContainer();
+            foreach (IUnityContainerConfigurator configurator in new IUnityContainerConfigurator[] { new ServicesConfigurator(), new ViewsConfigurator() })
+            {
+                configurator.Configure(container);
+            }
+
+            IoC.Container = container;
+            return container;
+        }
+
+        /// <summary>
+        /// Registers what the login gave: the group's configuration, the user and the user's access.
+        /// </summary>
+        public static void StartSession(IUnityContainer container, Guid groupId, SecurityUser user)
+        {
             container.RegisterInstance<IConfiguration>(ReadConfiguration(groupId));
             container.RegisterInstance(user);
             var securityManager = new SecurityManager(new WorkforcePermissionDictionary());
             securityManager.SetUserToken(new UserToken(user.Group.AccessKey, user.Id, user.UserName));
             container.RegisterInstance(securityManager);
-
-            Application.Run(new MainWindow());
         }
 
         /// <summary>
