@@ -1,8 +1,11 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
+using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
 
 namespace WorkforceManagement
@@ -28,6 +31,13 @@ namespace WorkforceManagement
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Settings...", null, (s, e) => Open<ConfigurationPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Users and Groups...", null, (s, e) => Open<SystemSecurityPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("Change &Password...", null, (s, e) => Open<UserPasswordEditorPresenter>(p => p.Edit()));
+            setup.DropDownItems.Add("System &Notes...", null, (s, e) => Open<SystemNotesPresenter>(p => p.Display(GroupId)));
+            setup.DropDownItems.Add("&WFMC Settings...", null, (s, e) => Open<WFMCEditorPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("Database &Upgrade...", null, (s, e) => Open<DatabaseUpgradePresenter>(p => p.UpdateExistingDatabase(Group, new RENDALOR.Database.Comparator.Core.Database(), 0)));
+            setup.DropDownItems.Add("Backup and Rest&ore...", null, (s, e) => Open<BackupPresenter>(p => p.DisplayView()));
 
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
@@ -44,6 +54,22 @@ namespace WorkforceManagement
             var status = new StatusStrip();
             status.Items.Add("Logged in as " + user.UserName);
             Controls.Add(status);
+        }
+
+        /// <summary>
+        /// The logged-in group's id.
+        /// </summary>
+        private static Guid GroupId
+        {
+            get { return IoC.Resolve<IConfiguration>().GetValue<Guid>(SiteSettingConfigSwitches.GroupId); }
+        }
+
+        /// <summary>
+        /// The logged-in group, as the login lists it.
+        /// </summary>
+        private static Area Group
+        {
+            get { return IoC.Resolve<IAreaManager>().RetrieveGroupList().First(o => o.Id == GroupId); }
         }
 
         private void Open<T>(Action<T> display) where T : IDisposable

@@ -3,7 +3,8 @@
  * ConfigValue): a configuration is the rows of one group under one name, the site settings of a
  * group being those named SITE. The rows are read when the configuration is made (and again by
  * Load); the keys changed since then are written back by Save, a key without a value being
- * deleted. Values set secure are kept encrypted by EncryptedPropertyCodec.
+ * deleted. Values set secure are kept encrypted by EncryptedPropertyCodec. Made over a default
+ * configuration, a key without a row reads as the default's value (which Save does not write).
  */
 using System;
 using System.Collections;
@@ -22,18 +23,30 @@ namespace Workforce.LorlaTor.Core
         private Guid m_groupId;
         private string m_configName;
         private HashSet<string> m_modifiedKeys = new HashSet<string>();
+        private IConfiguration m_defaultConfiguration;
 
         public WorkforceDatabaseConfiguration(string connectionString, Guid groupId)
             : this(connectionString, groupId, "SITE")
         {
         }
 
+        public WorkforceDatabaseConfiguration(string connectionString, Guid groupId, IConfiguration defaultConfiguration)
+            : this(connectionString, groupId, "SITE", defaultConfiguration)
+        {
+        }
+
         public WorkforceDatabaseConfiguration(string connectionString, Guid groupId, string configName)
+            : this(connectionString, groupId, configName, null)
+        {
+        }
+
+        private WorkforceDatabaseConfiguration(string connectionString, Guid groupId, string configName, IConfiguration defaultConfiguration)
             : base(new EncryptedPropertyCodec())
         {
             m_dbManager = new BaseDBManager(connectionString);
             m_groupId = groupId;
             m_configName = configName;
+            m_defaultConfiguration = defaultConfiguration;
             IsDelimiterParsingDisblaed = true;
             Load();
         }
@@ -42,6 +55,14 @@ namespace Workforce.LorlaTor.Core
         {
             Clear();
             m_modifiedKeys.Clear();
+
+            if (m_defaultConfiguration != null)
+            {
+                foreach (string key in m_defaultConfiguration.GetKeys())
+                {
+                    AddPropertyDirect(key, m_defaultConfiguration.GetProperty(key));
+                }
+            }
 
             using (DbConnection connection = m_dbManager.GetConnection())
             {
@@ -58,6 +79,7 @@ namespace Workforce.LorlaTor.Core
                         {
                             if (!reader.IsDBNull(1))
                             {
+                                ClearPropertyDirect(reader.GetString(0));
                                 AddPropertyDirect(reader.GetString(0), reader.GetValue(1));
                             }
                         }
