@@ -9,15 +9,17 @@ db="$(stubs/SqlServerStandIn/start-db.sh 009_WorkforceLorlaTor/Schema/Workforce.
 eval "$db"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mkdir -p TestResults
-# The tests keep their registry (the login remembers its last user) apart from the user's own.
-export MONO_REGISTRY_PATH="$PWD/TestResults/registry"
+# The tests run under a home of their own: Mono keeps the current user's registry (where the login
+# remembers its last user and group) in ~/.mono/registry, so the user's own stays as it was.
+testhome="$PWD/TestResults/home"
+mkdir -p "$testhome"
 rm -f TestResults/*.xml
 crashed=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
     xml="TestResults/$(basename "$dll" .dll).xml"
     # Mono at times crashes or hangs (less often with one test at a time): a run that gave no results is made once more.
     for try in 1 2; do
-        timeout 120 mono "$runner" "$dll" -nologo -nocolor -parallel none -xml "$xml" || true
+        HOME="$testhome" timeout 120 mono "$runner" "$dll" -nologo -nocolor -parallel none -xml "$xml" || true
         [ -s "$xml" ] && break
         echo "no results from $dll (run $try)"
     done
