@@ -35,6 +35,23 @@ CREATE TABLE WFMCConfig (
 )
 GO
 
+-- The versions the database has been at, the last one the current
+CREATE TABLE ApplicationVersion (
+    Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    DatabaseVersion nvarchar(50) NOT NULL
+)
+GO
+
+-- The synchronisation state of an area (group) with the sync server
+CREATE TABLE SyncInfo (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    ConnectionString nvarchar(max) NULL,
+    LastSyncTime datetime NULL,
+    SyncVersion int NOT NULL DEFAULT 0
+)
+GO
+
 -- Codes (duties, time and attendance adjustment reasons, ...), grouped by CodesMasterID
 CREATE TABLE Code (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
@@ -65,7 +82,8 @@ CREATE TABLE SecUser (
     AreaSecurity bit NOT NULL DEFAULT 0,
     Email nvarchar(100) NULL,
     IsActive bit NOT NULL DEFAULT 1,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL
 )
 GO
 
@@ -97,7 +115,8 @@ CREATE TABLE Employee (
     EmployStatusCodeId int NOT NULL DEFAULT 0,
     PayrollReportingId int NOT NULL DEFAULT 0,
     WorkTypeId int NOT NULL DEFAULT 0,
-    PayrollCycleId int NOT NULL DEFAULT 0
+    PayrollCycleId int NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL
 )
 GO
 
@@ -641,13 +660,33 @@ CREATE TABLE LeaveBalanceActivity (
 )
 GO
 
--- Revenue: streams, daily and hourly revenue, forecasts, the point of sale's sites and locations
+CREATE TABLE EmployeeLeaveRequest (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    GroupId uniqueidentifier NOT NULL,
+    EmployeeId uniqueidentifier NOT NULL,
+    DayTypeId int NOT NULL,
+    ApprovalStatus int NOT NULL DEFAULT 0,
+    RequestedDateTime datetime NULL,
+    ApprovalDateTime datetime NULL,
+    FromDateTime datetime NULL,
+    ToDateTime datetime NULL,
+    StartTime int NOT NULL DEFAULT 0,
+    EndTime int NOT NULL DEFAULT 0,
+    RequestReason nvarchar(max) NULL,
+    DenialReason nvarchar(max) NULL,
+    ApproverId uniqueidentifier NULL,
+    IsCancellation bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Revenue: streams, daily and hourly revenue, forecasts, the point of sale's sites, locations, revenue groups and users
 CREATE TABLE RevenueStream (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     SiteId uniqueidentifier NULL,
     Description nvarchar(100) NULL,
     RevGroupId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    RevenueGroupId uniqueidentifier NULL
 )
 GO
 
@@ -746,6 +785,22 @@ CREATE TABLE ifRevenueLocation (
 )
 GO
 
+CREATE TABLE ifRevenueGroup (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    RevenueGroupId int NOT NULL,
+    Description nvarchar(100) NULL,
+    IsRemoved bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ifPointOfSaleUser (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    UserId int NOT NULL,
+    ShortName nvarchar(50) NULL,
+    IsRemoved bit NOT NULL DEFAULT 0
+)
+GO
+
 -- Interface runs and their audit log
 CREATE TABLE InterfaceType (
     Id int NOT NULL PRIMARY KEY,
@@ -767,6 +822,23 @@ CREATE TABLE InterfaceAudit (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     IRId uniqueidentifier NOT NULL,
     Description nvarchar(max) NULL
+)
+GO
+
+-- Report batches: reports run together for a group and mailed to its recipients
+CREATE TABLE ReportBatch (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    GroupId uniqueidentifier NOT NULL,
+    Description nvarchar(100) NULL,
+    Recipients nvarchar(max) NULL,
+    IncludePayroll bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ReportBatchReport (
+    ReportBatchId uniqueidentifier NOT NULL,
+    ReportId uniqueidentifier NOT NULL,
+    PRIMARY KEY (ReportBatchId, ReportId)
 )
 GO
 
