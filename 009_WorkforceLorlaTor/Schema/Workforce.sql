@@ -48,6 +48,14 @@ CREATE TABLE Code (
 )
 GO
 
+-- The code lists (categories) that the codes above belong to; IsStatic lists are not edited by users
+CREATE TABLE CodesMaster (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(100) NULL,
+    IsStatic bit NOT NULL DEFAULT 0
+)
+GO
+
 -- Users and security groups
 CREATE TABLE SecUserGroup (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
@@ -103,6 +111,10 @@ GO
 
 CREATE TABLE EmployeeType (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    IsActive bit NOT NULL DEFAULT 1,
+    UpdateNumber int NOT NULL DEFAULT 0,
+    WorkTypeId int NOT NULL DEFAULT 0,
     WageRateId uniqueidentifier NULL,
     BreakTimeSetupId uniqueidentifier NULL
 )
@@ -114,6 +126,33 @@ CREATE TABLE EmployeeEmployeeType (
     WageRateDetailId uniqueidentifier NULL,
     IsFirst bit NOT NULL DEFAULT 0,
     PRIMARY KEY (EmployeeId, EmployeeTypeId)
+)
+GO
+
+-- The penalties and allowances that apply to the employees of a type
+CREATE TABLE EmployeeTypePenalty (
+    EmployeeTypeId uniqueidentifier NOT NULL REFERENCES EmployeeType (Id) ON DELETE CASCADE,
+    PenaltyId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeTypeId, PenaltyId)
+)
+GO
+
+-- The employee type and classification an employee is rostered as by default for a duty (ReferenceId);
+-- ReferenceType as EmployeeClassificationDefaultReferenceType (0 roster, 2 schedule)
+CREATE TABLE EmployeeClassificationDefault (
+    EmployeeId uniqueidentifier NOT NULL,
+    ReferenceType int NOT NULL,
+    ReferenceId uniqueidentifier NOT NULL,
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    WageRateDetailId uniqueidentifier NULL,
+    PRIMARY KEY (EmployeeId, ReferenceType, ReferenceId)
+)
+GO
+
+CREATE TABLE TaxScale (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    TaxCode nvarchar(20) NULL
 )
 GO
 
@@ -133,6 +172,49 @@ CREATE TABLE WorkType (
     RequiresStandardWorkingWeek bit NOT NULL DEFAULT 0,
     IsElegibleForPublicHolidayLeave bit NOT NULL DEFAULT 0,
     IsElegibleForPublicHolidayDayOffOwing bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Working hours (standard weeks): the hours of each day of each week of the cycle per day category, and the
+-- least and most days of a category in a week. DayOfWeek as System.DayOfWeek (0 Sunday).
+CREATE TABLE WorkingHours (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    WorkTypeId int NOT NULL DEFAULT 0,
+    WeekCycleCount smallint NOT NULL DEFAULT 1,
+    DefaultHoursPerWeek float NOT NULL DEFAULT 0,
+    LeaveHoursPerDay decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE WorkingHoursCategory (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    Colour int NOT NULL DEFAULT 0,
+    ImageId uniqueidentifier NULL
+)
+GO
+
+CREATE TABLE WorkingHoursDetail (
+    WorkingHoursId uniqueidentifier NOT NULL REFERENCES WorkingHours (Id) ON DELETE CASCADE,
+    CategoryId uniqueidentifier NOT NULL,
+    DayOfWeek int NOT NULL,
+    RosterCycleId int NOT NULL,
+    NormalHours decimal(18,4) NOT NULL DEFAULT 0,
+    MinimumHours decimal(18,4) NOT NULL DEFAULT 0,
+    LeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    PublicHolidayLeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    PRIMARY KEY (WorkingHoursId, CategoryId, DayOfWeek, RosterCycleId)
+)
+GO
+
+CREATE TABLE WorkingHoursLimit (
+    WorkingHoursId uniqueidentifier NOT NULL REFERENCES WorkingHours (Id) ON DELETE CASCADE,
+    CategoryId uniqueidentifier NOT NULL,
+    RosterCycleId int NOT NULL,
+    MinimumAmountInWeek int NOT NULL DEFAULT 0,
+    MaximumAmountInWeek int NOT NULL DEFAULT 0,
+    PRIMARY KEY (WorkingHoursId, CategoryId, RosterCycleId)
 )
 GO
 
@@ -550,6 +632,14 @@ CREATE TABLE ItemCode (
 )
 GO
 
+-- Categories of item codes (ItemCode.CategoryId), numbered as ItemCodeCategory
+CREATE TABLE PayItemCategory (
+    Id int NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    IsProductiveHours bit NOT NULL DEFAULT 0
+)
+GO
+
 CREATE TABLE ItemCodeLink (
     ItemCodeId uniqueidentifier NOT NULL,
     WageRateId uniqueidentifier NOT NULL,
@@ -817,4 +907,52 @@ GO
 
 INSERT INTO Config (GroupId, ConfigName, ConfigKey, ConfigValue)
 VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', 'SITE', 'IsSecurityEnabled', 'False')
+GO
+
+-- The lists the program names by Id and cannot make itself: the code lists of NonStaticCode (the
+-- employee import finds the super funds by the description 'Super Funds'), the system working hours
+-- categories of WorkingHoursCategory, and the item code categories of ItemCodeCategory.
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('80B8668F-61D5-46CE-B926-9E4C00BFAE2E', 'Salutation', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('351F02CA-C175-4E39-B86D-9E4C00BFAE2E', 'State', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('3B058DDF-45EE-4BCE-BEFB-9E4C00BFAE2E', 'Duties', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('051FEBB0-1FDC-4311-AA6D-9E4C00BFAE2E', 'Adjustment Reasons', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('2B67FAC2-24F6-4385-A577-9E4C00BFAE2E', 'Super Funds', 0)
+GO
+
+INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C01', 'Normal', 0, NULL)
+GO
+
+INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C02', 'Part Day', 0, NULL)
+GO
+
+INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C03', 'RDO', 0, NULL)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (1, 'Ordinary', 1)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (2, 'Allowance', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (4, 'Other Deduction', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (5, 'Overtime', 1)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (7, 'Leave', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (16, 'Earnings', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (17, 'Reimbursement', 0)
 GO
