@@ -276,10 +276,24 @@ GO
 CREATE TABLE Roster (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     AreaId uniqueidentifier NULL,
+    Description nvarchar(100) NULL,
+    Notes nvarchar(max) NULL,
     WeekStartingDate date NULL,
     WeekendingDate date NULL,
     DaysOfOperation int NOT NULL DEFAULT 127,
-    RosterStatusCodeId int NOT NULL DEFAULT 0
+    RosterStatusCodeId int NOT NULL DEFAULT 0,
+    IsActive bit NOT NULL DEFAULT 1,
+    IsActivated bit NOT NULL DEFAULT 0,
+    IsUserLocked bit NOT NULL DEFAULT 0,
+    StandardWorkingWeek int NOT NULL DEFAULT 0,
+    BasedUponRosterId uniqueidentifier NULL,
+    TargetWageCostPct decimal(18,4) NULL,
+    TargetWageAmount money NULL,
+    TargetApplyTypeId int NOT NULL DEFAULT 0,
+    TargetAvgAge int NULL,
+    OperationalMinutes int NULL,
+    AreaStartOfDay datetime NULL,
+    RevenueAmount money NULL
 )
 GO
 
@@ -331,6 +345,7 @@ CREATE TABLE RosterDetail (
 GO
 
 CREATE TABLE RosterSundry (
+    Id uniqueidentifier NOT NULL,
     RosterDetailId uniqueidentifier NOT NULL,
     PenaltyId uniqueidentifier NOT NULL,
     PRIMARY KEY (RosterDetailId, PenaltyId)
