@@ -506,6 +506,38 @@ CREATE TABLE PayrollActivity (
 )
 GO
 
+-- Notes: the payroll notes of a week, and the warnings (system notes) that NoteEngine keeps; a
+-- system note's subject is its roster detail, employee, site or area
+CREATE TABLE PayrollNote (
+    Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    WeekendingDate date NOT NULL,
+    GroupId uniqueidentifier NOT NULL,
+    Note nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE SystemNote (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    GroupId uniqueidentifier NOT NULL,
+    WeekendingDate date NOT NULL,
+    CostType int NOT NULL DEFAULT 0,
+    NoteType int NOT NULL DEFAULT 0,
+    IsWarning bit NOT NULL DEFAULT 0,
+    NoteDate datetime NULL,
+    NoteText nvarchar(max) NULL,
+    ActionedDate datetime NULL,
+    ActionedSecUserId uniqueidentifier NULL,
+    RosterDetailId uniqueidentifier NULL,
+    ConflictRosterDetailId uniqueidentifier NULL,
+    ConflictLeaveDate date NULL,
+    PenaltyId uniqueidentifier NULL,
+    EmployeeId uniqueidentifier NULL,
+    SiteId uniqueidentifier NULL,
+    AreaId uniqueidentifier NULL,
+    TargetWageCostPct decimal(18,4) NULL
+)
+GO
+
 CREATE TABLE ifIPayPayPeriods (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     PeriodEnding date NOT NULL,
@@ -575,6 +607,62 @@ CREATE TABLE TrackingCategoryOption (
     Name nvarchar(100) NULL,
     Active bit NOT NULL DEFAULT 1,
     TrackingCategoryId uniqueidentifier NOT NULL
+)
+GO
+
+-- Public holiday calendars (a tree through SuperCalendarId) and their days
+CREATE TABLE Calendar (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    SuperCalendarId uniqueidentifier NULL
+)
+GO
+
+CREATE TABLE CalendarPublic (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    CalendarId uniqueidentifier NOT NULL,
+    CalendarDate date NOT NULL,
+    DayTypeCode int NOT NULL DEFAULT 0,
+    Description nvarchar(100) NULL,
+    StartTime int NOT NULL DEFAULT 0,
+    EndTime int NOT NULL DEFAULT 0,
+    UpdateNumber int NOT NULL DEFAULT 0,
+    UNIQUE (CalendarId, CalendarDate)
+)
+GO
+
+-- Employee calendars: one day of an employee, its leave or unavailability (DayTypeId, 0 for none)
+-- and its standard week category
+CREATE TABLE CalendarEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    CalendarDate date NOT NULL,
+    DayTypeId int NOT NULL DEFAULT 0,
+    IsFullDay bit NOT NULL DEFAULT 0,
+    StartTime int NOT NULL DEFAULT 0,
+    EndTime int NOT NULL DEFAULT 0,
+    IsPaid bit NOT NULL DEFAULT 0,
+    IsPaidInAdvance bit NOT NULL DEFAULT 0,
+    IsPaidInWeekending date NULL,
+    IsCertificateRequired bit NOT NULL DEFAULT 0,
+    AreaId uniqueidentifier NULL,
+    CategoryId uniqueidentifier NULL,
+    UserComments nvarchar(max) NULL,
+    Status int NOT NULL DEFAULT 0,
+    ApprovedBy uniqueidentifier NULL,
+    ApprovedDate datetime NULL,
+    ProcessedInWeekending date NULL,
+    LeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    UNIQUE (EmployeeId, CalendarDate)
+)
+GO
+
+CREATE TABLE EmployeeStandardWeek (
+    EmployeeId uniqueidentifier NOT NULL,
+    WeekNumber int NOT NULL,
+    DayOfWeek int NOT NULL,
+    CategoryId uniqueidentifier NULL,
+    PRIMARY KEY (EmployeeId, WeekNumber, DayOfWeek)
 )
 GO
 

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Data.Common;
+using RENDALOR.Database.Core;
+using Workforce.LorlaTor.Services.Interfaces;
+
+namespace Workforce.LorlaTor.Services.Database
+{
+    /// <summary>
+    /// The payroll notes of a group's week (birthdays and the like that the payroll run collects),
+    /// in table PayrollNote, in the order they were written.
+    /// </summary>
+    public class NoteDbManager : BaseDBManager, INoteManager
+    {
+        public NoteDbManager()
+        {
+        }
+
+        public NoteDbManager(string connectionString)
+            : base(connectionString)
+        {
+        }
+
+        public void CreatePayrollNote(DateTime weekending, Guid groupId, string note)
+        {
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                try
+                {
+                    using (DbCommand cmd = connection.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "INSERT INTO PayrollNote (WeekendingDate, GroupId, Note) VALUES (@Weekending, @GroupId, @Note)";
+                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                        cmd.CreateParameter("@Note", DbType.String, note);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+        }
+
+        public void DeletePayrollNotes(DateTime weekending, Guid groupId)
+        {
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                try
+                {
+                    using (DbCommand cmd = connection.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "DELETE FROM PayrollNote WHERE WeekendingDate=@Weekending AND GroupId=@GroupId";
+                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+        }
+
+        public Collection<string> RetrievePayrollNotes(DateTime weekending, Guid groupId)
+        {
+            var notes = new Collection<string>();
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                try
+                {
+                    using (DbCommand cmd = connection.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "SELECT Note FROM PayrollNote WHERE WeekendingDate=@Weekending AND GroupId=@GroupId ORDER BY Id";
+                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            while (reader.Read())
+                            {
+                                notes.Add(reader.ValueAs(0, string.Empty));
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+
+            return notes;
+        }
+    }
+}
