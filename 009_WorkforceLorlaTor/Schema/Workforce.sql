@@ -536,6 +536,54 @@ CREATE TABLE ifIPayImport (
 )
 GO
 
+CREATE TABLE ifIPaySummary (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    PeriodEndingId uniqueidentifier NOT NULL,
+    CategoryId int NOT NULL DEFAULT 0,
+    CalculatedHours decimal(18,4) NOT NULL DEFAULT 0,
+    CalculatedAmount decimal(18,4) NOT NULL DEFAULT 0,
+    ActualHours decimal(18,4) NOT NULL DEFAULT 0,
+    ActualAmount decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+-- The codes that a payroll product (ApplicationId: its PayrollInterfaceType number) knows the sites
+-- (locations), areas (departments) and employees by, and its override entitlement codes
+CREATE TABLE ifLocation (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifDepartment (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    LocationId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    Code nvarchar(50) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEntitlement (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EntitlementCode nvarchar(20) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
 -- Item codes of the payroll products and what they are linked to, tracking categories
 CREATE TABLE ItemCode (
     Id uniqueidentifier NOT NULL PRIMARY KEY,

@@ -2,6 +2,24 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Practices.Unity;
+using RENDALOR.Configuration;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Registration;
+using Workforce.LorlaTor.Services.Interfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Adp;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Attache;
+using Workforce.LorlaTor.Services.PayrollInterfaces.CodeGenerator;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Greentree;
+using Workforce.LorlaTor.Services.PayrollInterfaces.InfoTel;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Meridian;
+using Workforce.LorlaTor.Services.PayrollInterfaces.MyobAccountRight;
+using Workforce.LorlaTor.Services.PayrollInterfaces.PayGlobal;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Payline;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Tabs;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Validator;
+using Workforce.LorlaTor.Services.PayrollInterfaces.WageEasyPayroll;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Xero;
 
 namespace Workforce.LorlaTor.Services
 {
@@ -9,7 +27,9 @@ namespace Workforce.LorlaTor.Services
     /// Registers the services of this part (the data managers and the other service classes) under
     /// each of their Workforce.LorlaTor interfaces. A class that has a parameterless constructor is
     /// built with it (the managers read the global connection); the others get their parameters
-    /// from the container.
+    /// from the container. The payroll interface and identification are those of the payroll product
+    /// chosen on the Registration screen (the group's setting ifApplicationId), read when they are
+    /// resolved, the configuration being registered only after the login.
     /// </summary>
     public class ServicesConfigurator : IUnityContainerConfigurator
     {
@@ -23,6 +43,67 @@ namespace Workforce.LorlaTor.Services
                 WithLifetime.Transient,
                 t => t.GetConstructor(Type.EmptyTypes) != null ? new InjectionMember[] { new InjectionConstructor() } : new InjectionMember[0],
                 true);
+
+            destination.RegisterType<IPayrollIdentification>(new InjectionFactory(c => PayrollProduct(c).Item1));
+            destination.RegisterType<IPayrollInterface>(new InjectionFactory(c =>
+            {
+                var product = PayrollProduct(c);
+                return new BasePayrollInterface(c.Resolve<IConfiguration>(), product.Item1, product.Item2, product.Item3,
+                    c.Resolve<IPayItemManager>(), c.Resolve<IDepartmentCodeManager>(), c.Resolve<IEmployeeCodeManager>(),
+                    c.Resolve<IPayEntitlementManager>(), c.Resolve<IPaySummaryManager>(), c.Resolve<IPayRevenueManager>(),
+                    c.Resolve<IPayPeriodManager>(), c.Resolve<ILocationCodeManager>(), c.Resolve<IItemCodeManager>(),
+                    c.Resolve<IPayImportManager>(), c.Resolve<IEmployeeManager>());
+            }));
+        }
+
+        /// <summary>
+        /// The identification, code validator and code generator of the chosen payroll product; none
+        /// while no product is chosen (0).
+        /// </summary>
+        private static Tuple<IPayrollIdentification, IPayrollCodeValidator, IPayrollCodeGenerater> PayrollProduct(IUnityContainer container)
+        {
+            switch ((PayrollInterfaceType)container.Resolve<IConfiguration>().GetInt(SiteSettingConfigSwitches.InterfaceApplicationId, 0))
+            {
+                case PayrollInterfaceType.MyobPowerPay:
+                    return Product(new MyobPowerPayIdentification(), new MyobPowerPayCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.Preceda:
+                    return Product(new Preceda(), new PrecedaCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.WageEasy:
+                    return Product(new WageEasyIdentification(), new WageEasyCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.MyobAccountRightPremier:
+                    return Product(new MyobAccountRightPremierIdentification(), new MyobPremiereCodeValidator(), new MyobAccountRightCodeGenerator());
+                case PayrollInterfaceType.Payline:
+                    return Product(new PaylineIdentification(), new PaylineCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.MyobAccountRightPlus:
+                    return Product(new MyobAccountRightPlusIdentification(), new DefaultCodeValidator(), new MyobAccountRightCodeGenerator());
+                case PayrollInterfaceType.Tabs:
+                    return Product(new TabsIdentification(), new DefaultCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.ADP:
+                    return Product(new AdpIdentification(), new DefaultCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.Greentree:
+                    return Product(new GreentreeIdentification(), new DefaultCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.PayGlobal:
+                    return Product(new PayGlobalIdentification(), new DefaultCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.Xero:
+                    return Product(new XeroIdentification(), new DefaultCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.Attache:
+                    return Product(new AttacheIdentification(), new AttacheCodeValidator(), new AttacheCodeGenerator());
+                case PayrollInterfaceType.Meridian:
+                    return Product(new MeridianIdentification(), new MeridianCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.Talent2:
+                    return Product(new Talent2Identification(), new Talent2CodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.Clubline:
+                    return Product(new ClublineIdentification(), new ClublineCodeValidator(), new EmptyPayrollCodeGenerator());
+                case PayrollInterfaceType.InfoTel:
+                    return Product(new InfoTelIdentification(), new InfoTelCodeValidator(), new InfoTelCodeGenerator());
+                default:
+                    return Product(null, null, null);
+            }
+        }
+
+        private static Tuple<IPayrollIdentification, IPayrollCodeValidator, IPayrollCodeGenerater> Product(IPayrollIdentification identification, IPayrollCodeValidator validator, IPayrollCodeGenerater codeGenerator)
+        {
+            return Tuple.Create(identification, validator, codeGenerator);
         }
     }
 }

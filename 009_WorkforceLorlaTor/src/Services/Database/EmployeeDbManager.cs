@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Data.Common;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
@@ -9,8 +10,9 @@ using Workforce.LorlaTor.Services.Interfaces;
 namespace Workforce.LorlaTor.Services.Database
 {
     /// <summary>
-    /// Employees in table Employee. So far only the record reader that other managers use when
-    /// they join Employee; the manager methods come with the screens that use them.
+    /// Employees in table Employee. So far the record reader that other managers use when they join
+    /// Employee, and the employees without a payroll product's code; the other manager methods come
+    /// with the screens that use them.
     /// </summary>
     public class EmployeeDbManager : BaseDBManager, IEmployeeManager
     {
@@ -51,9 +53,46 @@ namespace Workforce.LorlaTor.Services.Database
 
         public bool AutoReadEmployeeCards { get; set; }
 
+        /// <summary>
+        /// The group's employees that have no code in the payroll product (applicationId), each with
+        /// the site of the default area.
+        /// </summary>
         public IEnumerable<Employee> RetrieveWithoutEmployeeCode(Guid groupId, int applicationId)
         {
-            throw new NotSupportedException();
+            var list = new List<Employee>();
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+
+                try
+                {
+                    using (DbCommand command = connection.CreateDefaultCommand())
+                    {
+                        command.CommandText = "SELECT " + StringUtilities.ColumnSelectList("emp", Columns) + @", a.SiteId AS DefaultAreaSiteId
+                                            FROM Employee emp
+                                            LEFT JOIN Area a ON a.Id = emp.DefaultAreaId
+                                            WHERE emp.GroupId=@GroupId
+                                            AND emp.Id NOT IN (SELECT EmployeeId FROM ifEmployee WHERE ApplicationId=@ApplicationId)";
+                        command.CreateParameter("@GroupId", DbType.Guid, groupId);
+                        command.CreateParameter("@ApplicationId", DbType.Int32, applicationId);
+                        using (DbDataReader reader = command.ExecuteReader())
+                        {
+                            while (reader.Read())
+                            {
+                                Employee employee = ReadCurrentDBEmployee("emp", reader);
+                                employee.DefaultArea.SiteId = reader.ValueAsUniqueIdentifier("DefaultAreaSiteId");
+                                list.Add(employee);
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+
+            return list;
         }
 
         public IEnumerable<Guid> RetrieveListByEmployeeType(Guid groupId, Guid employeeTypeId)
