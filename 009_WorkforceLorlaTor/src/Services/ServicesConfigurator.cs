@@ -38,7 +38,8 @@ namespace Workforce.LorlaTor.Services
             destination.RegisterTypes(
                 AllClasses.FromAssemblies(typeof(ServicesConfigurator).Assembly)
                     .Where(t => t.Namespace != null && t.Namespace.StartsWith("Workforce.LorlaTor.Services", StringComparison.Ordinal)),
-                t => t.GetInterfaces().Where(i => i.Namespace != null && i.Namespace.StartsWith("Workforce.LorlaTor", StringComparison.Ordinal)),
+                t => t.GetInterfaces().Where(i => i.Namespace != null && i.Namespace.StartsWith("Workforce.LorlaTor", StringComparison.Ordinal)
+                                                  && i != typeof(IPayrollInterface) && i != typeof(IPayrollIdentification)),
                 WithName.Default,
                 WithLifetime.Transient,
                 t => t.GetConstructor(Type.EmptyTypes) != null ? new InjectionMember[] { new InjectionConstructor() } : new InjectionMember[0],
