@@ -1,0 +1,43 @@
+using System;
+using Microsoft.Practices.Unity;
+using RENDALOR.Database.Core;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Registration;
+using Workforce.LorlaTor.Services.Interfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces;
+using Workforce.LorlaTor.Services.PayrollInterfaces.Xero;
+using WorkforceManagement;
+using Xunit;
+
+namespace Screens.Tests
+{
+    /// <summary>
+    /// The payroll interface that the program's session gives the presenters: the product saved for
+    /// the logged-in group, as the Registration screen saves it.
+    /// </summary>
+    [Collection("Program")]
+    public class PayrollInterfaceSessionTests
+    {
+        private readonly ProgramFixture m_program;
+
+        public PayrollInterfaceSessionTests(ProgramFixture program)
+        {
+            m_program = program;
+        }
+
+        [Fact]
+        public void SessionGivesThePayrollInterfaceOfTheGroupsProduct()
+        {
+            Guid groupId = Guid.NewGuid();
+            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
+            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Xero);
+            settings.Save();
+
+            IUnityContainer session = m_program.Container.CreateChildContainer();
+            Program.StartSession(session, groupId, m_program.User);
+
+            Assert.Equal((int)PayrollInterfaceType.Xero, session.Resolve<IPayrollInterface>().Identification.ApplicationId);
+            Assert.IsType<XeroIdentification>(session.Resolve<IPayrollIdentification>());
+        }
+    }
+}
