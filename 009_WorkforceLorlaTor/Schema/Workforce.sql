@@ -479,7 +479,7 @@ CREATE TABLE Penalty (
 )
 GO
 
--- Payroll: activity, pay periods, revenue per pay period, pay import, weekly status above
+-- Payroll: activity, pay periods, revenue per pay period, pay import and pay summary, weekly status above
 CREATE TABLE PayrollActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     AreaId uniqueidentifier NULL,
