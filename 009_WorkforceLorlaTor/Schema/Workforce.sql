@@ -595,7 +595,7 @@ CREATE TABLE Penalty (
 )
 GO
 
--- Payroll: activity, pay periods, revenue per pay period, pay import, weekly status above
+-- Payroll: activity, pay periods, revenue per pay period, pay import and pay summary, weekly status above
 CREATE TABLE PayrollActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     AreaId uniqueidentifier NULL,
@@ -681,6 +681,54 @@ CREATE TABLE ifIPayImport (
     PayDate datetime NULL,
     Hours decimal(18,4) NOT NULL DEFAULT 0,
     Amount decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ifIPaySummary (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    PeriodEndingId uniqueidentifier NOT NULL,
+    CategoryId int NOT NULL DEFAULT 0,
+    CalculatedHours decimal(18,4) NOT NULL DEFAULT 0,
+    CalculatedAmount decimal(18,4) NOT NULL DEFAULT 0,
+    ActualHours decimal(18,4) NOT NULL DEFAULT 0,
+    ActualAmount decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+-- The codes that a payroll product (ApplicationId: its PayrollInterfaceType number) knows the sites
+-- (locations), areas (departments) and employees by, and its override entitlement codes
+CREATE TABLE ifLocation (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifDepartment (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    LocationId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    Code nvarchar(50) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEntitlement (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EntitlementCode nvarchar(20) NULL,
+    ApplicationId int NOT NULL
 )
 GO
 
