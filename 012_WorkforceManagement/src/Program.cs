@@ -83,25 +83,25 @@ namespace WorkforceManagement
         }
 
         /// <summary>
-        /// The logged-in group, the site settings of the group from the database, then the settings
-        /// file beside the program, then the defaults.
+        /// The site settings of the logged-in group from the database, which the screens save; where
+        /// it has no value, the logged-in group, then the settings file beside the program, then the
+        /// defaults.
         /// </summary>
         private static IConfiguration ReadConfiguration(Guid groupId)
         {
-            var configuration = new CompositeConfiguration();
+            var defaults = new CompositeConfiguration();
             var session = new BaseConfiguration();
             session.AddProperty(SiteSettingConfigSwitches.GroupId, groupId);
-            configuration.AddConfiguration(session);
-            configuration.AddConfiguration(new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId));
+            defaults.AddConfiguration(session);
 
             string settingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WorkforceManagement.ini");
             if (File.Exists(settingsFile))
             {
-                configuration.AddConfiguration(new IniConfiguration(settingsFile));
+                defaults.AddConfiguration(new IniConfiguration(settingsFile));
             }
 
-            configuration.AddConfiguration(WorkforceDefaultConfiguration.DefaultConfiguration());
-            return configuration;
+            defaults.AddConfiguration(WorkforceDefaultConfiguration.DefaultConfiguration());
+            return new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId, defaults);
         }
     }
 }

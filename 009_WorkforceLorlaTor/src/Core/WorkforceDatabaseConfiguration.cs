@@ -3,7 +3,9 @@
  * ConfigValue): a configuration is the rows of one group under one name, the site settings of a
  * group being those named SITE. The rows are read when the configuration is made (and again by
  * Load); the keys changed since then are written back by Save, a key without a value being
- * deleted. Values set secure are kept encrypted by EncryptedPropertyCodec.
+ * deleted. Values set secure are kept encrypted by EncryptedPropertyCodec. Made over defaults (the
+ * program's session, settings file and default settings), a key that the rows lack is read from
+ * them and written back only when changed.
  */
 using System;
 using System.Collections;
@@ -22,6 +24,7 @@ namespace Workforce.LorlaTor.Core
         private Guid m_groupId;
         private string m_configName;
         private HashSet<string> m_modifiedKeys = new HashSet<string>();
+        private IConfiguration m_defaults;
 
         public WorkforceDatabaseConfiguration(string connectionString, Guid groupId)
             : this(connectionString, groupId, "SITE")
@@ -35,6 +38,13 @@ namespace Workforce.LorlaTor.Core
             m_groupId = groupId;
             m_configName = configName;
             IsDelimiterParsingDisblaed = true;
+            Load();
+        }
+
+        public WorkforceDatabaseConfiguration(string connectionString, Guid groupId, IConfiguration defaults)
+            : this(connectionString, groupId)
+        {
+            m_defaults = defaults;
             Load();
         }
 
@@ -61,6 +71,17 @@ namespace Workforce.LorlaTor.Core
                                 AddPropertyDirect(reader.GetString(0), reader.GetValue(1));
                             }
                         }
+                    }
+                }
+            }
+
+            if (m_defaults != null)
+            {
+                foreach (string key in m_defaults.GetKeys())
+                {
+                    if (!ContainsKey(key))
+                    {
+                        AddPropertyDirect(key, m_defaults.GetProperty(key));
                     }
                 }
             }
