@@ -126,6 +126,15 @@ CREATE TABLE EmployeeVisa (
 )
 GO
 
+CREATE TABLE EmployeeUnavailable (
+    EmployeeId uniqueidentifier NOT NULL,
+    DayOfWeek int NOT NULL,
+    StartTime int NOT NULL,
+    EndTime int NOT NULL,
+    PRIMARY KEY (EmployeeId, DayOfWeek, StartTime)
+)
+GO
+
 CREATE TABLE WorkType (
     Id int NOT NULL PRIMARY KEY,
     Code nvarchar(10) NULL,
@@ -168,7 +177,51 @@ GO
 
 CREATE TABLE KioskParam (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
-    SiteId uniqueidentifier NULL
+    SiteId uniqueidentifier NULL,
+    Name nvarchar(50) NULL,
+    Description nvarchar(100) NULL,
+    DeviceTypeId int NOT NULL DEFAULT 0,
+    TimeOut int NOT NULL DEFAULT 0,
+    AdminPIN nvarchar(20) NULL,
+    DisplaySummaryScreen bit NOT NULL DEFAULT 0,
+    AdjustActivities bit NOT NULL DEFAULT 0,
+    AutoViewUnreadMessages bit NOT NULL DEFAULT 0,
+    EnableAvailabilityFunctions bit NOT NULL DEFAULT 0,
+    AllowMinimise bit NOT NULL DEFAULT 0,
+    PromptBreakTypes bit NOT NULL DEFAULT 0,
+    PaperSize int NOT NULL DEFAULT 0,
+    IsGenericTextPrinter bit NOT NULL DEFAULT 0,
+    PrintSchedules bit NOT NULL DEFAULT 0,
+    PrintActuals bit NOT NULL DEFAULT 0,
+    LastPoll datetime NULL
+)
+GO
+
+CREATE TABLE KioskArea (
+    KioskId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (KioskId, AreaId)
+)
+GO
+
+CREATE TABLE Proxy (
+    KioskId uniqueidentifier NOT NULL PRIMARY KEY,
+    Port int NOT NULL DEFAULT 0,
+    BaudRate int NOT NULL DEFAULT 0,
+    Parity int NOT NULL DEFAULT 0,
+    DataBit int NOT NULL DEFAULT 0,
+    StopBit int NOT NULL DEFAULT 0,
+    Timeout int NOT NULL DEFAULT 0,
+    RXBufferThreshold int NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE TimeAttendanceLog (
+    ActivityDateTime datetime NULL,
+    ActivityType int NOT NULL DEFAULT 0,
+    PayrollNumber nvarchar(20) NULL,
+    TerminalName nvarchar(50) NULL,
+    ApplicationCode nvarchar(20) NULL
 )
 GO
 
@@ -279,7 +332,8 @@ CREATE TABLE Roster (
     WeekStartingDate date NULL,
     WeekendingDate date NULL,
     DaysOfOperation int NOT NULL DEFAULT 127,
-    RosterStatusCodeId int NOT NULL DEFAULT 0
+    RosterStatusCodeId int NOT NULL DEFAULT 0,
+    IsUserLocked bit NOT NULL DEFAULT 0
 )
 GO
 
@@ -292,6 +346,8 @@ CREATE TABLE RosterDetail (
     Status int NOT NULL DEFAULT 0,
     TillRequired bit NOT NULL DEFAULT 0,
     IsApproved bit NOT NULL DEFAULT 0,
+    ApproveDateTime datetime NULL,
+    ApprovingUserId uniqueidentifier NULL,
     AuctionId int NULL,
     SchedStartTime datetime NULL,
     SchedEndTime datetime NULL,
@@ -331,9 +387,9 @@ CREATE TABLE RosterDetail (
 GO
 
 CREATE TABLE RosterSundry (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
     RosterDetailId uniqueidentifier NOT NULL,
-    PenaltyId uniqueidentifier NOT NULL,
-    PRIMARY KEY (RosterDetailId, PenaltyId)
+    PenaltyId uniqueidentifier NOT NULL
 )
 GO
 

@@ -1,0 +1,710 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using log4net;
+using RENDALOR.Configuration;
+using RENDALOR.Database.Core;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Extensions;
+using Workforce.LorlaTor.Services.Interfaces;
+
+namespace Workforce.LorlaTor.Services.Database
+{
+    /// <summary>
+    /// The timesheet side of roster shifts: the scheduled, clocked and actual times of each
+    /// RosterDetail row (its area is that of its Roster; DayOfWeekCodeId is its date's day of the
+    /// week, Sunday = 1, as the roster's DaysOfOperation bits count), its approval, and the sundries
+    /// (RosterSundry) allowed on it. Clocks read from a time clock are kept in TimeAttendanceLog.
+    /// A shift whose status is Locked or Cancelled is locked; a roster that a user is editing has
+    /// IsUserLocked set.
+    /// </summary>
+    public class TimeAttendanceRosterDbManager : BaseDBManager, ITimeAttendanceRosterManager
+    {
+        private static readonly ILog log = LogManager.GetLogger(typeof(TimeAttendanceRosterDbManager));
+
+        public static readonly string[] Columns = new string[] { "Id", "RosterId", "EmployeeId", "RosterDetailDate", "DayOfWeekCodeId", "Status",
+            "TillRequired", "IsApproved", "ApproveDateTime", "ApprovingUserId", "AuctionId",
+            "SchedStartTime", "SchedEndTime", "SchedBreakStart1", "SchedBreakEnd1", "SchedBreakStart2", "SchedBreakEnd2",
+            "SchedBreakStart3", "SchedBreakEnd3", "SchedBreakIsPaid1", "SchedBreakIsPaid2", "SchedBreakIsPaid3",
+            "SchedEmployeeTypeId", "SchedClassificationCodeId", "SchedDutyCodeId",
+            "ClockStartTime", "ClockEndTime", "ClockBreakStart1", "ClockBreakEnd1", "ClockBreakStart2", "ClockBreakEnd2",
+            "ActualStartTime", "ActualEndTime", "ActualBreakStart1", "ActualBreakEnd1", "ActualBreakStart2", "ActualBreakEnd2",
+            "ActualBreakStart3", "ActualBreakEnd3", "ActualBreakIsPaid1", "ActualBreakIsPaid2", "ActualBreakIsPaid3",
+            "ActualEmployeeTypeId", "ActualClassificationCodeId", "ActualDutyCodeId" };
+
+        private static readonly string[] DescriptionColumn = new string[] { "Description" };
+
+        public TimeAttendanceRosterDbManager()
+        {
+        }
+
+        public TimeAttendanceRosterDbManager(string connectionString)
+            : base(connectionString)
+        {
+        }
+
+        #region Reading
+        /// <summary>
+        /// The shifts with their roster's area, their employee (only shifts that have one when
+        /// employeeJoin is INNER) and their duties' descriptions.
+        /// </summary>
+        private static string SelectRosterDetails(string employeeJoin)
+        {
+            return "SELECT " + "rd".ColumnSelectList(Columns) + ", " + "e".ColumnSelectList(EmployeeDbManager.Columns) + ", " +
+                "a".ColumnSelectList(AreaDbManager.Columns) + ", " + "schedDuty".ColumnSelectList(DescriptionColumn) + ", " +
+                "actDuty".ColumnSelectList(DescriptionColumn) +
+                @" FROM RosterDetail rd
+                   INNER JOIN Roster r ON r.Id = rd.RosterId
+                   INNER JOIN Area a ON a.Id = r.AreaId
+                   " + employeeJoin + @" JOIN Employee e ON e.Id = rd.EmployeeId
+                   LEFT JOIN Code schedDuty ON schedDuty.Id = rd.SchedDutyCodeId
+                   LEFT JOIN Code actDuty ON actDuty.Id = rd.ActualDutyCodeId";
+        }
+
+        private static RosterTimeSpan ReadSpan(DbDataReader reader, DatabaseOrdinalMapping mapping, string start, string end, string isPaid)
+        {
+            RosterTimeSpan span = new RosterTimeSpan(reader.ValueAs(mapping[start], DateTime.MinValue), reader.ValueAs(mapping[end], DateTime.MinValue));
+            if (isPaid != null)
+            {
+                span.IsPaid = reader.ValueAs(mapping[isPaid], false);
+            }
+            return span;
+        }
+
+        public static RosterDetail ReadCurrentRow(DbDataReader reader, DatabaseOrdinalMapping mapping)
+        {
+            RosterDetail detail = new RosterDetail
+            {
+                Id = reader.ValueAs(mapping["Id"], Guid.Empty),
+                RosterId = reader.ValueAs(mapping["RosterId"], Guid.Empty),
+                RosterDetailDate = reader.ValueAs(mapping["RosterDetailDate"], DateTime.MinValue),
+                Status = reader.ValueAs(mapping["Status"], TimeAttendanceRosterDetailStatus.None),
+                UntilRequired = reader.ValueAs(mapping["TillRequired"], false),
+                IsApproved = reader.ValueAs(mapping["IsApproved"], false),
+                ApproveDateTime = reader.ValueAs(mapping["ApproveDateTime"], DateTime.MinValue),
+                AuctionId = reader.ValueAs(mapping["AuctionId"], 0),
+                ScheduledEmployeeTypeId = reader.ValueAs(mapping["SchedEmployeeTypeId"], Guid.Empty),
+                ScheduledClassificationCodeId = reader.ValueAs(mapping["SchedClassificationCodeId"], Guid.Empty),
+                ActualEmployeeTypeId = reader.ValueAs(mapping["ActualEmployeeTypeId"], Guid.Empty),
+                ActualClassificationCodeId = reader.ValueAs(mapping["ActualClassificationCodeId"], Guid.Empty)
+            };
+
+            Guid approvingUserId = reader.ValueAs(mapping["ApprovingUserId"], Guid.Empty);
+            if (approvingUserId != Guid.Empty)
+            {
+                detail.ApprovingUser = new SecurityUser { Id = approvingUserId };
+            }
+
+            detail.IsLocked = detail.Status == TimeAttendanceRosterDetailStatus.Locked || detail.Status == TimeAttendanceRosterDetailStatus.Cancelled;
+
+            detail.Scheduled.Clock = ReadSpan(reader, mapping, "SchedStartTime", "SchedEndTime", null);
+            detail.Scheduled.Break1 = ReadSpan(reader, mapping, "SchedBreakStart1", "SchedBreakEnd1", "SchedBreakIsPaid1");
+            detail.Scheduled.Break2 = ReadSpan(reader, mapping, "SchedBreakStart2", "SchedBreakEnd2", "SchedBreakIsPaid2");
+            detail.Scheduled.Break3 = ReadSpan(reader, mapping, "SchedBreakStart3", "SchedBreakEnd3", "SchedBreakIsPaid3");
+
+            detail.Clock.Clock = ReadSpan(reader, mapping, "ClockStartTime", "ClockEndTime", null);
+            detail.Clock.Break1 = ReadSpan(reader, mapping, "ClockBreakStart1", "ClockBreakEnd1", null);
+            detail.Clock.Break2 = ReadSpan(reader, mapping, "ClockBreakStart2", "ClockBreakEnd2", null);
+
+            detail.Actual.Clock = ReadSpan(reader, mapping, "ActualStartTime", "ActualEndTime", null);
+            detail.Actual.Break1 = ReadSpan(reader, mapping, "ActualBreakStart1", "ActualBreakEnd1", "ActualBreakIsPaid1");
+            detail.Actual.Break2 = ReadSpan(reader, mapping, "ActualBreakStart2", "ActualBreakEnd2", "ActualBreakIsPaid2");
+            detail.Actual.Break3 = ReadSpan(reader, mapping, "ActualBreakStart3", "ActualBreakEnd3", "ActualBreakIsPaid3");
+            detail.Actual.IsApproved = detail.IsApproved;
+
+            return detail;
+        }
+
+        /// <summary>
+        /// Reads the rows of a query built on SelectRosterDetails.
+        /// </summary>
+        private static Collection<RosterDetail> ReadRosterDetails(DbCommand cmd)
+        {
+            Collection<RosterDetail> details = new Collection<RosterDetail>();
+            using (DbDataReader reader = cmd.ExecuteReader())
+            {
+                DatabaseOrdinalMapping mapping = new DatabaseOrdinalMapping(reader, "rd", Columns);
+                DatabaseOrdinalMapping schedDuty = new DatabaseOrdinalMapping(reader, "schedDuty", DescriptionColumn);
+                DatabaseOrdinalMapping actDuty = new DatabaseOrdinalMapping(reader, "actDuty", DescriptionColumn);
+
+                while (reader.Read())
+                {
+                    RosterDetail detail = ReadCurrentRow(reader, mapping);
+                    detail.Area = AreaDbManager.ReadCurrentAreaRecord("a", reader);
+                    if (reader.ValueAs(mapping["EmployeeId"], Guid.Empty) != Guid.Empty)
+                    {
+                        detail.Employee = EmployeeDbManager.ReadCurrentDBEmployee("e", reader);
+                    }
+                    detail.ScheduledDutyCode.Id = reader.ValueAs(mapping["SchedDutyCodeId"], Guid.Empty);
+                    detail.ScheduledDutyCode.Description = reader.ValueAs(schedDuty["Description"], string.Empty);
+                    detail.ActualDutyCode.Id = reader.ValueAs(mapping["ActualDutyCodeId"], Guid.Empty);
+                    detail.ActualDutyCode.Description = reader.ValueAs(actDuty["Description"], string.Empty);
+                    details.Add(detail);
+                }
+            }
+            return details;
+        }
+
+        public RosterDetail Retrieve(Guid id)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = SelectRosterDetails("LEFT") + " WHERE rd.Id=@Id";
+                        cmd.CreateParameter("@Id", DbType.Guid, id);
+                        return ReadRosterDetails(cmd).FirstOrDefault();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The timesheet of a day: the employees' shifts on rosterDate in the areas that the user
+        /// (whose id the caller passes as employeeId) may see.
+        /// </summary>
+        public Collection<RosterDetail> RetrieveList(Guid employeeId, DateTime rosterDate)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = SelectRosterDetails("INNER") +
+                            @" INNER JOIN dbo.UserDepartments(@UserId) ud ON ud.AreaId = a.Id
+                               WHERE rd.RosterDetailDate=@RosterDate
+                               ORDER BY e.LastName, e.FirstName, rd.SchedStartTime";
+                        cmd.CreateParameter("@UserId", DbType.Guid, employeeId);
+                        cmd.CreateParameter("@RosterDate", DbType.Date, rosterDate.Date);
+                        return ReadRosterDetails(cmd);
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The timesheet of a week: the employees' shifts of the site's rosters for the week ending
+        /// in the areas that the user (whose id the caller passes as employeeId) may see.
+        /// </summary>
+        public IEnumerable<RosterDetail> RetrieveList(Guid siteId, Guid employeeId, DateTime weekending)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = SelectRosterDetails("INNER") +
+                            @" INNER JOIN dbo.UserDepartments(@UserId) ud ON ud.AreaId = a.Id
+                               WHERE r.WeekendingDate=@Weekending AND a.SiteId=@SiteId
+                               ORDER BY e.LastName, e.FirstName, rd.RosterDetailDate, rd.SchedStartTime";
+                        cmd.CreateParameter("@UserId", DbType.Guid, employeeId);
+                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                        cmd.CreateParameter("@SiteId", DbType.Guid, siteId);
+                        return ReadRosterDetails(cmd);
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The rosters that a user has locked for editing.
+        /// </summary>
+        public IEnumerable<Guid> RetrieveLockedRosters()
+        {
+            List<Guid> rosters = new List<Guid>();
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "SELECT Id FROM Roster WHERE IsUserLocked=1";
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            while (reader.Read())
+                            {
+                                rosters.Add(reader.ValueAs(0, Guid.Empty));
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            return rosters;
+        }
+
+        /// <summary>
+        /// The grace period that applies to the shift: the employee's own, else that of the shift's
+        /// area, else an empty one (Id Guid.Empty).
+        /// </summary>
+        public GracePeriod RetrieveGracePeriod(RosterDetail rosterDetail)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "SELECT TOP 1 " + GracePeriodDbManager.Columns.ColumnSelectList() +
+                            @" FROM GracePeriod
+                               WHERE (RefCode=@EmployeeCode AND RefId=@EmployeeId) OR (RefCode=@AreaCode AND RefId=@AreaId)
+                               ORDER BY RefCode DESC";
+                        cmd.CreateParameter("@EmployeeCode", DbType.Int32, GracePeriodReferenceCode.Employee);
+                        cmd.CreateParameter("@EmployeeId", DbType.Guid, rosterDetail.Employee.Id);
+                        cmd.CreateParameter("@AreaCode", DbType.Int32, GracePeriodReferenceCode.Area);
+                        cmd.CreateParameter("@AreaId", DbType.Guid, rosterDetail.Area.Id);
+
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            if (reader.Read())
+                            {
+                                return GracePeriodDbManager.ReadCurrentRow(reader, new DatabaseOrdinalMapping(reader, GracePeriodDbManager.Columns));
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            return new GracePeriod();
+        }
+
+        /// <summary>
+        /// The shifts of the group's areas between the dates (inclusive) that have sundries.
+        /// </summary>
+        public IEnumerable<Guid> RetrieveRecordsWithSundries(Guid groupId, DateTime startDate, DateTime endDate)
+        {
+            List<Guid> details = new List<Guid>();
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = @"SELECT DISTINCT RosterSundry.RosterDetailId FROM RosterSundry
+                                            INNER JOIN RosterDetail rd ON rd.Id = RosterSundry.RosterDetailId
+                                            INNER JOIN Roster r ON r.Id = rd.RosterId
+                                            INNER JOIN Area a ON a.Id = r.AreaId
+                                            WHERE a.GroupId=@GroupId AND rd.RosterDetailDate BETWEEN @StartDate AND @EndDate";
+                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                        cmd.CreateParameter("@StartDate", DbType.Date, startDate.Date);
+                        cmd.CreateParameter("@EndDate", DbType.Date, endDate.Date);
+
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            while (reader.Read())
+                            {
+                                details.Add(reader.ValueAs(0, Guid.Empty));
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            return details;
+        }
+        #endregion
+
+        #region Writing
+        private static void CreateDetailParameters(DbCommand cmd, Guid id, RosterDetail detail)
+        {
+            cmd.CreateParameter("@Id", DbType.Guid, id);
+            cmd.CreateParameter("@RosterId", DbType.Guid, detail.RosterId);
+            cmd.CreateParameter("@EmployeeId", DbType.Guid, detail.Employee == null ? null : detail.Employee.Id.NullIfDefault());
+            cmd.CreateParameter("@RosterDetailDate", DbType.Date, detail.RosterDetailDate.Date);
+            cmd.CreateParameter("@DayOfWeekCodeId", DbType.Int32, (int)detail.RosterDetailDate.DayOfWeek + 1);
+            cmd.CreateParameter("@Status", DbType.Int32, detail.Status);
+            cmd.CreateParameter("@TillRequired", DbType.Boolean, detail.UntilRequired);
+            cmd.CreateParameter("@IsApproved", DbType.Boolean, detail.IsApproved);
+            cmd.CreateParameter("@ApproveDateTime", DbType.DateTime, detail.ApproveDateTime.NullIfDefault());
+            cmd.CreateParameter("@ApprovingUserId", DbType.Guid, detail.ApprovingUser == null ? null : detail.ApprovingUser.Id.NullIfDefault());
+            cmd.CreateParameter("@AuctionId", DbType.Int32, detail.AuctionId.NullIfDefault());
+
+            CreateSpanParameters(cmd, "@SchedStartTime", "@SchedEndTime", null, detail.Scheduled.Clock);
+            CreateSpanParameters(cmd, "@SchedBreakStart1", "@SchedBreakEnd1", "@SchedBreakIsPaid1", detail.Scheduled.Break1);
+            CreateSpanParameters(cmd, "@SchedBreakStart2", "@SchedBreakEnd2", "@SchedBreakIsPaid2", detail.Scheduled.Break2);
+            CreateSpanParameters(cmd, "@SchedBreakStart3", "@SchedBreakEnd3", "@SchedBreakIsPaid3", detail.Scheduled.Break3);
+            cmd.CreateParameter("@SchedEmployeeTypeId", DbType.Guid, detail.ScheduledEmployeeTypeId.NullIfDefault());
+            cmd.CreateParameter("@SchedClassificationCodeId", DbType.Guid, detail.ScheduledClassificationCodeId.NullIfDefault());
+            cmd.CreateParameter("@SchedDutyCodeId", DbType.Guid, detail.ScheduledDutyCode.Id.NullIfDefault());
+
+            CreateSpanParameters(cmd, "@ClockStartTime", "@ClockEndTime", null, detail.Clock.Clock);
+            CreateSpanParameters(cmd, "@ClockBreakStart1", "@ClockBreakEnd1", null, detail.Clock.Break1);
+            CreateSpanParameters(cmd, "@ClockBreakStart2", "@ClockBreakEnd2", null, detail.Clock.Break2);
+
+            CreateSpanParameters(cmd, "@ActualStartTime", "@ActualEndTime", null, detail.Actual.Clock);
+            CreateSpanParameters(cmd, "@ActualBreakStart1", "@ActualBreakEnd1", "@ActualBreakIsPaid1", detail.Actual.Break1);
+            CreateSpanParameters(cmd, "@ActualBreakStart2", "@ActualBreakEnd2", "@ActualBreakIsPaid2", detail.Actual.Break2);
+            CreateSpanParameters(cmd, "@ActualBreakStart3", "@ActualBreakEnd3", "@ActualBreakIsPaid3", detail.Actual.Break3);
+            cmd.CreateParameter("@ActualEmployeeTypeId", DbType.Guid, detail.ActualEmployeeTypeId.NullIfDefault());
+            cmd.CreateParameter("@ActualClassificationCodeId", DbType.Guid, detail.ActualClassificationCodeId.NullIfDefault());
+            cmd.CreateParameter("@ActualDutyCodeId", DbType.Guid, detail.ActualDutyCode.Id.NullIfDefault());
+        }
+
+        private static void CreateSpanParameters(DbCommand cmd, string start, string end, string isPaid, RosterTimeSpan span)
+        {
+            cmd.CreateParameter(start, DbType.DateTime, span.Start.NullIfDefault());
+            cmd.CreateParameter(end, DbType.DateTime, span.End.NullIfDefault());
+            if (isPaid != null)
+            {
+                cmd.CreateParameter(isPaid, DbType.Boolean, span.IsPaid);
+            }
+        }
+
+        /// <summary>
+        /// Inserts the shift under a new Id; a shift without a roster goes into its area's roster
+        /// of the week (see CheckRosterExists).
+        /// </summary>
+        public void Create(RosterDetail rosterDetail)
+        {
+            if (rosterDetail.RosterId == Guid.Empty)
+            {
+                CheckRosterExists(rosterDetail);
+            }
+
+            rosterDetail.Id = Guid.NewGuid().ToComb();
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "INSERT INTO RosterDetail (" + Columns.ColumnSelectList() + ") VALUES (" +
+                            string.Join(", ", Columns.Select(o => "@" + o).ToArray()) + ")";
+                        CreateDetailParameters(cmd, rosterDetail.Id, rosterDetail);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        public void Update(Guid id, RosterDetail rosterDetail)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "UPDATE RosterDetail SET " +
+                            string.Join(", ", Columns.Where(o => o != "Id").Select(o => o + "=@" + o).ToArray()) +
+                            " WHERE Id=@Id";
+                        CreateDetailParameters(cmd, id, rosterDetail);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        public void Delete(Guid id)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "DELETE FROM RosterDetail WHERE Id=@Id";
+                        cmd.CreateParameter("@Id", DbType.Guid, id);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps a clock read from a time clock.
+        /// </summary>
+        public void Create(TimeAttendanceLog record)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = @"INSERT INTO TimeAttendanceLog (ActivityDateTime, ActivityType, PayrollNumber, TerminalName, ApplicationCode)
+                                            VALUES (@ActivityDateTime, @ActivityType, @PayrollNumber, @TerminalName, @ApplicationCode)";
+                        cmd.CreateParameter("@ActivityDateTime", DbType.DateTime, record.ActivityDateTime.NullIfDefault());
+                        cmd.CreateParameter("@ActivityType", DbType.Int32, record.ActivityType);
+                        cmd.CreateParameter("@PayrollNumber", DbType.String, record.PayrollNumber);
+                        cmd.CreateParameter("@TerminalName", DbType.String, record.TerminalName);
+                        cmd.CreateParameter("@ApplicationCode", DbType.String, record.ApplicationCode);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives a new shift (RosterId Guid.Empty) a roster: see ForceRoster; a roster made for it
+        /// is Inactive until the shift is saved.
+        /// </summary>
+        public void CheckRosterExists(RosterDetail rosterDetail)
+        {
+            ForceRoster(rosterDetail, RosterStatus.Inactive);
+        }
+
+        /// <summary>
+        /// Makes sure that the shift's roster exists: a shift whose roster is missing goes into the
+        /// roster of its area that covers its date, or into a new one of the given status for the
+        /// week ending (by the group's start day of the week) on or after that date.
+        /// </summary>
+        public void ForceRoster(RosterDetail rosterDetail, RosterStatus rosterStatus)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "SELECT COUNT(*) FROM Roster WHERE Id=@Id";
+                        cmd.CreateParameter("@Id", DbType.Guid, rosterDetail.RosterId);
+                        if (Convert.ToInt32(cmd.ExecuteScalar(), System.Globalization.CultureInfo.InvariantCulture) > 0)
+                        {
+                            return;
+                        }
+                    }
+
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = @"SELECT TOP 1 Id FROM Roster
+                                            WHERE AreaId=@AreaId AND WeekStartingDate<=@RosterDate AND WeekendingDate>=@RosterDate
+                                            ORDER BY WeekendingDate";
+                        cmd.CreateParameter("@AreaId", DbType.Guid, rosterDetail.Area.Id);
+                        cmd.CreateParameter("@RosterDate", DbType.Date, rosterDetail.RosterDetailDate.Date);
+                        object rosterId = cmd.ExecuteScalar();
+                        if (rosterId != null && rosterId != DBNull.Value)
+                        {
+                            rosterDetail.RosterId = rosterId is Guid ? (Guid)rosterId : new Guid(rosterId.ToString());
+                            return;
+                        }
+                    }
+
+                    IConfiguration siteConfiguration = new WorkforceDatabaseConfiguration(ConnectionString, rosterDetail.Area.GroupId);
+                    DateTime weekending = DateUtilities.Weekending(rosterDetail.RosterDetailDate.Date, siteConfiguration.GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek));
+                    Guid newRosterId = Guid.NewGuid().ToComb();
+                    log.DebugFormat("Creating roster {0} of area {1} for the week ending {2:d}", newRosterId, rosterDetail.Area.Id, weekending);
+
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = @"INSERT INTO Roster (Id, AreaId, WeekStartingDate, WeekendingDate, RosterStatusCodeId)
+                                            VALUES (@Id, @AreaId, @WeekStartingDate, @WeekendingDate, @RosterStatusCodeId)";
+                        cmd.CreateParameter("@Id", DbType.Guid, newRosterId);
+                        cmd.CreateParameter("@AreaId", DbType.Guid, rosterDetail.Area.Id);
+                        cmd.CreateParameter("@WeekStartingDate", DbType.Date, weekending.AddDays(-6));
+                        cmd.CreateParameter("@WeekendingDate", DbType.Date, weekending);
+                        cmd.CreateParameter("@RosterStatusCodeId", DbType.Int32, rosterStatus);
+                        cmd.ExecuteNonQuery();
+                    }
+                    rosterDetail.RosterId = newRosterId;
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds a sundry (an allowance penalty) to the shift; returns the Id of the new RosterSundry.
+        /// </summary>
+        public Guid AddRosterSundry(Guid rosterDetailId, Guid penaltyId)
+        {
+            Guid id = Guid.NewGuid().ToComb();
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@Id, @RosterDetailId, @PenaltyId)";
+                        cmd.CreateParameter("@Id", DbType.Guid, id);
+                        cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
+                        cmd.CreateParameter("@PenaltyId", DbType.Guid, penaltyId);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            return id;
+        }
+
+        public void ClearRosterSundries(Guid rosterDetailId)
+        {
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = "DELETE FROM RosterSundry WHERE RosterDetailId=@RosterDetailId";
+                        cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+        }
+        #endregion
+
+        #region Not called by the program
+        public void StartShift(KioskActivityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void EndShift(KioskActivityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void StartBreak(KioskActivityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void EndBreak(KioskActivityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ManualBreak(Guid rosterDetailId, int breakNumber, KioskBreakRequest breakRequest)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IEnumerable<RosterDetail> RetrieveClockedOnList(Guid rosterId, DateTime date)
+        {
+            throw new NotSupportedException();
+        }
+
+        public RosterDetail CurrentShift(DateTime rosterDateTime, Guid employeeId, Guid siteId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Delete(Guid rosterId, Guid employeeId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void EndBreak(RosterDetail rosterDetail, DateTime activityDateTime)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void EndShift(RosterDetail rosterDetail, DateTime activityDateTime)
+        {
+            throw new NotSupportedException();
+        }
+
+        public RosterDetail LoadCurrentRosterDetail(Guid employeeId, Guid areaId, DateTime rosterDate, TimeAttendanceType activityType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<RosterDetail> RetrieveList(Guid rosterId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<RosterDetail> RetrieveList(Guid employeeId, DateTime startDate, DateTime endDate)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Collection<RosterDetail> RetrieveAvailableShiftsForKiosk(Guid employeeId, Guid kioskId, DateTime rosterDateTime)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void StartBreak(RosterDetail rosterDetail, DateTime activityDateTime, bool isBreakPaid)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void StartShift(RosterDetail rosterDetail, DateTime activityDateTime)
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool HasShift(Guid employeeId, DateTime weekending, PrintSchedule schedule, Guid siteId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool HasShift(Guid employeeId, DateTime shiftDate, DateTime weekending, PrintSchedule schedule, Guid siteId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool HasSundries(RosterDetail rosterDetail)
+        {
+            throw new NotSupportedException();
+        }
+        #endregion
+    }
+}
