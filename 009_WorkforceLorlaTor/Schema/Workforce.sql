@@ -14,7 +14,15 @@ CREATE TABLE Area (
     AreaType int NULL,
     IsActive bit NOT NULL DEFAULT 1,
     RevenueSiteId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    IsSpecificEmployeeType bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE AreaEmployeeType (
+    AreaId uniqueidentifier NOT NULL,
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    PRIMARY KEY (AreaId, EmployeeTypeId)
 )
 GO
 
@@ -65,7 +73,8 @@ CREATE TABLE SecUser (
     AreaSecurity bit NOT NULL DEFAULT 0,
     Email nvarchar(100) NULL,
     IsActive bit NOT NULL DEFAULT 1,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL
 )
 GO
 
@@ -73,6 +82,20 @@ CREATE TABLE SecUserDepartment (
     SecUserId uniqueidentifier NOT NULL,
     AreaId uniqueidentifier NOT NULL,
     PRIMARY KEY (SecUserId, AreaId)
+)
+GO
+
+CREATE TABLE SecUserNotificationArea (
+    SecUserId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (SecUserId, AreaId)
+)
+GO
+
+-- Point of sale users (their number there) that users and employees are linked to
+CREATE TABLE PointOfSaleUser (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    UserId int NOT NULL
 )
 GO
 
@@ -97,12 +120,68 @@ CREATE TABLE Employee (
     EmployStatusCodeId int NOT NULL DEFAULT 0,
     PayrollReportingId int NOT NULL DEFAULT 0,
     WorkTypeId int NOT NULL DEFAULT 0,
-    PayrollCycleId int NOT NULL DEFAULT 0
+    PayrollCycleId int NOT NULL DEFAULT 0,
+    SalutationCodeId uniqueidentifier NULL,
+    Sex int NOT NULL DEFAULT 0,
+    DateOfBirth datetime NULL,
+    Address1 nvarchar(100) NULL,
+    Address2 nvarchar(100) NULL,
+    Suburb nvarchar(50) NULL,
+    StateCodeId uniqueidentifier NULL,
+    Postcode nvarchar(10) NULL,
+    CountryCode nvarchar(10) NULL,
+    HomePhone nvarchar(30) NULL,
+    MobilePhone nvarchar(30) NULL,
+    Email nvarchar(100) NULL,
+    ContactName nvarchar(100) NULL,
+    ContactPhone nvarchar(30) NULL,
+    CanReceiveEmail bit NOT NULL DEFAULT 0,
+    CanReceiveSms bit NOT NULL DEFAULT 0,
+    StartDate datetime NULL,
+    TerminationDate datetime NULL,
+    WageAwardId uniqueidentifier NULL,
+    PreferredHours float NOT NULL DEFAULT 0,
+    SalaryWeeklyAmount decimal(18,4) NOT NULL DEFAULT 0,
+    PayrollExtras bit NOT NULL DEFAULT 0,
+    TaxFileNumber nvarchar(20) NULL,
+    TaxScaleId uniqueidentifier NULL,
+    SuperfundCodeId uniqueidentifier NULL,
+    MemberNumber nvarchar(30) NULL,
+    PayMethod nvarchar(20) NULL,
+    BankStateBranch nvarchar(10) NULL,
+    AccountName nvarchar(50) NULL,
+    AccountNo nvarchar(20) NULL,
+    OverrideEntitlementCode uniqueidentifier NULL,
+    EmployeeVisaId uniqueidentifier NULL,
+    Comments nvarchar(max) NULL,
+    OverrideFingerprint bit NOT NULL DEFAULT 0,
+    IntegratedPointOfSale bit NOT NULL DEFAULT 0,
+    IsAlwaysAvailable bit NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL,
+    SecUserId uniqueidentifier NULL,
+    LimitByArea bit NOT NULL DEFAULT 0
+)
+GO
+
+-- The areas an employee limited by area may work in, and the employees' cards
+CREATE TABLE EmployeeArea (
+    EmployeeId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeId, AreaId)
+)
+GO
+
+CREATE TABLE EmployeeCard (
+    EmployeeId uniqueidentifier NOT NULL,
+    GroupId uniqueidentifier NULL,
+    CardNumber nvarchar(20) NOT NULL,
+    PRIMARY KEY (EmployeeId, CardNumber)
 )
 GO
 
 CREATE TABLE EmployeeType (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
     WageRateId uniqueidentifier NULL,
     BreakTimeSetupId uniqueidentifier NULL
 )
@@ -146,7 +225,8 @@ CREATE TABLE DayType (
     IsKioskLeaveRequest bit NOT NULL DEFAULT 0,
     IsLiability bit NOT NULL DEFAULT 0,
     ShowLiabilityAfterYears int NOT NULL DEFAULT 0,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    UNIQUE (Description)
 )
 GO
 
@@ -479,6 +559,32 @@ CREATE TABLE Penalty (
 )
 GO
 
+-- The wage awards a penalty is limited to, the employee types it applies to, and the recurring
+-- allowances and deductions of employees
+CREATE TABLE PenaltyWageAward (
+    PenaltyId uniqueidentifier NOT NULL,
+    WageAwardId uniqueidentifier NOT NULL,
+    PRIMARY KEY (PenaltyId, WageAwardId)
+)
+GO
+
+CREATE TABLE EmployeeTypePenalty (
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    PenaltyId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeTypeId, PenaltyId)
+)
+GO
+
+CREATE TABLE RecurringPenalty (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    PenaltyId uniqueidentifier NOT NULL,
+    Amount float NOT NULL DEFAULT 0,
+    PaidIfExceedsGross bit NOT NULL DEFAULT 0,
+    PaidIfNotRostered bit NOT NULL DEFAULT 0
+)
+GO
+
 -- Payroll: activity, pay periods, revenue per pay period, pay import, weekly status above
 CREATE TABLE PayrollActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
@@ -562,6 +668,14 @@ CREATE TABLE ItemCodeLink (
 )
 GO
 
+-- The employees' codes in the payroll products
+CREATE TABLE ifEmployee (
+    EmployeeId uniqueidentifier NOT NULL,
+    ApplicationId int NOT NULL,
+    PRIMARY KEY (EmployeeId, ApplicationId)
+)
+GO
+
 CREATE TABLE TrackingCategory (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     Name nvarchar(100) NULL,
@@ -627,6 +741,24 @@ CREATE TABLE EmployeeLeaveBalance (
 )
 GO
 
+-- Employees' calendar days of leave, and leave requests with their approver
+CREATE TABLE CalendarEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    CalendarDate date NOT NULL,
+    DayTypeId int NOT NULL,
+    LeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    ProcessedInWeekending date NULL
+)
+GO
+
+CREATE TABLE EmployeeLeaveRequest (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    ApprovalStatus int NOT NULL DEFAULT 0,
+    ApproverId uniqueidentifier NULL
+)
+GO
+
 CREATE TABLE LeaveBalanceActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     EmployeeId uniqueidentifier NOT NULL,
@@ -647,7 +779,9 @@ CREATE TABLE RevenueStream (
     SiteId uniqueidentifier NULL,
     Description nvarchar(100) NULL,
     RevGroupId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    RevenueGroupId uniqueidentifier NULL,
+    IsSundryStream bit NOT NULL DEFAULT 0
 )
 GO
 
@@ -741,6 +875,14 @@ CREATE TABLE ifRevenueLocation (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     LocationId int NOT NULL,
     RevenueSiteId uniqueidentifier NOT NULL,
+    Description nvarchar(100) NULL,
+    IsRemoved bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ifRevenueGroup (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    RevenueGroupId int NOT NULL,
     Description nvarchar(100) NULL,
     IsRemoved bit NOT NULL DEFAULT 0
 )

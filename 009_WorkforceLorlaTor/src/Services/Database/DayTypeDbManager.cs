@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -8,9 +10,8 @@ using Workforce.LorlaTor.Services.Interfaces;
 namespace Workforce.LorlaTor.Services.Database
 {
     /// <summary>
-    /// Day types (kinds of leave and unavailability) in table DayType. So far only the row reader
-    /// that other managers use when they join DayType; the manager methods come with the screens
-    /// that use them.
+    /// Day types (kinds of leave and unavailability) in table DayType, with the row reader that
+    /// other managers use when they join DayType.
     /// </summary>
     public class DayTypeDbManager : BaseDBManager, IDayTypeManager
     {
@@ -49,32 +50,86 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Collection<DayType> RetrieveList()
         {
-            throw new NotSupportedException();
+            return RetrieveList(DayTypeListType.All);
         }
 
         public Collection<DayType> RetrieveList(DayTypeListType listType)
         {
-            throw new NotSupportedException();
+            return Retrieve(ListCondition(listType));
         }
 
+        /// <summary>
+        /// Saves the day type's settings; its UpdateNumber counts the changes.
+        /// </summary>
         public void Update(int id, DayType dayType)
         {
-            throw new NotSupportedException();
+            this.Execute(@"UPDATE DayType SET Description=@Description, IsActive=@IsActive, IsLeave=@IsLeave, IsLeavePaid=@IsLeavePaid,
+                           IsKioskLeaveRequest=@IsKioskLeaveRequest, IsLiability=@IsLiability, ShowLiabilityAfterYears=@ShowLiabilityAfterYears,
+                           UpdateNumber=UpdateNumber+1 WHERE Id=@Id",
+                command => AddParameters(command, id, dayType));
         }
 
         public Collection<DayType> RetrieveActiveList()
         {
-            throw new NotSupportedException();
+            return RetrieveActiveList(DayTypeListType.All);
         }
 
         public Collection<DayType> RetrieveActiveList(DayTypeListType listType)
         {
-            throw new NotSupportedException();
+            return Retrieve(ListCondition(listType) + " AND IsActive=1");
         }
 
+        /// <summary>
+        /// Adds the day type under the next free Id, which it then holds. A description that another
+        /// day type has already is refused by the table.
+        /// </summary>
         public void Create(DayType dayType)
         {
-            throw new NotSupportedException();
+            int id = Convert.ToInt32(this.Scalar("SELECT COALESCE(MAX(Id), 0) + 1 FROM DayType", null), CultureInfo.InvariantCulture);
+            this.Execute(@"INSERT INTO DayType (Id, Description, IsActive, IsLeave, IsLeavePaid, IsKioskLeaveRequest, IsLiability, ShowLiabilityAfterYears, UpdateNumber)
+                           VALUES (@Id, @Description, @IsActive, @IsLeave, @IsLeavePaid, @IsKioskLeaveRequest, @IsLiability, @ShowLiabilityAfterYears, 0)",
+                command => AddParameters(command, id, dayType));
+            dayType.Id = id;
+        }
+
+        /// <summary>
+        /// The condition on DayType of a list: leave, kiosk leave requests or liabilities; Planning
+        /// lists the day types that are not leave; All and Historical list every day type.
+        /// </summary>
+        private static string ListCondition(DayTypeListType listType)
+        {
+            switch (listType)
+            {
+                case DayTypeListType.Planning:
+                    return "IsLeave=0";
+                case DayTypeListType.Leave:
+                    return "IsLeave=1";
+                case DayTypeListType.Kiosk:
+                    return "IsKioskLeaveRequest=1";
+                case DayTypeListType.Liability:
+                    return "IsLiability=1";
+                default:
+                    return "1=1";
+            }
+        }
+
+        private Collection<DayType> Retrieve(string condition)
+        {
+            DatabaseOrdinalMapping mapping = null;
+            return new Collection<DayType>(this.ReadList("SELECT " + Columns.ColumnSelectList() + " FROM DayType WHERE " + condition + " ORDER BY Description", null,
+                reader => ReadCurrentRow(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, Columns)))));
+        }
+
+        private static void AddParameters(DbCommand command, int id, DayType dayType)
+        {
+            command.CreateParameter("@Id", DbType.Int32, id);
+            command.CreateParameter("@Description", DbType.String, dayType.Description);
+            command.CreateParameter("@IsActive", DbType.Boolean, dayType.Active);
+            command.CreateParameter("@IsLeave", DbType.Boolean, dayType.IsLeave);
+            command.CreateParameter("@IsLeavePaid", DbType.Boolean, dayType.IsLeavePaid);
+            command.CreateParameter("@IsKioskLeaveRequest", DbType.Boolean, dayType.IsKioskLeaveRequest);
+            command.CreateParameter("@IsLiability", DbType.Boolean, dayType.IsLiability);
+            command.CreateParameter("@ShowLiabilityAfterYears", DbType.Int32, dayType.ShowLiabilityAfterYears);
         }
     }
 }

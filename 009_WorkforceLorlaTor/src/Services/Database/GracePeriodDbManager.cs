@@ -275,6 +275,22 @@ namespace Workforce.LorlaTor.Services.Database
             }
         }
 
+        /// <summary>
+        /// Keeps the grace period of the area or employee referenceId: saved while it refers to it,
+        /// deleted once it has been switched off (its ReferenceId cleared).
+        /// </summary>
+        public void PersistForReference(Guid referenceId, GracePeriodReferenceCode referenceCode, GracePeriod gracePeriod)
+        {
+            if (gracePeriod.ReferenceId == Guid.Empty)
+            {
+                Delete(referenceId, referenceCode);
+            }
+            else
+            {
+                LinkGracePeriod(gracePeriod);
+            }
+        }
+
         public void Delete(Guid referenceId, GracePeriodReferenceCode referenceCode)
         {
             log.Debug("Deleting GracePeriod with referenceId "+referenceId);

@@ -1,18 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Data.Common;
+using System.Linq;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Extensions;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Services.Interfaces;
 
 namespace Workforce.LorlaTor.Services.Database
 {
     /// <summary>
-    /// Penalties and allowances in table Penalty. So far only the record reader that the payroll
-    /// preprocessor uses when it joins Penalty; the manager methods come with the screens that use
-    /// them.
+    /// Penalties and allowances in table Penalty, with the wage awards they are limited to
+    /// (PenaltyWageAward), the employee types they apply to (EmployeeTypePenalty) and the recurring
+    /// allowances and deductions of employees (RecurringPenalty).
     /// </summary>
     public class PenaltyDbManager : BaseDBManager, IPenaltyManager
     {
@@ -83,59 +86,141 @@ namespace Workforce.LorlaTor.Services.Database
             return penalty;
         }
 
+        /// <summary>
+        /// The columns of Penalty p and of its PenaltyType pt (joined with PenaltyTypeJoin), read back
+        /// with ReadPenalty.
+        /// </summary>
+        private static readonly string PenaltySelectList = "p".ColumnSelectList(PenaltyColumns) + ", " + "pt".ColumnSelectList(PenaltyTypeDbManager.PenaltyTypeColumns);
+
+        private const string PenaltyTypeJoin = " LEFT JOIN PenaltyType pt ON pt.Id = p.PenaltyTypeId";
+
+        private static readonly string PenaltySelect = "SELECT " + PenaltySelectList + " FROM Penalty p" + PenaltyTypeJoin;
+
+        private static Penalty ReadPenalty(DbDataReader reader)
+        {
+            Penalty penalty = ReadCurrentPenalty("p", reader);
+            penalty.PenaltyType = PenaltyTypeDbManager.RetrievePenaltyType("pt", reader);
+            return penalty;
+        }
+
+        private Collection<Penalty> RetrievePenalties(string condition, Action<DbCommand> addParameters)
+        {
+            return new Collection<Penalty>(this.ReadList(PenaltySelect + " WHERE " + condition + " ORDER BY p.Description", addParameters, ReadPenalty));
+        }
+
         public void SynchroniseEmployeePenaltyType(Guid id)
         {
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// True when an employee type, a recurring allowance, a roster sundry or a payroll activity
+        /// uses the penalty.
+        /// </summary>
         public bool IsPenaltyInUse(Guid id)
         {
-            throw new NotSupportedException();
+            return this.Exists(@"SELECT 1 FROM EmployeeTypePenalty WHERE PenaltyId=@Id
+                                 UNION SELECT 1 FROM RecurringPenalty WHERE PenaltyId=@Id
+                                 UNION SELECT 1 FROM RosterSundry WHERE PenaltyId=@Id
+                                 UNION SELECT 1 FROM PayrollActivity WHERE PenaltyId=@Id",
+                command => command.CreateParameter("@Id", DbType.Guid, id));
         }
 
         public void Remove(Guid id)
         {
-            throw new NotSupportedException();
+            RemoveWageAwardLink(id);
+            this.Execute("DELETE FROM Penalty WHERE Id=@Id", command => command.CreateParameter("@Id", DbType.Guid, id));
         }
 
         public void RemoveWageAwardLink(Guid penaltyId)
         {
-            throw new NotSupportedException();
+            this.Execute("DELETE FROM PenaltyWageAward WHERE PenaltyId=@PenaltyId", command => command.CreateParameter("@PenaltyId", DbType.Guid, penaltyId));
         }
 
         public void CreateWageAwardLink(Guid penaltyId, Guid wageAwardId)
         {
-            throw new NotSupportedException();
+            this.Execute("INSERT INTO PenaltyWageAward (PenaltyId, WageAwardId) VALUES (@PenaltyId, @WageAwardId)", command =>
+            {
+                command.CreateParameter("@PenaltyId", DbType.Guid, penaltyId);
+                command.CreateParameter("@WageAwardId", DbType.Guid, wageAwardId);
+            });
         }
 
         public void Create(Penalty penalty)
         {
-            throw new NotSupportedException();
+            penalty.Id = Guid.NewGuid().ToComb();
+            this.Execute("INSERT INTO Penalty (" + PenaltyColumns.ColumnSelectList() + ") VALUES (" +
+                string.Join(", ", PenaltyColumns.Select(o => "@" + o).ToArray()) + ")", command => AddParameters(command, penalty.Id, penalty, 0));
         }
 
+        /// <summary>
+        /// Saves the penalty; its UpdateNumber counts the changes.
+        /// </summary>
         public void Update(Guid id, Penalty penalty)
         {
-            throw new NotSupportedException();
+            this.Execute("UPDATE Penalty SET " + string.Join(", ", PenaltyColumns.Skip(1).Select(o => o + "=@" + o).ToArray()) + " WHERE Id=@Id",
+                command => AddParameters(command, id, penalty, penalty.UpdateNumber + 1));
+        }
+
+        private static void AddParameters(DbCommand command, Guid id, Penalty penalty, int updateNumber)
+        {
+            int days = 0;
+            foreach (DayOfWeek day in penalty.DaysToApply)
+            {
+                days |= 1 << (int)day;
+            }
+
+            command.CreateParameter("@Id", DbType.Guid, id);
+            command.CreateParameter("@PenaltyTypeId", DbType.Guid, penalty.PenaltyType.Id.NullIfDefault());
+            command.CreateParameter("@Description", DbType.String, penalty.Description);
+            command.CreateParameter("@ItemCode", DbType.String, penalty.ItemCode);
+            command.CreateParameter("@IsActive", DbType.Boolean, penalty.IsActive);
+            command.CreateParameter("@IsDeduction", DbType.Boolean, penalty.IsDeduction);
+            command.CreateParameter("@IsProRataTax", DbType.Boolean, penalty.IsProRataTax);
+            command.CreateParameter("@IsSuperGuarantee", DbType.Boolean, penalty.IsSuperGuarantee);
+            command.CreateParameter("@IsPaidIfGrossExceeded", DbType.Boolean, penalty.IsPaidIfGrossExceeded);
+            command.CreateParameter("@IsPaidIfNotRostered", DbType.Boolean, penalty.IsPaidIfNotRostered);
+            command.CreateParameter("@IsUnitsExportedAsDollarAmount", DbType.Boolean, penalty.IsUnitsExportedAsDollarAmount);
+            double[] fields = { penalty.Field1, penalty.Field2, penalty.Field3, penalty.Field4, penalty.Field5, penalty.Field6, penalty.Field7,
+                                penalty.Field8, penalty.Field9, penalty.Field10, penalty.Field11, penalty.Field12, penalty.Field13, penalty.Field14 };
+            for (int i = 0; i < fields.Length; i++)
+            {
+                command.CreateParameter("@Field" + (i + 1), DbType.Double, fields[i]);
+            }
+
+            command.CreateParameter("@DaysToApply", DbType.Int32, days);
+            command.CreateParameter("@UpdateNumber", DbType.Int32, updateNumber);
         }
 
         public IEnumerable<Penalty> RetrieveEmployeeTypeGeneralAllowances(Guid employeeTypeId)
         {
-            throw new NotSupportedException();
+            return RetrievePenalties("p.Id IN (SELECT PenaltyId FROM EmployeeTypePenalty WHERE EmployeeTypeId=@EmployeeTypeId) AND pt.Classification=@Classification", command =>
+            {
+                command.CreateParameter("@EmployeeTypeId", DbType.Guid, employeeTypeId);
+                command.CreateParameter("@Classification", DbType.Int32, PenaltyClassification.GeneralAllowance);
+            });
         }
 
         public Collection<Penalty> RetrieveEmployeeTypeAllowances(Guid employeeTypeId)
         {
-            throw new NotSupportedException();
+            return RetrievePenalties("p.Id IN (SELECT PenaltyId FROM EmployeeTypePenalty WHERE EmployeeTypeId=@EmployeeTypeId)",
+                command => command.CreateParameter("@EmployeeTypeId", DbType.Guid, employeeTypeId));
         }
 
+        /// <summary>
+        /// The wage awards the penalty is limited to; none when it applies under every award.
+        /// </summary>
         public IEnumerable<WageAward> RetrieveAllowableWageAward(Penalty penalty)
         {
-            throw new NotSupportedException();
+            return this.ReadList("SELECT " + WageAwardDbManager.WageAwardColumns + @" FROM PenaltyWageAward
+                                  INNER JOIN WageAward ON WageAward.Id = PenaltyWageAward.WageAwardId
+                                  WHERE PenaltyWageAward.PenaltyId=@PenaltyId ORDER BY WageAward.Description",
+                command => command.CreateParameter("@PenaltyId", DbType.Guid, penalty.Id), WageAwardDbManager.ReadCurrentDBWageAward);
         }
 
         public Collection<Penalty> RetrievePenalties()
         {
-            throw new NotSupportedException();
+            return RetrievePenalties("1=1", null);
         }
 
         public Collection<Penalty> RetrieveAllowableEmployeeTypeAllowances(EmployeeType employeeType)
@@ -143,39 +228,88 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The active penalties that the employee type may be given: those not limited to wage awards
+        /// and those limited to the award of its wage rate, less the ones it has (currentPenalties,
+        /// which may be null).
+        /// </summary>
         public Collection<Penalty> RetrieveAllowableEmployeeTypeAllowances(EmployeeType employeeType, IEnumerable<Penalty> currentPenalties)
         {
-            throw new NotSupportedException();
+            Collection<Penalty> penalties = RetrievePenalties(@"p.IsActive=1 AND (NOT EXISTS (SELECT 1 FROM PenaltyWageAward WHERE PenaltyId=p.Id)
+                                                                OR EXISTS (SELECT 1 FROM PenaltyWageAward WHERE PenaltyId=p.Id AND WageAwardId=@WageAwardId))",
+                command => command.CreateParameter("@WageAwardId", DbType.Guid, employeeType.WageRate.WageAward.Id));
+            return new Collection<Penalty>(penalties.Where(o => currentPenalties == null || !currentPenalties.Any(c => c.Id == o.Id)).ToList());
         }
 
         public Penalty Retrieve(Guid penaltyId)
         {
-            throw new NotSupportedException();
+            return this.ReadFirst(PenaltySelect + " WHERE p.Id=@Id", command => command.CreateParameter("@Id", DbType.Guid, penaltyId), ReadPenalty);
         }
 
         public void UpdateRecurringPenalty(Guid id, RecurringPenalty penalty)
         {
-            throw new NotSupportedException();
+            this.Execute(@"UPDATE RecurringPenalty SET EmployeeId=@EmployeeId, PenaltyId=@PenaltyId, Amount=@Amount,
+                           PaidIfExceedsGross=@PaidIfExceedsGross, PaidIfNotRostered=@PaidIfNotRostered WHERE Id=@Id",
+                command => AddParameters(command, id, penalty));
         }
 
         public void CreateRecurringPenalty(RecurringPenalty penalty)
         {
-            throw new NotSupportedException();
+            penalty.Id = Guid.NewGuid().ToComb();
+            this.Execute(@"INSERT INTO RecurringPenalty (Id, EmployeeId, PenaltyId, Amount, PaidIfExceedsGross, PaidIfNotRostered)
+                           VALUES (@Id, @EmployeeId, @PenaltyId, @Amount, @PaidIfExceedsGross, @PaidIfNotRostered)",
+                command => AddParameters(command, penalty.Id, penalty));
+        }
+
+        private static void AddParameters(DbCommand command, Guid id, RecurringPenalty penalty)
+        {
+            command.CreateParameter("@Id", DbType.Guid, id);
+            command.CreateParameter("@EmployeeId", DbType.Guid, penalty.Employee.Id);
+            command.CreateParameter("@PenaltyId", DbType.Guid, penalty.Penalty.Id);
+            command.CreateParameter("@Amount", DbType.Double, penalty.Amount);
+            command.CreateParameter("@PaidIfExceedsGross", DbType.Boolean, penalty.PaidIfExceedsGross);
+            command.CreateParameter("@PaidIfNotRostered", DbType.Boolean, penalty.PaidIfNotRostered);
         }
 
         public void DeleteRecurringPenalty(Guid id)
         {
-            throw new NotSupportedException();
+            this.Execute("DELETE FROM RecurringPenalty WHERE Id=@Id", command => command.CreateParameter("@Id", DbType.Guid, id));
         }
 
+        /// <summary>
+        /// The recurring allowances and deductions of the group's employees, each with its employee
+        /// (name and employment status) and its penalty.
+        /// </summary>
         public Collection<RecurringPenalty> RetrieveRecurringPenalties(Guid groupId)
         {
-            throw new NotSupportedException();
+            return new Collection<RecurringPenalty>(this.ReadList("SELECT " + PenaltySelectList + @", rp.Id AS RecurringId, rp.Amount, rp.PaidIfExceedsGross, rp.PaidIfNotRostered,
+                    e.Id AS EmployeeId, e.FirstName, e.LastName, e.EmployStatusCodeId FROM RecurringPenalty rp
+                    INNER JOIN Employee e ON e.Id = rp.EmployeeId INNER JOIN Penalty p ON p.Id = rp.PenaltyId" + PenaltyTypeJoin + " WHERE e.GroupId=@GroupId",
+                command => command.CreateParameter("@GroupId", DbType.Guid, groupId),
+                reader => new RecurringPenalty
+                {
+                    Id = DBUtilities.ValueAsUniqueIdentifier(reader, "RecurringId"),
+                    Amount = reader.ValueAs(reader.GetOrdinal("Amount"), 0.0),
+                    PaidIfExceedsGross = DBUtilities.ValueAsBoolean(reader, "PaidIfExceedsGross"),
+                    PaidIfNotRostered = DBUtilities.ValueAsBoolean(reader, "PaidIfNotRostered"),
+                    Employee = new Employee(DBUtilities.ValueAsUniqueIdentifier(reader, "EmployeeId"))
+                    {
+                        FirstName = DBUtilities.ValueAsString(reader, "FirstName"),
+                        LastName = DBUtilities.ValueAsString(reader, "LastName"),
+                        EmployeeStatusCode = (EmploymentStatus)DBUtilities.ValueAsInt(reader, "EmployStatusCodeId")
+                    },
+                    Penalty = ReadPenalty(reader)
+                }));
         }
 
         public Collection<Penalty> RetrievePenalties(PenaltyClassification classification)
         {
-            throw new NotSupportedException();
+            if (classification == PenaltyClassification.All)
+            {
+                return RetrievePenalties();
+            }
+
+            return RetrievePenalties("pt.Classification=@Classification", command => command.CreateParameter("@Classification", DbType.Int32, classification));
         }
     }
 }

@@ -2,15 +2,15 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data.Common;
 using RENDALOR.Database.Core;
+using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Services.Interfaces;
 
 namespace Workforce.LorlaTor.Services.Database
 {
     /// <summary>
-    /// Penalty types in table PenaltyType. So far only the record reader that the payroll
-    /// preprocessor uses when it joins PenaltyType; the manager methods come with the screens that
-    /// use them.
+    /// Penalty types in table PenaltyType, with the record reader that the payroll preprocessor uses
+    /// when it joins PenaltyType. The program only lists them (the penalty editor's choice of type).
     /// </summary>
     public class PenaltyTypeDbManager : BaseDBManager, IPenaltyTypeManager
     {
@@ -63,7 +63,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Collection<PenaltyType> RetrieveList()
         {
-            throw new NotSupportedException();
+            return new Collection<PenaltyType>(this.ReadList("SELECT " + "pt".ColumnSelectList(PenaltyTypeColumns) + " FROM PenaltyType pt ORDER BY pt.Description", null,
+                reader => RetrievePenaltyType("pt", reader)));
         }
 
         public void Update(Guid id, PenaltyType penaltyType)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Data.Common;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
@@ -8,9 +9,8 @@ using Workforce.LorlaTor.Services.Interfaces;
 namespace Workforce.LorlaTor.Services.Database
 {
     /// <summary>
-    /// Work types in table WorkType. So far only what other managers use when they join WorkType
-    /// (its aliased columns and their reader); the manager methods come with the screens that use
-    /// them.
+    /// Work types in table WorkType, with the aliased columns and reader that other managers use
+    /// when they join WorkType. The program only reads work types.
     /// </summary>
     public class WorkTypeDbManager : BaseDBManager, IWorkTypeManager
     {
@@ -63,12 +63,13 @@ namespace Workforce.LorlaTor.Services.Database
 
         public WorkType Retrieve(int id)
         {
-            throw new NotSupportedException();
+            return this.ReadFirst("SELECT " + WorkTypeColumns + " FROM WorkType WHERE Id=@Id",
+                command => command.CreateParameter("@Id", DbType.Int32, id), ReadCurrentDBWorkType);
         }
 
         public Collection<WorkType> RetrieveList()
         {
-            throw new NotSupportedException();
+            return new Collection<WorkType>(this.ReadList("SELECT " + WorkTypeColumns + " FROM WorkType ORDER BY Id", null, ReadCurrentDBWorkType));
         }
     }
 }

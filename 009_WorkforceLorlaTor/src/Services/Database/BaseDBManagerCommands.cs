@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using RENDALOR.Database.Core;
+
+namespace Workforce.LorlaTor.Services.Database
+{
+    /// <summary>
+    /// One command on a new connection of a data manager: its SQL, its parameters (added by
+    /// addParameters, which may be null) and what is done with it. For the manager members that run
+    /// a single statement.
+    /// </summary>
+    internal static class BaseDBManagerCommands
+    {
+        public static T Run<T>(this BaseDBManager manager, string sql, Action<DbCommand> addParameters, Func<DbCommand, T> execute)
+        {
+            using (DbConnection connection = manager.GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = connection.CreateDefaultCommand())
+                {
+                    command.CommandText = sql;
+                    if (addParameters != null)
+                    {
+                        addParameters(command);
+                    }
+
+                    return execute(command);
+                }
+            }
+        }
+
+        public static int Execute(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
+        {
+            return manager.Run(sql, addParameters, command => command.ExecuteNonQuery());
+        }
+
+        public static object Scalar(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
+        {
+            return manager.Run(sql, addParameters, command => command.ExecuteScalar());
+        }
+
+        /// <summary>
+        /// True when the query returns a row.
+        /// </summary>
+        public static bool Exists(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
+        {
+            return manager.Run(sql, addParameters, command =>
+            {
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    return reader.Read();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Each row of the query as read by read.
+        /// </summary>
+        public static List<T> ReadList<T>(this BaseDBManager manager, string sql, Action<DbCommand> addParameters, Func<DbDataReader, T> read)
+        {
+            return manager.Run(sql, addParameters, command =>
+            {
+                var list = new List<T>();
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        list.Add(read(reader));
+                    }
+                }
+
+                return list;
+            });
+        }
+
+        /// <summary>
+        /// The first row of the query as read by read, or null when there is none.
+        /// </summary>
+        public static T ReadFirst<T>(this BaseDBManager manager, string sql, Action<DbCommand> addParameters, Func<DbDataReader, T> read)
+            where T : class
+        {
+            return manager.Run(sql, addParameters, command =>
+            {
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    return reader.Read() ? read(reader) : null;
+                }
+            });
+        }
+    }
+}
