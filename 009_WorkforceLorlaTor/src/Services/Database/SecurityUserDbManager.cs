@@ -116,24 +116,21 @@ namespace Workforce.LorlaTor.Services.Database
                 user.Id = Guid.NewGuid().ToComb();
             }
 
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = @"INSERT INTO SecUser (Id, UserName, Password, SecUserGroupId, AreaSecurity, Email, IsActive, UpdateNumber, PointOfSaleUserId)
-                                            VALUES (@Id, @UserName, @Password, @SecUserGroupId, @AreaSecurity, @Email, @IsActive, 0, @PointOfSaleUserId)";
-                    command.CreateParameter("@Id", DbType.Guid, user.Id);
-                    command.CreateParameter("@UserName", DbType.String, user.UserName);
-                    command.CreateParameter("@Password", DbType.String, user.Password);
-                    command.CreateParameter("@SecUserGroupId", DbType.Guid, user.Group.Id);
-                    command.CreateParameter("@AreaSecurity", DbType.Boolean, user.AreaSecurity);
-                    command.CreateParameter("@Email", DbType.String, user.Email);
-                    command.CreateParameter("@IsActive", DbType.Boolean, user.IsActive);
-                    command.CreateParameter("@PointOfSaleUserId", DbType.Guid, user.PointOfSaleUser.Id.NullIfDefault());
-                    command.ExecuteNonQuery();
-                }
-            }
+            this.Execute(@"INSERT INTO SecUser (Id, UserName, Password, SecUserGroupId, AreaSecurity, Email, IsActive, UpdateNumber, PointOfSaleUserId)
+                           VALUES (@Id, @UserName, @Password, @SecUserGroupId, @AreaSecurity, @Email, @IsActive, 0, @PointOfSaleUserId)",
+                command => AddParameters(command, user.Id, user));
+        }
+
+        private static void AddParameters(DbCommand command, Guid id, SecurityUser user)
+        {
+            command.CreateParameter("@Id", DbType.Guid, id);
+            command.CreateParameter("@UserName", DbType.String, user.UserName);
+            command.CreateParameter("@Password", DbType.String, user.Password);
+            command.CreateParameter("@SecUserGroupId", DbType.Guid, user.Group.Id);
+            command.CreateParameter("@AreaSecurity", DbType.Boolean, user.AreaSecurity);
+            command.CreateParameter("@Email", DbType.String, user.Email);
+            command.CreateParameter("@IsActive", DbType.Boolean, user.IsActive);
+            command.CreateParameter("@PointOfSaleUserId", DbType.Guid, user.PointOfSaleUser.Id.NullIfDefault());
         }
 
         /// <summary>
@@ -271,17 +268,8 @@ namespace Workforce.LorlaTor.Services.Database
         public void Update(Guid id, SecurityUser user)
         {
             this.Execute(@"UPDATE SecUser SET UserName=@UserName, Password=@Password, SecUserGroupId=@SecUserGroupId, AreaSecurity=@AreaSecurity,
-                           Email=@Email, IsActive=@IsActive, PointOfSaleUserId=@PointOfSaleUserId, UpdateNumber=UpdateNumber+1 WHERE Id=@Id", command =>
-            {
-                command.CreateParameter("@Id", DbType.Guid, id);
-                command.CreateParameter("@UserName", DbType.String, user.UserName);
-                command.CreateParameter("@Password", DbType.String, user.Password);
-                command.CreateParameter("@SecUserGroupId", DbType.Guid, user.Group.Id);
-                command.CreateParameter("@AreaSecurity", DbType.Boolean, user.AreaSecurity);
-                command.CreateParameter("@Email", DbType.String, user.Email);
-                command.CreateParameter("@IsActive", DbType.Boolean, user.IsActive);
-                command.CreateParameter("@PointOfSaleUserId", DbType.Guid, user.PointOfSaleUser.Id.NullIfDefault());
-            });
+                           Email=@Email, IsActive=@IsActive, PointOfSaleUserId=@PointOfSaleUserId, UpdateNumber=UpdateNumber+1 WHERE Id=@Id",
+                command => AddParameters(command, id, user));
         }
 
         /// <summary>
