@@ -447,9 +447,7 @@ namespace Workforce.LorlaTor.Services.Database
                     {
                         while (reader.Read())
                         {
-                            Area group = ReadCurrentAreaRecord("a", reader);
-                            group.AreaType = AreaType.Group;
-                            groups.Add(group);
+                            groups.Add(ReadCurrentAreaRecord("a", reader));
                         }
                     }
                 }
