@@ -55,8 +55,10 @@ namespace Database.Tests
 
         private static DayType NewLeaveType(string description)
         {
-            var dayType = new DayType(NewNumber(), description) { IsLeave = true, IsLeavePaid = true };
-            DatabaseFixture.Execute("INSERT INTO DayType (Id, Description, IsActive, IsLeave, IsLeavePaid) VALUES (@p0, @p1, 1, 1, 1)", dayType.Id, description);
+            // Day type descriptions are unique: each test's own.
+            int id = NewNumber();
+            var dayType = new DayType(id, description + " " + id) { IsLeave = true, IsLeavePaid = true };
+            DatabaseFixture.Execute("INSERT INTO DayType (Id, Description, IsActive, IsLeave, IsLeavePaid) VALUES (@p0, @p1, 1, 1, 1)", dayType.Id, dayType.Description);
             return dayType;
         }
 
@@ -93,7 +95,7 @@ namespace Database.Tests
 
             CalendarEmployee read = manager.RetrieveEmployeeCalendar(employeeId, Monday.AddDays(1));
             Assert.True(read.IsApproved && read.NotAvailable.IsFullDay && read.NotAvailable.IsPaid && read.NotAvailable.DayType.IsLeave);
-            Assert.Equal(new[] { "Annual leave", "Front bar", "Family visit", "Lovelace, Ada" },
+            Assert.Equal(new[] { annual.Description, "Front bar", "Family visit", "Lovelace, Ada" },
                 new[] { read.NotAvailable.DayType.Description, read.NotAvailable.Area.Description, read.UserComments, read.Employee.ToString() });
             Assert.Equal(SecurityUser.SupportUser.Id, read.ApprovedBy.Id);
             Assert.Equal(new[] { Weekending, leave.ApprovedDate }, new[] { read.ProcessedInWeekending, read.ApprovedDate });
@@ -157,13 +159,14 @@ namespace Database.Tests
             manager.SynchoniseStandardDay(standardDay);
 
             // Leave without a category keeps the day's category; a standard day keeps the day's leave.
-            manager.UpdateInsertEmployeeCalendar(LeaveDay(employeeId, Monday, NewLeaveType("Sick leave"), EmployeeLeaveRequestApprovalStatus.Approved));
+            DayType sick = NewLeaveType("Sick leave");
+            manager.UpdateInsertEmployeeCalendar(LeaveDay(employeeId, Monday, sick, EmployeeLeaveRequestApprovalStatus.Approved));
             CalendarEmployee read = manager.RetrieveEmployeeCalendar(employeeId, Monday);
-            Assert.Equal(new[] { rdo.Id.ToString(), "Sick leave" }, new[] { read.Category.Id.ToString(), read.NotAvailable.DayType.Description });
+            Assert.Equal(new[] { rdo.Id.ToString(), sick.Description }, new[] { read.Category.Id.ToString(), read.NotAvailable.DayType.Description });
             standardDay.Category.Id = WorkingHoursCategory.Normal.Id;
             manager.SynchoniseStandardDay(standardDay);
             read = manager.RetrieveEmployeeCalendars(groupId, Monday, Weekending).Single();
-            Assert.Equal(new[] { WorkingHoursCategory.Normal.Id.ToString(), "Sick leave" }, new[] { read.Category.Id.ToString(), read.NotAvailable.DayType.Description });
+            Assert.Equal(new[] { WorkingHoursCategory.Normal.Id.ToString(), sick.Description }, new[] { read.Category.Id.ToString(), read.NotAvailable.DayType.Description });
         }
 
         [Fact]

@@ -101,7 +101,7 @@ namespace Database.Tests
             Assert.Equal(2, manager.RetrieveActiveEmployeeCount(groupId));
             Assert.Equal(ids(new[] { current, inKitchen }), ids(manager.RetrieveActiveEmployeeList(groupId)));
 
-            DatabaseFixture.Execute("INSERT INTO ifEmployee (EmployeeId, ApplicationId) VALUES (@p0, 7)", current.Id);
+            DatabaseFixture.Execute("INSERT INTO ifEmployee (Id, EmployeeId, ApplicationId) VALUES (@p1, @p0, 7)", current.Id, Guid.NewGuid());
             Assert.DoesNotContain(manager.RetrieveWithoutEmployeeCode(groupId, 7), o => o.Id == current.Id);
             Assert.Contains(manager.RetrieveWithoutEmployeeCode(groupId, 8), o => o.Id == current.Id);
         }

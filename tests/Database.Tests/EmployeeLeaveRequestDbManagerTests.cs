@@ -58,7 +58,7 @@ namespace Database.Tests
             Guid areaId = Guid.NewGuid();
             int annualLeave = new Random().Next(1000, int.MaxValue);
             DatabaseFixture.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description) VALUES (@p0, @p0, @p1, 'Bar staff')", areaId, groupId);
-            DatabaseFixture.Execute("INSERT INTO DayType (Id, Description, IsLeave, IsLeavePaid) VALUES (@p0, 'Annual leave', 1, 1)", annualLeave);
+            DatabaseFixture.Execute("INSERT INTO DayType (Id, Description, IsLeave, IsLeavePaid) VALUES (@p0, @p1, 1, 1)", annualLeave, "Annual leave " + annualLeave);
             Guid bob = NewEmployee(groupId, areaId, "Bob");
             SecurityUser manager1 = NewUser("manager1", false);
 
@@ -70,7 +70,7 @@ namespace Database.Tests
             Assert.Equal(new object[] { request.Id, EmployeeLeaveRequestApprovalStatus.Unapproved, new DateTime(2024, 7, 1), new DateTime(2024, 7, 3), "Family holiday" },
                 new object[] { read.Id, read.ApprovalStatus, read.FromDateTime, read.ToDateTime, read.RequestReason });
             Assert.Equal(new object[] { bob, "Bob", areaId, 1 }, new object[] { read.Employee.Id, read.Employee.FirstName, read.Employee.DefaultArea.Id, read.Employee.WorkType.Id });
-            Assert.Equal(new object[] { "Annual leave", true }, new object[] { read.DayType.Description, read.DayType.IsLeavePaid });
+            Assert.Equal(new object[] { "Annual leave " + annualLeave, true }, new object[] { read.DayType.Description, read.DayType.IsLeavePaid });
             Assert.Null(read.Approver);
 
             read.Approve(manager1);

@@ -163,7 +163,7 @@ namespace Database.Tests
         private static void AddDayType(int id, string description, bool isLeave)
         {
             DatabaseFixture.Execute(@"INSERT INTO DayType (Id, Description, IsLeave)
-                SELECT @p0, @p1, @p2 WHERE NOT EXISTS (SELECT 1 FROM DayType WHERE Id = @p0)", id, description, isLeave);
+                SELECT @p0, @p1, @p2 WHERE NOT EXISTS (SELECT 1 FROM DayType WHERE Id = @p0 OR Description = @p1)", id, description, isLeave);
         }
 
         [Fact]

@@ -90,6 +90,7 @@ namespace Database.Tests
             Penalty allowance = NewPenalty(manager, PenaltyClassification.GeneralAllowance);
             Penalty overtime = NewPenalty(manager, PenaltyClassification.Overtime);
             Assert.False(manager.IsPenaltyInUse(allowance.Id));
+            DatabaseFixture.Execute("INSERT INTO EmployeeType (Id) VALUES (@p0)", employeeTypeId);
             DatabaseFixture.Execute("INSERT INTO EmployeeTypePenalty (EmployeeTypeId, PenaltyId) VALUES (@p0, @p1), (@p0, @p2)", employeeTypeId, allowance.Id, overtime.Id);
 
             Assert.Equal(new[] { allowance.Id, overtime.Id }.OrderBy(o => o), manager.RetrieveEmployeeTypeAllowances(employeeTypeId).Select(o => o.Id).OrderBy(o => o));
