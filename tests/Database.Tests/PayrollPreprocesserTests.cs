@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
+using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Database;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollEngine;
@@ -15,8 +15,8 @@ using Xunit;
 namespace Database.Tests
 {
     /// <summary>
-    /// PayrollPreprocesser.Preprocess reading a week's roster from the database into a payroll
-    /// container, as the roster editor asks for it, and the container costed by ShiftPayrollEngine.
+    /// PayrollPreprocesser.Preprocess, built by the program's container, reading a week's rosters
+    /// from the database into a payroll container, and the container costed by ShiftPayrollEngine.
     /// </summary>
     [Collection("Database")]
     public class PayrollPreprocesserTests
@@ -53,25 +53,14 @@ namespace Database.Tests
             DatabaseFixture.Execute(shift, wednesdayShiftId, rosterId, employeeId, wednesday, wednesday.AddHours(10), wednesday.AddHours(14),
                 null, null, employeeTypeId, level1Id, dutyId);
 
-            // The employee and classification as the employee manager would read them from these rows.
-            var wageRates = new WageRateDbManager();
-            var employee = new Employee(employeeId) { FirstName = "Grace", LastName = "Hopper", CalendarId = calendarId };
-            employee.DefaultArea = new Area { Id = areaId, SiteId = siteId, Description = "Bistro" };
-            var employeeType = new EmployeeType(employeeTypeId) { WageRate = wageRates.Retrieve(wageRateId) };
-            var classification = new EmployeeTypeClassification
-            {
-                Employee = employee, EmployeeType = employeeType, WageClassification = wageRates.RetrieveWageClassification(level1Id), IsFirst = true
-            };
-
-            var preprocesser = new PayrollPreprocesser(Unwritten<ICalendarManager>.Manager(), new SiteTargetDbReader(),
-                new EmployeeManager(employee, classification), Unwritten<IRosterManager>.Manager(), Unwritten<IWorkingHoursManager>.Manager(),
-                new PenaltyManager(), new BaseConfiguration(), Unwritten<IEmployeeAvailabilityManager>.Manager(), wageRates,
-                Unwritten<IEmployeeTypeManager>.Manager(), new SecurityUserManager(), new LeaveEntitlementDbManager());
-
-            PayrollContainer container = preprocesser.Preprocess(SecurityUser.SupportUser.Id, weekending, groupId, rosterId, CostType.Projected, false);
+            // The week's preprocessing as the program's container builds it, on these rows alone.
+            var program = new UnityContainer();
+            new ServicesConfigurator().Configure(program);
+            program.RegisterInstance<IConfiguration>(WorkforceDefaultConfiguration.DefaultConfiguration());
+            PayrollContainer container = program.Resolve<PayrollPreprocesser>().Preprocess(SecurityUser.SupportUser.Id, weekending, groupId, CostType.Projected);
 
             PayrollEmployee payrollEmployee = container.Employees.Single();
-            Assert.Same(employee, payrollEmployee.Employee);
+            Assert.Equal("Hopper", payrollEmployee.Employee.LastName);
             Assert.Equal(new[] { monday, wednesday }, payrollEmployee.PayrollDates.Select(o => o.CalendarDate).OrderBy(o => o));
             PayrollDetail mondayShift = payrollEmployee.PayrollDates.Single(o => o.CalendarDate == monday).Summary.Single();
             Assert.Equal(mondayShiftId, mondayShift.RosterDetailId);
@@ -103,79 +92,6 @@ namespace Database.Tests
             Assert.Equal(new[] { 7.5m, 4m }, pay.Select(o => o.PayItemUnits));
             Assert.All(pay, o => Assert.Equal(25.5m, o.PayItemRate));
             Assert.Equal(293.25m, pay.Sum(o => o.PayItemAmount));
-        }
-
-        /// <summary>
-        /// EmployeeDbManager with the members that Preprocess calls and that the manager does not
-        /// have yet (they throw NotSupportedException) answered with the test's employee.
-        /// </summary>
-        private sealed class EmployeeManager : EmployeeDbManager, IEmployeeManager
-        {
-            private readonly Employee m_employee;
-            private readonly EmployeeTypeClassification m_classification;
-
-            public EmployeeManager(Employee employee, EmployeeTypeClassification classification)
-            {
-                m_employee = employee;
-                m_classification = classification;
-            }
-
-            Employee IEmployeeManager.Retrieve(Guid employeeId)
-            {
-                return employeeId == m_employee.Id ? m_employee : null;
-            }
-
-            Collection<EmployeeTypeClassification> IEmployeeManager.RetrieveEmployeeClassifications(Guid employeeId)
-            {
-                return new Collection<EmployeeTypeClassification> { m_classification };
-            }
-        }
-
-        /// <summary>
-        /// PenaltyDbManager, whose employee type allowances are not read yet: the type has none.
-        /// </summary>
-        private sealed class PenaltyManager : PenaltyDbManager, IPenaltyManager
-        {
-            Collection<Penalty> IPenaltyManager.RetrieveEmployeeTypeAllowances(Guid employeeTypeId)
-            {
-                return new Collection<Penalty>();
-            }
-        }
-
-        /// <summary>
-        /// SecurityUserDbManager, whose report users are not read yet: the user reports on nobody.
-        /// </summary>
-        private sealed class SecurityUserManager : SecurityUserDbManager, ISecurityUserManager
-        {
-            IEnumerable<Guid> ISecurityUserManager.RetrieveReportUsers(Guid securityUserId)
-            {
-                return Enumerable.Empty<Guid>();
-            }
-        }
-
-        /// <summary>
-        /// A manager interface that no class implements yet: every call answers the empty value of
-        /// its return type (Preprocess of one roster calls only RetrieveWorkingHoursLookup, whose
-        /// null means no working hours are set up).
-        /// </summary>
-        private sealed class Unwritten<T> : RealProxy
-        {
-            private Unwritten() : base(typeof(T))
-            {
-            }
-
-            public static T Manager()
-            {
-                return (T)new Unwritten<T>().GetTransparentProxy();
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Type returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                object value = returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }
