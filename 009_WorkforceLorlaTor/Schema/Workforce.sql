@@ -14,7 +14,15 @@ CREATE TABLE Area (
     AreaType int NULL,
     IsActive bit NOT NULL DEFAULT 1,
     RevenueSiteId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    IsSpecificEmployeeType bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE AreaEmployeeType (
+    AreaId uniqueidentifier NOT NULL,
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    PRIMARY KEY (AreaId, EmployeeTypeId)
 )
 GO
 
@@ -35,6 +43,23 @@ CREATE TABLE WFMCConfig (
 )
 GO
 
+-- The versions the database has been at, the last one the current
+CREATE TABLE ApplicationVersion (
+    Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    DatabaseVersion nvarchar(50) NOT NULL
+)
+GO
+
+-- The synchronisation state of an area (group) with the sync server
+CREATE TABLE SyncInfo (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    ConnectionString nvarchar(max) NULL,
+    LastSyncTime datetime NULL,
+    SyncVersion int NOT NULL DEFAULT 0
+)
+GO
+
 -- Codes (duties, time and attendance adjustment reasons, ...), grouped by CodesMasterID
 CREATE TABLE Code (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
@@ -45,6 +70,14 @@ CREATE TABLE Code (
     IsStatic bit NOT NULL DEFAULT 0,
     IsNoLongerUsed bit NOT NULL DEFAULT 0,
     UpdateNumber int NOT NULL DEFAULT 0
+)
+GO
+
+-- The code lists (categories) that the codes above belong to; IsStatic lists are not edited by users
+CREATE TABLE CodesMaster (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(100) NULL,
+    IsStatic bit NOT NULL DEFAULT 0
 )
 GO
 
@@ -65,11 +98,19 @@ CREATE TABLE SecUser (
     AreaSecurity bit NOT NULL DEFAULT 0,
     Email nvarchar(100) NULL,
     IsActive bit NOT NULL DEFAULT 1,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL
 )
 GO
 
 CREATE TABLE SecUserDepartment (
+    SecUserId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (SecUserId, AreaId)
+)
+GO
+
+CREATE TABLE SecUserNotificationArea (
     SecUserId uniqueidentifier NOT NULL,
     AreaId uniqueidentifier NOT NULL,
     PRIMARY KEY (SecUserId, AreaId)
@@ -97,12 +138,71 @@ CREATE TABLE Employee (
     EmployStatusCodeId int NOT NULL DEFAULT 0,
     PayrollReportingId int NOT NULL DEFAULT 0,
     WorkTypeId int NOT NULL DEFAULT 0,
-    PayrollCycleId int NOT NULL DEFAULT 0
+    PayrollCycleId int NOT NULL DEFAULT 0,
+    SalutationCodeId uniqueidentifier NULL,
+    Sex int NOT NULL DEFAULT 0,
+    DateOfBirth datetime NULL,
+    Address1 nvarchar(100) NULL,
+    Address2 nvarchar(100) NULL,
+    Suburb nvarchar(50) NULL,
+    StateCodeId uniqueidentifier NULL,
+    Postcode nvarchar(10) NULL,
+    CountryCode nvarchar(10) NULL,
+    HomePhone nvarchar(30) NULL,
+    MobilePhone nvarchar(30) NULL,
+    Email nvarchar(100) NULL,
+    ContactName nvarchar(100) NULL,
+    ContactPhone nvarchar(30) NULL,
+    CanReceiveEmail bit NOT NULL DEFAULT 0,
+    CanReceiveSms bit NOT NULL DEFAULT 0,
+    StartDate datetime NULL,
+    TerminationDate datetime NULL,
+    WageAwardId uniqueidentifier NULL,
+    PreferredHours float NOT NULL DEFAULT 0,
+    SalaryWeeklyAmount decimal(18,4) NOT NULL DEFAULT 0,
+    PayrollExtras bit NOT NULL DEFAULT 0,
+    TaxFileNumber nvarchar(20) NULL,
+    TaxScaleId uniqueidentifier NULL,
+    SuperfundCodeId uniqueidentifier NULL,
+    MemberNumber nvarchar(30) NULL,
+    PayMethod nvarchar(20) NULL,
+    BankStateBranch nvarchar(10) NULL,
+    AccountName nvarchar(50) NULL,
+    AccountNo nvarchar(20) NULL,
+    OverrideEntitlementCode uniqueidentifier NULL,
+    EmployeeVisaId uniqueidentifier NULL,
+    Comments nvarchar(max) NULL,
+    OverrideFingerprint bit NOT NULL DEFAULT 0,
+    IntegratedPointOfSale bit NOT NULL DEFAULT 0,
+    IsAlwaysAvailable bit NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL,
+    SecUserId uniqueidentifier NULL,
+    LimitByArea bit NOT NULL DEFAULT 0
+)
+GO
+
+-- The areas an employee limited by area may work in, and the employees' cards
+CREATE TABLE EmployeeArea (
+    EmployeeId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeId, AreaId)
+)
+GO
+
+CREATE TABLE EmployeeCard (
+    EmployeeId uniqueidentifier NOT NULL,
+    GroupId uniqueidentifier NULL,
+    CardNumber nvarchar(20) NOT NULL,
+    PRIMARY KEY (EmployeeId, CardNumber)
 )
 GO
 
 CREATE TABLE EmployeeType (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    IsActive bit NOT NULL DEFAULT 1,
+    UpdateNumber int NOT NULL DEFAULT 0,
+    WorkTypeId int NOT NULL DEFAULT 0,
     WageRateId uniqueidentifier NULL,
     BreakTimeSetupId uniqueidentifier NULL
 )
@@ -117,12 +217,48 @@ CREATE TABLE EmployeeEmployeeType (
 )
 GO
 
+-- The penalties and allowances that apply to the employees of a type
+CREATE TABLE EmployeeTypePenalty (
+    EmployeeTypeId uniqueidentifier NOT NULL REFERENCES EmployeeType (Id) ON DELETE CASCADE,
+    PenaltyId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeTypeId, PenaltyId)
+)
+GO
+
+-- The employee type and classification an employee is rostered as by default for a duty (ReferenceId);
+-- ReferenceType as EmployeeClassificationDefaultReferenceType (0 roster, 2 schedule)
+CREATE TABLE EmployeeClassificationDefault (
+    EmployeeId uniqueidentifier NOT NULL,
+    ReferenceType int NOT NULL,
+    ReferenceId uniqueidentifier NOT NULL,
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    WageRateDetailId uniqueidentifier NULL,
+    PRIMARY KEY (EmployeeId, ReferenceType, ReferenceId)
+)
+GO
+
+CREATE TABLE TaxScale (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    TaxCode nvarchar(20) NULL
+)
+GO
+
 CREATE TABLE EmployeeVisa (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     GroupId uniqueidentifier NULL,
     Description nvarchar(50) NULL,
     MaximumHoursPerWeek int NOT NULL DEFAULT 0,
     ExpiryMonths int NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE EmployeeUnavailable (
+    EmployeeId uniqueidentifier NOT NULL,
+    DayOfWeek int NOT NULL,
+    StartTime int NOT NULL,
+    EndTime int NOT NULL,
+    PRIMARY KEY (EmployeeId, DayOfWeek, StartTime)
 )
 GO
 
@@ -136,6 +272,49 @@ CREATE TABLE WorkType (
 )
 GO
 
+-- Working hours (standard weeks): the hours of each day of each week of the cycle per day category, and the
+-- least and most days of a category in a week. DayOfWeek as System.DayOfWeek (0 Sunday).
+CREATE TABLE WorkingHours (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    WorkTypeId int NOT NULL DEFAULT 0,
+    WeekCycleCount smallint NOT NULL DEFAULT 1,
+    DefaultHoursPerWeek float NOT NULL DEFAULT 0,
+    LeaveHoursPerDay decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE WorkingHoursCategory (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    Colour int NOT NULL DEFAULT 0,
+    ImageId uniqueidentifier NULL
+)
+GO
+
+CREATE TABLE WorkingHoursDetail (
+    WorkingHoursId uniqueidentifier NOT NULL REFERENCES WorkingHours (Id) ON DELETE CASCADE,
+    CategoryId uniqueidentifier NOT NULL,
+    DayOfWeek int NOT NULL,
+    RosterCycleId int NOT NULL,
+    NormalHours decimal(18,4) NOT NULL DEFAULT 0,
+    MinimumHours decimal(18,4) NOT NULL DEFAULT 0,
+    LeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    PublicHolidayLeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    PRIMARY KEY (WorkingHoursId, CategoryId, DayOfWeek, RosterCycleId)
+)
+GO
+
+CREATE TABLE WorkingHoursLimit (
+    WorkingHoursId uniqueidentifier NOT NULL REFERENCES WorkingHours (Id) ON DELETE CASCADE,
+    CategoryId uniqueidentifier NOT NULL,
+    RosterCycleId int NOT NULL,
+    MinimumAmountInWeek int NOT NULL DEFAULT 0,
+    MaximumAmountInWeek int NOT NULL DEFAULT 0,
+    PRIMARY KEY (WorkingHoursId, CategoryId, RosterCycleId)
+)
+GO
+
 -- Kinds of leave and unavailability
 CREATE TABLE DayType (
     Id int NOT NULL PRIMARY KEY,
@@ -146,7 +325,8 @@ CREATE TABLE DayType (
     IsKioskLeaveRequest bit NOT NULL DEFAULT 0,
     IsLiability bit NOT NULL DEFAULT 0,
     ShowLiabilityAfterYears int NOT NULL DEFAULT 0,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    UNIQUE (Description)
 )
 GO
 
@@ -168,7 +348,51 @@ GO
 
 CREATE TABLE KioskParam (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
-    SiteId uniqueidentifier NULL
+    SiteId uniqueidentifier NULL,
+    Name nvarchar(50) NULL,
+    Description nvarchar(100) NULL,
+    DeviceTypeId int NOT NULL DEFAULT 0,
+    TimeOut int NOT NULL DEFAULT 0,
+    AdminPIN nvarchar(20) NULL,
+    DisplaySummaryScreen bit NOT NULL DEFAULT 0,
+    AdjustActivities bit NOT NULL DEFAULT 0,
+    AutoViewUnreadMessages bit NOT NULL DEFAULT 0,
+    EnableAvailabilityFunctions bit NOT NULL DEFAULT 0,
+    AllowMinimise bit NOT NULL DEFAULT 0,
+    PromptBreakTypes bit NOT NULL DEFAULT 0,
+    PaperSize int NOT NULL DEFAULT 0,
+    IsGenericTextPrinter bit NOT NULL DEFAULT 0,
+    PrintSchedules bit NOT NULL DEFAULT 0,
+    PrintActuals bit NOT NULL DEFAULT 0,
+    LastPoll datetime NULL
+)
+GO
+
+CREATE TABLE KioskArea (
+    KioskId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (KioskId, AreaId)
+)
+GO
+
+CREATE TABLE Proxy (
+    KioskId uniqueidentifier NOT NULL PRIMARY KEY,
+    Port int NOT NULL DEFAULT 0,
+    BaudRate int NOT NULL DEFAULT 0,
+    Parity int NOT NULL DEFAULT 0,
+    DataBit int NOT NULL DEFAULT 0,
+    StopBit int NOT NULL DEFAULT 0,
+    Timeout int NOT NULL DEFAULT 0,
+    RXBufferThreshold int NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE TimeAttendanceLog (
+    ActivityDateTime datetime NULL,
+    ActivityType int NOT NULL DEFAULT 0,
+    PayrollNumber nvarchar(20) NULL,
+    TerminalName nvarchar(50) NULL,
+    ApplicationCode nvarchar(20) NULL
 )
 GO
 
@@ -276,10 +500,24 @@ GO
 CREATE TABLE Roster (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     AreaId uniqueidentifier NULL,
+    Description nvarchar(100) NULL,
+    Notes nvarchar(max) NULL,
     WeekStartingDate date NULL,
     WeekendingDate date NULL,
     DaysOfOperation int NOT NULL DEFAULT 127,
-    RosterStatusCodeId int NOT NULL DEFAULT 0
+    RosterStatusCodeId int NOT NULL DEFAULT 0,
+    IsActive bit NOT NULL DEFAULT 1,
+    IsActivated bit NOT NULL DEFAULT 0,
+    IsUserLocked bit NOT NULL DEFAULT 0,
+    StandardWorkingWeek int NOT NULL DEFAULT 0,
+    BasedUponRosterId uniqueidentifier NULL,
+    TargetWageCostPct decimal(18,4) NULL,
+    TargetWageAmount money NULL,
+    TargetApplyTypeId int NOT NULL DEFAULT 0,
+    TargetAvgAge int NULL,
+    OperationalMinutes int NULL,
+    AreaStartOfDay datetime NULL,
+    RevenueAmount money NULL
 )
 GO
 
@@ -292,6 +530,8 @@ CREATE TABLE RosterDetail (
     Status int NOT NULL DEFAULT 0,
     TillRequired bit NOT NULL DEFAULT 0,
     IsApproved bit NOT NULL DEFAULT 0,
+    ApproveDateTime datetime NULL,
+    ApprovingUserId uniqueidentifier NULL,
     AuctionId int NULL,
     SchedStartTime datetime NULL,
     SchedEndTime datetime NULL,
@@ -331,9 +571,9 @@ CREATE TABLE RosterDetail (
 GO
 
 CREATE TABLE RosterSundry (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
     RosterDetailId uniqueidentifier NOT NULL,
-    PenaltyId uniqueidentifier NOT NULL,
-    PRIMARY KEY (RosterDetailId, PenaltyId)
+    PenaltyId uniqueidentifier NOT NULL
 )
 GO
 
@@ -479,7 +719,25 @@ CREATE TABLE Penalty (
 )
 GO
 
--- Payroll: activity, pay periods, revenue per pay period, pay import, weekly status above
+-- The wage awards a penalty is limited to, and the recurring allowances and deductions of employees
+CREATE TABLE PenaltyWageAward (
+    PenaltyId uniqueidentifier NOT NULL,
+    WageAwardId uniqueidentifier NOT NULL,
+    PRIMARY KEY (PenaltyId, WageAwardId)
+)
+GO
+
+CREATE TABLE RecurringPenalty (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    PenaltyId uniqueidentifier NOT NULL,
+    Amount float NOT NULL DEFAULT 0,
+    PaidIfExceedsGross bit NOT NULL DEFAULT 0,
+    PaidIfNotRostered bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Payroll: activity, pay periods, revenue per pay period, pay import and pay summary, weekly status above
 CREATE TABLE PayrollActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     AreaId uniqueidentifier NULL,
@@ -503,6 +761,38 @@ CREATE TABLE PayrollActivity (
     ClassificationId uniqueidentifier NULL,
     PenaltyId uniqueidentifier NULL,
     EmployeeTypeWageRateId uniqueidentifier NULL
+)
+GO
+
+-- Notes: the payroll notes of a week, and the warnings (system notes) that NoteEngine keeps; a
+-- system note's subject is its roster detail, employee, site or area
+CREATE TABLE PayrollNote (
+    Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    WeekendingDate date NOT NULL,
+    GroupId uniqueidentifier NOT NULL,
+    Note nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE SystemNote (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    GroupId uniqueidentifier NOT NULL,
+    WeekendingDate date NOT NULL,
+    CostType int NOT NULL DEFAULT 0,
+    NoteType int NOT NULL DEFAULT 0,
+    IsWarning bit NOT NULL DEFAULT 0,
+    NoteDate datetime NULL,
+    NoteText nvarchar(max) NULL,
+    ActionedDate datetime NULL,
+    ActionedSecUserId uniqueidentifier NULL,
+    RosterDetailId uniqueidentifier NULL,
+    ConflictRosterDetailId uniqueidentifier NULL,
+    ConflictLeaveDate date NULL,
+    PenaltyId uniqueidentifier NULL,
+    EmployeeId uniqueidentifier NULL,
+    SiteId uniqueidentifier NULL,
+    AreaId uniqueidentifier NULL,
+    TargetWageCostPct decimal(18,4) NULL
 )
 GO
 
@@ -536,6 +826,54 @@ CREATE TABLE ifIPayImport (
 )
 GO
 
+CREATE TABLE ifIPaySummary (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    PeriodEndingId uniqueidentifier NOT NULL,
+    CategoryId int NOT NULL DEFAULT 0,
+    CalculatedHours decimal(18,4) NOT NULL DEFAULT 0,
+    CalculatedAmount decimal(18,4) NOT NULL DEFAULT 0,
+    ActualHours decimal(18,4) NOT NULL DEFAULT 0,
+    ActualAmount decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+-- The codes that a payroll product (ApplicationId: its PayrollInterfaceType number) knows the sites
+-- (locations), areas (departments) and employees by, and its override entitlement codes
+CREATE TABLE ifLocation (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifDepartment (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    LocationId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    Code nvarchar(50) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEntitlement (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EntitlementCode nvarchar(20) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
 -- Item codes of the payroll products and what they are linked to, tracking categories
 CREATE TABLE ItemCode (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
@@ -547,6 +885,14 @@ CREATE TABLE ItemCode (
     IsSuperGuarantee bit NOT NULL DEFAULT 0,
     ItemId int NULL,
     ExportToXero bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Categories of item codes (ItemCode.CategoryId), numbered as ItemCodeCategory
+CREATE TABLE PayItemCategory (
+    Id int NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    IsProductiveHours bit NOT NULL DEFAULT 0
 )
 GO
 
@@ -575,6 +921,62 @@ CREATE TABLE TrackingCategoryOption (
     Name nvarchar(100) NULL,
     Active bit NOT NULL DEFAULT 1,
     TrackingCategoryId uniqueidentifier NOT NULL
+)
+GO
+
+-- Public holiday calendars (a tree through SuperCalendarId) and their days
+CREATE TABLE Calendar (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Description nvarchar(50) NULL,
+    SuperCalendarId uniqueidentifier NULL
+)
+GO
+
+CREATE TABLE CalendarPublic (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    CalendarId uniqueidentifier NOT NULL,
+    CalendarDate date NOT NULL,
+    DayTypeCode int NOT NULL DEFAULT 0,
+    Description nvarchar(100) NULL,
+    StartTime int NOT NULL DEFAULT 0,
+    EndTime int NOT NULL DEFAULT 0,
+    UpdateNumber int NOT NULL DEFAULT 0,
+    UNIQUE (CalendarId, CalendarDate)
+)
+GO
+
+-- Employee calendars: one day of an employee, its leave or unavailability (DayTypeId, 0 for none)
+-- and its standard week category
+CREATE TABLE CalendarEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    CalendarDate date NOT NULL,
+    DayTypeId int NOT NULL DEFAULT 0,
+    IsFullDay bit NOT NULL DEFAULT 0,
+    StartTime int NOT NULL DEFAULT 0,
+    EndTime int NOT NULL DEFAULT 0,
+    IsPaid bit NOT NULL DEFAULT 0,
+    IsPaidInAdvance bit NOT NULL DEFAULT 0,
+    IsPaidInWeekending date NULL,
+    IsCertificateRequired bit NOT NULL DEFAULT 0,
+    AreaId uniqueidentifier NULL,
+    CategoryId uniqueidentifier NULL,
+    UserComments nvarchar(max) NULL,
+    Status int NOT NULL DEFAULT 0,
+    ApprovedBy uniqueidentifier NULL,
+    ApprovedDate datetime NULL,
+    ProcessedInWeekending date NULL,
+    LeaveHours decimal(18,4) NOT NULL DEFAULT 0,
+    UNIQUE (EmployeeId, CalendarDate)
+)
+GO
+
+CREATE TABLE EmployeeStandardWeek (
+    EmployeeId uniqueidentifier NOT NULL,
+    WeekNumber int NOT NULL,
+    DayOfWeek int NOT NULL,
+    CategoryId uniqueidentifier NULL,
+    PRIMARY KEY (EmployeeId, WeekNumber, DayOfWeek)
 )
 GO
 
@@ -641,13 +1043,34 @@ CREATE TABLE LeaveBalanceActivity (
 )
 GO
 
--- Revenue: streams, daily and hourly revenue, forecasts, the point of sale's sites and locations
+CREATE TABLE EmployeeLeaveRequest (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    GroupId uniqueidentifier NOT NULL,
+    EmployeeId uniqueidentifier NOT NULL,
+    DayTypeId int NOT NULL,
+    ApprovalStatus int NOT NULL DEFAULT 0,
+    RequestedDateTime datetime NULL,
+    ApprovalDateTime datetime NULL,
+    FromDateTime datetime NULL,
+    ToDateTime datetime NULL,
+    StartTime int NOT NULL DEFAULT 0,
+    EndTime int NOT NULL DEFAULT 0,
+    RequestReason nvarchar(max) NULL,
+    DenialReason nvarchar(max) NULL,
+    ApproverId uniqueidentifier NULL,
+    IsCancellation bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Revenue: streams, daily and hourly revenue, forecasts, the point of sale's sites, locations, revenue groups and users
 CREATE TABLE RevenueStream (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     SiteId uniqueidentifier NULL,
     Description nvarchar(100) NULL,
     RevGroupId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    RevenueGroupId uniqueidentifier NULL,
+    IsSundryStream bit NOT NULL DEFAULT 0
 )
 GO
 
@@ -746,6 +1169,22 @@ CREATE TABLE ifRevenueLocation (
 )
 GO
 
+CREATE TABLE ifRevenueGroup (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    RevenueGroupId int NOT NULL,
+    Description nvarchar(100) NULL,
+    IsRemoved bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ifPointOfSaleUser (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    UserId int NOT NULL,
+    ShortName nvarchar(50) NULL,
+    IsRemoved bit NOT NULL DEFAULT 0
+)
+GO
+
 -- Interface runs and their audit log
 CREATE TABLE InterfaceType (
     Id int NOT NULL PRIMARY KEY,
@@ -767,6 +1206,23 @@ CREATE TABLE InterfaceAudit (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     IRId uniqueidentifier NOT NULL,
     Description nvarchar(max) NULL
+)
+GO
+
+-- Report batches: reports run together for a group and mailed to its recipients
+CREATE TABLE ReportBatch (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    GroupId uniqueidentifier NOT NULL,
+    Description nvarchar(100) NULL,
+    Recipients nvarchar(max) NULL,
+    IncludePayroll bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ReportBatchReport (
+    ReportBatchId uniqueidentifier NOT NULL,
+    ReportId uniqueidentifier NOT NULL,
+    PRIMARY KEY (ReportBatchId, ReportId)
 )
 GO
 
@@ -817,4 +1273,52 @@ GO
 
 INSERT INTO Config (GroupId, ConfigName, ConfigKey, ConfigValue)
 VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', 'SITE', 'IsSecurityEnabled', 'False')
+GO
+
+-- The lists the program names by Id and cannot make itself: the code lists of NonStaticCode (the
+-- employee import finds the super funds by the description 'Super Funds'), the system working hours
+-- categories of WorkingHoursCategory, and the item code categories of ItemCodeCategory.
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('80B8668F-61D5-46CE-B926-9E4C00BFAE2E', 'Salutation', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('351F02CA-C175-4E39-B86D-9E4C00BFAE2E', 'State', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('3B058DDF-45EE-4BCE-BEFB-9E4C00BFAE2E', 'Duties', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('051FEBB0-1FDC-4311-AA6D-9E4C00BFAE2E', 'Adjustment Reasons', 0)
+GO
+
+INSERT INTO CodesMaster (Id, Description, IsStatic) VALUES ('2B67FAC2-24F6-4385-A577-9E4C00BFAE2E', 'Super Funds', 0)
+GO
+
+INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C01', 'Normal', 0, NULL)
+GO
+
+INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C02', 'Part Day', 0, NULL)
+GO
+
+INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C03', 'RDO', 0, NULL)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (1, 'Ordinary', 1)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (2, 'Allowance', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (4, 'Other Deduction', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (5, 'Overtime', 1)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (7, 'Leave', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (16, 'Earnings', 0)
+GO
+
+INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (17, 'Reimbursement', 0)
 GO

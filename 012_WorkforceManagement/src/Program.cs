@@ -83,9 +83,9 @@ namespace WorkforceManagement
         }
 
         /// <summary>
-        /// The site settings of the logged-in group from the database (which the settings screen
-        /// and the other presenters save), over the logged-in group, the settings file beside the
-        /// program, then the defaults.
+        /// The site settings of the logged-in group from the database, which the screens save; where
+        /// it has no value, the logged-in group, then the settings file beside the program, then the
+        /// defaults.
         /// </summary>
         private static IConfiguration ReadConfiguration(Guid groupId)
         {

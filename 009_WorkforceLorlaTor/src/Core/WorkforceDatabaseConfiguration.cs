@@ -3,8 +3,9 @@
  * ConfigValue): a configuration is the rows of one group under one name, the site settings of a
  * group being those named SITE. The rows are read when the configuration is made (and again by
  * Load); the keys changed since then are written back by Save, a key without a value being
- * deleted. Values set secure are kept encrypted by EncryptedPropertyCodec. Made over a default
- * configuration, a key without a row reads as the default's value (which Save does not write).
+ * deleted. Values set secure are kept encrypted by EncryptedPropertyCodec. Made over defaults (the
+ * program's session, settings file and default settings), a key that the rows lack is read from
+ * them and written back only when changed.
  */
 using System;
 using System.Collections;
@@ -23,31 +24,27 @@ namespace Workforce.LorlaTor.Core
         private Guid m_groupId;
         private string m_configName;
         private HashSet<string> m_modifiedKeys = new HashSet<string>();
-        private IConfiguration m_defaultConfiguration;
+        private IConfiguration m_defaults;
 
         public WorkforceDatabaseConfiguration(string connectionString, Guid groupId)
             : this(connectionString, groupId, "SITE")
         {
         }
 
-        public WorkforceDatabaseConfiguration(string connectionString, Guid groupId, IConfiguration defaultConfiguration)
-            : this(connectionString, groupId, "SITE", defaultConfiguration)
-        {
-        }
-
         public WorkforceDatabaseConfiguration(string connectionString, Guid groupId, string configName)
-            : this(connectionString, groupId, configName, null)
-        {
-        }
-
-        private WorkforceDatabaseConfiguration(string connectionString, Guid groupId, string configName, IConfiguration defaultConfiguration)
             : base(new EncryptedPropertyCodec())
         {
             m_dbManager = new BaseDBManager(connectionString);
             m_groupId = groupId;
             m_configName = configName;
-            m_defaultConfiguration = defaultConfiguration;
             IsDelimiterParsingDisblaed = true;
+            Load();
+        }
+
+        public WorkforceDatabaseConfiguration(string connectionString, Guid groupId, IConfiguration defaults)
+            : this(connectionString, groupId)
+        {
+            m_defaults = defaults;
             Load();
         }
 
@@ -55,14 +52,6 @@ namespace Workforce.LorlaTor.Core
         {
             Clear();
             m_modifiedKeys.Clear();
-
-            if (m_defaultConfiguration != null)
-            {
-                foreach (string key in m_defaultConfiguration.GetKeys())
-                {
-                    AddPropertyDirect(key, m_defaultConfiguration.GetProperty(key));
-                }
-            }
 
             using (DbConnection connection = m_dbManager.GetConnection())
             {
@@ -79,10 +68,20 @@ namespace Workforce.LorlaTor.Core
                         {
                             if (!reader.IsDBNull(1))
                             {
-                                ClearPropertyDirect(reader.GetString(0));
                                 AddPropertyDirect(reader.GetString(0), reader.GetValue(1));
                             }
                         }
+                    }
+                }
+            }
+
+            if (m_defaults != null)
+            {
+                foreach (string key in m_defaults.GetKeys())
+                {
+                    if (!ContainsKey(key))
+                    {
+                        AddPropertyDirect(key, m_defaults.GetProperty(key));
                     }
                 }
             }
