@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Microsoft.Practices.Unity;
+using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Tests;
@@ -135,6 +136,132 @@ namespace Screens.Tests
             Assert.Contains(listed, o => o.Description == name);
             Assert.Equal(string.Format("{0} users in {1} groups", groups.CountNumberOfUsers(), groups.CountNumberOfGroups()), status);
             Assert.Equal(new object[] { true, true, true }, new[] { enabled["Add"], enabled["Edit"], enabled["Delete"] });
+        }
+
+        /// <summary>
+        /// A user editor that answers with the details given and keeps what the presenter shows it;
+        /// its Display does what the form's user does before OK.
+        /// </summary>
+        private void UserEditor(Dictionary<string, object> details, Dictionary<string, object> shown, Action<UserDetailsPresenter> beforeOk)
+        {
+            UserDetailsPresenter attached = null;
+            var view = new Fake<IUserDetailView>()
+                .On("AttachPresenter", a => { attached = (UserDetailsPresenter)a[0]; return null; })
+                .On("RemovePresenter", a => null).On("Dispose", a => null).On("SetEditDisplay", a => null)
+                .On("SetUserList", Keep(shown, "PointOfSaleUsers")).On("FillGroupCombo", Keep(shown, "Groups"))
+                .On("SelectGroup", Keep(shown, "GroupId")).On("set_Group", Keep(shown, "Group"))
+                .On("set_IsActive", Keep(shown, "IsActive")).On("set_AreaSecurity", Keep(shown, "AreaSecurity"))
+                .On("set_AreaNotification", Keep(shown, "AreaNotification")).On("set_Caption", Keep(shown, "Caption"))
+                .On("set_IsEditEnabled", Keep(shown, "IsEditEnabled")).On("set_UserName", Keep(shown, "UserName"))
+                .On("set_Email", Keep(shown, "Email"))
+                .On("get_UserName", a => details["UserName"]).On("get_Password", a => details["Password"])
+                .On("get_Group", a => details["Group"]).On("get_AreaSecurity", a => details["AreaSecurity"])
+                .On("get_PointOfSaleUser", a => new PointOfSaleUser { Id = Guid.Empty, ShortName = "None" })
+                .On("get_IsActive", a => details["IsActive"]).On("get_Email", a => details["Email"])
+                .On("Display", a => { beforeOk(attached); return true; });
+            m_program.Container.RegisterInstance<IUserDetailView>(view.Object);
+        }
+
+        /// <summary>
+        /// Logs in to a group whose security is on (no setting says otherwise), as the login form
+        /// does; gives the user logged in, or null.
+        /// </summary>
+        private SecurityUser LogIn(string userName, string password)
+        {
+            var view = new Fake<ILoginView>().On("Dispose", a => null).On("set_IsSecurityEnabled", a => null);
+            m_program.Container.RegisterInstance<ILoginView>(view.Object);
+            using (var login = m_program.Container.Resolve<LoginPresenter>())
+            {
+                login.ChangeGroup(new Area(Guid.NewGuid(), "Site"));
+                return login.AttemptLogin(userName, password) ? login.ConnectedUser : null;
+            }
+        }
+
+        [Fact]
+        public void UserIsAddedWithItsDepartmentsLogsInAndIsEditedAndDeleted()
+        {
+            var groups = m_program.Container.Resolve<ISecurityGroupManager>();
+            var users = m_program.Container.Resolve<ISecurityUserManager>();
+            var group = new SecurityGroup { Description = NewName("Bar"), AccessKey = Key(SecurityFlag.SecurityAdd) };
+            groups.Create(group);
+            group = groups.RetrieveList().Single(o => o.Description == group.Description);
+            string name = NewName("anna");
+            Guid department = Guid.NewGuid();
+            var details = new Dictionary<string, object>
+            {
+                { "UserName", name }, { "Password", "secret" }, { "Group", group }, { "AreaSecurity", true }, { "IsActive", true }, { "Email", "anna@example.com" }
+            };
+            var shown = new Dictionary<string, object>();
+
+            UserEditor(details, shown, p => p.SelectAreas(new[] { new Area(department, "Bar") }));
+            using (var presenter = m_program.Container.Resolve<UserDetailsPresenter>())
+            {
+                presenter.Add(group);
+            }
+
+            Assert.Equal("Add User", shown["Caption"]);
+            Assert.Equal(group.Id, shown["GroupId"]);
+            Assert.Contains((IEnumerable<SecurityGroup>)shown["Groups"], o => o.Id == group.Id);
+            SecurityUser added = users.RetrieveInGroup(group.Id, false).Single();
+            Assert.Equal(new object[] { name, "anna@example.com", true }, new object[] { added.UserName, added.Email, added.AreaSecurity });
+            Assert.Equal(new[] { department }, users.RetrieveUserDepartments(added.Id));
+
+            SecurityUser loggedIn = LogIn(name, "secret");
+            Assert.Equal(added.Id, loggedIn.Id);
+            Assert.Equal(group.AccessKey, loggedIn.Group.AccessKey);
+            Assert.Null(LogIn(name, "wrong"));
+
+            details["Password"] = string.Empty;
+            details["Email"] = "anna.b@example.com";
+            details["AreaSecurity"] = false;
+            details["IsActive"] = false;
+            UserEditor(details, shown, p => p.SelectAreas(new Area[0]));
+            using (var presenter = m_program.Container.Resolve<UserDetailsPresenter>())
+            {
+                presenter.Edit(added);
+            }
+
+            Assert.Equal(name, shown["UserName"]);
+            Assert.Equal("anna@example.com", shown["Email"]);
+            Assert.Equal(true, shown["AreaSecurity"]);
+            Assert.Empty(users.RetrieveInGroup(group.Id, false));
+            SecurityUser edited = users.RetrieveInGroup(group.Id, true).Single();
+            Assert.Equal("anna.b@example.com", edited.Email);
+            Assert.Empty(users.RetrieveUserDepartments(added.Id));
+            Assert.Null(LogIn(name, "secret"));
+            Assert.Equal(added.Id, users.Retrieve(name, "secret").Id);
+
+            using (var presenter = m_program.Container.Resolve<UserDetailsPresenter>())
+            {
+                presenter.Delete(edited);
+            }
+
+            Assert.Null(users.Retrieve(added.Id));
+        }
+
+        [Fact]
+        public void UserChangesItsPassword()
+        {
+            var users = m_program.Container.Resolve<ISecurityUserManager>();
+            var user = new SecurityUser { UserName = NewName("ben"), Password = "old".MD5(SecurityUser.PasswordSalt) };
+            user.Group.Id = SecurityGroup.AdminGroup.Id;
+            users.Create(user);
+
+            string shownName = null;
+            var view = new Fake<IUserPasswordEditorView>()
+                .On("AttachPresenter", a => null).On("RemovePresenter", a => null).On("Dispose", a => null)
+                .On("set_Username", a => { shownName = (string)a[0]; return null; }).On("set_Password", a => null)
+                .On("Display", a => true);
+            m_program.Container.RegisterInstance<IUserPasswordEditorView>(view.Object);
+            using (var presenter = m_program.Container.Resolve<UserPasswordEditorPresenter>(new DependencyOverride<SecurityUser>(user)))
+            {
+                presenter.Edit();
+                presenter.Save("new");
+            }
+
+            Assert.Equal(user.UserName, shownName);
+            Assert.Null(LogIn(user.UserName, "old"));
+            Assert.Equal(user.Id, LogIn(user.UserName, "new").Id);
         }
     }
 }

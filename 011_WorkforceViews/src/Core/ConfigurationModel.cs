@@ -33,9 +33,10 @@ namespace Workforce.Views.Core {
     /// <summary>
     /// The program's site settings (SiteSettingConfigSwitches) as the settings screen shows them, in
     /// groups, each with its editor. The settings that other screens keep (registration, forecasts,
-    /// imports) and those the program keeps for itself are not among them. A setting that another
-    /// needs is checked when it is set (Property.Validating cancels an empty value while it is
-    /// needed) and again by Validate; each failure is reported through PropertyValidationFailed.
+    /// imports), those the program keeps for itself, and switches with no default (which the
+    /// presenter cannot read) are not among them. A setting that another needs is checked when it
+    /// is set (Property.Validating cancels an empty value while it is needed) and again by
+    /// Validate; each failure is reported through PropertyValidationFailed.
     /// </summary>
     public class ConfigurationModel : IConfigurationModel {
         private readonly Collection<PropertyGroup> m_groups = new Collection<PropertyGroup>();
@@ -58,7 +59,6 @@ namespace Workforce.Views.Core {
             rosters.AddProperty(new Property("Weeks in the roster summary", SiteSettingConfigSwitches.RosterSummaryWeeks, PropertyEditorType.Integer));
             rosters.AddProperty(new Property("Weeks in the standard working week", SiteSettingConfigSwitches.StandardWorkingWeekCount, PropertyEditorType.Integer));
             rosters.AddProperty(new Property("Enforce the standard working week's limits", SiteSettingConfigSwitches.StandardWorkingWeekEnforceLimits, PropertyEditorType.Boolean));
-            rosters.AddProperty(new Property("Enforce the number of rostered days off", SiteSettingConfigSwitches.EnforceNumberOfRosterDayOff, PropertyEditorType.Boolean));
             rosters.AddProperty(new Property("Roster pay increment (minutes)", SiteSettingConfigSwitches.RosterPayIncrement, PropertyEditorType.Integer));
             rosters.AddProperty(new Property("Maximum target pay amount", SiteSettingConfigSwitches.MaxTargetPayAmount, PropertyEditorType.Currency));
             rosters.AddProperty(new Property("On-cost percentage", SiteSettingConfigSwitches.OnCostPercentage, PropertyEditorType.Currency));
