@@ -288,10 +288,6 @@ namespace WorkforceManagement.Views.Security
             {
                 message = "The passwords do not match.";
             }
-            else if (presenter != null && presenter.IsNewUser && password.Text.Length < SecurityUser.MinPasswordLength)
-            {
-                message = "A new user needs a password.";
-            }
 
             if (message != null)
             {

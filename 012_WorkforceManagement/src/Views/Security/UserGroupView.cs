@@ -41,8 +41,11 @@ namespace WorkforceManagement.Views.Security
                 TreeNode groupNode = Node(group.Description, group.AllSecurityBit);
                 foreach (PermissionItem item in group.Permissions)
                 {
-                    TreeNode itemNode = Node(Words(item.Description), item.AllSecurityBit);
-                    foreach (PermissionItemEntry entry in item.Entries)
+                    // A right of one flag (no add, edit, view... of its own) is the item itself.
+                    PermissionItemEntry[] entries = item.Entries.ToArray();
+                    bool single = item.AllSecurityBit == 0 && entries.Length == 1 && entries[0].Flag == PermissionFlag.None;
+                    TreeNode itemNode = Node(Words(item.Description), single ? entries[0].SecurityBit : item.AllSecurityBit);
+                    foreach (PermissionItemEntry entry in single ? new PermissionItemEntry[0] : entries)
                     {
                         itemNode.Nodes.Add(Node(entry.Flag.ToString(), entry.SecurityBit));
                     }

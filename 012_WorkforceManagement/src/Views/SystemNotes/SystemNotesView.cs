@@ -10,9 +10,9 @@ using Workforce.Views.Presenters;
 namespace WorkforceManagement.Views.SystemNotes
 {
     /// <summary>
-    /// The system's notes and warnings of the group: when, what, for which week, and who dismissed
-    /// each and with what note. A note is dismissed with the text typed below the list. Opened for a
-    /// roster, the notes can be limited to those of that roster.
+    /// The system's notes and warnings of the group that nobody has dismissed yet: when, what and for
+    /// which week. A note is dismissed with the text typed below the list. Opened for a roster, the
+    /// notes can be limited to those of that roster.
     /// </summary>
     public class SystemNotesView : Form, ISystemNotesView
     {
@@ -32,11 +32,9 @@ namespace WorkforceManagement.Views.SystemNotes
 
             list.Columns.Add("Date", 120);
             list.Columns.Add("Type", 120);
-            list.Columns.Add("Warning", 260);
+            list.Columns.Add("Warning", 340);
             list.Columns.Add("Week ending", 90);
-            list.Columns.Add("Note", 120);
-            list.Columns.Add("Dismissed by", 90);
-            list.Columns.Add("Dismissed on", 120);
+            list.Columns.Add("Note", 200);
 
             var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30, Padding = new Padding(8, 4, 8, 0) };
             top.Controls.Add(showAll);
@@ -121,15 +119,12 @@ namespace WorkforceManagement.Views.SystemNotes
 
         private static ListViewItem Row(Note note)
         {
-            bool dismissed = note.ActionedDate != DateTime.MinValue;
             var row = new ListViewItem(Date(note.NoteDate, "g")) { Tag = note };
             row.SubItems.Add(note.WarningType);
             row.SubItems.Add(note.WarningMessage);
             row.SubItems.Add(Date(note.Weekending, "d"));
             row.SubItems.Add(note.NoteText);
-            row.SubItems.Add(dismissed && note.ActionedUser != null ? note.ActionedUser.UserName : string.Empty);
-            row.SubItems.Add(dismissed ? Date(note.ActionedDate, "g") : string.Empty);
-            if (note.IsWarning && !dismissed)
+            if (note.IsWarning)
             {
                 row.ForeColor = Color.DarkRed;
             }
