@@ -28,16 +28,23 @@ namespace WorkforceManagement
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Calendars...", null, (s, e) => Open<CalendarEditorPresenter>(p => p.Display()));
 
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
+
+            var leave = new ToolStripMenuItem("&Leave");
+            leave.DropDownItems.Add("Leave &Planner...", null, (s, e) => Open<LeavePlannerPresenter>(p => p.Display()));
+            leave.DropDownItems.Add("Leave &Requests...", null, (s, e) => Open<LeaveRequestListPresenter>(p => p.Display()));
+            leave.DropDownItems.Add("Leave &Entitlements...", null, (s, e) => Open<LeaveEntitlementListPresenter>(p => p.Display()));
+            leave.DropDownItems.Add("&Day and Leave Types...", null, (s, e) => Open<LeaveSettingPresenter>(p => p.DisplayDayTypes(DayTypeListType.AllDayTypes)));
 
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, leave, payroll });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
