@@ -20,7 +20,7 @@ namespace WorkforceManagement.Views.Calendars
 
         private readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
         private readonly TextBox description = new TextBox { Width = 220, MaxLength = 50 };
-        private readonly ComboBox parent = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
+        private readonly ComboBox parent = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, DisplayMember = "Description" };
         private readonly Button add = new Button { Text = "Add" };
         private readonly Button addBelow = new Button { Text = "Add Below", Width = 80 };
         private readonly Button remove = new Button { Text = "Remove" };
@@ -51,7 +51,6 @@ namespace WorkforceManagement.Views.Calendars
             tree.AfterSelect += (s, e) => ShowSelected();
             description.Validated += OnDescriptionChanged;
             parent.SelectionChangeCommitted += OnParentChanged;
-            parent.Format += (s, e) => { if (e.ListItem is Calendar) e.Value = ((Calendar)e.ListItem).Description; };
             add.Click += (s, e) => AddNew(null);
             addBelow.Click += (s, e) => { if (tree.SelectedNode != null) AddNew(tree.SelectedNode); };
             remove.Click += OnRemove;
@@ -204,7 +203,7 @@ namespace WorkforceManagement.Views.Calendars
             Calendar selected = Selected;
             description.Text = selected == null ? string.Empty : selected.Description;
             parent.Items.Clear();
-            parent.Items.Add("(none)");
+            parent.Items.Add(new Calendar(Guid.Empty, "(none)", Guid.Empty));
             parent.SelectedIndex = 0;
             if (selected != null)
             {
@@ -267,12 +266,12 @@ namespace WorkforceManagement.Views.Calendars
                 return;
             }
 
-            var newParent = parent.SelectedItem as Calendar;
-            presenter.SetParent(selected, newParent == null ? Guid.Empty : newParent.Id);
+            Guid newParent = ((Calendar)parent.SelectedItem).Id;
+            presenter.SetParent(selected, newParent);
 
             TreeNode node = tree.SelectedNode;
             node.Remove();
-            (newParent == null ? tree.Nodes : Find(tree.Nodes, newParent.Id).Nodes).Add(node);
+            (newParent == Guid.Empty ? tree.Nodes : Find(tree.Nodes, newParent).Nodes).Add(node);
             tree.SelectedNode = node;
         }
 

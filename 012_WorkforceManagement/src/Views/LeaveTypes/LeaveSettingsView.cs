@@ -155,10 +155,11 @@ namespace WorkforceManagement.Views.LeaveTypes
 
         private void OnCellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            if (presenter != null && e.RowIndex >= 0 && e.ColumnIndex == 2)
+            // A row being added has no day type yet.
+            if (presenter != null && e.RowIndex >= 0 && e.ColumnIndex == 2 && grid.Rows[e.RowIndex].Tag is DayType)
             {
                 DataGridViewRow row = grid.Rows[e.RowIndex];
-                presenter.UpdateDayTypeIsLeavePaid((DayType)row.Tag, (bool)row.Cells[2].Value);
+                presenter.UpdateDayTypeIsLeavePaid((DayType)row.Tag, true.Equals(row.Cells[2].Value));
             }
         }
 

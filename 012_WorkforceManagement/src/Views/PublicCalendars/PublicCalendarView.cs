@@ -16,7 +16,7 @@ namespace WorkforceManagement.Views.PublicCalendars
     /// </summary>
     public class PublicCalendarView : Form, IPublicCalendarView
     {
-        private readonly ComboBox calendars = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
+        private readonly ComboBox calendars = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200, DisplayMember = "Description" };
         private readonly ComboBox months = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 110 };
         private readonly ComboBox years = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 70 };
         private readonly Button previous = new Button { Text = "<", Width = 30 };
@@ -75,10 +75,10 @@ namespace WorkforceManagement.Views.PublicCalendars
             Controls.Add(buttons);
             CancelButton = close;
 
-            calendars.Format += (s, e) => { if (e.ListItem is Calendar) e.Value = ((Calendar)e.ListItem).Description; };
             calendars.SelectionChangeCommitted += (s, e) => presenter.ChangeCalendar(calendars.SelectedItem as Calendar);
-            months.SelectionChangeCommitted += (s, e) => presenter.SetMonth(months.SelectedIndex + 1);
-            years.SelectionChangeCommitted += (s, e) => presenter.SetYear((int)years.SelectedItem);
+            // The month and year shown, set by the user or the presenter, show that month's days.
+            months.SelectedIndexChanged += (s, e) => { if (presenter != null && months.SelectedIndex >= 0) presenter.SetMonth(months.SelectedIndex + 1); };
+            years.SelectedIndexChanged += (s, e) => { if (presenter != null && years.SelectedItem != null) presenter.SetYear((int)years.SelectedItem); };
             previous.Click += (s, e) => presenter.PreviousMonth();
             next.Click += (s, e) => presenter.NextMonth();
             add.Click += OnEdit;
