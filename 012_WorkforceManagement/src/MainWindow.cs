@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
 using Workforce.Views.Presenters;
+using WorkforceManagement.Views.EmployeeTypeEditor;
 
 namespace WorkforceManagement
 {
@@ -28,6 +29,7 @@ namespace WorkforceManagement
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Employee Types...", null, (s, e) => Open<EmployeeTypeListPresenter>(p => p.Display()));
 
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
@@ -35,6 +37,7 @@ namespace WorkforceManagement
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("&Penalties and Allowances...", null, (s, e) => Open<PenaltyPresenter>(p => p.Display()));
 
             var menu = new MenuStrip();
             menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll });
