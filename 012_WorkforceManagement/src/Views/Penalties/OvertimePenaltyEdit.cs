@@ -45,7 +45,7 @@ namespace WorkforceManagement.Views.Penalties
             for (int i = 0; i < 3; i++)
             {
                 int period = i + 1;
-                instruction[i] = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, DisplayMember = "Value" };
+                instruction[i] = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 170, DisplayMember = "Value" };
                 duration[i] = PenaltyEditView.Hours(24);
                 loading[i] = PenaltyEditView.Amount();
                 PenaltyEditView.Row(grid, "Rule " + period, instruction[i], duration[i], loading[i]);
@@ -59,7 +59,7 @@ namespace WorkforceManagement.Views.Penalties
 
             PenaltyEditView.Row(grid, string.Empty, fixedRateLoading);
             PenaltyEditView.Row(grid, "Minimum hours between shifts", minimumBreak);
-            PenaltyEditView.Row(grid, "Minimum hours between shifts of a new roster", minimumBreakNewRoster);
+            PenaltyEditView.Row(grid, "Minimum hours between rosters", minimumBreakNewRoster);
             PenaltyEditView.Row(grid, "Spread (hours)", spread);
             Controls.Add(grid);
             FillInstructions();

@@ -45,7 +45,7 @@ namespace WorkforceManagement.Views.Penalties
         public PenaltyEditView()
         {
             Text = "Penalty or Allowance";
-            ClientSize = new Size(900, 600);
+            ClientSize = new Size(980, 600);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
@@ -55,7 +55,7 @@ namespace WorkforceManagement.Views.Penalties
             AddRow(top, string.Empty, active);
             AddRow(top, "Comments", comments);
 
-            var awards = new Panel { Dock = DockStyle.Right, Width = 230, Padding = new Padding(8) };
+            var awards = new Panel { Dock = DockStyle.Right, Width = 210, Padding = new Padding(8) };
             limitedByWageAward.Dock = DockStyle.Top;
             awards.Controls.Add(wageAwards);
             awards.Controls.Add(limitedByWageAward);
@@ -430,7 +430,7 @@ namespace WorkforceManagement.Views.Penalties
             saturday.Text = "Saturday";
             sunday.Text = "Sunday";
             everyDay.Text = "Every day";
-            var days = new FlowLayoutPanel { AutoSize = true };
+            var days = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
             foreach (CheckBox box in new[] { weekdays, saturday, sunday, everyDay })
             {
                 box.AutoSize = true;
