@@ -1302,6 +1302,38 @@ GO
 INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C03', 'RDO', 0, NULL)
 GO
 
+-- The penalty types of PenaltyClassification that the penalty editor offers and nothing makes; those
+-- whose pay is split in parts (the overtime rules, the broken workday ranges) give their number of parts.
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7001', 'Overtime', 8, 3)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7002', 'Special Times', 10, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7003', 'General Allowance', 3, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7004', 'Break Times', 1, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7005', 'Broken Workday', 2, 3)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7006', 'Hours Per Week', 4, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7007', 'Minimum Hours Per Shift', 6, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7008', 'Mixed Function', 7, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7009', 'Applied Shift Loading', 12, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7010', 'Headcount Removal', 15, 0)
+GO
+
 INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (1, 'Ordinary', 1)
 GO
 
