@@ -33,11 +33,11 @@ namespace WorkforceManagement.Views.NonStaticCodesEditor
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
-            var edit = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36 };
+            var edit = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32 };
             edit.Controls.Add(new Label { Text = "Description", AutoSize = true, Margin = new Padding(3, 8, 3, 0) });
-            edit.Controls.AddRange(new Control[] { description, add, rename, delete });
+            edit.Controls.Add(description);
             var order = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 90, FlowDirection = FlowDirection.TopDown };
-            order.Controls.AddRange(new Control[] { up, down });
+            order.Controls.AddRange(new Control[] { add, rename, delete, up, down });
             var right = new Panel { Dock = DockStyle.Fill, Padding = new Padding(6, 0, 0, 0) };
             right.Controls.Add(codes);
             right.Controls.Add(order);
