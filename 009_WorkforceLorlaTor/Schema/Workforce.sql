@@ -14,7 +14,15 @@ CREATE TABLE Area (
     AreaType int NULL,
     IsActive bit NOT NULL DEFAULT 1,
     RevenueSiteId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    IsSpecificEmployeeType bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE AreaEmployeeType (
+    AreaId uniqueidentifier NOT NULL,
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    PRIMARY KEY (AreaId, EmployeeTypeId)
 )
 GO
 
@@ -102,6 +110,13 @@ CREATE TABLE SecUserDepartment (
 )
 GO
 
+CREATE TABLE SecUserNotificationArea (
+    SecUserId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (SecUserId, AreaId)
+)
+GO
+
 CREATE TABLE ServiceAuthentication (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     Username nvarchar(50) NULL,
@@ -124,7 +139,61 @@ CREATE TABLE Employee (
     PayrollReportingId int NOT NULL DEFAULT 0,
     WorkTypeId int NOT NULL DEFAULT 0,
     PayrollCycleId int NOT NULL DEFAULT 0,
-    PointOfSaleUserId uniqueidentifier NULL
+    SalutationCodeId uniqueidentifier NULL,
+    Sex int NOT NULL DEFAULT 0,
+    DateOfBirth datetime NULL,
+    Address1 nvarchar(100) NULL,
+    Address2 nvarchar(100) NULL,
+    Suburb nvarchar(50) NULL,
+    StateCodeId uniqueidentifier NULL,
+    Postcode nvarchar(10) NULL,
+    CountryCode nvarchar(10) NULL,
+    HomePhone nvarchar(30) NULL,
+    MobilePhone nvarchar(30) NULL,
+    Email nvarchar(100) NULL,
+    ContactName nvarchar(100) NULL,
+    ContactPhone nvarchar(30) NULL,
+    CanReceiveEmail bit NOT NULL DEFAULT 0,
+    CanReceiveSms bit NOT NULL DEFAULT 0,
+    StartDate datetime NULL,
+    TerminationDate datetime NULL,
+    WageAwardId uniqueidentifier NULL,
+    PreferredHours float NOT NULL DEFAULT 0,
+    SalaryWeeklyAmount decimal(18,4) NOT NULL DEFAULT 0,
+    PayrollExtras bit NOT NULL DEFAULT 0,
+    TaxFileNumber nvarchar(20) NULL,
+    TaxScaleId uniqueidentifier NULL,
+    SuperfundCodeId uniqueidentifier NULL,
+    MemberNumber nvarchar(30) NULL,
+    PayMethod nvarchar(20) NULL,
+    BankStateBranch nvarchar(10) NULL,
+    AccountName nvarchar(50) NULL,
+    AccountNo nvarchar(20) NULL,
+    OverrideEntitlementCode uniqueidentifier NULL,
+    EmployeeVisaId uniqueidentifier NULL,
+    Comments nvarchar(max) NULL,
+    OverrideFingerprint bit NOT NULL DEFAULT 0,
+    IntegratedPointOfSale bit NOT NULL DEFAULT 0,
+    IsAlwaysAvailable bit NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL,
+    SecUserId uniqueidentifier NULL,
+    LimitByArea bit NOT NULL DEFAULT 0
+)
+GO
+
+-- The areas an employee limited by area may work in, and the employees' cards
+CREATE TABLE EmployeeArea (
+    EmployeeId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeId, AreaId)
+)
+GO
+
+CREATE TABLE EmployeeCard (
+    EmployeeId uniqueidentifier NOT NULL,
+    GroupId uniqueidentifier NULL,
+    CardNumber nvarchar(20) NOT NULL,
+    PRIMARY KEY (EmployeeId, CardNumber)
 )
 GO
 
@@ -181,6 +250,15 @@ CREATE TABLE EmployeeVisa (
     Description nvarchar(50) NULL,
     MaximumHoursPerWeek int NOT NULL DEFAULT 0,
     ExpiryMonths int NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE EmployeeUnavailable (
+    EmployeeId uniqueidentifier NOT NULL,
+    DayOfWeek int NOT NULL,
+    StartTime int NOT NULL,
+    EndTime int NOT NULL,
+    PRIMARY KEY (EmployeeId, DayOfWeek, StartTime)
 )
 GO
 
@@ -247,7 +325,8 @@ CREATE TABLE DayType (
     IsKioskLeaveRequest bit NOT NULL DEFAULT 0,
     IsLiability bit NOT NULL DEFAULT 0,
     ShowLiabilityAfterYears int NOT NULL DEFAULT 0,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    UNIQUE (Description)
 )
 GO
 
@@ -269,7 +348,51 @@ GO
 
 CREATE TABLE KioskParam (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
-    SiteId uniqueidentifier NULL
+    SiteId uniqueidentifier NULL,
+    Name nvarchar(50) NULL,
+    Description nvarchar(100) NULL,
+    DeviceTypeId int NOT NULL DEFAULT 0,
+    TimeOut int NOT NULL DEFAULT 0,
+    AdminPIN nvarchar(20) NULL,
+    DisplaySummaryScreen bit NOT NULL DEFAULT 0,
+    AdjustActivities bit NOT NULL DEFAULT 0,
+    AutoViewUnreadMessages bit NOT NULL DEFAULT 0,
+    EnableAvailabilityFunctions bit NOT NULL DEFAULT 0,
+    AllowMinimise bit NOT NULL DEFAULT 0,
+    PromptBreakTypes bit NOT NULL DEFAULT 0,
+    PaperSize int NOT NULL DEFAULT 0,
+    IsGenericTextPrinter bit NOT NULL DEFAULT 0,
+    PrintSchedules bit NOT NULL DEFAULT 0,
+    PrintActuals bit NOT NULL DEFAULT 0,
+    LastPoll datetime NULL
+)
+GO
+
+CREATE TABLE KioskArea (
+    KioskId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (KioskId, AreaId)
+)
+GO
+
+CREATE TABLE Proxy (
+    KioskId uniqueidentifier NOT NULL PRIMARY KEY,
+    Port int NOT NULL DEFAULT 0,
+    BaudRate int NOT NULL DEFAULT 0,
+    Parity int NOT NULL DEFAULT 0,
+    DataBit int NOT NULL DEFAULT 0,
+    StopBit int NOT NULL DEFAULT 0,
+    Timeout int NOT NULL DEFAULT 0,
+    RXBufferThreshold int NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE TimeAttendanceLog (
+    ActivityDateTime datetime NULL,
+    ActivityType int NOT NULL DEFAULT 0,
+    PayrollNumber nvarchar(20) NULL,
+    TerminalName nvarchar(50) NULL,
+    ApplicationCode nvarchar(20) NULL
 )
 GO
 
@@ -407,6 +530,8 @@ CREATE TABLE RosterDetail (
     Status int NOT NULL DEFAULT 0,
     TillRequired bit NOT NULL DEFAULT 0,
     IsApproved bit NOT NULL DEFAULT 0,
+    ApproveDateTime datetime NULL,
+    ApprovingUserId uniqueidentifier NULL,
     AuctionId int NULL,
     SchedStartTime datetime NULL,
     SchedEndTime datetime NULL,
@@ -446,10 +571,9 @@ CREATE TABLE RosterDetail (
 GO
 
 CREATE TABLE RosterSundry (
-    Id uniqueidentifier NOT NULL,
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
     RosterDetailId uniqueidentifier NOT NULL,
-    PenaltyId uniqueidentifier NOT NULL,
-    PRIMARY KEY (RosterDetailId, PenaltyId)
+    PenaltyId uniqueidentifier NOT NULL
 )
 GO
 
@@ -595,7 +719,25 @@ CREATE TABLE Penalty (
 )
 GO
 
--- Payroll: activity, pay periods, revenue per pay period, pay import, weekly status above
+-- The wage awards a penalty is limited to, and the recurring allowances and deductions of employees
+CREATE TABLE PenaltyWageAward (
+    PenaltyId uniqueidentifier NOT NULL,
+    WageAwardId uniqueidentifier NOT NULL,
+    PRIMARY KEY (PenaltyId, WageAwardId)
+)
+GO
+
+CREATE TABLE RecurringPenalty (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    PenaltyId uniqueidentifier NOT NULL,
+    Amount float NOT NULL DEFAULT 0,
+    PaidIfExceedsGross bit NOT NULL DEFAULT 0,
+    PaidIfNotRostered bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Payroll: activity, pay periods, revenue per pay period, pay import and pay summary, weekly status above
 CREATE TABLE PayrollActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     AreaId uniqueidentifier NULL,
@@ -681,6 +823,54 @@ CREATE TABLE ifIPayImport (
     PayDate datetime NULL,
     Hours decimal(18,4) NOT NULL DEFAULT 0,
     Amount decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE ifIPaySummary (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    PeriodEndingId uniqueidentifier NOT NULL,
+    CategoryId int NOT NULL DEFAULT 0,
+    CalculatedHours decimal(18,4) NOT NULL DEFAULT 0,
+    CalculatedAmount decimal(18,4) NOT NULL DEFAULT 0,
+    ActualHours decimal(18,4) NOT NULL DEFAULT 0,
+    ActualAmount decimal(18,4) NOT NULL DEFAULT 0
+)
+GO
+
+-- The codes that a payroll product (ApplicationId: its PayrollInterfaceType number) knows the sites
+-- (locations), areas (departments) and employees by, and its override entitlement codes
+CREATE TABLE ifLocation (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifDepartment (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    LocationId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    Code nvarchar(20) NULL,
+    Label nvarchar(100) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEmployee (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    Code nvarchar(50) NULL,
+    ApplicationId int NOT NULL
+)
+GO
+
+CREATE TABLE ifEntitlement (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EntitlementCode nvarchar(20) NULL,
+    ApplicationId int NOT NULL
 )
 GO
 
@@ -879,7 +1069,8 @@ CREATE TABLE RevenueStream (
     Description nvarchar(100) NULL,
     RevGroupId uniqueidentifier NULL,
     RevenueLocationId uniqueidentifier NULL,
-    RevenueGroupId uniqueidentifier NULL
+    RevenueGroupId uniqueidentifier NULL,
+    IsSundryStream bit NOT NULL DEFAULT 0
 )
 GO
 
