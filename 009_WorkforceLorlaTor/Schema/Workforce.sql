@@ -1322,3 +1322,24 @@ GO
 
 INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (17, 'Reimbursement', 0)
 GO
+
+-- The work types of WorkTypeCode, which wage categories and working hours join to and nothing makes,
+-- and the award of a wage category that has none (WageRateDbManager.Create saves a new category's
+-- WageAwardId as the empty Guid, and Retrieve joins it to WageAward).
+INSERT INTO WorkType (Id, Description) VALUES (0, 'Casual')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (1, 'Salary')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (2, 'Part Time')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (3, 'Full Time')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (4, 'Fixed Term')
+GO
+
+INSERT INTO WageAward (Id, Description) VALUES ('00000000-0000-0000-0000-000000000000', 'No Award')
+GO

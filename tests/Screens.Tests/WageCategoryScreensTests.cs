@@ -25,8 +25,6 @@ namespace Screens.Tests
         public WageCategoryScreensTests(ProgramFixture program)
         {
             m_program = program;
-            TestViews.EnsureWorkType(WorkTypeCode.Casual, "Casual");
-            TestViews.EnsureWorkType(WorkTypeCode.FullTime, "Full Time");
         }
 
         private IWageRateManager Rates
@@ -119,8 +117,8 @@ namespace Screens.Tests
         public void NewCategoryByClassificationStartsAtLevelOne()
         {
             WageRate existing = SavedCategory(WorkTypeCode.Casual);
-            string description = NewDescription("Bar staff");
-            WageRate created = Create(description, WageRateDerivationMethod.Classification, WorkTypeCode.Casual, (presenter, bases, classifications) =>
+            string description = NewDescription("Bar Staff");
+            WageRate created = Create(" bar staff" + description.Substring(9), WageRateDerivationMethod.Classification, WorkTypeCode.Casual, (presenter, bases, classifications) =>
             {
                 Assert.Equal("Description is already used", presenter.ValidateDescription(existing.Description));
                 Assert.StartsWith("Description is a required field.", presenter.ValidateDescription(" "));
@@ -159,6 +157,22 @@ namespace Screens.Tests
         }
 
         /// <summary>
+        /// A session of a new group whose payroll product is the one given, as the Registration
+        /// screen saves it: the category's and classification's editors check payroll codes with
+        /// the product's validator.
+        /// </summary>
+        private IUnityContainer SessionWithProduct(PayrollInterfaceType product)
+        {
+            Guid groupId = Guid.NewGuid();
+            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
+            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
+            settings.Save();
+            IUnityContainer session = m_program.Container.CreateChildContainer();
+            Program.StartSession(session, groupId, m_program.User);
+            return session;
+        }
+
+        /// <summary>
         /// The category's editor with a test view that keeps what the presenter shows and whose
         /// Display does what the user does; the description, award and open age are read back as
         /// shown.
@@ -190,9 +204,10 @@ namespace Screens.Tests
         [Fact]
         public void ClassificationsAreAddedTheirRatesChangedAndOneRemoved()
         {
+            IUnityContainer session = SessionWithProduct(PayrollInterfaceType.Preceda);
             WageRate saved = SavedCategory(WorkTypeCode.Casual);
             string description = NewDescription("Kitchen");
-            Edit(m_program.Container, saved, (presenter, shown) =>
+            Edit(session, saved, (presenter, shown) =>
             {
                 Assert.Equal("Level 1", shown.Single().Description);
                 presenter.SetDescription("k" + description.Substring(1));
@@ -201,7 +216,7 @@ namespace Screens.Tests
                 presenter.Save();
             });
 
-            Edit(m_program.Container, saved, (presenter, shown) =>
+            Edit(session, saved, (presenter, shown) =>
             {
                 WageClassification level2 = shown.Single(o => o.Category == 2);
                 level2.Rate = 26.5m;
@@ -213,21 +228,6 @@ namespace Screens.Tests
             Assert.Equal(description, Rates.Retrieve(saved.Id).Description);
             Assert.Equal(new[] { "1 Level 1 0.00 ", "2 Level 2 26.50 K2" },
                 Rates.RetrieveWageClassificationList(saved.Id).OrderBy(o => o.Category).Select(o => string.Format("{0} {1} {2:0.00} {3}", o.Category, o.Description, o.Rate, o.PayrollCode)));
-        }
-
-        /// <summary>
-        /// A session of a new group whose payroll product is the one given, as the Registration
-        /// screen saves it.
-        /// </summary>
-        private IUnityContainer SessionWithProduct(PayrollInterfaceType product)
-        {
-            Guid groupId = Guid.NewGuid();
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
-            settings.Save();
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
-            return session;
         }
 
         [Fact]
@@ -266,9 +266,10 @@ namespace Screens.Tests
                     Assert.Equal(string.Empty, attached.ValidateRate("60"));
                     return true;
                 });
-            m_program.Container.RegisterInstance<IWageClassificationEditView>(view.Object);
+            IUnityContainer session = SessionWithProduct(PayrollInterfaceType.Preceda);
+            session.RegisterInstance<IWageClassificationEditView>(view.Object);
 
-            using (var presenter = m_program.Container.Resolve<WageClassificationEditPresenter>())
+            using (var presenter = session.Resolve<WageClassificationEditPresenter>())
             {
                 presenter.IsRatePercentBased = true;
                 presenter.IsAgedBasedClassification = true;

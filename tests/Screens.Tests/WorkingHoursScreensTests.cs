@@ -23,8 +23,6 @@ namespace Screens.Tests
         public WorkingHoursScreensTests(ProgramFixture program)
         {
             m_program = program;
-            TestViews.EnsureWorkType(WorkTypeCode.Casual, "Casual");
-            TestViews.EnsureWorkType(WorkTypeCode.FullTime, "Full Time");
         }
 
         private IWorkingHoursManager Manager
