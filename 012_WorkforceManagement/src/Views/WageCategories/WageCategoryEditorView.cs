@@ -390,7 +390,7 @@ namespace WorkforceManagement.Views.WageCategories
             row.SubItems[1].Text = classification.Description;
             row.SubItems[2].Text = rate.ToString(isRatePercentageBased ? "0.00" : "0.00##", CultureInfo.CurrentCulture);
             row.SubItems[3].Text = classification.PayrollCode;
-            row.SubItems[4].Text = employeeCount.ToString(CultureInfo.CurrentCulture);
+            row.SubItems[4].Text = IsEmployeeCountVisible ? employeeCount.ToString(CultureInfo.CurrentCulture) : string.Empty;
         }
 
         private void EnableButtons()

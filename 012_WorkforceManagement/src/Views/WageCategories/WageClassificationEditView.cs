@@ -57,7 +57,17 @@ namespace WorkforceManagement.Views.WageCategories
 
         public int Classification
         {
-            get { return (int)classification.Value; }
+            get
+            {
+                // The number typed, which the control takes only when it loses the focus.
+                int typed;
+                if (int.TryParse(classification.Text, NumberStyles.Integer, CultureInfo.CurrentCulture, out typed) && typed >= classification.Minimum && typed <= classification.Maximum)
+                {
+                    return typed;
+                }
+
+                return (int)classification.Value;
+            }
             set { classification.Value = Math.Max(classification.Minimum, Math.Min(classification.Maximum, value)); }
         }
 

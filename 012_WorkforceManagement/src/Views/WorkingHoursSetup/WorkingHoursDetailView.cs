@@ -28,7 +28,7 @@ namespace WorkforceManagement.Views.WorkingHoursSetup
         private readonly ComboBox week = new ComboBox { Left = 340, Top = 72, Width = 70, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly Label rosterCycle = new Label { Left = 430, Top = 75, Width = 180 };
         private readonly NumericUpDown defaultWeeklyHours = new NumericUpDown { Left = 150, Top = 102, Width = 80, Maximum = 168, DecimalPlaces = 2 };
-        private readonly NumericUpDown leaveHoursPerDay = new NumericUpDown { Left = 340, Top = 102, Width = 80, Maximum = 24, DecimalPlaces = 2 };
+        private readonly NumericUpDown leaveHoursPerDay = new NumericUpDown { Left = 365, Top = 102, Width = 80, Maximum = 24, DecimalPlaces = 2 };
         private readonly DataGridView hours = new DataGridView
         {
             Left = 15, Top = 135, Width = 610, Height = 340,
@@ -60,7 +60,7 @@ namespace WorkforceManagement.Views.WorkingHoursSetup
                 new Label { Text = "Weeks in cycle", Left = 15, Top = 75, Width = 130 }, weekCycleCount,
                 new Label { Text = "Week", Left = 250, Top = 75, Width = 85 }, week, rosterCycle,
                 new Label { Text = "Hours a week", Left = 15, Top = 105, Width = 130 }, defaultWeeklyHours,
-                new Label { Text = "Leave hours a day", Left = 250, Top = 105, Width = 90 }, leaveHoursPerDay,
+                new Label { Text = "Leave hours a day", Left = 250, Top = 105, Width = 110 }, leaveHoursPerDay,
                 hours, ok, cancel
             });
             CancelButton = cancel;
