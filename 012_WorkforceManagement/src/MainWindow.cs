@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
 using Workforce.Views.Presenters;
@@ -36,8 +37,15 @@ namespace WorkforceManagement
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
 
+            var reports = new ToolStripMenuItem("&Reports");
+            reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
+            {
+                p.Display(DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)));
+                ((Form)p.View).ShowDialog(this);
+            }));
+
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll, reports });
             MainMenuStrip = menu;
             Controls.Add(menu);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Workforce.LorlaTor.Core.Extensions;
 
 namespace Workforce.LorlaTor.Core
 {
@@ -13,7 +14,7 @@ namespace Workforce.LorlaTor.Core
 
         public ReportBatch()
         {
-            Id = Guid.NewGuid();
+            Id = Guid.NewGuid().ToComb();
         }
 
         public Guid Id { get; set; }
