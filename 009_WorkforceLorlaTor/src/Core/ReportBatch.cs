@@ -12,6 +12,10 @@ namespace Workforce.LorlaTor.Core
     {
         private readonly List<Guid> reports = new List<Guid>();
 
+        /// <summary>
+        /// A new batch has its own comb Id, by which the editor tells new batches apart and removes
+        /// saved ones.
+        /// </summary>
         public ReportBatch()
         {
             Id = Guid.NewGuid().ToComb();
