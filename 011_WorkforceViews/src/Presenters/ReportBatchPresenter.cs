@@ -172,7 +172,7 @@ namespace Workforce.Views.Presenters
         {
             var rps = new System.Collections.Generic.List<ReportDetail>();
 
-            var asm = Assembly.LoadFile(Path.GetDirectoryName(Application.ExecutablePath) + "\\Workforce.Reports.dll");
+            var asm = Assembly.LoadFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Workforce.Reports.dll"));
             var types = asm.GetExportedTypes();
             foreach (var type in types)
             {

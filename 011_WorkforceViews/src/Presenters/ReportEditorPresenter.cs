@@ -76,7 +76,7 @@ namespace Workforce.Views.Presenters
         {
             m_reports.Clear();
 
-            var asm = Assembly.LoadFile(Path.GetDirectoryName(Application.ExecutablePath) + "\\Workforce.Reports.dll");
+            var asm = Assembly.LoadFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Workforce.Reports.dll"));
             var types = asm.GetExportedTypes();
             foreach (var type in types)
             {
