@@ -10,8 +10,8 @@ using Workforce.LorlaTor.Services.Interfaces;
 namespace Workforce.LorlaTor.Services.Database
 {
     /// <summary>
-    /// Groups, sites and departments in table Area. So far only the record reader that other
-    /// managers use when they join Area; the manager methods come with the screens that use them.
+    /// Groups, sites and departments in table Area: the record reader that other managers use when
+    /// they join Area, and the manager methods that the screens use so far (the rest come with theirs).
     /// </summary>
     public class AreaDbManager : BaseDBManager, IAreaManager
     {
@@ -186,9 +186,31 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The area of the id, or null.
+        /// </summary>
         public Area Retrieve(Guid id)
         {
-            throw new NotSupportedException();
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = connection.CreateDefaultCommand())
+                {
+                    command.CommandText = "SELECT " + "a".ColumnSelectList(Columns) + ", a.AreaType AS aAreaType FROM Area a WHERE a.Id = @Id";
+                    command.CreateParameter("@Id", DbType.Guid, id);
+                    using (DbDataReader reader = command.ExecuteReader())
+                    {
+                        if (!reader.Read())
+                        {
+                            return null;
+                        }
+
+                        Area area = ReadCurrentAreaRecord("a", reader);
+                        area.AreaType = (AreaType)reader.ValueAsInt("aAreaType", (int)AreaType.None);
+                        return area;
+                    }
+                }
+            }
         }
 
         public Area Retrieve(Guid siteId, String name)
@@ -221,9 +243,34 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The group's sites (areas of type Site), by description.
+        /// </summary>
         public Collection<Area> RetrieveSiteList(Guid groupId)
         {
-            throw new NotSupportedException();
+            var sites = new Collection<Area>();
+            using (DbConnection connection = GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = connection.CreateDefaultCommand())
+                {
+                    command.CommandText = "SELECT " + "a".ColumnSelectList(Columns) + @" FROM Area a
+                                            WHERE a.GroupId = @GroupId AND a.AreaType = @AreaType ORDER BY a.Description";
+                    command.CreateParameter("@GroupId", DbType.Guid, groupId);
+                    command.CreateParameter("@AreaType", DbType.Int32, (int)AreaType.Site);
+                    using (DbDataReader reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Area site = ReadCurrentAreaRecord("a", reader);
+                            site.AreaType = AreaType.Site;
+                            sites.Add(site);
+                        }
+                    }
+                }
+            }
+
+            return sites;
         }
 
         /// <summary>
