@@ -1,7 +1,5 @@
 using System;
-using System.Data.Common;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using ReportModel;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -30,8 +28,9 @@ namespace Screens.Tests
         [Fact]
         public void ChosenCriteriaReachTheReport()
         {
-            Guid siteId = Guid.NewGuid();
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType) VALUES (@p0, @p0, @p1, 'Harbour', 1)", siteId, m_program.GroupId);
+            var site = new Area { Description = "Harbour", AreaType = AreaType.Site, GroupId = m_program.GroupId, SuperAreaId = m_program.GroupId, IsActive = true };
+            m_program.Container.Resolve<IAreaManager>().Create(site);
+            Guid siteId = site.Id;
             var bob = new FilterResult(7, "Bob");
             var ann = new FilterResult(8, "Ann");
             IReportFilter employees = new Fake<IReportFilter>()
@@ -86,13 +85,9 @@ namespace Screens.Tests
                 .On("SetDescription", a => null)
                 .On("Display", a => null);
 
-            // The presenter takes a roster manager that it never calls; its database class is not
-            // written yet, so a child container gives a stand-in that refuses every call.
-            IUnityContainer container = m_program.Container.CreateChildContainer();
-            container.RegisterInstance<IReportParameterView>(view.Object);
-            container.RegisterInstance<IReportInfoView>(info.Object);
-            container.RegisterInstance<IRosterManager>(new Fake<IRosterManager>().Object);
-            Assert.True(container.Resolve<ReportParameterPresenter>().Display(report));
+            m_program.Container.RegisterInstance<IReportParameterView>(view.Object);
+            m_program.Container.RegisterInstance<IReportInfoView>(info.Object);
+            Assert.True(m_program.Container.Resolve<ReportParameterPresenter>().Display(report));
 
             ReportParameters chosen = report.ReportParameters;
             Assert.Equal(siteId, chosen.GetValue<Guid>(DefaultParameters.SiteId));
@@ -107,27 +102,6 @@ namespace Screens.Tests
             Assert.Equal(true, chosen.GetValue<bool>("ShowCosts"));
             Assert.Contains("For Employees: Ann", chosen.GetValue<string>(DefaultParameters.Explanation));
             Assert.Equal("Hours worked", infoLabel);
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i];
-                        command.Parameters.Add(parameter);
-                    }
-
-                    command.ExecuteNonQuery();
-                }
-            }
         }
     }
 }
