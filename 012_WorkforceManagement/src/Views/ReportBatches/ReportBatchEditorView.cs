@@ -15,7 +15,7 @@ namespace WorkforceManagement.Views.ReportBatches
     /// </summary>
     public class ReportBatchEditorView : Form, IReportBatchEditorView
     {
-        private readonly ListBox batches = new ListBox { Dock = DockStyle.Left, Width = 220, DisplayMember = "Description", IntegralHeight = false };
+        private readonly ListBox batches = new ListBox { Dock = DockStyle.Left, Width = 220, FormattingEnabled = true, IntegralHeight = false };
         private readonly TextBox description = new TextBox { Width = 300 };
         private readonly TextBox recipients = new TextBox { Width = 300 };
         private readonly CheckBox includePayroll = new CheckBox { Text = "Include payroll files", AutoSize = true };
@@ -61,6 +61,7 @@ namespace WorkforceManagement.Views.ReportBatches
             };
             remove.Click += (s, e) => presenter.RemoveBatch(Selected);
             save.Click += (s, e) => presenter.Save();
+            batches.Format += (s, e) => e.Value = ((ReportBatch)e.ListItem).Description ?? string.Empty;
             batches.SelectedIndexChanged += (s, e) => ShowSelected();
             description.TextChanged += (s, e) =>
             {

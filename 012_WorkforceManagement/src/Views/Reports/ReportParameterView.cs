@@ -40,7 +40,7 @@ namespace WorkforceManagement.Views.Reports
 
         public ReportParameterView()
         {
-            ClientSize = new Size(560, 620);
+            ClientSize = new Size(680, 620);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = false;
