@@ -1,9 +1,12 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
 using Workforce.Views.Presenters;
+using WorkforceManagement.Views.EmployeeTypeEditor;
+using WorkforceManagement.Views.NonStaticCodesEditor;
 
 namespace WorkforceManagement
 {
@@ -28,6 +31,10 @@ namespace WorkforceManagement
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("Working &Hours...", null, (s, e) => Open<WorkingHoursPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("Working Hours &Categories...", null, (s, e) => Open<WorkingHoursCategoriesPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Lookup Codes...", null, (s, e) => Open<NonStaticCodesPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Employee Types...", null, (s, e) => Open<EmployeeTypeListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Calendars...", null, (s, e) => Open<CalendarEditorPresenter>(p => p.Display()));
 
             var employees = new ToolStripMenuItem("&Employees");
@@ -41,10 +48,19 @@ namespace WorkforceManagement
 
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Wage &Categories...", null, (s, e) => Open<WageCategoryEditorListPresenter>(p => p.DisplayList()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("&Penalties and Allowances...", null, (s, e) => Open<PenaltyPresenter>(p => p.Display()));
+
+            var reports = new ToolStripMenuItem("&Reports");
+            reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
+            {
+                p.Display(DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)));
+                ((Form)p.View).ShowDialog(this);
+            }));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, leave, payroll });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, leave, payroll, reports });
             MainMenuStrip = menu;
             Controls.Add(menu);
 

@@ -45,13 +45,12 @@ namespace Screens.Tests
             Action<CalendarEditorPresenter> edit = null;
             CalendarEditorPresenter editor = null;
             string warning = null;
-            var view = new Fake<ICalendarEditorView>()
+            var view = TestViews.Quiet<ICalendarEditorView>()
                 .Keeping("RequiresSave", "IsAddEnabled", "IsEditEnabled", "IsDeleteEnabled")
                 .On("AttachPresenter", a => { editor = (CalendarEditorPresenter)a[0]; return null; })
                 .On("DisplayPrompt", a => true)
                 .On("DisplayWarning", a => { warning = (string)a[0]; return null; })
-                .On("Display", a => { edit(editor); return true; })
-                .Ignoring("RemovePresenter", "AddCalendar", "Dispose");
+                .On("Display", a => { edit(editor); return true; });
             m_program.Container.RegisterInstance(view.Object);
 
             Calendar parent = null, child = null;
@@ -97,20 +96,19 @@ namespace Screens.Tests
             DateTime anzacDay = new DateTime(2031, 4, 25), easterMonday = new DateTime(2031, 4, 14);
             string description = null;
             Fake<IPublicCalendarAddView> add = null;
-            add = new Fake<IPublicCalendarAddView>()
+            add = TestViews.Quiet<IPublicCalendarAddView>()
                 .Keeping("CalendarDate", "IsPartDayEnabled", "StartTime", "DayType", "Description")
                 .On("Display", a =>
                 {
                     add.Object.DayType = PublicDayType.GeneralPublicHoliday;
                     add.Object.Description = description;
                     return true;
-                })
-                .Ignoring("AttachPresenter", "DetachPresenter", "FillDayTypeCombo", "Dispose");
+                });
             m_program.Container.RegisterInstance(add.Object);
 
             PublicCalendarPresenter presenter = null;
             var shown = new Dictionary<DateTime, string>();
-            var view = new Fake<IPublicCalendarView>()
+            var view = TestViews.Quiet<IPublicCalendarView>()
                 .Keeping("IsAddEnabled", "IsEditEnabled", "IsDeleteEnabled", "StartDayOfWeek", "IsPreviousEnabled", "IsNextEnabled", "SelectedDate")
                 .On("AttachPresenter", a => { presenter = (PublicCalendarPresenter)a[0]; return null; })
                 .On("AddPublicDetail", a => { shown[(DateTime)a[0]] = (string)a[1]; return null; })
@@ -125,9 +123,7 @@ namespace Screens.Tests
                     Assert.False(presenter.IsWeekFinalisedOrSentToPayroll());
                     presenter.ClearDetails();
                     return null;
-                })
-                .Ignoring("DetachPresenter", "BeginUpdate", "EndUpdate", "SetMonth", "SetYear", "SetYearRange", "SetupMonths", "ClearCalendar",
-                    "ClearCalendarList", "AddCalendar", "Clear", "Dispose");
+                });
             m_program.Container.RegisterInstance(view.Object);
 
             using (var holidays = m_program.Container.Resolve<PublicCalendarPresenter>())
@@ -147,10 +143,9 @@ namespace Screens.Tests
             DateTime showDay = new DateTime(2031, 10, 9);
             Action<IPublicCalendarAddView> enter = null;
             Fake<IPublicCalendarAddView> view = null;
-            view = new Fake<IPublicCalendarAddView>()
+            view = TestViews.Quiet<IPublicCalendarAddView>()
                 .Keeping("CalendarDate", "IsPartDayEnabled", "StartTime", "DayType", "Description")
-                .On("Display", a => { enter(view.Object); return true; })
-                .Ignoring("AttachPresenter", "DetachPresenter", "FillDayTypeCombo", "Dispose");
+                .On("Display", a => { enter(view.Object); return true; });
             m_program.Container.RegisterInstance(view.Object);
 
             enter = day =>

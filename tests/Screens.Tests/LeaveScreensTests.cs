@@ -69,7 +69,7 @@ namespace Screens.Tests
 
             LeaveSettingPresenter presenter = null;
             var listed = new List<DayType>();
-            var view = new Fake<ILeaveSettingsView>()
+            var view = TestViews.Quiet<ILeaveSettingsView>()
                 .On("AttachPresenter", a => { presenter = (LeaveSettingPresenter)a[0]; return null; })
                 .On("AddDayType", a => { listed.Add((DayType)a[0]); return null; })
                 .On("Display", a =>
@@ -83,8 +83,8 @@ namespace Screens.Tests
                     presenter.SetShowAll(true);
                     Assert.True(presenter.IsVisible(hidden));
                     return null;
-                })
-                .Ignoring("DetachPresenter", "BeginUpdate", "EndUpdate", "Clear", "Filter", "set_IsAddEnabled", "set_IsEditEnabled", "set_RequiresSave", "Dispose");
+                });
+
             // The screen needs the group's payroll product, which the Registration screen saves.
             Guid groupId = Guid.NewGuid();
             var configuration = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
@@ -109,7 +109,7 @@ namespace Screens.Tests
             string message = null;
             bool saved = false;
             LeaveEditorPresenter editor = null;
-            var view = new Fake<ILeaveEditorView>()
+            var view = TestViews.Quiet<ILeaveEditorView>()
                 .On("AttachPresenter", a => { editor = (LeaveEditorPresenter)a[0]; return null; })
                 .On("Display", a =>
                 {
@@ -119,9 +119,7 @@ namespace Screens.Tests
                     saved = editor.Save();
                     return saved;
                 })
-                .On("DisplayMessage", a => { message = (string)a[0]; return null; })
-                .Ignoring("DetachPresenter", "set_Description", "set_IsPaidLeave", "set_IsKioskLeaveRequest", "set_IsActive", "set_IsLiability",
-                    "set_HasChanges", "set_ShowLiabilityAfterYears", "Dispose");
+                .On("DisplayMessage", a => { message = (string)a[0]; return null; });
             m_program.Container.RegisterInstance(view.Object);
 
             using (var presenter = Open<LeaveEditorPresenter>())
@@ -155,7 +153,7 @@ namespace Screens.Tests
 
             LeaveEntitlementListPresenter presenter = null;
             List<LeaveEntitlement> shown = null;
-            var view = new Fake<ILeaveEntitlementListView>()
+            var view = TestViews.Quiet<ILeaveEntitlementListView>()
                 .On("AttachPresenter", a => { presenter = (LeaveEntitlementListPresenter)a[0]; return null; })
                 .On("SetLeaveEntitlementList", a => { shown = ((IEnumerable<LeaveEntitlement>)a[0]).ToList(); return null; })
                 .On("Display", a =>
@@ -166,8 +164,7 @@ namespace Screens.Tests
                     Assert.False(presenter.IsLinked(listed));
                     presenter.Delete(listed);
                     return null;
-                })
-                .Ignoring("RemovePresenter", "Dispose");
+                });
             m_program.Container.RegisterInstance(view.Object);
 
             using (var list = Open<LeaveEntitlementListPresenter>())
@@ -186,12 +183,11 @@ namespace Screens.Tests
             string description = Unique("Accrues on shifts");
             LeaveEntitlement shown = null;
             LeaveEntitlementEditorPresenter editor = null;
-            var view = new Fake<ILeaveEntitlementEditorView>()
+            var view = TestViews.Quiet<ILeaveEntitlementEditorView>()
                 .On("AttachPresenter", a => { editor = (LeaveEntitlementEditorPresenter)a[0]; return null; })
                 .On("get_Entitlement", a => shown)
                 .On("set_Entitlement", a => { shown = (LeaveEntitlement)a[0]; return null; })
-                .On("Display", a => { editor.Apply(); return true; })
-                .Ignoring("SetLeaveTypes", "RemovePresenter", "Dispose");
+                .On("Display", a => { editor.Apply(); return true; });
             m_program.Container.RegisterInstance(view.Object);
 
             shown = new LeaveEntitlement { Description = description, DayType = annual, RuleType = LeaveEntitlementRuleType.OnlyCertainDaysApply, RuleAmount = 7.69m };
@@ -228,15 +224,14 @@ namespace Screens.Tests
             requests.Save(party);
 
             bool confirmed = false;
-            var denial = new Fake<ILeaveRequestDenialView>()
+            var denial = TestViews.Quiet<ILeaveRequestDenialView>()
                 .On("Display", a => confirmed)
-                .On("get_DenialReason", a => "Short staffed")
-                .Ignoring("Dispose");
+                .On("get_DenialReason", a => "Short staffed");
             m_program.Container.RegisterInstance(denial.Object);
 
             LeaveRequestListPresenter presenter = null;
             var shown = new List<EmployeeLeaveRequest>();
-            var view = new Fake<ILeaveRequestListView>()
+            var view = TestViews.Quiet<ILeaveRequestListView>()
                 .On("AttachPresenter", a => { presenter = (LeaveRequestListPresenter)a[0]; return null; })
                 .On("AddLeaveRequest", a => { shown.Add((EmployeeLeaveRequest)a[0]); return null; })
                 .On("Display", a =>
@@ -252,9 +247,7 @@ namespace Screens.Tests
                     Assert.True(presenter.IsVisible(denied));
                     Assert.False(presenter.IsVisible(approved));
                     return true;
-                })
-                .Ignoring("DetachPresenter", "set_IsEditEnabled", "BeginUpdate", "EndUpdate", "SetupGrid", "LoadStatuses", "LoadRequestTypes", "SortGrid",
-                    "FilterGrid", "UnselectAll", "Dispose");
+                });
             m_program.Container.RegisterInstance(view.Object);
 
             using (var list = Open<LeaveRequestListPresenter>())
@@ -282,7 +275,7 @@ namespace Screens.Tests
             LeaveWizardPresenter wizard = null;
             var types = new List<DayType>();
             string summary = null;
-            var view = new Fake<ILeaveView>()
+            var view = TestViews.Quiet<ILeaveView>()
                 .Keeping("Text", "IsPaidInAdvance", "StartDayOfWeek", "Area", "EndLeave", "StartLeave", "IsEmployeeOnLeave", "IsFixedArea", "IsForMultipleDates",
                     "IsFullDayLeave", "IsLeavePaid", "LeavePaidInWeek", "LeaveCode", "LeaveDate", "IsCertificateRequired")
                 .On("AttachPresenter", a => { wizard = (LeaveWizardPresenter)a[0]; return null; })
@@ -294,8 +287,7 @@ namespace Screens.Tests
                     wizard.SetLeaveCode(types.Single(o => o.Id == annual.Id));
                     wizard.SetLeavePaid(true);
                     return true;
-                })
-                .Ignoring("AddLeaveArea", "SetEmployeeLeaveBalance", "SetEmployeeLeavePlanned", "SetLeaveHours", "SetFutureLeaveHours", "RemovePresenter", "Dispose");
+                });
             m_program.Container.RegisterInstance(view.Object);
 
             Leave leave;
@@ -312,10 +304,9 @@ namespace Screens.Tests
         public void PlannerShowsTheSiteForWhoMayEdit()
         {
             Guid siteId = Guid.NewGuid(), shown = Guid.Empty;
-            var view = new Fake<ILeavePlannerView>()
+            var view = TestViews.Quiet<ILeavePlannerView>()
                 .Keeping("CanEdit")
-                .On("Display", a => { shown = (Guid)a[0]; return null; })
-                .Ignoring("Dispose");
+                .On("Display", a => { shown = (Guid)a[0]; return null; });
             m_program.Container.RegisterInstance(view.Object);
 
             using (var planner = Open<LeavePlannerPresenter>())

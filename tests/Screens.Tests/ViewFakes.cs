@@ -5,21 +5,10 @@ using Workforce.Tests;
 namespace Screens.Tests
 {
     /// <summary>
-    /// Test views: a fake of a view interface whose given members (setters, updates, Dispose) do
-    /// nothing, and whose given properties keep what they are set to, as the form's controls do.
+    /// Test views whose given properties keep what they are set to, as the form's controls do.
     /// </summary>
     public static class ViewFakes
     {
-        public static Fake<T> Ignoring<T>(this Fake<T> fake, params string[] members)
-        {
-            foreach (string member in members)
-            {
-                fake.On(member, a => null);
-            }
-
-            return fake;
-        }
-
         public static Fake<T> Keeping<T>(this Fake<T> fake, params string[] properties)
         {
             var values = new Dictionary<string, object>();

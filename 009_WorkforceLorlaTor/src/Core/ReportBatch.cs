@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Workforce.LorlaTor.Core.Extensions;
 
 namespace Workforce.LorlaTor.Core
 {
@@ -11,9 +12,13 @@ namespace Workforce.LorlaTor.Core
     {
         private readonly List<Guid> reports = new List<Guid>();
 
+        /// <summary>
+        /// A new batch has its own comb Id, by which the editor tells new batches apart and removes
+        /// saved ones.
+        /// </summary>
         public ReportBatch()
         {
-            Id = Guid.NewGuid();
+            Id = Guid.NewGuid().ToComb();
         }
 
         public Guid Id { get; set; }
