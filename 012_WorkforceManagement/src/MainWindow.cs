@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
 using Workforce.Views.Presenters;
@@ -25,6 +26,8 @@ namespace WorkforceManagement
 
             var setup = new ToolStripMenuItem("&Setup");
             setup.DropDownItems.Add("&Registration...", null, (s, e) => Open<RegistrationPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Sites and Areas...", null, (s, e) => Open<SiteEditorPresenter>(p => p.DisplaySite()));
+            setup.DropDownItems.Add("Revenue &Streams...", null, (s, e) => Open<RevenueStreamEditPresenter>(p => p.Display(new Area())));
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
@@ -32,12 +35,16 @@ namespace WorkforceManagement
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
+            var rosters = new ToolStripMenuItem("&Rosters");
+            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
+                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
+
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, rosters, payroll });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
