@@ -306,7 +306,7 @@ namespace Workforce.LorlaTor.Services.Database
                         DBUtilities.CreateParameter(cmd, "@SpecificEmployeeTypesYN", DbType.Boolean, siteTarget.SpecificEmployeeTypes);
 
                         DBUtilities.CreateParameter(cmd, "@OperationalMinutes", DbType.Int32, siteTarget.OperationalMinutes);
-                        DBUtilities.CreateParameter(cmd, "@AreaStartOfDay", DbType.Date, DBUtilities.NullIfDefault(siteTarget.AreaStartOfDay));
+                        DBUtilities.CreateParameter(cmd, "@AreaStartOfDay", DbType.DateTime, DBUtilities.NullIfDefault(siteTarget.AreaStartOfDay));
                         
                         cmd.ExecuteNonQuery();
                         siteTarget.Id = id;

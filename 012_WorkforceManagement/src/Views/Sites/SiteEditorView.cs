@@ -254,7 +254,10 @@ namespace WorkforceManagement.Views.Sites
             {
                 streamChoices.Clear();
                 streamChoice.Items.Clear();
-                AddStreamChoice(revenueStream, string.Empty);
+                if (revenueStream != null)
+                {
+                    AddStreamChoice(revenueStream, string.Empty);
+                }
             }
             finally
             {
