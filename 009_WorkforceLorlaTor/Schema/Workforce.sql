@@ -1259,8 +1259,24 @@ GO
 -- The first rows the program needs before it can be used: one group (the site group), the Admin
 -- security group with every right, the support user in it, and security off for the group, so that
 -- the support user logs in without a password until users are set up and security is turned on.
+-- The group's first site, which the site screens open on (further sites are added there, as many as
+-- the registration allows): open every day round the clock from midnight, with its own revenue
+-- stream, as the site editor makes a new site.
 INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive)
 VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', NULL, NULL, '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', 'Workforce', 'WFM', 0, 1)
+GO
+
+INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive)
+VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01',
+    '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', 'Main site', '', 1, 1)
+GO
+
+INSERT INTO SiteTarget (Id, AreaId, TargetApplyTypeId, DaysOfOperation, OperationalMinutes, AreaStartOfDay)
+VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C03', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', 0, 127, 1440, '1900-01-01')
+GO
+
+INSERT INTO RevenueStream (Id, SiteId, Description)
+VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C04', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', 'Main site')
 GO
 
 INSERT INTO SecUserGroup (Id, Description, AccessKey, UpdateNumber)

@@ -33,7 +33,7 @@ namespace WorkforceManagement.Views.Areas
             MaximizeBox = false;
             MinimizeBox = false;
 
-            var grid = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+            var grid = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
             AddRow(grid, "Description", description);
             AddRow(grid, string.Empty, isGracePeriodEnabled);
             AddRow(grid, "Clock on grace (min)", clockOn);

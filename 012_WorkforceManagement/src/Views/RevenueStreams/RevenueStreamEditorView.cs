@@ -46,9 +46,9 @@ namespace WorkforceManagement.Views.RevenueStreams
             top.Controls.Add(new Label { Text = "Site", AutoSize = true, Margin = new Padding(0, 6, 8, 0) });
             top.Controls.Add(sites);
 
-            groups.Columns.Add("Revenue group", 200);
+            groups.Columns.Add("Revenue group (ticked: sundry)", 200);
             groups.Columns.Add("Location", 140);
-            sources.Columns.Add("Revenue source", 200);
+            sources.Columns.Add("Revenue source (ticked: sundry)", 200);
             sources.Columns.Add("POS revenue group", 140);
 
             locationPanel.Controls.Add(new Label { Text = "Location", AutoSize = true, Margin = new Padding(0, 6, 8, 0) });
@@ -56,7 +56,7 @@ namespace WorkforceManagement.Views.RevenueStreams
             revenueGroupPanel.Controls.Add(new Label { Text = "POS revenue group", AutoSize = true, Margin = new Padding(0, 6, 8, 0) });
             revenueGroupPanel.Controls.Add(revenueGroups);
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 370 };
+            var split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
             split.Panel1.Controls.Add(groups);
             split.Panel1.Controls.Add(locationPanel);
             split.Panel1.Controls.Add(Buttons(addGroup, removeGroup));
@@ -68,6 +68,7 @@ namespace WorkforceManagement.Views.RevenueStreams
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
             buttons.Controls.AddRange(new Control[] { close, autoGenerate });
             Controls.Add(split);
+            Load += (s, e) => split.SplitterDistance = 370;
             Controls.Add(top);
             Controls.Add(buttons);
             CancelButton = close;

@@ -52,7 +52,7 @@ namespace WorkforceManagement.Views.Sites
             startPanel.Controls.Add(startHour);
             startPanel.Controls.Add(siteDayEnds);
 
-            var grid = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+            var grid = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
             AddRow(grid, "Description", description);
             AddRow(grid, "Abbreviation", abbreviation);
             AddRow(grid, string.Empty, isActive);

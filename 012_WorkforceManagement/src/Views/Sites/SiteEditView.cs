@@ -38,7 +38,7 @@ namespace WorkforceManagement.Views.Sites
                 dayPanel.Controls.Add(days[day]);
             }
 
-            var grid = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+            var grid = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
             AddRow(grid, "Description", description);
             AddRow(grid, "Start of day", startHour);
             AddRow(grid, "Hours of operation", hoursOfOperation);

@@ -89,7 +89,7 @@ namespace WorkforceManagement.Views.Sites
             details.Controls.Add(grid);
             details.Controls.Add(detailButtons);
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 360 };
+            var split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
             split.Panel1.Controls.Add(tree);
             split.Panel1.Controls.Add(treeButtons);
             split.Panel2.Controls.Add(details);
@@ -98,6 +98,7 @@ namespace WorkforceManagement.Views.Sites
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
             buttons.Controls.Add(close);
             Controls.Add(split);
+            Load += (s, e) => split.SplitterDistance = 360;
             Controls.Add(top);
             Controls.Add(buttons);
             CancelButton = close;
