@@ -28,6 +28,8 @@ namespace WorkforceManagement
 
             var setup = new ToolStripMenuItem("&Setup");
             setup.DropDownItems.Add("&Registration...", null, (s, e) => Open<RegistrationPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Sites and Areas...", null, (s, e) => Open<SiteEditorPresenter>(p => p.DisplaySite()));
+            setup.DropDownItems.Add("Revenue &Streams...", null, (s, e) => Open<RevenueStreamEditPresenter>(p => p.Display(new Area())));
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
@@ -39,6 +41,10 @@ namespace WorkforceManagement
 
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
+
+            var rosters = new ToolStripMenuItem("&Rosters");
+            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
+                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
 
             var leave = new ToolStripMenuItem("&Leave");
             leave.DropDownItems.Add("Leave &Planner...", null, (s, e) => Open<LeavePlannerPresenter>(p => p.Display()));
@@ -60,7 +66,7 @@ namespace WorkforceManagement
             }));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, leave, payroll, reports });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, rosters, leave, payroll, reports });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
