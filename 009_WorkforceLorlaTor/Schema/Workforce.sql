@@ -1259,8 +1259,24 @@ GO
 -- The first rows the program needs before it can be used: one group (the site group), the Admin
 -- security group with every right, the support user in it, and security off for the group, so that
 -- the support user logs in without a password until users are set up and security is turned on.
+-- The group's first site, which the site screens open on (further sites are added there, as many as
+-- the registration allows): open every day round the clock from midnight, with its own revenue
+-- stream, as the site editor makes a new site.
 INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive)
 VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', NULL, NULL, '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', 'Workforce', 'WFM', 0, 1)
+GO
+
+INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive)
+VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01',
+    '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C01', 'Main site', '', 1, 1)
+GO
+
+INSERT INTO SiteTarget (Id, AreaId, TargetApplyTypeId, DaysOfOperation, OperationalMinutes, AreaStartOfDay)
+VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C03', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', 0, 127, 1440, '1900-01-01')
+GO
+
+INSERT INTO RevenueStream (Id, SiteId, Description)
+VALUES ('6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C04', '6F1C2B10-8E2A-4C1B-9A51-3D2E7A0B4C02', 'Main site')
 GO
 
 INSERT INTO SecUserGroup (Id, Description, AccessKey, UpdateNumber)
@@ -1302,6 +1318,38 @@ GO
 INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES ('6C0B6A62-3F0E-4C1B-9D3A-0E5A4F1D7C03', 'RDO', 0, NULL)
 GO
 
+-- The penalty types of PenaltyClassification that the penalty editor offers and nothing makes; those
+-- whose pay is split in parts (the overtime rules, the broken workday ranges) give their number of parts.
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7001', 'Overtime', 8, 3)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7002', 'Special Times', 10, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7003', 'General Allowance', 3, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7004', 'Break Times', 1, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7005', 'Broken Workday', 2, 3)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7006', 'Hours Per Week', 4, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7007', 'Minimum Hours Per Shift', 6, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7008', 'Mixed Function', 7, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7009', 'Applied Shift Loading', 12, 0)
+GO
+
+INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES ('5E7D2A40-3C19-4B8E-A6F2-1D0C9B8A7010', 'Headcount Removal', 15, 0)
+GO
+
 INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (1, 'Ordinary', 1)
 GO
 
@@ -1321,4 +1369,25 @@ INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (16, 'Ea
 GO
 
 INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (17, 'Reimbursement', 0)
+GO
+
+-- The work types of WorkTypeCode, which wage categories and working hours join to and nothing makes,
+-- and the award of a wage category that has none (WageRateDbManager.Create saves a new category's
+-- WageAwardId as the empty Guid, and Retrieve joins it to WageAward).
+INSERT INTO WorkType (Id, Description) VALUES (0, 'Casual')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (1, 'Salary')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (2, 'Part Time')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (3, 'Full Time')
+GO
+
+INSERT INTO WorkType (Id, Description) VALUES (4, 'Fixed Term')
+GO
+
+INSERT INTO WageAward (Id, Description) VALUES ('00000000-0000-0000-0000-000000000000', 'No Award')
 GO

@@ -7,6 +7,8 @@ using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
+using WorkforceManagement.Views.EmployeeTypeEditor;
+using WorkforceManagement.Views.NonStaticCodesEditor;
 
 namespace WorkforceManagement
 {
@@ -28,9 +30,16 @@ namespace WorkforceManagement
 
             var setup = new ToolStripMenuItem("&Setup");
             setup.DropDownItems.Add("&Registration...", null, (s, e) => Open<RegistrationPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Sites and Areas...", null, (s, e) => Open<SiteEditorPresenter>(p => p.DisplaySite()));
+            setup.DropDownItems.Add("Revenue &Streams...", null, (s, e) => Open<RevenueStreamEditPresenter>(p => p.Display(new Area())));
             setup.DropDownItems.Add("&Break Time Setups...", null, (s, e) => Open<BreakTimeSetupListPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Revenue &Forecast Templates...", null, (s, e) => Open<RevenueForecastConfigEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("Working &Hours...", null, (s, e) => Open<WorkingHoursPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("Working Hours &Categories...", null, (s, e) => Open<WorkingHoursCategoriesPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Lookup Codes...", null, (s, e) => Open<NonStaticCodesPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Employee Types...", null, (s, e) => Open<EmployeeTypeListPresenter>(p => p.Display()));
+            setup.DropDownItems.Add("&Calendars...", null, (s, e) => Open<CalendarEditorPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Settings...", null, (s, e) => Open<ConfigurationPresenter>(p => p.Display()));
             setup.DropDownItems.Add("&Users and Groups...", null, (s, e) => Open<SystemSecurityPresenter>(p => p.Display()));
             setup.DropDownItems.Add("Change &Password...", null, (s, e) => Open<UserPasswordEditorPresenter>(p => p.Edit()));
@@ -42,12 +51,31 @@ namespace WorkforceManagement
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
+            var rosters = new ToolStripMenuItem("&Rosters");
+            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
+                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
+
+            var leave = new ToolStripMenuItem("&Leave");
+            leave.DropDownItems.Add("Leave &Planner...", null, (s, e) => Open<LeavePlannerPresenter>(p => p.Display()));
+            leave.DropDownItems.Add("Leave &Requests...", null, (s, e) => Open<LeaveRequestListPresenter>(p => p.Display()));
+            leave.DropDownItems.Add("Leave &Entitlements...", null, (s, e) => Open<LeaveEntitlementListPresenter>(p => p.Display()));
+            leave.DropDownItems.Add("&Day and Leave Types...", null, (s, e) => Open<LeaveSettingPresenter>(p => p.DisplayDayTypes(DayTypeListType.AllDayTypes)));
+
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Wage &Categories...", null, (s, e) => Open<WageCategoryEditorListPresenter>(p => p.DisplayList()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("&Penalties and Allowances...", null, (s, e) => Open<PenaltyPresenter>(p => p.Display()));
+
+            var reports = new ToolStripMenuItem("&Reports");
+            reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
+            {
+                p.Display(DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)));
+                ((Form)p.View).ShowDialog(this);
+            }));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, rosters, leave, payroll, reports });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
