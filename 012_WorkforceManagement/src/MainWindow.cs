@@ -1,9 +1,13 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
+using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
+using WorkforceManagement.Views.TimeAttendanceRosterEditor;
 
 namespace WorkforceManagement
 {
@@ -32,18 +36,32 @@ namespace WorkforceManagement
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
+            var timeAttendance = new ToolStripMenuItem("&Time && Attendance");
+            timeAttendance.DropDownItems.Add("&Timesheets...", null, (s, e) => Open<TimeAttendanceRosterPresenter>(p => p.Display(FirstSite(), DateTime.Today)));
+            timeAttendance.DropDownItems.Add("&Kiosks...", null, (s, e) => Open<KioskListPresenter>(p => p.Display(FirstSite())));
+
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, timeAttendance, payroll });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
             var status = new StatusStrip();
             status.Items.Add("Logged in as " + user.UserName);
             Controls.Add(status);
+        }
+
+        /// <summary>
+        /// The first site of the logged-in group, where a screen of one site opens (it offers the
+        /// others).
+        /// </summary>
+        private static Area FirstSite()
+        {
+            Guid groupId = IoC.Resolve<IConfiguration>().GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
+            return IoC.Resolve<IAreaManager>().RetrieveSiteList(groupId).FirstOrDefault() ?? new Area();
         }
 
         private void Open<T>(Action<T> display) where T : IDisposable
