@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Practices.Unity;
+using RENDALOR.Configuration;
+using RENDALOR.Database.Core;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Services.Interfaces;
+using Workforce.Tests;
+using Workforce.Views.Interfaces;
+using Workforce.Views.Presenters;
+using WorkforceManagement.Views.TimeAttendanceRosterEditor;
+using Xunit;
+
+namespace Screens.Tests
+{
+    /// <summary>
+    /// The timesheet screen on a day of a site: a shift's actual start changed with a reason (the
+    /// site audits changes), approved and saved with its audit; a shift whose times the checks
+    /// refuse is not approved; the site's FaceID clock's records read in.
+    /// </summary>
+    [Collection("Program")]
+    public class TimesheetScreenTests : IDisposable
+    {
+        private static readonly DateTime Day = new DateTime(2024, 6, 4);
+
+        private readonly ProgramFixture m_program;
+        private readonly Area m_site;
+        private readonly Guid m_areaId = Guid.NewGuid();
+        private readonly Guid m_rosterId = Guid.NewGuid();
+        private readonly Guid m_employeeId = Guid.NewGuid();
+        private readonly List<RosterDetail> m_shown = new List<RosterDetail>();
+        private readonly string m_stateFile = Path.Combine(Path.GetTempPath(), "hwdev-" + Guid.NewGuid().ToString("N") + ".txt");
+
+        public TimesheetScreenTests(ProgramFixture program)
+        {
+            m_program = program;
+            m_site = new Area(Guid.NewGuid(), "Harbour Hotel") { GroupId = program.GroupId };
+            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType) VALUES (@p0, @p0, @p1, @p2, @p3)",
+                m_site.Id, m_site.GroupId, m_site.Description, (int)AreaType.Site);
+            Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType) VALUES (@p0, @p1, @p1, @p2, 'Kitchen', @p3)",
+                m_areaId, m_site.Id, m_site.GroupId, (int)AreaType.Department);
+            Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId) VALUES (@p0, @p1, 'Alice', 'Smith', @p2)",
+                m_employeeId, m_site.GroupId, m_areaId);
+            Execute("INSERT INTO Roster (Id, AreaId, WeekStartingDate, WeekendingDate, RosterStatusCodeId) VALUES (@p0, @p1, @p2, @p3, 2)",
+                m_rosterId, m_areaId, Day.AddDays(-1), Day.AddDays(5));
+            Environment.SetEnvironmentVariable("HWDEV_STATE_FILE", m_stateFile);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("HWDEV_STATE_FILE", null);
+            File.Delete(m_stateFile);
+        }
+
+        /// <summary>
+        /// A shift of the employee on the day, scheduled 9 to 5 and worked as given.
+        /// </summary>
+        private Guid InsertShift(DateTime actualStart, DateTime actualEnd)
+        {
+            Guid id = Guid.NewGuid();
+            Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime)
+                VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)", id, m_rosterId, m_employeeId, Day, Day.AddHours(9), Day.AddHours(17), actualStart, actualEnd);
+            return id;
+        }
+
+        /// <summary>
+        /// Shows the screen on the day with a test view that does what the user does.
+        /// </summary>
+        private void Display(Action<TimeAttendanceRosterPresenter> user)
+        {
+            TimeAttendanceRosterPresenter attached = null;
+            m_program.Container.RegisterInstance<IBreakWarningsView>(AnswerAll<IBreakWarningsView>().Object);
+            m_program.Container.RegisterInstance<ITimeAttendanceRosterEditorView>(AnswerAll<ITimeAttendanceRosterEditorView>()
+                .On("AttachPresenter", a => { attached = (TimeAttendanceRosterPresenter)a[0]; return null; })
+                .On("AddRosterDetail", a => { m_shown.Add((RosterDetail)a[0]); return null; })
+                .On("Clear", a => { m_shown.Clear(); return null; })
+                .On("Display", a => { user(attached); return null; }).Object);
+
+            using (var presenter = m_program.Container.Resolve<TimeAttendanceRosterPresenter>())
+            {
+                presenter.Display(m_site, Day);
+            }
+        }
+
+        [Fact]
+        public void AShiftsStartChangedWithAReasonIsApprovedAndSavedWithItsAudit()
+        {
+            IConfiguration configuration = m_program.Container.Resolve<IConfiguration>();
+            var reasons = m_program.Container.Resolve<ITimeAttendanceAdjustmentManager>();
+            Guid reasonId = reasons.Create("Late bus " + Guid.NewGuid().ToString("N").Substring(0, 8));
+            AdjustmentReasonPresenter picker = null;
+            m_program.Container.RegisterInstance<IAdjustmentReasonView>(AnswerAll<IAdjustmentReasonView>()
+                .On("AttachPresenter", a => { picker = (AdjustmentReasonPresenter)a[0]; return null; })
+                .On("Display", a =>
+                {
+                    picker.Reason = new BaseCode { Id = reasonId };
+                    return true;
+                }).Object);
+            Guid shiftId = InsertShift(Day.AddHours(9), Day.AddHours(17));
+
+            configuration.SetProperty(SiteSettingConfigSwitches.ActualAuditEnabled, true);
+            try
+            {
+                Display(presenter =>
+                {
+                    RosterDetail shift = m_shown.Single(o => o.Id == shiftId);
+                    presenter.SetStartTime(shift, presenter.ConvertToDateTime("0930"));
+                    Assert.True(presenter.ApproveRosterDetail(shift));
+                    presenter.Save();
+                });
+            }
+            finally
+            {
+                configuration.ClearProperty(SiteSettingConfigSwitches.ActualAuditEnabled);
+                reasons.Delete(reasonId);
+            }
+
+            RosterDetail saved = m_program.Container.Resolve<ITimeAttendanceRosterManager>().Retrieve(shiftId);
+            Assert.Equal(Day.AddHours(9.5), saved.Actual.Clock.Start);
+            Assert.True(saved.IsApproved);
+            Assert.Equal(m_program.User.Id, saved.ApprovingUser.Id);
+
+            TimeAttendanceAdjustment adjustment = reasons.RetrieveAdjustments().Single(o => o.RosterDetailId == shiftId && o.AdjustmentReason.Id == reasonId);
+            Assert.Equal(new[] { Day.AddHours(9), Day.AddHours(9.5) }, new[] { adjustment.Initial.Clock.Start, adjustment.Adjusted.Clock.Start });
+            Assert.Contains(reasons.RetrieveAdjustments(), o => o.RosterDetailId == shiftId && o.AdjustmentType == TimeAttendanceAdjustmentType.Approved);
+        }
+
+        [Fact]
+        public void AShiftThatFinishesBeforeItStartsIsNotApproved()
+        {
+            Guid shiftId = InsertShift(Day.AddHours(17), Day.AddHours(9));
+
+            Display(presenter =>
+            {
+                RosterDetail shift = m_shown.Single(o => o.Id == shiftId);
+                Assert.Contains("Clock off before Clock On", presenter.Verify(shift));
+                Assert.False(presenter.ApproveRosterDetail(shift));
+                Assert.False(presenter.RequiresSave);
+            });
+        }
+
+        [Fact]
+        public void TheSiteFaceIdClocksRecordsAreReadIn()
+        {
+            var kiosks = m_program.Container.Resolve<IKioskManager>();
+            var kiosk = new Kiosk { Name = "Staff door " + Guid.NewGuid().ToString("N").Substring(0, 8), Site = m_site };
+            kiosk.DeviceType.Id = 5;
+            kiosks.Create(kiosk);
+            IConfiguration kioskConfiguration = kiosks.RetrieveKioskConfiguration(kiosk);
+            kioskConfiguration.SetProperty(KioskConfigurationSwitches.IPAddress, "10.1.2.3");
+            kiosks.ConfigureKiosk(kioskConfiguration, kiosk.ConfigurationName, m_site.GroupId);
+            int faceId = new Random().Next(100000, 900000);
+            m_program.Container.Resolve<IAlvotoFaceIdManager>().Save(new AlvotoFaceIdEmployee
+            {
+                FaceId = faceId, Employee = new Employee { Id = m_employeeId, GroupId = m_site.GroupId }, GroupId = m_site.GroupId,
+                FaceData = AlvotoFaceIdEmployee.DefaultFaceData()
+            });
+            File.WriteAllLines(m_stateFile, new[]
+            {
+                "record time=\"2024-06-04 08:57:00\" id=\"" + faceId + "\" workcode=\"1\" status=\"0\"",
+                "record time=\"2024-06-04 17:04:00\" id=\"" + faceId + "\" workcode=\"2\" status=\"0\""
+            });
+
+            Exception error = null;
+            Display(presenter =>
+            {
+                // The worker reports to the thread pool, not to xunit's context, which this thread blocks below.
+                SynchronizationContext.SetSynchronizationContext(null);
+                var done = new ManualResetEvent(false);
+                var worker = new BackgroundWorker { WorkerReportsProgress = true };
+                worker.RunWorkerCompleted += (s, e) => { error = e.Error; done.Set(); };
+                presenter.PollKiosks(worker);
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+            });
+
+            Assert.Null(error);
+            Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TimeAttendanceLog WHERE PayrollNumber=@p0 AND TerminalName=@p1 AND ActivityDateTime IN (@p2, @p3)",
+                faceId.ToString(), kiosk.Name, Day.AddHours(8).AddMinutes(57), Day.AddHours(17).AddMinutes(4))));
+            Assert.NotEqual(DateTime.MinValue, kiosks.Retrieve(kiosk.Id).LastPoll);
+        }
+
+        /// <summary>
+        /// A test view that answers every member with its type's default, but those given with On.
+        /// </summary>
+        private static Fake<T> AnswerAll<T>()
+        {
+            var fake = new Fake<T>();
+            foreach (MethodInfo method in typeof(T).GetMethods().Concat(typeof(T).GetInterfaces().SelectMany(o => o.GetMethods())))
+            {
+                Type type = method.ReturnType;
+                fake.On(method.Name, a => type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
+            }
+
+            return fake;
+        }
+
+        private static void Execute(string sql, params object[] values)
+        {
+            using (DbConnection connection = new BaseDBManager().GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = Command(connection, sql, values))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        private static object Scalar(string sql, params object[] values)
+        {
+            using (DbConnection connection = new BaseDBManager().GetConnection())
+            {
+                connection.Open();
+                using (DbCommand command = Command(connection, sql, values))
+                {
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
+        private static DbCommand Command(DbConnection connection, string sql, object[] values)
+        {
+            DbCommand command = connection.CreateDefaultCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < values.Length; i++)
+            {
+                DbParameter parameter = command.CreateParameter();
+                parameter.ParameterName = "@p" + i;
+                parameter.Value = values[i] ?? DBNull.Value;
+                command.Parameters.Add(parameter);
+            }
+
+            return command;
+        }
+    }
+}
