@@ -14,7 +14,15 @@ CREATE TABLE Area (
     AreaType int NULL,
     IsActive bit NOT NULL DEFAULT 1,
     RevenueSiteId uniqueidentifier NULL,
-    RevenueLocationId uniqueidentifier NULL
+    RevenueLocationId uniqueidentifier NULL,
+    IsSpecificEmployeeType bit NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE AreaEmployeeType (
+    AreaId uniqueidentifier NOT NULL,
+    EmployeeTypeId uniqueidentifier NOT NULL,
+    PRIMARY KEY (AreaId, EmployeeTypeId)
 )
 GO
 
@@ -102,6 +110,13 @@ CREATE TABLE SecUserDepartment (
 )
 GO
 
+CREATE TABLE SecUserNotificationArea (
+    SecUserId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (SecUserId, AreaId)
+)
+GO
+
 CREATE TABLE ServiceAuthentication (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
     Username nvarchar(50) NULL,
@@ -124,7 +139,61 @@ CREATE TABLE Employee (
     PayrollReportingId int NOT NULL DEFAULT 0,
     WorkTypeId int NOT NULL DEFAULT 0,
     PayrollCycleId int NOT NULL DEFAULT 0,
-    PointOfSaleUserId uniqueidentifier NULL
+    SalutationCodeId uniqueidentifier NULL,
+    Sex int NOT NULL DEFAULT 0,
+    DateOfBirth datetime NULL,
+    Address1 nvarchar(100) NULL,
+    Address2 nvarchar(100) NULL,
+    Suburb nvarchar(50) NULL,
+    StateCodeId uniqueidentifier NULL,
+    Postcode nvarchar(10) NULL,
+    CountryCode nvarchar(10) NULL,
+    HomePhone nvarchar(30) NULL,
+    MobilePhone nvarchar(30) NULL,
+    Email nvarchar(100) NULL,
+    ContactName nvarchar(100) NULL,
+    ContactPhone nvarchar(30) NULL,
+    CanReceiveEmail bit NOT NULL DEFAULT 0,
+    CanReceiveSms bit NOT NULL DEFAULT 0,
+    StartDate datetime NULL,
+    TerminationDate datetime NULL,
+    WageAwardId uniqueidentifier NULL,
+    PreferredHours float NOT NULL DEFAULT 0,
+    SalaryWeeklyAmount decimal(18,4) NOT NULL DEFAULT 0,
+    PayrollExtras bit NOT NULL DEFAULT 0,
+    TaxFileNumber nvarchar(20) NULL,
+    TaxScaleId uniqueidentifier NULL,
+    SuperfundCodeId uniqueidentifier NULL,
+    MemberNumber nvarchar(30) NULL,
+    PayMethod nvarchar(20) NULL,
+    BankStateBranch nvarchar(10) NULL,
+    AccountName nvarchar(50) NULL,
+    AccountNo nvarchar(20) NULL,
+    OverrideEntitlementCode uniqueidentifier NULL,
+    EmployeeVisaId uniqueidentifier NULL,
+    Comments nvarchar(max) NULL,
+    OverrideFingerprint bit NOT NULL DEFAULT 0,
+    IntegratedPointOfSale bit NOT NULL DEFAULT 0,
+    IsAlwaysAvailable bit NOT NULL DEFAULT 0,
+    PointOfSaleUserId uniqueidentifier NULL,
+    SecUserId uniqueidentifier NULL,
+    LimitByArea bit NOT NULL DEFAULT 0
+)
+GO
+
+-- The areas an employee limited by area may work in, and the employees' cards
+CREATE TABLE EmployeeArea (
+    EmployeeId uniqueidentifier NOT NULL,
+    AreaId uniqueidentifier NOT NULL,
+    PRIMARY KEY (EmployeeId, AreaId)
+)
+GO
+
+CREATE TABLE EmployeeCard (
+    EmployeeId uniqueidentifier NOT NULL,
+    GroupId uniqueidentifier NULL,
+    CardNumber nvarchar(20) NOT NULL,
+    PRIMARY KEY (EmployeeId, CardNumber)
 )
 GO
 
@@ -256,7 +325,8 @@ CREATE TABLE DayType (
     IsKioskLeaveRequest bit NOT NULL DEFAULT 0,
     IsLiability bit NOT NULL DEFAULT 0,
     ShowLiabilityAfterYears int NOT NULL DEFAULT 0,
-    UpdateNumber int NOT NULL DEFAULT 0
+    UpdateNumber int NOT NULL DEFAULT 0,
+    UNIQUE (Description)
 )
 GO
 
@@ -649,6 +719,24 @@ CREATE TABLE Penalty (
 )
 GO
 
+-- The wage awards a penalty is limited to, and the recurring allowances and deductions of employees
+CREATE TABLE PenaltyWageAward (
+    PenaltyId uniqueidentifier NOT NULL,
+    WageAwardId uniqueidentifier NOT NULL,
+    PRIMARY KEY (PenaltyId, WageAwardId)
+)
+GO
+
+CREATE TABLE RecurringPenalty (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    EmployeeId uniqueidentifier NOT NULL,
+    PenaltyId uniqueidentifier NOT NULL,
+    Amount float NOT NULL DEFAULT 0,
+    PaidIfExceedsGross bit NOT NULL DEFAULT 0,
+    PaidIfNotRostered bit NOT NULL DEFAULT 0
+)
+GO
+
 -- Payroll: activity, pay periods, revenue per pay period, pay import and pay summary, weekly status above
 CREATE TABLE PayrollActivity (
     Id uniqueidentifier NOT NULL PRIMARY KEY,
@@ -981,7 +1069,8 @@ CREATE TABLE RevenueStream (
     Description nvarchar(100) NULL,
     RevGroupId uniqueidentifier NULL,
     RevenueLocationId uniqueidentifier NULL,
-    RevenueGroupId uniqueidentifier NULL
+    RevenueGroupId uniqueidentifier NULL,
+    IsSundryStream bit NOT NULL DEFAULT 0
 )
 GO
 
