@@ -17,10 +17,10 @@ namespace Screens.Tests
 {
     /// <summary>
     /// The kiosk screens: a kiosk added from the list within the licence's kiosk count (the
-    /// registration's limit, 0 until registered, refuses any), given a FaceID clock's address
-    /// that is sent to the device (stubs/FaceIdDevice, its state in a file of the test's own),
-    /// saved, and deleted; an address the device cannot take and a grace period out of range
-    /// refused.
+    /// registration's limit, 0 until registered, refuses any), then edited to give its FaceID
+    /// clock's address, which is sent to the device (stubs/FaceIdDevice, its state in a file of
+    /// the test's own), and deleted; an address the device cannot take and a grace period out of
+    /// range refused.
     /// </summary>
     [Collection("Program")]
     public class KioskScreenTests : IDisposable
@@ -47,12 +47,13 @@ namespace Screens.Tests
         }
 
         [Fact]
-        public void AKioskIsAddedWithinTheLicenceWithItsFaceIdClocksAddressAndDeleted()
+        public void AKioskIsAddedWithinTheLicenceThenGivenItsFaceIdClocksAddressAndDeleted()
         {
             IConfiguration configuration = m_program.Container.Resolve<IConfiguration>();
             var allowed = new bool[2];
             KioskListPresenter list = null;
             KioskDetailPresenter detail = null;
+            string error = null;
             m_program.Container.RegisterInstance<IKioskListView>(AnswerAll<IKioskListView>()
                 .On("AttachPresenter", a => { list = (KioskListPresenter)a[0]; return null; })
                 .On("Display", a =>
@@ -60,15 +61,24 @@ namespace Screens.Tests
                     allowed[0] = list.CheckRegistration();
                     list.NewKiosk();
                     allowed[1] = list.CheckRegistration();
+                    list.EditKiosk(list.KioskList.Single());
                     return null;
                 }).Object);
             m_program.Container.RegisterInstance<IKioskDetailView>(AnswerAll<IKioskDetailView>()
                 .On("set_Presenter", a => { detail = (KioskDetailPresenter)a[0] ?? detail; return null; })
+                .On("DisplayError", a => { error = (string)a[0]; return null; })
                 .On("Display", a =>
                 {
-                    detail.SetName("Front door");
-                    detail.SetDeviceType(5);
-                    detail.SetIPAddress(IpAddress);
+                    if (detail.Kiosk.Id == Guid.Empty)
+                    {
+                        detail.SetName("Front door");
+                        detail.SetDeviceType(5);
+                    }
+                    else
+                    {
+                        detail.SetIPAddress(IpAddress);
+                    }
+
                     return true;
                 }).Object);
 
@@ -83,6 +93,7 @@ namespace Screens.Tests
                 using (var presenter = m_program.Container.Resolve<KioskListPresenter>())
                 {
                     presenter.Display(m_site);
+                    Assert.Null(error);
                     Assert.Equal(new[] { true, false }, allowed);
 
                     var kiosks = m_program.Container.Resolve<IKioskManager>();

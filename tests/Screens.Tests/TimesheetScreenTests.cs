@@ -35,6 +35,7 @@ namespace Screens.Tests
         private readonly Guid m_rosterId = Guid.NewGuid();
         private readonly Guid m_employeeId = Guid.NewGuid();
         private readonly List<RosterDetail> m_shown = new List<RosterDetail>();
+        private readonly List<string> m_warnings = new List<string>();
         private readonly string m_stateFile = Path.Combine(Path.GetTempPath(), "hwdev-" + Guid.NewGuid().ToString("N") + ".txt");
 
         public TimesheetScreenTests(ProgramFixture program)
@@ -80,6 +81,7 @@ namespace Screens.Tests
                 .On("AttachPresenter", a => { attached = (TimeAttendanceRosterPresenter)a[0]; return null; })
                 .On("AddRosterDetail", a => { m_shown.Add((RosterDetail)a[0]); return null; })
                 .On("Clear", a => { m_shown.Clear(); return null; })
+                .On("DisplayWarning", a => { m_warnings.Add((string)a[0]); return null; })
                 .On("Display", a => { user(attached); return null; }).Object);
 
             using (var presenter = m_program.Container.Resolve<TimeAttendanceRosterPresenter>())
@@ -104,6 +106,7 @@ namespace Screens.Tests
                 }).Object);
             Guid shiftId = InsertShift(Day.AddHours(9), Day.AddHours(17));
 
+            bool approved = false;
             configuration.SetProperty(SiteSettingConfigSwitches.ActualAuditEnabled, true);
             try
             {
@@ -111,7 +114,7 @@ namespace Screens.Tests
                 {
                     RosterDetail shift = m_shown.Single(o => o.Id == shiftId);
                     presenter.SetStartTime(shift, presenter.ConvertToDateTime("0930"));
-                    Assert.True(presenter.ApproveRosterDetail(shift));
+                    approved = presenter.ApproveRosterDetail(shift);
                     presenter.Save();
                 });
             }
@@ -121,6 +124,7 @@ namespace Screens.Tests
                 reasons.Delete(reasonId);
             }
 
+            Assert.True(approved, string.Join("; ", m_warnings));
             RosterDetail saved = m_program.Container.Resolve<ITimeAttendanceRosterManager>().Retrieve(shiftId);
             Assert.Equal(Day.AddHours(9.5), saved.Actual.Clock.Start);
             Assert.True(saved.IsApproved);
@@ -136,13 +140,17 @@ namespace Screens.Tests
         {
             Guid shiftId = InsertShift(Day.AddHours(17), Day.AddHours(9));
 
+            var problems = new List<string>();
+            bool approved = true;
             Display(presenter =>
             {
                 RosterDetail shift = m_shown.Single(o => o.Id == shiftId);
-                Assert.Contains("Clock off before Clock On", presenter.Verify(shift));
-                Assert.False(presenter.ApproveRosterDetail(shift));
-                Assert.False(presenter.RequiresSave);
+                problems.AddRange(presenter.Verify(shift));
+                approved = presenter.ApproveRosterDetail(shift) || presenter.RequiresSave;
             });
+
+            Assert.Contains("Clock off before Clock On", problems);
+            Assert.False(approved);
         }
 
         [Fact]
@@ -168,6 +176,7 @@ namespace Screens.Tests
             });
 
             Exception error = null;
+            bool polled = false;
             Display(presenter =>
             {
                 // The worker reports to the thread pool, not to xunit's context, which this thread blocks below.
@@ -176,9 +185,10 @@ namespace Screens.Tests
                 var worker = new BackgroundWorker { WorkerReportsProgress = true };
                 worker.RunWorkerCompleted += (s, e) => { error = e.Error; done.Set(); };
                 presenter.PollKiosks(worker);
-                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+                polled = done.WaitOne(TimeSpan.FromSeconds(30));
             });
 
+            Assert.True(polled);
             Assert.Null(error);
             Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TimeAttendanceLog WHERE PayrollNumber=@p0 AND TerminalName=@p1 AND ActivityDateTime IN (@p2, @p3)",
                 faceId.ToString(), kiosk.Name, Day.AddHours(8).AddMinutes(57), Day.AddHours(17).AddMinutes(4))));

@@ -4,7 +4,9 @@ using Workforce.LorlaTor.Core.Rules;
 namespace Workforce.LorlaTor.Core.Validators
 {
     /// <summary>
-    /// The value (second) must be later than the limit (first).
+    /// The value (second) must be later than the limit (first); a date that is not set
+    /// (DateTime.MinValue) is out of order with none, as the timesheet checks the order of breaks
+    /// that a shift does not have.
     /// </summary>
     public class DateGreaterRule : Rule
     {
@@ -20,7 +22,7 @@ namespace Workforce.LorlaTor.Core.Validators
 
         public override bool Verify()
         {
-            return m_value > m_limit;
+            return m_limit == DateTime.MinValue || m_value == DateTime.MinValue || m_value > m_limit;
         }
     }
 }
