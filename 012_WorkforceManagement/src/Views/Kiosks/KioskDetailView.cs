@@ -127,7 +127,7 @@ namespace WorkforceManagement.Views.Kiosks
             var tabs = new TabControl { Dock = DockStyle.Fill };
             foreach (TableLayoutPanel page in new[] { general, device, printing, readers, grace })
             {
-                var tab = new TabPage((string)page.Tag);
+                var tab = new TabPage((string)page.Tag) { AutoScroll = true };
                 tab.Controls.Add(page);
                 tabs.TabPages.Add(tab);
             }
@@ -510,7 +510,7 @@ namespace WorkforceManagement.Views.Kiosks
 
         private static TableLayoutPanel Page(string caption)
         {
-            return new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8), AutoScroll = true, Tag = caption };
+            return new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8), Tag = caption };
         }
 
         private static void Row(TableLayoutPanel page, string caption, Control control)

@@ -102,7 +102,7 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
             });
 
             var close = new Button { Text = "Close", DialogResult = DialogResult.Cancel, AutoSize = true };
-            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 36 };
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 66 };
             buttons.Controls.AddRange(new Control[]
             {
                 close, save, recalculateCosts, openRoster, lockApproved, clearKioskRecords, pollKiosks,
