@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
 using RENDALOR.Database.Core;
@@ -54,7 +53,7 @@ namespace Screens.Tests
             KioskListPresenter list = null;
             KioskDetailPresenter detail = null;
             string error = null;
-            m_program.Container.RegisterInstance<IKioskListView>(AnswerAll<IKioskListView>()
+            m_program.Container.RegisterInstance<IKioskListView>(TestViews.Quiet<IKioskListView>()
                 .On("AttachPresenter", a => { list = (KioskListPresenter)a[0]; return null; })
                 .On("Display", a =>
                 {
@@ -64,7 +63,7 @@ namespace Screens.Tests
                     list.EditKiosk(list.KioskList.Single());
                     return null;
                 }).Object);
-            m_program.Container.RegisterInstance<IKioskDetailView>(AnswerAll<IKioskDetailView>()
+            m_program.Container.RegisterInstance<IKioskDetailView>(TestViews.Quiet<IKioskDetailView>()
                 .On("set_Presenter", a => { detail = (KioskDetailPresenter)a[0] ?? detail; return null; })
                 .On("DisplayError", a => { error = (string)a[0]; return null; })
                 .On("Display", a =>
@@ -117,7 +116,7 @@ namespace Screens.Tests
         {
             KioskDetailPresenter detail = null;
             string error = null;
-            m_program.Container.RegisterInstance<IKioskDetailView>(AnswerAll<IKioskDetailView>()
+            m_program.Container.RegisterInstance<IKioskDetailView>(TestViews.Quiet<IKioskDetailView>()
                 .On("set_Presenter", a => { detail = (KioskDetailPresenter)a[0] ?? detail; return null; })
                 .On("DisplayError", a => { error = (string)a[1]; return null; })
                 .On("Display", a =>
@@ -137,21 +136,6 @@ namespace Screens.Tests
             Assert.Equal("Device Error", error);
             Assert.Equal(0, kiosk.GracePeriod.ClockOn);
             Assert.Empty(m_program.Container.Resolve<IKioskManager>().RetrieveList(m_site.Id));
-        }
-
-        /// <summary>
-        /// A test view that answers every member with its type's default, but those given with On.
-        /// </summary>
-        private static Fake<T> AnswerAll<T>()
-        {
-            var fake = new Fake<T>();
-            foreach (MethodInfo method in typeof(T).GetMethods().Concat(typeof(T).GetInterfaces().SelectMany(o => o.GetMethods())))
-            {
-                Type type = method.ReturnType;
-                fake.On(method.Name, a => type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
-            }
-
-            return fake;
         }
 
         private static void Execute(string sql, params object[] values)

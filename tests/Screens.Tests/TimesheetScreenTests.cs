@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
@@ -76,8 +75,10 @@ namespace Screens.Tests
         private void Display(Action<TimeAttendanceRosterPresenter> user)
         {
             TimeAttendanceRosterPresenter attached = null;
-            m_program.Container.RegisterInstance<IBreakWarningsView>(AnswerAll<IBreakWarningsView>().Object);
-            m_program.Container.RegisterInstance<ITimeAttendanceRosterEditorView>(AnswerAll<ITimeAttendanceRosterEditorView>()
+            m_program.Container.RegisterInstance<IBreakWarningsView>(TestViews.Quiet<IBreakWarningsView>().Object);
+            m_program.Container.RegisterInstance<ITimeAttendanceRosterEditorView>(TestViews.Quiet<ITimeAttendanceRosterEditorView>()
+                .On("get_CurrentRowX", a => 0)
+                .On("get_CurrentRowY", a => 0)
                 .On("AttachPresenter", a => { attached = (TimeAttendanceRosterPresenter)a[0]; return null; })
                 .On("AddRosterDetail", a => { m_shown.Add((RosterDetail)a[0]); return null; })
                 .On("Clear", a => { m_shown.Clear(); return null; })
@@ -97,7 +98,7 @@ namespace Screens.Tests
             var reasons = m_program.Container.Resolve<ITimeAttendanceAdjustmentManager>();
             Guid reasonId = reasons.Create("Late bus " + Guid.NewGuid().ToString("N").Substring(0, 8));
             AdjustmentReasonPresenter picker = null;
-            m_program.Container.RegisterInstance<IAdjustmentReasonView>(AnswerAll<IAdjustmentReasonView>()
+            m_program.Container.RegisterInstance<IAdjustmentReasonView>(TestViews.Quiet<IAdjustmentReasonView>()
                 .On("AttachPresenter", a => { picker = (AdjustmentReasonPresenter)a[0]; return null; })
                 .On("Display", a =>
                 {
@@ -193,21 +194,6 @@ namespace Screens.Tests
             Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TimeAttendanceLog WHERE PayrollNumber=@p0 AND TerminalName=@p1 AND ActivityDateTime IN (@p2, @p3)",
                 faceId.ToString(), kiosk.Name, Day.AddHours(8).AddMinutes(57), Day.AddHours(17).AddMinutes(4))));
             Assert.NotEqual(DateTime.MinValue, kiosks.Retrieve(kiosk.Id).LastPoll);
-        }
-
-        /// <summary>
-        /// A test view that answers every member with its type's default, but those given with On.
-        /// </summary>
-        private static Fake<T> AnswerAll<T>()
-        {
-            var fake = new Fake<T>();
-            foreach (MethodInfo method in typeof(T).GetMethods().Concat(typeof(T).GetInterfaces().SelectMany(o => o.GetMethods())))
-            {
-                Type type = method.ReturnType;
-                fake.On(method.Name, a => type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
-            }
-
-            return fake;
         }
 
         private static void Execute(string sql, params object[] values)
