@@ -9,6 +9,7 @@ using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
 using WorkforceManagement.Views.EmployeeTypeEditor;
 using WorkforceManagement.Views.NonStaticCodesEditor;
+using WorkforceManagement.Views.TimeAttendanceRosterEditor;
 
 namespace WorkforceManagement
 {
@@ -55,6 +56,10 @@ namespace WorkforceManagement
             rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
                 DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
 
+            var timeAttendance = new ToolStripMenuItem("&Time && Attendance");
+            timeAttendance.DropDownItems.Add("&Timesheets...", null, (s, e) => Open<TimeAttendanceRosterPresenter>(p => p.Display(FirstSite(), DateTime.Today)));
+            timeAttendance.DropDownItems.Add("&Kiosks...", null, (s, e) => Open<KioskListPresenter>(p => p.Display(FirstSite())));
+
             var leave = new ToolStripMenuItem("&Leave");
             leave.DropDownItems.Add("Leave &Planner...", null, (s, e) => Open<LeavePlannerPresenter>(p => p.Display()));
             leave.DropDownItems.Add("Leave &Requests...", null, (s, e) => Open<LeaveRequestListPresenter>(p => p.Display()));
@@ -75,13 +80,23 @@ namespace WorkforceManagement
             }));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, rosters, leave, payroll, reports });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, rosters, timeAttendance, leave, payroll, reports });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
             var status = new StatusStrip();
             status.Items.Add("Logged in as " + user.UserName);
             Controls.Add(status);
+        }
+
+        /// <summary>
+        /// The first site of the logged-in group, where a screen of one site opens (it offers the
+        /// others).
+        /// </summary>
+        private static Area FirstSite()
+        {
+            Guid groupId = IoC.Resolve<IConfiguration>().GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
+            return IoC.Resolve<IAreaManager>().RetrieveSiteList(groupId).FirstOrDefault() ?? new Area();
         }
 
         /// <summary>
