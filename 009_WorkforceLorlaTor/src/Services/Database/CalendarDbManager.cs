@@ -126,65 +126,18 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private List<CalendarEmployee> RetrieveEmployeeDays(string where, Action<DbCommand> parameters)
         {
-            var days = new List<CalendarEmployee>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = EmployeeCalendarSelect + where + " ORDER BY CE.EmployeeId, CE.CalendarDate";
-                        parameters(cmd);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, "CE", EmployeeColumns);
-                            var dayTypeMapping = new DatabaseOrdinalMapping(reader, "DT", DayTypeDbManager.Columns);
-                            while (reader.Read())
-                            {
-                                days.Add(ReadCurrentEmployeeDay(reader, mapping, dayTypeMapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return days;
+            DatabaseOrdinalMapping mapping = null;
+            DatabaseOrdinalMapping dayTypeMapping = null;
+            return this.ReadList(EmployeeCalendarSelect + where + " ORDER BY CE.EmployeeId, CE.CalendarDate", parameters,
+                reader => ReadCurrentEmployeeDay(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, "CE", EmployeeColumns)),
+                    dayTypeMapping ?? (dayTypeMapping = new DatabaseOrdinalMapping(reader, "DT", DayTypeDbManager.Columns))));
         }
 
         private List<Calendar> RetrieveCalendars(string where, Action<DbCommand> parameters)
         {
-            var calendars = new List<Calendar>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + Columns.ColumnSelectList() + " FROM Calendar " + where + " ORDER BY Description";
-                        parameters(cmd);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, Columns);
-                            while (reader.Read())
-                            {
-                                calendars.Add(ReadCurrentCalendar(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return calendars;
+            DatabaseOrdinalMapping mapping = null;
+            return this.ReadList("SELECT " + Columns.ColumnSelectList() + " FROM Calendar " + where + " ORDER BY Description", parameters,
+                reader => ReadCurrentCalendar(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, Columns))));
         }
 
         private IEnumerable<Calendar> RetrieveCalendarList(CalendarType calendarType)
@@ -199,140 +152,28 @@ namespace Workforce.LorlaTor.Services.Database
 
         private List<CalendarPublic> RetrievePublicDays(Guid calendarId, DateTime startDate, DateTime endDate)
         {
-            var days = new List<CalendarPublic>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + PublicColumns.ColumnSelectList() + @" FROM CalendarPublic
+            DatabaseOrdinalMapping mapping = null;
+            return this.ReadList("SELECT " + PublicColumns.ColumnSelectList() + @" FROM CalendarPublic
                                             WHERE CalendarId=@CalendarId AND CalendarDate BETWEEN @StartDate AND @EndDate
-                                            ORDER BY CalendarDate";
-                        cmd.CreateParameter("@CalendarId", DbType.Guid, calendarId);
-                        cmd.CreateParameter("@StartDate", DbType.Date, startDate.Date);
-                        cmd.CreateParameter("@EndDate", DbType.Date, endDate.Date);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, PublicColumns);
-                            while (reader.Read())
-                            {
-                                days.Add(ReadCurrentPublicDay(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
+                                            ORDER BY CalendarDate", cmd =>
                 {
-                    connection.Close();
-                }
-            }
-
-            return days;
+                    cmd.CreateParameter("@CalendarId", DbType.Guid, calendarId);
+                    cmd.CreateParameter("@StartDate", DbType.Date, startDate.Date);
+                    cmd.CreateParameter("@EndDate", DbType.Date, endDate.Date);
+                },
+                reader => ReadCurrentPublicDay(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, PublicColumns))));
         }
 
         private List<Guid> RetrieveIds(string sql, Action<DbCommand> parameters)
         {
-            var ids = new List<Guid>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                ids.Add(reader.ValueAs(0, Guid.Empty));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return ids;
+            return this.ReadList(sql, parameters, reader => reader.ValueAs(0, Guid.Empty));
         }
 
         private List<EmployeeStandardWeek> RetrieveStandardDays(string sql, Action<DbCommand> parameters)
         {
-            var days = new List<EmployeeStandardWeek>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, "ESW", StandardWeekColumns);
-                            while (reader.Read())
-                            {
-                                days.Add(ReadCurrentStandardDay(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return days;
-        }
-
-        private object ExecuteScalar(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        return cmd.ExecuteScalar();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-        }
-
-        private void Execute(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+            DatabaseOrdinalMapping mapping = null;
+            return this.ReadList(sql, parameters,
+                reader => ReadCurrentStandardDay(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, "ESW", StandardWeekColumns))));
         }
         #endregion
 
@@ -358,7 +199,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public bool IsPendingLeave(Guid userId)
         {
-            return Convert.ToInt32(ExecuteScalar(@"SELECT COUNT(*) FROM CalendarEmployee CE
+            return Convert.ToInt32(this.Scalar(@"SELECT COUNT(*) FROM CalendarEmployee CE
                                     INNER JOIN Employee E ON E.Id = CE.EmployeeId
                                     INNER JOIN dbo.UserDepartments(@UserId) UD ON UD.AreaId = E.DefaultAreaId
                                     WHERE CE.Status=@Status AND CE.DayTypeId <> 0",
@@ -434,7 +275,7 @@ namespace Workforce.LorlaTor.Services.Database
 
             using (TransactionScope scope = TransactionScopeBuilder.CreateDefault())
             {
-                Execute("DELETE FROM EmployeeStandardWeek WHERE EmployeeId=@EmployeeId AND WeekNumber > @WeekNumber", cmd =>
+                this.Execute("DELETE FROM EmployeeStandardWeek WHERE EmployeeId=@EmployeeId AND WeekNumber > @WeekNumber", cmd =>
                 {
                     cmd.CreateParameter("@EmployeeId", DbType.Guid, employee.Id);
                     cmd.CreateParameter("@WeekNumber", DbType.Int32, cycleWeeks);
@@ -444,7 +285,7 @@ namespace Workforce.LorlaTor.Services.Database
                 {
                     foreach (DayOfWeek dayOfWeek in Enum.GetValues(typeof(DayOfWeek)))
                     {
-                        Execute(@"INSERT INTO EmployeeStandardWeek (EmployeeId, WeekNumber, DayOfWeek, CategoryId)
+                        this.Execute(@"INSERT INTO EmployeeStandardWeek (EmployeeId, WeekNumber, DayOfWeek, CategoryId)
                                   SELECT @EmployeeId, @WeekNumber, @DayOfWeek, @CategoryId
                                   WHERE NOT EXISTS (SELECT 1 FROM EmployeeStandardWeek
                                                     WHERE EmployeeId=@EmployeeId AND WeekNumber=@WeekNumber AND DayOfWeek=@DayOfWeek)", cmd =>
@@ -490,7 +331,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void SynchoniseStandardDay(CalendarEmployee calendar)
         {
-            Execute(@"MERGE INTO CalendarEmployee AS Target
+            this.Execute(@"MERGE INTO CalendarEmployee AS Target
                       USING (VALUES (@EmployeeId, @CalendarDate)) AS Source(EmployeeId, CalendarDate)
                       ON Target.EmployeeId = Source.EmployeeId AND Target.CalendarDate = Source.CalendarDate
                       WHEN MATCHED THEN
@@ -516,13 +357,13 @@ namespace Workforce.LorlaTor.Services.Database
         {
             using (TransactionScope scope = TransactionScopeBuilder.CreateDefault())
             {
-                Execute("DELETE FROM EmployeeStandardWeek WHERE WeekNumber > @WeekNumber", cmd =>
+                this.Execute("DELETE FROM EmployeeStandardWeek WHERE WeekNumber > @WeekNumber", cmd =>
                     cmd.CreateParameter("@WeekNumber", DbType.Int32, newNumberOfWeeks));
 
                 for (int week = oldNumberOfWeeks + 1; week <= newNumberOfWeeks; week++)
                 {
                     int fromWeek = (week - 1) % oldNumberOfWeeks + 1;
-                    Execute(@"INSERT INTO EmployeeStandardWeek (EmployeeId, WeekNumber, DayOfWeek, CategoryId)
+                    this.Execute(@"INSERT INTO EmployeeStandardWeek (EmployeeId, WeekNumber, DayOfWeek, CategoryId)
                               SELECT S.EmployeeId, @WeekNumber, S.DayOfWeek, S.CategoryId FROM EmployeeStandardWeek S
                               WHERE S.WeekNumber=@FromWeek AND NOT EXISTS (SELECT 1 FROM EmployeeStandardWeek T
                                   WHERE T.EmployeeId=S.EmployeeId AND T.WeekNumber=@WeekNumber AND T.DayOfWeek=S.DayOfWeek)", cmd =>
@@ -668,7 +509,7 @@ namespace Workforce.LorlaTor.Services.Database
                 day.Id = Guid.NewGuid().ToComb();
             }
 
-            Execute(@"MERGE INTO CalendarPublic AS Target
+            this.Execute(@"MERGE INTO CalendarPublic AS Target
                       USING (VALUES (@CalendarId, @CalendarDate)) AS Source(CalendarId, CalendarDate)
                       ON Target.CalendarId = Source.CalendarId AND Target.CalendarDate = Source.CalendarDate
                       WHEN MATCHED THEN
@@ -692,7 +533,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void DeletePublicCalendar(Calendar calendar, DateTime date)
         {
-            Execute("DELETE FROM CalendarPublic WHERE CalendarId=@CalendarId AND CalendarDate=@CalendarDate", cmd =>
+            this.Execute("DELETE FROM CalendarPublic WHERE CalendarId=@CalendarId AND CalendarDate=@CalendarDate", cmd =>
             {
                 cmd.CreateParameter("@CalendarId", DbType.Guid, calendar.Id);
                 cmd.CreateParameter("@CalendarDate", DbType.Date, date.Date);
@@ -701,7 +542,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void DeleteEmployeeCalendar(DateTime calendarDate, Guid employeeId)
         {
-            Execute("DELETE FROM CalendarEmployee WHERE EmployeeId=@EmployeeId AND CalendarDate=@CalendarDate", cmd =>
+            this.Execute("DELETE FROM CalendarEmployee WHERE EmployeeId=@EmployeeId AND CalendarDate=@CalendarDate", cmd =>
             {
                 cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
                 cmd.CreateParameter("@CalendarDate", DbType.Date, calendarDate.Date);
@@ -730,7 +571,7 @@ namespace Workforce.LorlaTor.Services.Database
             }
 
             Leave leave = calendar.NotAvailable;
-            Execute(@"MERGE INTO CalendarEmployee AS Target
+            this.Execute(@"MERGE INTO CalendarEmployee AS Target
                       USING (VALUES (@EmployeeId, @CalendarDate)) AS Source(EmployeeId, CalendarDate)
                       ON Target.EmployeeId = Source.EmployeeId AND Target.CalendarDate = Source.CalendarDate
                       WHEN MATCHED THEN
@@ -804,7 +645,7 @@ namespace Workforce.LorlaTor.Services.Database
                 DeleteStandardWeek(employeeId);
                 foreach (EmployeeStandardWeek day in employeeStandardWeek)
                 {
-                    Execute(@"INSERT INTO EmployeeStandardWeek (EmployeeId, WeekNumber, DayOfWeek, CategoryId)
+                    this.Execute(@"INSERT INTO EmployeeStandardWeek (EmployeeId, WeekNumber, DayOfWeek, CategoryId)
                               VALUES (@EmployeeId, @WeekNumber, @DayOfWeek, @CategoryId)", cmd =>
                     {
                         cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
@@ -820,7 +661,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void DeleteStandardWeek(Guid employeeId)
         {
-            Execute("DELETE FROM EmployeeStandardWeek WHERE EmployeeId=@EmployeeId", cmd =>
+            this.Execute("DELETE FROM EmployeeStandardWeek WHERE EmployeeId=@EmployeeId", cmd =>
                 cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId));
         }
         #endregion
@@ -853,7 +694,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public bool IsCalendarLinked(Calendar calendar)
         {
-            return Convert.ToInt32(ExecuteScalar("SELECT COUNT(*) FROM Employee WHERE CalendarId=@Id", cmd =>
+            return Convert.ToInt32(this.Scalar("SELECT COUNT(*) FROM Employee WHERE CalendarId=@Id", cmd =>
                 cmd.CreateParameter("@Id", DbType.Guid, calendar.Id)), CultureInfo.InvariantCulture) > 0;
         }
 
@@ -877,7 +718,7 @@ namespace Workforce.LorlaTor.Services.Database
                 calendar.Id = Guid.NewGuid().ToComb();
             }
 
-            Execute("INSERT INTO Calendar (Id, Description, SuperCalendarId) VALUES (@Id, @Description, @SuperCalendarId)", cmd =>
+            this.Execute("INSERT INTO Calendar (Id, Description, SuperCalendarId) VALUES (@Id, @Description, @SuperCalendarId)", cmd =>
             {
                 cmd.CreateParameter("@Id", DbType.Guid, calendar.Id);
                 cmd.CreateParameter("@Description", DbType.String, calendar.Description);
@@ -887,7 +728,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void UpdateCalendar(Guid id, Calendar calendar)
         {
-            Execute("UPDATE Calendar SET Description=@Description, SuperCalendarId=@SuperCalendarId WHERE Id=@Id", cmd =>
+            this.Execute("UPDATE Calendar SET Description=@Description, SuperCalendarId=@SuperCalendarId WHERE Id=@Id", cmd =>
             {
                 cmd.CreateParameter("@Id", DbType.Guid, id);
                 cmd.CreateParameter("@Description", DbType.String, calendar.Description);
@@ -902,8 +743,8 @@ namespace Workforce.LorlaTor.Services.Database
         {
             using (TransactionScope scope = TransactionScopeBuilder.CreateDefault())
             {
-                Execute("DELETE FROM CalendarPublic WHERE CalendarId=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id));
-                Execute("DELETE FROM Calendar WHERE Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id));
+                this.Execute("DELETE FROM CalendarPublic WHERE CalendarId=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id));
+                this.Execute("DELETE FROM Calendar WHERE Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id));
                 scope.Complete();
             }
         }

@@ -45,34 +45,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         private Collection<ICode> Select(string sql, Action<DbCommand> parameters)
         {
-            var list = new Collection<ICode>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow("c", reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+            return new Collection<ICode>(this.ReadList<ICode>(sql, parameters, reader => ReadCurrentRow("c", reader)));
         }
 
         public Collection<ICode> RetrieveList(Guid masterId)
@@ -111,7 +84,7 @@ namespace Workforce.LorlaTor.Services.Database
         {
             code.Id = Guid.NewGuid().ToComb();
             code.IsStatic = true;
-            Execute(@"INSERT INTO Code (Id, CodesMasterID, Description, Sequence, IsStatic, IsNoLongerUsed, UpdateNumber)
+            this.Execute(@"INSERT INTO Code (Id, CodesMasterID, Description, Sequence, IsStatic, IsNoLongerUsed, UpdateNumber)
                         VALUES (@Id, @MasterId, @Description, @Sequence, 1, @IsNoLongerUsed, 0)",
                 cmd =>
                 {
@@ -125,7 +98,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Update(Guid masterId, ICode code, int sequence)
         {
-            Execute(@"UPDATE Code SET CodesMasterID=@MasterId, Description=@Description, Sequence=@Sequence,
+            this.Execute(@"UPDATE Code SET CodesMasterID=@MasterId, Description=@Description, Sequence=@Sequence,
                         IsNoLongerUsed=@IsNoLongerUsed, UpdateNumber=UpdateNumber+1 WHERE Id=@Id",
                 cmd =>
                 {
@@ -139,7 +112,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Delete(Guid id)
         {
-            Execute("DELETE FROM Code WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
+            this.Execute("DELETE FROM Code WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
         }
 
         /// <summary>
@@ -148,48 +121,10 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public bool IsLinked(Guid id)
         {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"SELECT (SELECT COUNT(*) FROM RosterDetail WHERE SchedDutyCodeId=@Id OR ActualDutyCodeId=@Id)
+            return Convert.ToInt32(this.Scalar(@"SELECT (SELECT COUNT(*) FROM RosterDetail WHERE SchedDutyCodeId=@Id OR ActualDutyCodeId=@Id)
                                                  + (SELECT COUNT(*) FROM AuditTAAdjustments WHERE AdjustReasonId=@Id)
-                                                 + (SELECT COUNT(*) FROM EmployeeClassificationDefault WHERE ReferenceId=@Id)";
-                        DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id);
-                        return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture) != 0;
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-        }
-
-        private void Execute(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                                                 + (SELECT COUNT(*) FROM EmployeeClassificationDefault WHERE ReferenceId=@Id)",
+                cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id)), CultureInfo.InvariantCulture) != 0;
         }
     }
 }

@@ -116,62 +116,26 @@ namespace Workforce.LorlaTor.Services.Database
         private int Execute(string sql, DepartmentCode code)
         {
             code = code ?? new DepartmentCode();
-            using (var connection = GetConnection())
+            return this.Execute(sql, command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = sql;
-                        command.CreateParameter("@Id", DbType.Guid, code.Id);
-                        command.CreateParameter("@LocationId", DbType.Guid, code.LocationId);
-                        command.CreateParameter("@AreaId", DbType.Guid, code.AreaId);
-                        command.CreateParameter("@Code", DbType.String, code.Code);
-                        command.CreateParameter("@Label", DbType.String, code.Label);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        return command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                command.CreateParameter("@Id", DbType.Guid, code.Id);
+                command.CreateParameter("@LocationId", DbType.Guid, code.LocationId);
+                command.CreateParameter("@AreaId", DbType.Guid, code.AreaId);
+                command.CreateParameter("@Code", DbType.String, code.Code);
+                command.CreateParameter("@Label", DbType.String, code.Label);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            });
         }
 
         private DepartmentCode Retrieve(string where, Guid locationId, Guid areaId, string code)
         {
-            using (var connection = GetConnection())
+            return this.ReadFirst(SelectColumns + where + " AND ApplicationId=@ApplicationId", command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = SelectColumns + where + " AND ApplicationId=@ApplicationId";
-                        command.CreateParameter("@LocationId", DbType.Guid, locationId);
-                        command.CreateParameter("@AreaId", DbType.Guid, areaId);
-                        command.CreateParameter("@Code", DbType.String, code);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        using (var reader = command.ExecuteReader())
-                        {
-                            if (reader.Read())
-                            {
-                                return ReadCurrentRow(reader);
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return null;
+                command.CreateParameter("@LocationId", DbType.Guid, locationId);
+                command.CreateParameter("@AreaId", DbType.Guid, areaId);
+                command.CreateParameter("@Code", DbType.String, code);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            }, ReadCurrentRow);
         }
     }
 }

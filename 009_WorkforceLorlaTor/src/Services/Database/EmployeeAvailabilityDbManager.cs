@@ -69,24 +69,11 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Delete(Guid employeeId, DayOfWeek dayOfWeek)
         {
-            using (DbConnection conn = GetConnection())
+            this.Execute("DELETE FROM EmployeeUnavailable WHERE EmployeeId=@EmployeeId AND DayOfWeek=@DayOfWeek", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "DELETE FROM EmployeeUnavailable WHERE EmployeeId=@EmployeeId AND DayOfWeek=@DayOfWeek";
-                        cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
-                        cmd.CreateParameter("@DayOfWeek", DbType.Int32, (int)dayOfWeek);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
+                cmd.CreateParameter("@DayOfWeek", DbType.Int32, (int)dayOfWeek);
+            });
         }
 
         public void Delete(Guid employeeId)
@@ -101,34 +88,10 @@ namespace Workforce.LorlaTor.Services.Database
 
         public IEnumerable<EmployeeUnavailableRecord> RetrieveList(Guid employeeId)
         {
-            List<EmployeeUnavailableRecord> list = new List<EmployeeUnavailableRecord>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + Columns.ColumnSelectList() + " FROM EmployeeUnavailable WHERE EmployeeId=@EmployeeId ORDER BY DayOfWeek, StartTime";
-                        cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            DatabaseOrdinalMapping mapping = new DatabaseOrdinalMapping(reader, Columns);
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return list;
+            DatabaseOrdinalMapping mapping = null;
+            return this.ReadList("SELECT " + Columns.ColumnSelectList() + " FROM EmployeeUnavailable WHERE EmployeeId=@EmployeeId ORDER BY DayOfWeek, StartTime",
+                cmd => cmd.CreateParameter("@EmployeeId", DbType.Guid, employeeId),
+                reader => ReadCurrentRow(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, Columns))));
         }
 
         /// <summary>

@@ -94,29 +94,11 @@ namespace Workforce.LorlaTor.Services.Database
         public void AssignCurrentEmployeeCodes(IEnumerable<Employee> employees)
         {
             var codes = new Dictionary<Guid, string>();
-            using (var connection = GetConnection())
+            foreach (KeyValuePair<Guid, string> code in this.ReadList("SELECT EmployeeId, Code FROM ifEmployee WHERE ApplicationId=@ApplicationId",
+                command => command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId),
+                reader => new KeyValuePair<Guid, string>(reader.ValueAsUniqueIdentifier("EmployeeId"), reader.ValueAsString("Code"))))
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = "SELECT EmployeeId, Code FROM ifEmployee WHERE ApplicationId=@ApplicationId";
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        using (var reader = command.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                codes[reader.ValueAsUniqueIdentifier("EmployeeId")] = reader.ValueAsString("Code");
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
+                codes[code.Key] = code.Value;
             }
 
             foreach (Employee employee in employees)
@@ -128,28 +110,14 @@ namespace Workforce.LorlaTor.Services.Database
 
         private int Execute(string sql, Guid employeeId, string code)
         {
-            using (var connection = GetConnection())
+            return this.Execute(sql, command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = sql;
-                        command.CreateParameter("@Id", DbType.Guid, Guid.NewGuid().ToComb());
-                        command.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
-                        command.CreateParameter("@EmptyId", DbType.Guid, Guid.Empty);
-                        command.CreateParameter("@Code", DbType.String, code);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        return command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                command.CreateParameter("@Id", DbType.Guid, Guid.NewGuid().ToComb());
+                command.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
+                command.CreateParameter("@EmptyId", DbType.Guid, Guid.Empty);
+                command.CreateParameter("@Code", DbType.String, code);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            });
         }
 
         /// <summary>
@@ -157,33 +125,11 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private object Read(string column, string keyColumn, DbType type, object key, object defaultValue)
         {
-            using (var connection = GetConnection())
+            return this.ReadFirst("SELECT " + column + " FROM ifEmployee WHERE " + keyColumn + "=@Key AND ApplicationId=@ApplicationId", command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = "SELECT " + column + " FROM ifEmployee WHERE " + keyColumn + "=@Key AND ApplicationId=@ApplicationId";
-                        command.CreateParameter("@Key", type, key);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        using (var reader = command.ExecuteReader())
-                        {
-                            if (reader.Read() && !reader.IsDBNull(0))
-                            {
-                                return column == "Code" ? (object)reader.ValueAsString(column) : reader.ValueAsUniqueIdentifier(column);
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return defaultValue;
+                command.CreateParameter("@Key", type, key);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            }, reader => reader.IsDBNull(0) ? null : column == "Code" ? (object)reader.ValueAsString(column) : reader.ValueAsUniqueIdentifier(column)) ?? defaultValue;
         }
     }
 }

@@ -161,56 +161,24 @@ namespace Workforce.LorlaTor.Services.Database
         private void Insert(EmployeeLeaveRequest request)
         {
             request.Id = Guid.NewGuid().ToComb();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"INSERT INTO EmployeeLeaveRequest (
+            this.Execute(@"INSERT INTO EmployeeLeaveRequest (
                                                 Id, GroupId, EmployeeId, DayTypeId, ApprovalStatus, RequestedDateTime, ApprovalDateTime,
                                                 FromDateTime, ToDateTime, StartTime, EndTime, RequestReason, DenialReason, ApproverId, IsCancellation
                                             ) VALUES (
                                                 @Id, @GroupId, @EmployeeId, @DayTypeId, @ApprovalStatus, @RequestedDateTime, @ApprovalDateTime,
                                                 @FromDateTime, @ToDateTime, @StartTime, @EndTime, @RequestReason, @DenialReason, @ApproverId, @IsCancellation
-                                            )";
-                        AddParameters(cmd, request);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                                            )", cmd => AddParameters(cmd, request));
         }
 
         private void Update(EmployeeLeaveRequest request)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"UPDATE EmployeeLeaveRequest SET
+            this.Execute(@"UPDATE EmployeeLeaveRequest SET
                                                 EmployeeId=@EmployeeId, DayTypeId=@DayTypeId, ApprovalStatus=@ApprovalStatus,
                                                 RequestedDateTime=@RequestedDateTime, ApprovalDateTime=@ApprovalDateTime,
                                                 FromDateTime=@FromDateTime, ToDateTime=@ToDateTime, StartTime=@StartTime, EndTime=@EndTime,
                                                 RequestReason=@RequestReason, DenialReason=@DenialReason, ApproverId=@ApproverId,
                                                 IsCancellation=@IsCancellation
-                                            WHERE Id=@Id AND GroupId=@GroupId";
-                        AddParameters(cmd, request);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                                            WHERE Id=@Id AND GroupId=@GroupId", cmd => AddParameters(cmd, request));
         }
 
         private static void AddParameters(DbCommand cmd, EmployeeLeaveRequest request)

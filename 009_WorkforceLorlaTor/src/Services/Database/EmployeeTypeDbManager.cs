@@ -157,56 +157,28 @@ namespace Workforce.LorlaTor.Services.Database
         public void Create(EmployeeType employeeType)
         {
             employeeType.Id = Guid.NewGuid().ToComb();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"INSERT INTO EmployeeType (
+            this.Execute(@"INSERT INTO EmployeeType (
                                                 Id, Description, IsActive, UpdateNumber, WorkTypeId, WageRateId, BreakTimeSetupId
                                             ) VALUES (
                                                 @Id, @Description, @IsActive, @UpdateNumber, @WorkTypeId, @WageRateId, @BreakTimeSetupId
-                                            )";
-                        DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, employeeType.Id);
-                        DBUtilities.CreateParameter(cmd, "@UpdateNumber", DbType.Int32, employeeType.UpdateNumber);
-                        AddParameters(cmd, employeeType);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                                            )", cmd =>
+            {
+                DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, employeeType.Id);
+                DBUtilities.CreateParameter(cmd, "@UpdateNumber", DbType.Int32, employeeType.UpdateNumber);
+                AddParameters(cmd, employeeType);
+            });
         }
 
         public void Update(Guid id, EmployeeType employeeType)
         {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"UPDATE EmployeeType SET
+            this.Execute(@"UPDATE EmployeeType SET
                                                 Description=@Description, IsActive=@IsActive, UpdateNumber=UpdateNumber+1,
                                                 WorkTypeId=@WorkTypeId, WageRateId=@WageRateId, BreakTimeSetupId=@BreakTimeSetupId
-                                            WHERE Id=@Id";
-                        DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id);
-                        AddParameters(cmd, employeeType);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                                            WHERE Id=@Id", cmd =>
+            {
+                DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id);
+                AddParameters(cmd, employeeType);
+            });
         }
 
         private static void AddParameters(DbCommand cmd, EmployeeType employeeType)

@@ -184,23 +184,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public int KioskCount(Guid groupId)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT COUNT(*) FROM KioskParam k INNER JOIN Area s ON s.Id = k.SiteId WHERE s.GroupId=@GroupId";
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            return Convert.ToInt32(this.Scalar("SELECT COUNT(*) FROM KioskParam k INNER JOIN Area s ON s.Id = k.SiteId WHERE s.GroupId=@GroupId", cmd => cmd.CreateParameter("@GroupId", DbType.Guid, groupId)), CultureInfo.InvariantCulture);
         }
 
         private static void CreateKioskParameters(DbCommand cmd, Guid id, Kiosk kiosk)
@@ -231,24 +215,8 @@ namespace Workforce.LorlaTor.Services.Database
             {
                 kiosk.Id = Guid.NewGuid().ToComb();
 
-                using (DbConnection conn = GetConnection())
-                {
-                    conn.Open();
-                    try
-                    {
-                        using (DbCommand cmd = conn.CreateDefaultCommand())
-                        {
-                            cmd.CommandText = "INSERT INTO KioskParam (" + Columns.ColumnSelectList() + ") VALUES (" +
-                                string.Join(", ", Columns.Select(o => "@" + o).ToArray()) + ")";
-                            CreateKioskParameters(cmd, kiosk.Id, kiosk);
-                            cmd.ExecuteNonQuery();
-                        }
-                    }
-                    finally
-                    {
-                        conn.Close();
-                    }
-                }
+                this.Execute("INSERT INTO KioskParam (" + Columns.ColumnSelectList() + ") VALUES (" +
+                                string.Join(", ", Columns.Select(o => "@" + o).ToArray()) + ")", cmd => CreateKioskParameters(cmd, kiosk.Id, kiosk));
 
                 SaveKioskParts(kiosk);
                 scope.Complete();
@@ -259,25 +227,9 @@ namespace Workforce.LorlaTor.Services.Database
         {
             using (TransactionScope scope = TransactionScopeBuilder.CreateDefault())
             {
-                using (DbConnection conn = GetConnection())
-                {
-                    conn.Open();
-                    try
-                    {
-                        using (DbCommand cmd = conn.CreateDefaultCommand())
-                        {
-                            cmd.CommandText = "UPDATE KioskParam SET " +
+                this.Execute("UPDATE KioskParam SET " +
                                 string.Join(", ", Columns.Where(o => o != "Id").Select(o => o + "=@" + o).ToArray()) +
-                                " WHERE Id=@Id";
-                            CreateKioskParameters(cmd, id, kiosk);
-                            cmd.ExecuteNonQuery();
-                        }
-                    }
-                    finally
-                    {
-                        conn.Close();
-                    }
-                }
+                                " WHERE Id=@Id", cmd => CreateKioskParameters(cmd, id, kiosk));
 
                 SaveKioskParts(kiosk);
                 scope.Complete();
@@ -401,45 +353,16 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void DeleteKioskAreas(Guid kioskId)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "DELETE FROM KioskArea WHERE KioskId=@KioskId";
-                        cmd.CreateParameter("@KioskId", DbType.Guid, kioskId);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            this.Execute("DELETE FROM KioskArea WHERE KioskId=@KioskId", cmd => cmd.CreateParameter("@KioskId", DbType.Guid, kioskId));
         }
 
         public void AddKioskArea(Guid kioskId, Guid areaId)
         {
-            using (DbConnection conn = GetConnection())
+            this.Execute("INSERT INTO KioskArea (KioskId, AreaId) VALUES (@KioskId, @AreaId)", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "INSERT INTO KioskArea (KioskId, AreaId) VALUES (@KioskId, @AreaId)";
-                        cmd.CreateParameter("@KioskId", DbType.Guid, kioskId);
-                        cmd.CreateParameter("@AreaId", DbType.Guid, areaId);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@KioskId", DbType.Guid, kioskId);
+                cmd.CreateParameter("@AreaId", DbType.Guid, areaId);
+            });
         }
 
         /// <summary>

@@ -62,29 +62,11 @@ namespace Workforce.LorlaTor.Services.Database
         public Dictionary<Guid, string> RetrieveAll()
         {
             var codes = new Dictionary<Guid, string>();
-            using (var connection = GetConnection())
+            foreach (KeyValuePair<Guid, string> code in this.ReadList("SELECT AreaId, Code FROM ifLocation WHERE ApplicationId=@ApplicationId",
+                command => command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId),
+                reader => new KeyValuePair<Guid, string>(reader.ValueAsUniqueIdentifier("AreaId"), reader.ValueAsString("Code"))))
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = "SELECT AreaId, Code FROM ifLocation WHERE ApplicationId=@ApplicationId";
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        using (var reader = command.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                codes[reader.ValueAsUniqueIdentifier("AreaId")] = reader.ValueAsString("Code");
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
+                codes[code.Key] = code.Value;
             }
 
             return codes;
@@ -117,28 +99,14 @@ namespace Workforce.LorlaTor.Services.Database
 
         private void Execute(string sql, Guid id, Guid areaId, string code, string label)
         {
-            using (var connection = GetConnection())
+            this.Execute(sql, command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = sql;
-                        command.CreateParameter("@Id", DbType.Guid, id);
-                        command.CreateParameter("@AreaId", DbType.Guid, areaId);
-                        command.CreateParameter("@Code", DbType.String, code);
-                        command.CreateParameter("@Label", DbType.String, label);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                command.CreateParameter("@Id", DbType.Guid, id);
+                command.CreateParameter("@AreaId", DbType.Guid, areaId);
+                command.CreateParameter("@Code", DbType.String, code);
+                command.CreateParameter("@Label", DbType.String, label);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            });
         }
 
         /// <summary>
@@ -146,33 +114,11 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private object Read(string column, string keyColumn, DbType type, object key, object defaultValue)
         {
-            using (var connection = GetConnection())
+            return this.ReadFirst("SELECT " + column + " FROM ifLocation WHERE " + keyColumn + "=@Key AND ApplicationId=@ApplicationId", command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = "SELECT " + column + " FROM ifLocation WHERE " + keyColumn + "=@Key AND ApplicationId=@ApplicationId";
-                        command.CreateParameter("@Key", type, key);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        using (var reader = command.ExecuteReader())
-                        {
-                            if (reader.Read() && !reader.IsDBNull(0))
-                            {
-                                return defaultValue is Guid ? (object)reader.ValueAsUniqueIdentifier(column) : reader.ValueAsString(column);
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return defaultValue;
+                command.CreateParameter("@Key", type, key);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            }, reader => reader.IsDBNull(0) ? null : defaultValue is Guid ? (object)reader.ValueAsUniqueIdentifier(column) : reader.ValueAsString(column)) ?? defaultValue;
         }
     }
 }

@@ -24,47 +24,21 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void CreatePayrollNote(DateTime weekending, Guid groupId, string note)
         {
-            using (DbConnection connection = GetConnection())
+            this.Execute("INSERT INTO PayrollNote (WeekendingDate, GroupId, Note) VALUES (@Weekending, @GroupId, @Note)", cmd =>
             {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "INSERT INTO PayrollNote (WeekendingDate, GroupId, Note) VALUES (@Weekending, @GroupId, @Note)";
-                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        cmd.CreateParameter("@Note", DbType.String, note);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                cmd.CreateParameter("@Note", DbType.String, note);
+            });
         }
 
         public void DeletePayrollNotes(DateTime weekending, Guid groupId)
         {
-            using (DbConnection connection = GetConnection())
+            this.Execute("DELETE FROM PayrollNote WHERE WeekendingDate=@Weekending AND GroupId=@GroupId", cmd =>
             {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "DELETE FROM PayrollNote WHERE WeekendingDate=@Weekending AND GroupId=@GroupId";
-                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+            });
         }
 
         public Collection<string> RetrievePayrollNotes(DateTime weekending, Guid groupId)

@@ -102,26 +102,12 @@ namespace Workforce.LorlaTor.Services.Database
 
         private void Execute(string sql, Guid id, string entitlementCode)
         {
-            using (var connection = GetConnection())
+            this.Execute(sql, command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = sql;
-                        command.CreateParameter("@Id", DbType.Guid, id);
-                        command.CreateParameter("@EntitlementCode", DbType.String, entitlementCode);
-                        command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
-                        command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                command.CreateParameter("@Id", DbType.Guid, id);
+                command.CreateParameter("@EntitlementCode", DbType.String, entitlementCode);
+                command.CreateParameter("@ApplicationId", DbType.Int32, ApplicationId);
+            });
         }
     }
 }

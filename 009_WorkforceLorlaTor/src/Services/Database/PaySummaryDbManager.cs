@@ -41,25 +41,11 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Delete(DateTime weekending, Guid groupId)
         {
-            using (var connection = GetConnection())
+            this.Execute(@"DELETE FROM ifIPaySummary WHERE PeriodEndingId IN (SELECT Id FROM ifIPayPayPeriods WHERE PeriodEnding=@Weekending AND GroupId=@GroupId)", command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = @"DELETE FROM ifIPaySummary WHERE PeriodEndingId IN (SELECT Id FROM ifIPayPayPeriods WHERE PeriodEnding=@Weekending AND GroupId=@GroupId)";
-                        command.CreateParameter("@Weekending", DbType.Date, weekending.Date);
-                        command.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                command.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                command.CreateParameter("@GroupId", DbType.Guid, groupId);
+            });
         }
 
         public Collection<PayrollSummary> RetrieveList(Guid groupId, DateTime weekending)
@@ -187,31 +173,17 @@ namespace Workforce.LorlaTor.Services.Database
 
         private void Execute(string sql, PayrollSummary summary)
         {
-            using (var connection = GetConnection())
+            this.Execute(sql, command =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = sql;
-                        command.CreateParameter("@Id", DbType.Guid, summary.Id);
-                        command.CreateParameter("@AreaId", DbType.Guid, summary.AreaId);
-                        command.CreateParameter("@PeriodEndingId", DbType.Guid, summary.PeriodEndingId);
-                        command.CreateParameter("@CategoryId", DbType.Int32, summary.Category.Id);
-                        command.CreateParameter("@CalculatedHours", DbType.Decimal, summary.CalculatedHours);
-                        command.CreateParameter("@CalculatedAmount", DbType.Decimal, summary.CalculatedAmount);
-                        command.CreateParameter("@ActualHours", DbType.Decimal, summary.ActualHours);
-                        command.CreateParameter("@ActualAmount", DbType.Decimal, summary.ActualAmount);
-                        command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                command.CreateParameter("@Id", DbType.Guid, summary.Id);
+                command.CreateParameter("@AreaId", DbType.Guid, summary.AreaId);
+                command.CreateParameter("@PeriodEndingId", DbType.Guid, summary.PeriodEndingId);
+                command.CreateParameter("@CategoryId", DbType.Int32, summary.Category.Id);
+                command.CreateParameter("@CalculatedHours", DbType.Decimal, summary.CalculatedHours);
+                command.CreateParameter("@CalculatedAmount", DbType.Decimal, summary.CalculatedAmount);
+                command.CreateParameter("@ActualHours", DbType.Decimal, summary.ActualHours);
+                command.CreateParameter("@ActualAmount", DbType.Decimal, summary.ActualAmount);
+            });
         }
     }
 }

@@ -46,23 +46,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Delete(ReportBatch batch)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "DELETE FROM ReportBatchReport WHERE ReportBatchId=@Id; DELETE FROM ReportBatch WHERE Id=@Id";
-                        cmd.CreateParameter("@Id", DbType.Guid, batch.Id);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            this.Execute("DELETE FROM ReportBatchReport WHERE ReportBatchId=@Id; DELETE FROM ReportBatch WHERE Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, batch.Id));
         }
 
         public ReportBatch Retrieve(Guid batchId)
@@ -186,28 +170,15 @@ namespace Workforce.LorlaTor.Services.Database
 
         private void Insert(ReportBatch batch)
         {
-            using (DbConnection conn = GetConnection())
+            this.Execute(@"INSERT INTO ReportBatch (Id, GroupId, Description, Recipients, IncludePayroll)
+                                            VALUES (@Id, @GroupId, @Description, @Recipients, @IncludePayroll)", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"INSERT INTO ReportBatch (Id, GroupId, Description, Recipients, IncludePayroll)
-                                            VALUES (@Id, @GroupId, @Description, @Recipients, @IncludePayroll)";
-                        cmd.CreateParameter("@Id", DbType.Guid, batch.Id);
-                        cmd.CreateParameter("@GroupId", DbType.Guid, batch.GroupId);
-                        cmd.CreateParameter("@Description", DbType.String, batch.Description);
-                        cmd.CreateParameter("@Recipients", DbType.String, batch.Recipients);
-                        cmd.CreateParameter("@IncludePayroll", DbType.Boolean, batch.IncludePayroll);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@Id", DbType.Guid, batch.Id);
+                cmd.CreateParameter("@GroupId", DbType.Guid, batch.GroupId);
+                cmd.CreateParameter("@Description", DbType.String, batch.Description);
+                cmd.CreateParameter("@Recipients", DbType.String, batch.Recipients);
+                cmd.CreateParameter("@IncludePayroll", DbType.Boolean, batch.IncludePayroll);
+            });
         }
 
         /// <summary>

@@ -31,28 +31,15 @@ namespace Workforce.LorlaTor.Services.Database
         public void Create(SyncInfo info)
         {
             info.Id = Guid.NewGuid().ToComb();
-            using (DbConnection conn = GetConnection())
+            this.Execute(@"INSERT INTO SyncInfo (Id, AreaId, ConnectionString, LastSyncTime, SyncVersion)
+                                            VALUES (@Id, @AreaId, @ConnectionString, @LastSyncTime, @SyncVersion)", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"INSERT INTO SyncInfo (Id, AreaId, ConnectionString, LastSyncTime, SyncVersion)
-                                            VALUES (@Id, @AreaId, @ConnectionString, @LastSyncTime, @SyncVersion)";
-                        cmd.CreateParameter("@Id", DbType.Guid, info.Id);
-                        cmd.CreateParameter("@AreaId", DbType.Guid, info.AreaId);
-                        cmd.CreateParameter("@ConnectionString", DbType.String, info.ConnectionString);
-                        cmd.CreateParameter("@LastSyncTime", DbType.DateTime, info.LastSyncTime.NullIfDefault(DateTime.MinValue));
-                        cmd.CreateParameter("@SyncVersion", DbType.Int32, info.SyncVersion);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@Id", DbType.Guid, info.Id);
+                cmd.CreateParameter("@AreaId", DbType.Guid, info.AreaId);
+                cmd.CreateParameter("@ConnectionString", DbType.String, info.ConnectionString);
+                cmd.CreateParameter("@LastSyncTime", DbType.DateTime, info.LastSyncTime.NullIfDefault(DateTime.MinValue));
+                cmd.CreateParameter("@SyncVersion", DbType.Int32, info.SyncVersion);
+            });
         }
 
         public bool Exists(Guid areaId)

@@ -396,68 +396,20 @@ namespace Workforce.LorlaTor.Services.Database
             }
 
             rosterDetail.Id = Guid.NewGuid().ToComb();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "INSERT INTO RosterDetail (" + Columns.ColumnSelectList() + ") VALUES (" +
-                            string.Join(", ", Columns.Select(o => "@" + o).ToArray()) + ")";
-                        CreateDetailParameters(cmd, rosterDetail.Id, rosterDetail);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            this.Execute("INSERT INTO RosterDetail (" + Columns.ColumnSelectList() + ") VALUES (" +
+                            string.Join(", ", Columns.Select(o => "@" + o).ToArray()) + ")", cmd => CreateDetailParameters(cmd, rosterDetail.Id, rosterDetail));
         }
 
         public void Update(Guid id, RosterDetail rosterDetail)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "UPDATE RosterDetail SET " +
+            this.Execute("UPDATE RosterDetail SET " +
                             string.Join(", ", Columns.Where(o => o != "Id").Select(o => o + "=@" + o).ToArray()) +
-                            " WHERE Id=@Id";
-                        CreateDetailParameters(cmd, id, rosterDetail);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                            " WHERE Id=@Id", cmd => CreateDetailParameters(cmd, id, rosterDetail));
         }
 
         public void Delete(Guid id)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "DELETE FROM RosterDetail WHERE Id=@Id";
-                        cmd.CreateParameter("@Id", DbType.Guid, id);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            this.Execute("DELETE FROM RosterDetail WHERE Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id));
         }
 
         /// <summary>
@@ -465,28 +417,15 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Create(TimeAttendanceLog record)
         {
-            using (DbConnection conn = GetConnection())
+            this.Execute(@"INSERT INTO TimeAttendanceLog (ActivityDateTime, ActivityType, PayrollNumber, TerminalName, ApplicationCode)
+                                            VALUES (@ActivityDateTime, @ActivityType, @PayrollNumber, @TerminalName, @ApplicationCode)", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"INSERT INTO TimeAttendanceLog (ActivityDateTime, ActivityType, PayrollNumber, TerminalName, ApplicationCode)
-                                            VALUES (@ActivityDateTime, @ActivityType, @PayrollNumber, @TerminalName, @ApplicationCode)";
-                        cmd.CreateParameter("@ActivityDateTime", DbType.DateTime, record.ActivityDateTime.NullIfDefault());
-                        cmd.CreateParameter("@ActivityType", DbType.Int32, record.ActivityType);
-                        cmd.CreateParameter("@PayrollNumber", DbType.String, record.PayrollNumber);
-                        cmd.CreateParameter("@TerminalName", DbType.String, record.TerminalName);
-                        cmd.CreateParameter("@ApplicationCode", DbType.String, record.ApplicationCode);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@ActivityDateTime", DbType.DateTime, record.ActivityDateTime.NullIfDefault());
+                cmd.CreateParameter("@ActivityType", DbType.Int32, record.ActivityType);
+                cmd.CreateParameter("@PayrollNumber", DbType.String, record.PayrollNumber);
+                cmd.CreateParameter("@TerminalName", DbType.String, record.TerminalName);
+                cmd.CreateParameter("@ApplicationCode", DbType.String, record.ApplicationCode);
+            });
         }
 
         /// <summary>
@@ -566,47 +505,18 @@ namespace Workforce.LorlaTor.Services.Database
         public Guid AddRosterSundry(Guid rosterDetailId, Guid penaltyId)
         {
             Guid id = Guid.NewGuid().ToComb();
-            using (DbConnection conn = GetConnection())
+            this.Execute("INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@Id, @RosterDetailId, @PenaltyId)", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@Id, @RosterDetailId, @PenaltyId)";
-                        cmd.CreateParameter("@Id", DbType.Guid, id);
-                        cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
-                        cmd.CreateParameter("@PenaltyId", DbType.Guid, penaltyId);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@Id", DbType.Guid, id);
+                cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
+                cmd.CreateParameter("@PenaltyId", DbType.Guid, penaltyId);
+            });
             return id;
         }
 
         public void ClearRosterSundries(Guid rosterDetailId)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "DELETE FROM RosterSundry WHERE RosterDetailId=@RosterDetailId";
-                        cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            this.Execute("DELETE FROM RosterSundry WHERE RosterDetailId=@RosterDetailId", cmd => cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId));
         }
         #endregion
 

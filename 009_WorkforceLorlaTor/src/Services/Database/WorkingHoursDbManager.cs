@@ -204,24 +204,7 @@ namespace Workforce.LorlaTor.Services.Database
         #region Employees
         public int EmployeeCount(WorkingHours workingHour)
         {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT COUNT(*) FROM Employee WHERE WorkingHoursId=@Id";
-                        DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, workingHour.Id);
-                        return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+            return Convert.ToInt32(this.Scalar("SELECT COUNT(*) FROM Employee WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, workingHour.Id)), CultureInfo.InvariantCulture);
         }
 
         public Dictionary<Guid, int> RetrieveEmployeeCounts()
