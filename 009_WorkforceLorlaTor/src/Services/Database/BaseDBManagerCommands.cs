@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using RENDALOR.Database.Core;
 
 namespace Workforce.LorlaTor.Services.Database
@@ -38,6 +39,14 @@ namespace Workforce.LorlaTor.Services.Database
         public static object Scalar(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
         {
             return manager.Run(sql, addParameters, command => command.ExecuteScalar());
+        }
+
+        /// <summary>
+        /// The number that the query returns (a COUNT).
+        /// </summary>
+        public static int Count(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
+        {
+            return Convert.ToInt32(manager.Scalar(sql, addParameters), CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -192,12 +192,12 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Delete(Guid id)
         {
-            Execute("DELETE FROM EmployeeType WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
+            this.Execute("DELETE FROM EmployeeType WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
         }
 
         public bool IsDescriptionUsed(string description)
         {
-            return Count("SELECT COUNT(*) FROM EmployeeType WHERE Description=@Description",
+            return this.Count("SELECT COUNT(*) FROM EmployeeType WHERE Description=@Description",
                 cmd => DBUtilities.CreateParameter(cmd, "@Description", DbType.String, description)) != 0;
         }
 
@@ -206,7 +206,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public bool IsUsedInRoster(EmployeeType employeeType)
         {
-            return Count("SELECT COUNT(*) FROM RosterDetail WHERE SchedEmployeeTypeId=@Id OR ActualEmployeeTypeId=@Id",
+            return this.Count("SELECT COUNT(*) FROM RosterDetail WHERE SchedEmployeeTypeId=@Id OR ActualEmployeeTypeId=@Id",
                 cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, employeeType.Id)) != 0;
         }
 
@@ -216,7 +216,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public bool IsUsedInRoster(EmployeeTypeClassification classification)
         {
-            return Count(@"SELECT COUNT(*) FROM RosterDetail rd
+            return this.Count(@"SELECT COUNT(*) FROM RosterDetail rd
                             INNER JOIN Roster ON Roster.Id = rd.RosterId
                             WHERE rd.EmployeeId=@EmployeeId AND Roster.RosterStatusCodeId <> @Completed
                             AND ((rd.SchedEmployeeTypeId=@EmployeeTypeId AND rd.SchedClassificationCodeId=@ClassificationId)
@@ -232,7 +232,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void AddPenalty(EmployeeType employeeType, Penalty penalty)
         {
-            Execute("INSERT INTO EmployeeTypePenalty (EmployeeTypeId, PenaltyId) VALUES (@EmployeeTypeId, @PenaltyId)",
+            this.Execute("INSERT INTO EmployeeTypePenalty (EmployeeTypeId, PenaltyId) VALUES (@EmployeeTypeId, @PenaltyId)",
                 cmd =>
                 {
                     DBUtilities.CreateParameter(cmd, "@EmployeeTypeId", DbType.Guid, employeeType.Id);
@@ -242,7 +242,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void RemovePenalty(EmployeeType employeeType, Penalty penalty)
         {
-            Execute("DELETE FROM EmployeeTypePenalty WHERE EmployeeTypeId=@EmployeeTypeId AND PenaltyId=@PenaltyId",
+            this.Execute("DELETE FROM EmployeeTypePenalty WHERE EmployeeTypeId=@EmployeeTypeId AND PenaltyId=@PenaltyId",
                 cmd =>
                 {
                     DBUtilities.CreateParameter(cmd, "@EmployeeTypeId", DbType.Guid, employeeType.Id);
@@ -261,14 +261,14 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public bool Exists(EmployeeClassificationDefault classification)
         {
-            return Count(@"SELECT COUNT(*) FROM EmployeeClassificationDefault
+            return this.Count(@"SELECT COUNT(*) FROM EmployeeClassificationDefault
                             WHERE EmployeeId=@EmployeeId AND ReferenceType=@ReferenceType AND ReferenceId=@ReferenceId",
                 cmd => AddReferenceParameters(cmd, classification)) != 0;
         }
 
         public void AddClassificationDefault(EmployeeClassificationDefault classification)
         {
-            Execute(@"INSERT INTO EmployeeClassificationDefault (
+            this.Execute(@"INSERT INTO EmployeeClassificationDefault (
                             EmployeeId, ReferenceType, ReferenceId, EmployeeTypeId, WageRateDetailId
                         ) VALUES (
                             @EmployeeId, @ReferenceType, @ReferenceId, @EmployeeTypeId, @WageRateDetailId
@@ -286,7 +286,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void RemoveClassificationDefault(EmployeeClassificationDefault classification)
         {
-            Execute("DELETE FROM EmployeeClassificationDefault WHERE EmployeeId=@EmployeeId AND ReferenceType=@ReferenceType AND ReferenceId=@ReferenceId",
+            this.Execute("DELETE FROM EmployeeClassificationDefault WHERE EmployeeId=@EmployeeId AND ReferenceType=@ReferenceType AND ReferenceId=@ReferenceId",
                 cmd => AddReferenceParameters(cmd, classification));
         }
 
@@ -353,49 +353,5 @@ namespace Workforce.LorlaTor.Services.Database
             return list;
         }
         #endregion
-
-        private void Execute(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-        }
-
-        private int Count(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-        }
     }
 }

@@ -120,30 +120,9 @@ namespace Workforce.LorlaTor.Services.Database
             return " AND r.RosterStatusCodeId IN (" + string.Join(", ", status.Select((o, i) => "@Status" + i).ToArray()) + ")";
         }
 
-        private void Execute(string sql, Action<DbCommand> addParameters)
-        {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        addParameters(cmd);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-        }
-
         private void SetStatus(Roster roster, RosterStatus status, bool isActivated)
         {
-            Execute("UPDATE Roster SET RosterStatusCodeId=@RosterStatus, IsActivated=@IsActivated WHERE Id=@Id", cmd =>
+            this.Execute("UPDATE Roster SET RosterStatusCodeId=@RosterStatus, IsActivated=@IsActivated WHERE Id=@Id", cmd =>
                 {
                     cmd.CreateParameter("@Id", DbType.Guid, roster.Id);
                     cmd.CreateParameter("@RosterStatus", DbType.Int32, status);
@@ -156,7 +135,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         private void SetUserLock(Roster roster, bool isUserLocked)
         {
-            Execute("UPDATE Roster SET IsUserLocked=@IsUserLocked WHERE Id=@Id", cmd =>
+            this.Execute("UPDATE Roster SET IsUserLocked=@IsUserLocked WHERE Id=@Id", cmd =>
                 {
                     cmd.CreateParameter("@Id", DbType.Guid, roster.Id);
                     cmd.CreateParameter("@IsUserLocked", DbType.Boolean, isUserLocked);
@@ -328,7 +307,7 @@ namespace Workforce.LorlaTor.Services.Database
         {
             roster.Id = Guid.NewGuid().ToComb();
 
-            Execute(@"INSERT INTO Roster (
+            this.Execute(@"INSERT INTO Roster (
                             Id, AreaId, Description, Notes, WeekStartingDate, WeekendingDate, RosterStatusCodeId, IsActive, IsActivated,
                             IsUserLocked, StandardWorkingWeek, BasedUponRosterId, TargetWageCostPct, TargetWageAmount, TargetApplyTypeId,
                             TargetAvgAge, DaysOfOperation, OperationalMinutes, AreaStartOfDay, RevenueAmount
@@ -399,7 +378,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Update(Guid rosterId, Roster roster)
         {
-            Execute(@"UPDATE Roster SET
+            this.Execute(@"UPDATE Roster SET
                             Description=@Description, Notes=@Notes, RosterStatusCodeId=@RosterStatus, IsActive=@IsActive,
                             StandardWorkingWeek=@StandardWorkingWeek, TargetWageCostPct=@TargetWageCostPct, TargetWageAmount=@TargetWageAmount,
                             TargetApplyTypeId=@TargetApplyTypeId, TargetAvgAge=@TargetAvgAge, DaysOfOperation=@DaysOfOperation,
@@ -487,7 +466,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Delete(Guid rosterId)
         {
-            Execute(@"DELETE FROM RosterSundry WHERE RosterDetailId IN (SELECT Id FROM RosterDetail WHERE RosterId=@Id);
+            this.Execute(@"DELETE FROM RosterSundry WHERE RosterDetailId IN (SELECT Id FROM RosterDetail WHERE RosterId=@Id);
                       DELETE FROM RosterDetail WHERE RosterId=@Id;
                       DELETE FROM Roster WHERE Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, rosterId));
         }

@@ -151,27 +151,6 @@ namespace Workforce.LorlaTor.Services.Database
             return details;
         }
 
-        private void Execute(string sql, Action<DbCommand> addParameters)
-        {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        addParameters(cmd);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-        }
-
         /// <summary>
         /// The parameters of one side's columns (ScheduledColumns or ActualColumns, side "Sched" or
         /// "Actual"): its times, employee type, classification and duty.
@@ -215,7 +194,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void SetAuctionId(Guid rosterDetailId, int auctionId)
         {
-            Execute("UPDATE RosterDetail SET AuctionId=@AuctionId WHERE Id=@Id", cmd =>
+            this.Execute("UPDATE RosterDetail SET AuctionId=@AuctionId WHERE Id=@Id", cmd =>
                 {
                     cmd.CreateParameter("@Id", DbType.Guid, rosterDetailId);
                     cmd.CreateParameter("@AuctionId", DbType.Int32, auctionId.NullIfDefault());
@@ -262,7 +241,7 @@ namespace Workforce.LorlaTor.Services.Database
         public Guid AddRosterSundry(Guid rosterDetailId, Guid penaltyId)
         {
             Guid id = Guid.NewGuid().ToComb();
-            Execute("INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@Id, @RosterDetailId, @PenaltyId)", cmd =>
+            this.Execute("INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@Id, @RosterDetailId, @PenaltyId)", cmd =>
                 {
                     cmd.CreateParameter("@Id", DbType.Guid, id);
                     cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
@@ -278,7 +257,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void RemoveRosterSundry(Guid rosterDetailId, Guid penaltyId)
         {
-            Execute("DELETE FROM RosterSundry WHERE RosterDetailId=@RosterDetailId AND PenaltyId=@PenaltyId", cmd =>
+            this.Execute("DELETE FROM RosterSundry WHERE RosterDetailId=@RosterDetailId AND PenaltyId=@PenaltyId", cmd =>
                 {
                     cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
                     cmd.CreateParameter("@PenaltyId", DbType.Guid, penaltyId);
@@ -291,7 +270,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void UpdateActuals(Guid rosterDetailId, RosterDetail rosterDetail)
         {
-            Execute(@"UPDATE RosterDetail SET EmployeeId=@EmployeeId, RosterDetailDate=@RosterDetailDate, DayOfWeekCodeId=@DayOfWeekCodeId,
+            this.Execute(@"UPDATE RosterDetail SET EmployeeId=@EmployeeId, RosterDetailDate=@RosterDetailDate, DayOfWeekCodeId=@DayOfWeekCodeId,
                             Status=@Status, TillRequired=@TillRequired, IsApproved=@IsApproved, " + SetList(ActualColumns) + @"
                         WHERE Id=@Id", cmd =>
                 {
@@ -307,7 +286,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void UpdateScheduled(Guid rosterDetailId, RosterDetail rosterDetail)
         {
-            Execute(@"UPDATE RosterDetail SET EmployeeId=@EmployeeId, RosterDetailDate=@RosterDetailDate, DayOfWeekCodeId=@DayOfWeekCodeId,
+            this.Execute(@"UPDATE RosterDetail SET EmployeeId=@EmployeeId, RosterDetailDate=@RosterDetailDate, DayOfWeekCodeId=@DayOfWeekCodeId,
                             Status=@Status, TillRequired=@TillRequired, " + SetList(ScheduledColumns) + @"
                         WHERE Id=@Id", cmd =>
                 {
@@ -393,7 +372,7 @@ namespace Workforce.LorlaTor.Services.Database
             rosterDetail.Id = Guid.NewGuid().ToComb();
             rosterDetail.RosterId = roster.Id;
 
-            Execute(@"INSERT INTO RosterDetail (
+            this.Execute(@"INSERT INTO RosterDetail (
                             Id, RosterId, EmployeeId, RosterDetailDate, DayOfWeekCodeId, Status, TillRequired, IsApproved, AuctionId, " +
                             string.Join(", ", ScheduledColumns.Concat(ActualColumns).ToArray()) + @"
                         ) VALUES (
@@ -415,7 +394,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Delete(Guid id)
         {
-            Execute(@"DELETE FROM RosterSundry WHERE RosterDetailId=@Id;
+            this.Execute(@"DELETE FROM RosterSundry WHERE RosterDetailId=@Id;
                       DELETE FROM RosterDetail WHERE Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id));
         }
 

@@ -121,54 +121,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         private IEnumerable<Note> RetrieveNotes(string where, Action<DbCommand> parameters)
         {
-            var notes = new List<Note>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = NoteSelect + where + " ORDER BY SN.WeekendingDate, SN.NoteDate";
-                        parameters(cmd);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, "SN", Columns);
-                            while (reader.Read())
-                            {
-                                notes.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return notes;
-        }
-
-        private object Execute(string sql, Action<DbCommand> parameters, bool isScalar)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        return isScalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+            DatabaseOrdinalMapping mapping = null;
+            return this.ReadList(NoteSelect + where + " ORDER BY SN.WeekendingDate, SN.NoteDate", parameters,
+                reader => ReadCurrentRow(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, "SN", Columns))));
         }
 
         /// <summary>
@@ -176,8 +131,8 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public int CountUnactionedWarnings(Guid groupId)
         {
-            return Convert.ToInt32(Execute("SELECT COUNT(*) FROM SystemNote WHERE GroupId=@GroupId AND IsWarning=1 AND ActionedDate IS NULL",
-                cmd => cmd.CreateParameter("@GroupId", DbType.Guid, groupId), true), CultureInfo.InvariantCulture);
+            return Convert.ToInt32(this.Scalar("SELECT COUNT(*) FROM SystemNote WHERE GroupId=@GroupId AND IsWarning=1 AND ActionedDate IS NULL",
+                cmd => cmd.CreateParameter("@GroupId", DbType.Guid, groupId)), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -185,12 +140,12 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void PurgeNonActionedRecord(Guid groupId, DateTime weekending, CostType costType)
         {
-            Execute("DELETE FROM SystemNote WHERE GroupId=@GroupId AND WeekendingDate=@Weekending AND CostType=@CostType AND ActionedDate IS NULL", cmd =>
+            this.Execute("DELETE FROM SystemNote WHERE GroupId=@GroupId AND WeekendingDate=@Weekending AND CostType=@CostType AND ActionedDate IS NULL", cmd =>
             {
                 cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
                 cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
                 cmd.CreateParameter("@CostType", DbType.Int32, costType);
-            }, false);
+            });
         }
 
         /// <summary>
@@ -198,11 +153,11 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void PurgeNotes(Guid groupId, NoteType noteType)
         {
-            Execute("DELETE FROM SystemNote WHERE GroupId=@GroupId AND NoteType=@NoteType", cmd =>
+            this.Execute("DELETE FROM SystemNote WHERE GroupId=@GroupId AND NoteType=@NoteType", cmd =>
             {
                 cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
                 cmd.CreateParameter("@NoteType", DbType.Int32, noteType);
-            }, false);
+            });
         }
 
         public void Create(Note note)
@@ -216,7 +171,7 @@ namespace Workforce.LorlaTor.Services.Database
             var employeeNote = note as EmployeeNote;
             var revenueNote = note as RevenueNote;
             var areaNote = note as AreaNote;
-            Execute(@"INSERT INTO SystemNote (
+            this.Execute(@"INSERT INTO SystemNote (
                           Id, GroupId, WeekendingDate, CostType, NoteType, IsWarning, NoteDate, NoteText, ActionedDate, ActionedSecUserId,
                           RosterDetailId, ConflictRosterDetailId, ConflictLeaveDate, PenaltyId, EmployeeId, SiteId, AreaId, TargetWageCostPct
                       ) VALUES (
@@ -242,7 +197,7 @@ namespace Workforce.LorlaTor.Services.Database
                 cmd.CreateParameter("@SiteId", DbType.Guid, revenueNote == null ? (object)null : revenueNote.Site.Id);
                 cmd.CreateParameter("@AreaId", DbType.Guid, areaNote == null ? (object)null : areaNote.Area.Id);
                 cmd.CreateParameter("@TargetWageCostPct", DbType.Decimal, areaNote == null ? (object)null : areaNote.TargetWageCostPercentage);
-            }, false);
+            });
         }
 
         /// <summary>
@@ -286,13 +241,13 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Update(Guid id, Note note)
         {
-            Execute("UPDATE SystemNote SET NoteText=@NoteText, ActionedDate=@ActionedDate, ActionedSecUserId=@ActionedSecUserId WHERE Id=@Id", cmd =>
+            this.Execute("UPDATE SystemNote SET NoteText=@NoteText, ActionedDate=@ActionedDate, ActionedSecUserId=@ActionedSecUserId WHERE Id=@Id", cmd =>
             {
                 cmd.CreateParameter("@Id", DbType.Guid, id);
                 cmd.CreateParameter("@NoteText", DbType.String, note.NoteText);
                 cmd.CreateParameter("@ActionedDate", DbType.DateTime, note.ActionedDate.NullIfDefault());
                 cmd.CreateParameter("@ActionedSecUserId", DbType.Guid, note.ActionedUser == null ? null : note.ActionedUser.Id.NullIfDefault());
-            }, false);
+            });
         }
 
         public T Retrieve<T>(Guid noteId) where T : Note

@@ -247,7 +247,7 @@ namespace Workforce.LorlaTor.Services.Database
             using (TransactionScope scope = TransactionScopeBuilder.CreateDefault())
             {
                 hours.Id = Guid.NewGuid().ToComb();
-                Execute(@"INSERT INTO WorkingHours (
+                this.Execute(@"INSERT INTO WorkingHours (
                                 Id, Description, WorkTypeId, WeekCycleCount, DefaultHoursPerWeek, LeaveHoursPerDay
                             ) VALUES (
                                 @Id, @Description, @WorkTypeId, @WeekCycleCount, @DefaultHoursPerWeek, @LeaveHoursPerDay
@@ -265,13 +265,13 @@ namespace Workforce.LorlaTor.Services.Database
         {
             using (TransactionScope scope = TransactionScopeBuilder.CreateDefault())
             {
-                Execute(@"UPDATE WorkingHours SET
+                this.Execute(@"UPDATE WorkingHours SET
                                 Description=@Description, WorkTypeId=@WorkTypeId, WeekCycleCount=@WeekCycleCount,
                                 DefaultHoursPerWeek=@DefaultHoursPerWeek, LeaveHoursPerDay=@LeaveHoursPerDay
                             WHERE Id=@Id",
                     cmd => AddParameters(cmd, id, hours));
-                Execute("DELETE FROM WorkingHoursDetail WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
-                Execute("DELETE FROM WorkingHoursLimit WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
+                this.Execute("DELETE FROM WorkingHoursDetail WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
+                this.Execute("DELETE FROM WorkingHoursLimit WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
                 CreateDetailsAndLimits(id, hours);
                 scope.Complete();
             }
@@ -291,7 +291,7 @@ namespace Workforce.LorlaTor.Services.Database
         {
             foreach (WorkingHoursDetail detail in hours.Details)
             {
-                Execute(@"INSERT INTO WorkingHoursDetail (
+                this.Execute(@"INSERT INTO WorkingHoursDetail (
                                 WorkingHoursId, CategoryId, DayOfWeek, RosterCycleId, NormalHours, MinimumHours, LeaveHours, PublicHolidayLeaveHours
                             ) VALUES (
                                 @WorkingHoursId, @CategoryId, @DayOfWeek, @RosterCycleId, @NormalHours, @MinimumHours, @LeaveHours, @PublicHolidayLeaveHours
@@ -312,7 +312,7 @@ namespace Workforce.LorlaTor.Services.Database
             foreach (WorkingHoursLimit limit in hours.Limits)
             {
                 limit.WorkingHourId = id;
-                Execute(@"INSERT INTO WorkingHoursLimit (
+                this.Execute(@"INSERT INTO WorkingHoursLimit (
                                 WorkingHoursId, CategoryId, RosterCycleId, MinimumAmountInWeek, MaximumAmountInWeek
                             ) VALUES (
                                 @WorkingHoursId, @CategoryId, @RosterCycleId, @MinimumAmountInWeek, @MaximumAmountInWeek
@@ -333,7 +333,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Delete(Guid id)
         {
-            Execute("DELETE FROM WorkingHours WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
+            this.Execute("DELETE FROM WorkingHours WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
         }
 
         /// <summary>
@@ -456,13 +456,13 @@ namespace Workforce.LorlaTor.Services.Database
         public void CreateCategory(WorkingHoursCategory category)
         {
             category.Id = Guid.NewGuid().ToComb();
-            Execute("INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES (@Id, @Description, @Colour, @ImageId)",
+            this.Execute("INSERT INTO WorkingHoursCategory (Id, Description, Colour, ImageId) VALUES (@Id, @Description, @Colour, @ImageId)",
                 cmd => AddCategoryParameters(cmd, category.Id, category));
         }
 
         public void UpdateCategory(Guid id, WorkingHoursCategory category)
         {
-            Execute("UPDATE WorkingHoursCategory SET Description=@Description, Colour=@Colour, ImageId=@ImageId WHERE Id=@Id",
+            this.Execute("UPDATE WorkingHoursCategory SET Description=@Description, Colour=@Colour, ImageId=@ImageId WHERE Id=@Id",
                 cmd => AddCategoryParameters(cmd, id, category));
         }
 
@@ -476,7 +476,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void DeleteCategory(Guid id)
         {
-            Execute("DELETE FROM WorkingHoursCategory WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
+            this.Execute("DELETE FROM WorkingHoursCategory WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
         }
 
         public WorkingHoursCategory RetrieveCategory(Guid id)
@@ -528,7 +528,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public int WorkingHourCount(Guid categoryId)
         {
-            return Count(@"SELECT COUNT(*) FROM WorkingHours WHERE
+            return this.Count(@"SELECT COUNT(*) FROM WorkingHours WHERE
                             EXISTS (SELECT 1 FROM WorkingHoursDetail WHERE WorkingHoursDetail.WorkingHoursId = WorkingHours.Id AND WorkingHoursDetail.CategoryId=@Id)
                             OR EXISTS (SELECT 1 FROM WorkingHoursLimit WHERE WorkingHoursLimit.WorkingHoursId = WorkingHours.Id AND WorkingHoursLimit.CategoryId=@Id)",
                 cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, categoryId));
@@ -536,53 +536,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         public bool CategoryExists(string description)
         {
-            return Count("SELECT COUNT(*) FROM WorkingHoursCategory WHERE Description=@Description",
+            return this.Count("SELECT COUNT(*) FROM WorkingHoursCategory WHERE Description=@Description",
                 cmd => DBUtilities.CreateParameter(cmd, "@Description", DbType.String, description)) != 0;
         }
         #endregion
-
-        private void Execute(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-        }
-
-        private int Count(string sql, Action<DbCommand> parameters)
-        {
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = sql;
-                        parameters(cmd);
-                        return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-        }
     }
 }
