@@ -34,34 +34,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         public IEnumerable<PayItemCategory> RetrieveList()
         {
-            var list = new List<PayItemCategory>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + StringUtilities.ColumnSelectList(Columns) + " FROM PayItemCategory ORDER BY Id";
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, Columns);
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+            DatabaseOrdinalMapping mapping = null;
+            return this.ReadList("SELECT " + StringUtilities.ColumnSelectList(Columns) + " FROM PayItemCategory ORDER BY Id", null,
+                reader => ReadCurrentRow(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, Columns))));
         }
     }
 }

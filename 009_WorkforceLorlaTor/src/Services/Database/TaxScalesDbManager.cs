@@ -51,34 +51,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Collection<TaxScale> RetrieveList()
         {
-            var list = new Collection<TaxScale>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + StringUtilities.ColumnSelectList(Columns) + " FROM TaxScale ORDER BY Description";
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, Columns);
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+            DatabaseOrdinalMapping mapping = null;
+            return new Collection<TaxScale>(this.ReadList("SELECT " + StringUtilities.ColumnSelectList(Columns) + " FROM TaxScale ORDER BY Description", null,
+                reader => ReadCurrentRow(reader, mapping ?? (mapping = new DatabaseOrdinalMapping(reader, Columns)))));
         }
     }
 }
