@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services;
+using Workforce.Views.InfoTelPayrollExport;
 using Workforce.Views.Presenters;
+using Workforce.Views.XeroPayrollExport;
 using WorkforceManagement.Views.EmployeeTypeEditor;
 using WorkforceManagement.Views.NonStaticCodesEditor;
 
@@ -16,6 +21,38 @@ namespace WorkforceManagement
     /// </summary>
     public class MainWindow : Form
     {
+        /// <summary>
+        /// The export screen of each payroll product (the group's ifApplicationId) that has one;
+        /// MYOB AccountRight Plus shares Premier's, which is titled with the product's name.
+        /// </summary>
+        private static readonly Dictionary<PayrollInterfaceType, Type> ExportPresenters = new Dictionary<PayrollInterfaceType, Type>
+        {
+            { PayrollInterfaceType.MyobPowerPay, typeof(MyobPowerPayExportPresenter) },
+            { PayrollInterfaceType.WageEasy, typeof(WageEasyExportPresenter) },
+            { PayrollInterfaceType.MyobAccountRightPremier, typeof(MyobPremierExportPresenter) },
+            { PayrollInterfaceType.Payline, typeof(PaylinePayExportPresenter) },
+            { PayrollInterfaceType.MyobAccountRightPlus, typeof(MyobPremierExportPresenter) },
+            { PayrollInterfaceType.Tabs, typeof(TabsExportPresenter) },
+            { PayrollInterfaceType.ADP, typeof(AdpPayrollExportPresenter) },
+            { PayrollInterfaceType.Greentree, typeof(GreentreePayrollExportPresenter) },
+            { PayrollInterfaceType.PayGlobal, typeof(PayGlobalPayrollExportPresenter) },
+            { PayrollInterfaceType.Xero, typeof(XeroPayrollExportPresenter) },
+            { PayrollInterfaceType.Attache, typeof(AttacheExportPresenter) },
+            { PayrollInterfaceType.Meridian, typeof(MeridianExportPresenter) },
+            { PayrollInterfaceType.Talent2, typeof(Talent2ExportPresenter) },
+            { PayrollInterfaceType.Clubline, typeof(ClublineExportPresenter) },
+            { PayrollInterfaceType.InfoTel, typeof(InfoTelPayrollExportPresenter) }
+        };
+
+        /// <summary>
+        /// The import screen of each payroll product that has one.
+        /// </summary>
+        private static readonly Dictionary<PayrollInterfaceType, Type> ImportPresenters = new Dictionary<PayrollInterfaceType, Type>
+        {
+            { PayrollInterfaceType.MyobPowerPay, typeof(MyobPowerPayImportPresenter) },
+            { PayrollInterfaceType.Xero, typeof(XeroPayrollImportPresenter) }
+        };
+
         public MainWindow()
         {
             var user = IoC.Resolve<SecurityUser>();
@@ -51,6 +88,8 @@ namespace WorkforceManagement
             payroll.DropDownItems.Add("Wage &Categories...", null, (s, e) => Open<WageCategoryEditorListPresenter>(p => p.DisplayList()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("&Penalties and Allowances...", null, (s, e) => Open<PenaltyPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("E&xport...", null, (s, e) => OpenPayrollScreen<IPayrollExportPresenter>(ExportPresenters, "export", p => p.Display()));
+            payroll.DropDownItems.Add("&Import...", null, (s, e) => OpenPayrollScreen<IPayrollImportPresenter>(ImportPresenters, "import", p => p.Display()));
 
             var reports = new ToolStripMenuItem("&Reports");
             reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
@@ -71,9 +110,34 @@ namespace WorkforceManagement
 
         private void Open<T>(Action<T> display) where T : IDisposable
         {
+            Open(IoC.Resolve<T>, display);
+        }
+
+        /// <summary>
+        /// Opens the screen of the chosen payroll product among the screens given.
+        /// </summary>
+        private void OpenPayrollScreen<T>(Dictionary<PayrollInterfaceType, Type> screens, string name, Action<T> display) where T : IDisposable
+        {
+            var product = (PayrollInterfaceType)IoC.Resolve<IConfiguration>().GetInt(SiteSettingConfigSwitches.InterfaceApplicationId, 0);
+            Type presenter;
+            if (screens.TryGetValue(product, out presenter))
+            {
+                Open(() => (T)IoC.Container.Resolve(presenter), display);
+            }
+            else
+            {
+                string text = product == PayrollInterfaceType.None
+                    ? "No payroll product is chosen: choose it on Setup > Registration."
+                    : "The payroll product " + product + " has no " + name + ".";
+                MessageBox.Show(this, text, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+
+        private void Open<T>(Func<T> resolve, Action<T> display) where T : IDisposable
+        {
             try
             {
-                using (var presenter = IoC.Resolve<T>())
+                using (var presenter = resolve())
                 {
                     display(presenter);
                 }

@@ -1,0 +1,72 @@
+using System.Collections.ObjectModel;
+using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Services.PayrollInterfaces;
+using Workforce.Views.Interfaces;
+using Workforce.Views.Presenters;
+
+namespace WorkforceManagement.Views.PayrollExports
+{
+    /// <summary>
+    /// The Tabs export: a finalised week's hours, rates and amounts per employee and pay item as an XML file.
+    /// </summary>
+    public class TabsExportView : PayrollExportForm, ITabsExportView
+    {
+        private TabsExportPresenter presenter;
+
+        public TabsExportView()
+            : base("Tabs Export", "File", ExportType.Gross)
+        {
+        }
+
+        public string ExportFilename
+        {
+            get { return FileText; }
+            set { FileText = value; }
+        }
+
+        public void AttachPresenter(TabsExportPresenter presenter)
+        {
+            this.presenter = presenter;
+        }
+
+        public void RemovePresenter()
+        {
+            presenter = null;
+        }
+
+        protected override bool IsAttached
+        {
+            get { return presenter != null; }
+        }
+
+        protected override void ChooseWeek(WeeklyStatus weeklyStatus)
+        {
+            presenter.SetWeeklyStatus(weeklyStatus);
+        }
+
+        protected override void ChooseCycle(PayrollCycle payCycle)
+        {
+            presenter.SetPaycycle(payCycle);
+        }
+
+        protected override void ChooseExportType(ExportType exportType)
+        {
+            presenter.SetExportType(exportType);
+        }
+
+        protected override void IncludeSentPeriods(bool value)
+        {
+            presenter.IncludeSentPeriods(value);
+        }
+
+        protected override void ChooseFile(string name)
+        {
+            presenter.SetExportFileName(name);
+        }
+
+        protected override bool Export(ref Collection<PayrollMessage> messages)
+        {
+            return presenter.Export(ref messages);
+        }
+    }
+}
