@@ -89,6 +89,7 @@ namespace Screens.Tests
             Assert.Contains(ann, text);
             Assert.Contains(bob, text);
             Assert.Equal(statusAfter, IoCManager<IWeeklyStatusManager>().Retrieve(Weekending, week.GroupId).WeeklyStatusCode);
+            Directory.Delete(folder, true);
         }
 
         /// <summary>

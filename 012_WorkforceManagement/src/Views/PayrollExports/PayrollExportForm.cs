@@ -19,7 +19,7 @@ namespace WorkforceManagement.Views.PayrollExports
         private readonly ComboBox cycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
         private readonly ComboBox exportTypes = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
         private readonly CheckBox includeSent = new CheckBox { Text = "Include sent periods", AutoSize = true };
-        private readonly TextBox file = new TextBox { Width = 330 };
+        private readonly TextBox file = new TextBox { Width = 320 };
         private readonly FlowLayoutPanel options = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, WrapContents = false };
         private bool exported;
         private bool warned;
@@ -29,16 +29,16 @@ namespace WorkforceManagement.Views.PayrollExports
         protected PayrollExportForm(string title, string fileCaption, params ExportType[] types)
         {
             Text = title;
-            ClientSize = new Size(640, 360);
+            ClientSize = new Size(680, 360);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
             var browse = new Button { Text = "...", Width = 30 };
             browse.Click += OnBrowse;
-            var filePanel = new FlowLayoutPanel { AutoSize = true, Margin = Padding.Empty };
+            var filePanel = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = Padding.Empty };
             filePanel.Controls.AddRange(new Control[] { file, browse });
 
-            var fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Right, Width = 420, Padding = new Padding(8) };
+            var fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Right, Width = 460, Padding = new Padding(8) };
             if (types.Length > 0)
             {
                 Add(fields, "Export", exportTypes);
@@ -226,6 +226,11 @@ namespace WorkforceManagement.Views.PayrollExports
             try
             {
                 done = Export(ref messages);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
             finally
             {
