@@ -30,6 +30,8 @@ namespace WorkforceManagement
             setup.DropDownItems.Add("&Kibana Sync...", null, (s, e) => Open<KibanaSyncEditorPresenter>(p => p.Display()));
 
             var employees = new ToolStripMenuItem("&Employees");
+            employees.DropDownItems.Add("&Employees...", null, (s, e) => Open<EmployeeDetailsListPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Standard Working Week...", null, (s, e) => Open<EmployeeStandardWeekPresenter>(p => p.Display(DateTime.Today)));
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
             var payroll = new ToolStripMenuItem("&Payroll");

@@ -8,7 +8,7 @@ using Workforce.LorlaTor.Services.Commands;
 
 namespace Workforce.Views.Commands
 {
-    class EditEmployee : Command
+    public class EditEmployee : Command
     {
         public EditEmployee(
             EmployeePresenter presenter)
