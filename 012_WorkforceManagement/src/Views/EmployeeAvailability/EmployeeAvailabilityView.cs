@@ -28,7 +28,7 @@ namespace WorkforceManagement.Views.EmployeeAvailability
         public EmployeeAvailabilityView()
         {
             Text = "Employee Availability";
-            ClientSize = new Size(560, 320);
+            ClientSize = new Size(680, 340);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
@@ -167,6 +167,7 @@ namespace WorkforceManagement.Views.EmployeeAvailability
             days.Items.Insert(index, days.Items[index]);
             days.Items.RemoveAt(index + 1);
             days.SelectedIndex = index;
+            ShowDay();
         }
 
         private void OnClosing(object sender, FormClosingEventArgs e)

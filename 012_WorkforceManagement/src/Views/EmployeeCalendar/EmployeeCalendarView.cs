@@ -265,7 +265,7 @@ namespace WorkforceManagement.Views.EmployeeCalendar
             Cursor = Cursors.Default;
         }
 
-        private static void Show(ListViewItem row, CalendarEmployee day, EmployeeAvailabilityType availability)
+        private void Show(ListViewItem row, CalendarEmployee day, EmployeeAvailabilityType availability)
         {
             Leave leave = day.NotAvailable;
             row.Text = day.CalendarDate.ToString("ddd d MMM yyyy");
@@ -273,7 +273,8 @@ namespace WorkforceManagement.Views.EmployeeCalendar
             row.SubItems[2].Text = leave.DayType.Id == 0 ? string.Empty : leave.IsFullDay ? "Full day" : string.Format("{0:00}:{1:00}-{2:00}:{3:00}", leave.StartTime / 100, leave.StartTime % 100, leave.EndTime / 100, leave.EndTime % 100);
             row.SubItems[3].Text = availability.ToString();
             row.SubItems[4].Text = day.Status.ToString();
-            row.SubItems[5].Text = day.Category.Description;
+            WorkingHoursCategory category = categories.Items.Cast<WorkingHoursCategory>().FirstOrDefault(o => o.Id == day.Category.Id);
+            row.SubItems[5].Text = category == null ? day.Category.Description : category.Description;
             row.SubItems[6].Text = day.UserComments;
         }
 

@@ -28,19 +28,19 @@ namespace WorkforceManagement.Views.EmployeeClocking
         public EmployeeView()
         {
             Text = "Employee Clocking";
-            ClientSize = new Size(420, 330);
+            ClientSize = new Size(460, 400);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = false;
             MinimizeBox = false;
             IsModal = true;
 
-            var fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8), AutoScroll = true };
+            var fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
             fields.Controls.Add(employeeName);
             fields.SetColumnSpan(employeeName, 2);
             fields.Controls.Add(new Label { Text = "Cards", AutoSize = true });
             fields.Controls.Add(cards);
-            var cardButtons = new FlowLayoutPanel { AutoSize = true };
+            var cardButtons = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
             cardButtons.Controls.AddRange(new Control[] { cardNumber, addCard, removeCard });
             fields.Controls.Add(new Label());
             fields.Controls.Add(cardButtons);

@@ -26,13 +26,13 @@ namespace WorkforceManagement.Views.EmployeeDetails
     public class EmployeeDetailsView : Form, IEmployeeDetailsView
     {
         private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
-        private readonly TabPage detailsPage = new TabPage("Details");
+        private readonly TabPage detailsPage = new TabPage("Details") { AutoScroll = true };
         private readonly TabPage payrollPage = new TabPage("Payroll");
         private readonly TabPage additionalPage = new TabPage("Additional");
         private readonly TabPage classificationPage = new TabPage("Employee Types");
         private readonly TabPage limitByAreaPage = new TabPage("Limit by Area");
         private readonly TabPage entitlementsPage = new TabPage("Leave");
-        private readonly TabPage timeAttendancePage = new TabPage("Time & Attendance");
+        private readonly TabPage timeAttendancePage = new TabPage("Time and Attendance") { AutoScroll = true };
         private readonly TabPage commentsPage = new TabPage("Comments");
 
         private readonly ComboBox salutation = Choice();
@@ -215,7 +215,7 @@ namespace WorkforceManagement.Views.EmployeeDetails
             Add(right, "Weekly salary", salaryWeeklyAmount);
             Add(right, "Public holidays", calendar);
 
-            var split = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, AutoScroll = true };
+            var split = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true };
             split.Controls.Add(left);
             split.Controls.Add(right);
             detailsPage.Controls.Add(split);
@@ -1321,7 +1321,7 @@ namespace WorkforceManagement.Views.EmployeeDetails
 
         private static TableLayoutPanel Fields()
         {
-            return new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8), AutoScroll = true };
+            return new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Top, Padding = new Padding(8) };
         }
 
         private static Control Row(params Control[] controls)

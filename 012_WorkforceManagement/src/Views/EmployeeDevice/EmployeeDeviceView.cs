@@ -16,7 +16,7 @@ namespace WorkforceManagement.Views.EmployeeDevice
     {
         private readonly ComboBox sites = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 240 };
         private readonly ComboBox devices = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 240 };
-        private readonly Label ipAddress = new Label { AutoSize = true };
+        private readonly Label ipAddress = new Label { AutoSize = true, MinimumSize = new Size(120, 20) };
         private readonly TextBox faceId = new TextBox { Width = 100 };
         private EmployeeDevicePresenter presenter;
 

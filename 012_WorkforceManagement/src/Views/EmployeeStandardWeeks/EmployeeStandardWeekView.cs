@@ -12,7 +12,7 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
     /// <summary>
     /// The employees' standard working weeks for the week ending chosen: for each employee the
     /// working hours category of each day of the standard week shown (double-click a day to change
-    /// it), whether the employee's calendar has the week, Save, and the week applied to the
+    /// it), whether the employee's calendar has the week (ticked), Save, and the week applied to the
     /// calendars of the selected or of all employees.
     /// </summary>
     public class EmployeeStandardWeekView : Form, IEmployeeStandardWeekView
@@ -22,11 +22,12 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
         private readonly Label weeklyCycle = new Label { AutoSize = true };
         private readonly Label fortnightlyCycle = new Label { AutoSize = true };
         private readonly Label fourWeeklyCycle = new Label { AutoSize = true };
-        private readonly ListView list = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill, CheckBoxes = true };
+        private readonly ListView list = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill };
         private readonly Button save = new Button { Text = "Save" };
         private readonly Button apply = new Button { Text = "Apply to Calendar", AutoSize = true };
         private readonly Button applyAll = new Button { Text = "Apply All", AutoSize = true };
         private readonly DayOfWeek[] columnDays = new DayOfWeek[7];
+        private readonly Dictionary<Guid, string> categoryNames = new Dictionary<Guid, string>();
         private EmployeeStandardWeekPresenter presenter;
         private bool requiresSave;
         private bool updating;
@@ -59,7 +60,6 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
             date.ValueChanged += (s, e) => { if (!updating && Confirmed()) presenter.ChangeWeekending(date.Value.Date); };
             week.SelectedIndexChanged += (s, e) => { if (!updating && week.SelectedIndex >= 0) presenter.StandardWorkingWeek = week.SelectedIndex + 1; };
             list.MouseDoubleClick += OnDoubleClick;
-            list.ItemCheck += (s, e) => { if (!updating) e.NewValue = e.CurrentValue; };
             save.Click += (s, e) => presenter.Save();
             apply.Click += (s, e) => { if (Selected != null) { presenter.ApplyToCalendar(Selected); Tick(list.SelectedItems[0]); } };
             applyAll.Click += (s, e) => presenter.ApplyToCalendar();
@@ -163,14 +163,15 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
             list.Items.Clear();
             if (list.Columns.Count == 0)
             {
-                list.Columns.Add("Employee", 170);
+                list.Columns.Add("Employee", 150);
                 for (int i = 0; i < 7; i++)
                 {
                     columnDays[i] = (DayOfWeek)(((int)presenter.StartDayOfWeek + i) % 7);
-                    list.Columns.Add(columnDays[i].ToString().Substring(0, 3), 70);
+                    list.Columns.Add(columnDays[i].ToString().Substring(0, 3), 60);
                 }
 
-                list.Columns.Add("Working hours", 230);
+                list.Columns.Add("Working hours", 200);
+                list.Columns.Add("In calendar", 80);
             }
         }
 
@@ -180,11 +181,12 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
             for (int i = 0; i < 7; i++)
             {
                 EmployeeStandardWeek day = employee.EmployeeStandardWeek.Find(o => o.WeekNumber == StandardWorkingWeek && o.DayOfWeek == columnDays[i]);
-                row.SubItems.Add(day == null ? string.Empty : day.Category.Description);
+                row.SubItems.Add(day == null ? string.Empty : Describe(day.Category));
             }
 
             row.SubItems.Add(presenter.GetWorkingHoursDescription(employee));
-            Updating(() => row.Checked = presenter.HasConfiguredCalendar(employee));
+            row.SubItems.Add(string.Empty);
+            Tick(row);
             list.Items.Add(row);
         }
 
@@ -193,7 +195,7 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
             ListViewItem row = list.Items.Cast<ListViewItem>().FirstOrDefault(o => ((Employee)o.Tag).Id == employee.Id);
             if (row != null)
             {
-                row.SubItems[Array.IndexOf(columnDays, dayOfWeek) + 1].Text = category.Description;
+                row.SubItems[Array.IndexOf(columnDays, dayOfWeek) + 1].Text = Describe(category);
             }
         }
 
@@ -205,6 +207,29 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
             }
         }
 
+        /// <summary>
+        /// The category's description; a standard day read with its category's Id only is named
+        /// from the working hours categories.
+        /// </summary>
+        private string Describe(WorkingHoursCategory category)
+        {
+            if (!string.IsNullOrEmpty(category.Description))
+            {
+                return category.Description;
+            }
+
+            if (categoryNames.Count == 0)
+            {
+                foreach (WorkingHoursCategory known in presenter.GetWorkingHoursCatgories())
+                {
+                    categoryNames[known.Id] = known.Description;
+                }
+            }
+
+            string name;
+            return categoryNames.TryGetValue(category.Id, out name) ? name : string.Empty;
+        }
+
         private Employee Selected
         {
             get { return list.SelectedItems.Count == 0 ? null : (Employee)list.SelectedItems[0].Tag; }
@@ -212,7 +237,7 @@ namespace WorkforceManagement.Views.EmployeeStandardWeeks
 
         private void Tick(ListViewItem row)
         {
-            Updating(() => row.Checked = presenter.HasConfiguredCalendar((Employee)row.Tag));
+            row.SubItems[9].Text = presenter.HasConfiguredCalendar((Employee)row.Tag) ? "Yes" : string.Empty;
         }
 
         private void Updating(Action action)

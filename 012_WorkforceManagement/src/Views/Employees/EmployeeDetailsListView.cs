@@ -157,7 +157,22 @@ namespace WorkforceManagement.Views.Employees
             row.SubItems[1].Text = employee.FirstName;
             row.SubItems[2].Text = employee.PayrollCode;
             row.SubItems[3].Text = employee.DefaultArea.Description;
-            row.SubItems[4].Text = employee.EmployeeStatusCode.ToString();
+            row.SubItems[4].Text = Describe(employee.EmployeeStatusCode);
+        }
+
+        private static string Describe(EmploymentStatus status)
+        {
+            switch (status)
+            {
+                case EmploymentStatus.Active:
+                    return "Active";
+                case EmploymentStatus.InActive:
+                    return "Inactive";
+                case EmploymentStatus.Terminated:
+                    return "Terminated";
+                default:
+                    return string.Empty;
+            }
         }
 
         private ListViewItem Row(Employee employee)
