@@ -87,6 +87,8 @@ namespace WorkforceManagement
             setup.DropDownItems.Add("Backup and Rest&ore...", null, (s, e) => Open<BackupPresenter>(p => p.DisplayView()));
 
             var employees = new ToolStripMenuItem("&Employees");
+            employees.DropDownItems.Add("&Employees...", null, (s, e) => Open<EmployeeDetailsListPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Standard Working Week...", null, (s, e) => Open<EmployeeStandardWeekPresenter>(p => p.Display(DateTime.Today)));
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
             var rosters = new ToolStripMenuItem("&Rosters");
