@@ -38,6 +38,7 @@ namespace Screens.Tests
                 .On("set_AllowEdit", a => { m_allowEdit = (bool)a[0]; return null; })
                 .On("DisplayValidationError", a => { m_errors.Add((string)a[0]); return null; });
             m_program.Container.RegisterInstance<IConfigurationView>(view.Object);
+            m_program.Container.RegisterInstance<IReportBatchEditorView>(TestViews.Quiet<IReportBatchEditorView>().Object);
         }
 
         private Property Setting(string key)
@@ -61,6 +62,7 @@ namespace Screens.Tests
                 presenter.Display();
                 Assert.True(m_allowEdit);
                 Assert.Contains(m_groups, o => o.Name == "Synchronisation" && o.IsSupportOnly);
+                Assert.IsType<ReportBatchPresenter>(m_groups.Single(o => o.Name == "Reports").Properties.Single(o => o.PropertyEditor == PropertyEditorType.Custom).CustomEditor);
                 Assert.Equal("Sunday", Setting(SiteSettingConfigSwitches.StartDayOfWeek).Value);
                 Assert.Equal("True", Setting(SiteSettingConfigSwitches.IsSecurityEnabled).Value);
                 Assert.Equal("Weekly", Setting(SiteSettingConfigSwitches.PayrollCycle).Value);

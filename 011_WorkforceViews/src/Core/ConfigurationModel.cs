@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Reflection;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
+using Workforce.Views.Presenters;
 
 namespace Workforce.Views.Core {
     public delegate void PropertyValidationFailed(object sender, string[] messages);
@@ -44,7 +45,7 @@ namespace Workforce.Views.Core {
 
         public event PropertyValidationFailed PropertyValidationFailed;
 
-        public ConfigurationModel() {
+        public ConfigurationModel(ReportBatchPresenter reportBatches) {
             PropertyGroup general = AddGroup("General");
             general.AddProperty(Lookup("First day of the week", SiteSettingConfigSwitches.StartDayOfWeek, EnumNames(typeof(DayOfWeek))));
             general.AddProperty(new Property("Security enabled (users log in with a password)", SiteSettingConfigSwitches.IsSecurityEnabled, PropertyEditorType.Boolean));
@@ -151,8 +152,7 @@ namespace Workforce.Views.Core {
 
             PropertyGroup reports = AddGroup("Reports");
             reports.AddProperty(new Property("Report folder", SiteSettingConfigSwitches.ReportPath, PropertyEditorType.String));
-            // The report batches join this group as a Custom property whose CustomEditor is the
-            // ReportBatchPresenter, when that screen is joined to the program.
+            reports.AddProperty(new Property("Report batches", string.Empty, PropertyEditorType.Custom) { CustomEditor = reportBatches });
 
             PropertyGroup synchronisation = AddGroup("Synchronisation", true);
             synchronisation.AddProperty(Lookup("Synchronisation mode", SiteSettingConfigSwitches.SyncMode, EnumNames(typeof(SyncMode))));

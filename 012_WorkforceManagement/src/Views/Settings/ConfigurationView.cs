@@ -291,7 +291,8 @@ namespace WorkforceManagement.Views.Settings
 
         private void OnCustom(object sender, EventArgs e)
         {
-            if (selected.CustomEditor != null && selected.CustomEditor.Display())
+            // An editor that keeps its own data (the report batches) has no setting to take a value.
+            if (selected.CustomEditor != null && selected.CustomEditor.Display() && !string.IsNullOrEmpty(selected.ConfigKey))
             {
                 Commit(selected.CustomEditor.DisplayValue);
             }
