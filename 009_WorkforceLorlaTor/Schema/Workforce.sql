@@ -1323,6 +1323,31 @@ GO
 INSERT INTO PayItemCategory (Id, Description, IsProductiveHours) VALUES (17, 'Reimbursement', 0)
 GO
 
+-- The pay item types that the payroll engine and the wage adjustments write to PayrollActivity.PayItemTypeId
+-- and nothing makes: worked time (0), penalties (1), broken workday (3), allowances and weekly
+-- allowances or deductions (4), leave (5), the public holiday leave that the weekly financials do not show (7) and
+-- manual salary adjustments (10); each is approved automatically and can be unfinalised.
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (0, 0, 'Normal Wages', 0, 0, 1, 0, 1, 1)
+GO
+
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (1, 0, 'Penalty', 1, 0, 1, 0, 1, 1)
+GO
+
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (3, 0, 'Broken Workday', 1, 0, 1, 0, 1, 1)
+GO
+
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (4, 0, 'Allowance', 1, 0, 1, 1, 1, 1)
+GO
+
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (5, 0, 'Leave', 2, 0, 1, 0, 1, 1)
+GO
+
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (7, 0, 'Public Holiday Leave', 2, 0, 0, 0, 1, 1)
+GO
+
+INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (10, 0, 'Manual Salary Adjustment', 0, 1, 1, 3, 1, 1)
+GO
+
 -- The work types of WorkTypeCode, which wage categories and working hours join to and nothing makes,
 -- and the award of a wage category that has none (WageRateDbManager.Create saves a new category's
 -- WageAwardId as the empty Guid, and Retrieve joins it to WageAward).

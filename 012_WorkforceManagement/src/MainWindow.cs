@@ -1,9 +1,11 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
+using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
 using WorkforceManagement.Views.NonStaticCodesEditor;
 
@@ -41,6 +43,16 @@ namespace WorkforceManagement
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Wage &Categories...", null, (s, e) => Open<WageCategoryEditorListPresenter>(p => p.DisplayList()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Weekly &Financials...", null, (s, e) => Open<WeeklyFinancialPresenter>(p =>
+            {
+                var configuration = IoC.Resolve<IConfiguration>();
+                Area site = IoC.Resolve<IAreaManager>().RetrieveSiteList(configuration.GetValue<Guid>(SiteSettingConfigSwitches.GroupId)).FirstOrDefault();
+                p.Display(site, DateUtilities.Weekending(DateTime.Today, configuration.GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)));
+            }));
+            payroll.DropDownItems.Add("&Recurring Allowances and Deductions...", null, (s, e) => Open<RecurringAllowancesDeductionsPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Pay &Entitlements...", null, (s, e) => Open<EmployeeEntitlementPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("&Item Codes...", null, (s, e) => Open<ItemCodeItemEditorPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Item Code &Links...", null, (s, e) => Open<ItemCodeLinkEditorPresenter>(p => p.Display()));
 
             var reports = new ToolStripMenuItem("&Reports");
             reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>

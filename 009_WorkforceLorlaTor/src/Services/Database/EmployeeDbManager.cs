@@ -716,9 +716,22 @@ namespace Workforce.LorlaTor.Services.Database
             return RetrieveList(groupId);
         }
 
+        /// <summary>
+        /// The group's employees, each with its default (first) classification, whose employee type
+        /// and wage classification the wage adjustments pay an employee chosen from the list under.
+        /// </summary>
         public IEnumerable<Employee> RetrieveSummaryList(Guid groupId, bool includeTerminated)
         {
-            return RetrieveList(groupId, includeTerminated);
+            List<Employee> employees = RetrieveList(groupId, includeTerminated).ToList();
+            Collection<EmployeeTypeClassification> defaults = RetrieveClassifications(
+                "eet.IsFirst=1 AND eet.EmployeeId IN (SELECT Id FROM Employee WHERE GroupId=@GroupId)",
+                command => command.CreateParameter("@GroupId", DbType.Guid, groupId), null);
+            foreach (Employee employee in employees)
+            {
+                employee.EmployeeTypeClassification.AddRange(defaults.Where(o => o.Employee.Id == employee.Id));
+            }
+
+            return employees;
         }
 
         public IEnumerable<Employee> RetrieveSummaryList(Guid groupId, Guid userId, bool includeTerminated)

@@ -158,6 +158,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 payroll.BaseHourlyRate = detail.BaseHourlyRate;
 
                 payroll.ProcessRecord = (int)HandleActivity.Process;
+                payroll.ActualIndicator = detail.PayrollDate.PayrollEmployee.Container.CostType == CostType.Actual;
                 payroll.Classification = PenaltyClassification.Overtime;
 
                 payroll.Description = penalty.Description;
