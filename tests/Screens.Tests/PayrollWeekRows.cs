@@ -34,13 +34,17 @@ namespace Screens.Tests
         public readonly Guid GraceId = Guid.NewGuid();
         public readonly Guid AlanId = Guid.NewGuid();
         public readonly Guid RosterId = Guid.NewGuid();
+        public readonly Guid GraceShiftId;
         public readonly Guid OvertimeId;
         public readonly string Overtime;
+        public readonly string Name;
         public readonly IUnityContainer Session;
+        private readonly ProgramFixture m_program;
 
-        public PayrollWeekRows(ProgramFixture program, WeeklyStatusCode status = WeeklyStatusCode.Rostering)
+        public PayrollWeekRows(ProgramFixture program, RosterStatus rosterStatus = RosterStatus.Completed)
         {
-            string name = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            m_program = program;
+            string name = Name = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
             Guid awardId = Guid.NewGuid(), workingHoursId = Guid.NewGuid(), dutyId = Guid.NewGuid();
             Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, ADesc, IsActive) VALUES (@p0, @p0, @p1, @p2, 'SIT', 1)", SiteId, GroupId, "Site " + name);
             Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, ADesc, IsActive) VALUES (@p0, @p1, @p2, 'Bar', 'BAR', 1)", AreaId, SiteId, GroupId);
@@ -57,22 +61,29 @@ namespace Screens.Tests
 
             Execute("INSERT INTO EmployeeType (Id, WageRateId, Description) VALUES (@p0, @p1, @p2)", EmployeeTypeId, WageRateId, "Bar casual " + name);
             Overtime = "Overtime " + name;
-            OvertimeId = CreateOvertime(program, Overtime);
+            OvertimeId = NewPenalty(PenaltyClassification.Overtime, Overtime, 3, penalty =>
+            {
+                var overtime = new OvertimePenalty(penalty);
+                overtime.PenaltyDayType = PenaltyDayType.NormalDay;
+                overtime.FirstRange = new PenaltyRule(100, PenaltyRuleProcessingInstruction.WorkingNormalHours, 0);
+                overtime.SecondRange = new PenaltyRule(150, PenaltyRuleProcessingInstruction.NextBlockOfTimeSpecified, 2);
+                overtime.ThirdRange = new PenaltyRule(200, PenaltyRuleProcessingInstruction.ThenBlockOfTimeSpecified, 0);
+            }).Id;
             Execute("INSERT INTO EmployeeTypePenalty (EmployeeTypeId, PenaltyId) VALUES (@p0, @p1)", EmployeeTypeId, OvertimeId);
             Execute("INSERT INTO Code (Id, CodesMasterID, Description) VALUES (@p0, @p1, 'Bar')", dutyId, NonStaticCode.Duties);
             foreach (var employee in new[] { Tuple.Create(GraceId, "Grace", "Hopper"), Tuple.Create(AlanId, "Alan", "Turing") })
             {
-                Execute(@"INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, EmployStatusCodeId, WorkTypeId, WorkingHoursId)
-                    VALUES (@p0, @p1, @p2, @p3, @p4, 2, 0, @p5)", employee.Item1, GroupId, employee.Item2, employee.Item3, AreaId, workingHoursId);
+                Execute(@"INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, EmployStatusCodeId, WorkTypeId, WorkingHoursId, PayrollReportingId)
+                    VALUES (@p0, @p1, @p2, @p3, @p4, 2, 0, @p5, @p6)", employee.Item1, GroupId, employee.Item2, employee.Item3, AreaId, workingHoursId, (int)PayrollReporting.Normal);
                 Execute("INSERT INTO EmployeeEmployeeType (EmployeeId, EmployeeTypeId, WageRateDetailId, IsFirst) VALUES (@p0, @p1, @p2, 1)",
                     employee.Item1, EmployeeTypeId, LevelId);
             }
 
             Execute("INSERT INTO Roster (Id, AreaId, Description, WeekStartingDate, WeekendingDate, RosterStatusCodeId, IsActivated) VALUES (@p0, @p1, 'Bar', @p2, @p3, @p4, 1)",
-                RosterId, AreaId, Monday, Weekending, (int)RosterStatus.Completed);
-            Shift(GraceId, Monday, 9, 17, dutyId);
+                RosterId, AreaId, Monday, Weekending, (int)rosterStatus);
+            GraceShiftId = Shift(GraceId, Monday, 9, 17, dutyId);
             Shift(AlanId, Wednesday, 8, 19, dutyId);
-            Execute("INSERT INTO WeeklyStatus (GroupId, WeekendingDate, WeeklyStatusId) VALUES (@p0, @p1, @p2)", GroupId, Weekending, (int)status);
+            Execute("INSERT INTO WeeklyStatus (GroupId, WeekendingDate, WeeklyStatusId) VALUES (@p0, @p1, @p2)", GroupId, Weekending, (int)WeeklyStatusCode.Rostering);
 
             var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, GroupId);
             settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Preceda);
@@ -89,34 +100,51 @@ namespace Screens.Tests
         /// <summary>
         /// An approved timesheet: rostered and worked from start to end with a half hour break at noon.
         /// </summary>
-        private void Shift(Guid employeeId, DateTime day, int start, int end, Guid dutyId)
+        private Guid Shift(Guid employeeId, DateTime day, int start, int end, Guid dutyId)
         {
+            Guid id = Guid.NewGuid();
             Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, IsApproved,
                 SchedStartTime, SchedEndTime, SchedBreakStart1, SchedBreakEnd1, SchedEmployeeTypeId, SchedClassificationCodeId, SchedDutyCodeId,
                 ActualStartTime, ActualEndTime, ActualBreakStart1, ActualBreakEnd1, ActualEmployeeTypeId, ActualClassificationCodeId, ActualDutyCodeId)
                 VALUES (@p0, @p1, @p2, @p3, 1, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
-                Guid.NewGuid(), RosterId, employeeId, day, day.AddHours(start), day.AddHours(end), day.AddHours(12), day.AddHours(12.5),
+                id, RosterId, employeeId, day, day.AddHours(start), day.AddHours(end), day.AddHours(12), day.AddHours(12.5),
                 EmployeeTypeId, LevelId, dutyId);
+            return id;
         }
 
-        private static Guid CreateOvertime(ProgramFixture program, string description)
+        /// <summary>
+        /// A penalty of a new penalty type of the classification, valid every day, as the penalty
+        /// editor saves it after configure has set its rules.
+        /// </summary>
+        public Penalty NewPenalty(PenaltyClassification classification, string description, int subTargetCount, Action<Penalty> configure)
         {
             Guid typeId = Guid.NewGuid();
-            Execute("INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES (@p0, 'Overtime', @p1, 3)", typeId, (int)PenaltyClassification.Overtime);
+            Execute("INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES (@p0, @p1, @p2, @p3)",
+                typeId, classification.ToString(), (int)classification, subTargetCount);
             var penalty = new Penalty(Guid.Empty, description);
             penalty.PenaltyType.Id = typeId;
-            penalty.PenaltyType.Classification = PenaltyClassification.Overtime;
+            penalty.PenaltyType.Classification = classification;
+            penalty.PenaltyType.SubTargetCount = subTargetCount;
             penalty.SetIsValidEveryDay();
-            var overtime = new OvertimePenalty(penalty);
-            overtime.PenaltyDayType = PenaltyDayType.NormalDay;
-            overtime.FirstRange = new PenaltyRule(100, PenaltyRuleProcessingInstruction.WorkingNormalHours, 0);
-            overtime.SecondRange = new PenaltyRule(150, PenaltyRuleProcessingInstruction.NextBlockOfTimeSpecified, 2);
-            overtime.ThirdRange = new PenaltyRule(200, PenaltyRuleProcessingInstruction.ThenBlockOfTimeSpecified, 0);
-            program.Container.Resolve<IPenaltyManager>().Create(penalty);
-            return penalty.Id;
+            configure(penalty);
+            m_program.Container.Resolve<IPenaltyManager>().Create(penalty);
+            return penalty;
         }
 
         public static void Execute(string sql, params object[] values)
+        {
+            Run(sql, values, command => command.ExecuteNonQuery());
+        }
+
+        /// <summary>
+        /// The first value of the first row of a query.
+        /// </summary>
+        public static object Scalar(string sql, params object[] values)
+        {
+            return Run(sql, values, command => command.ExecuteScalar());
+        }
+
+        private static object Run(string sql, object[] values, Func<DbCommand, object> run)
         {
             using (DbConnection connection = new BaseDBManager().GetConnection())
             {
@@ -132,7 +160,7 @@ namespace Screens.Tests
                         command.Parameters.Add(parameter);
                     }
 
-                    command.ExecuteNonQuery();
+                    return run(command);
                 }
             }
         }
