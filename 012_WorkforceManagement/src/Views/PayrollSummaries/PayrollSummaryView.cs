@@ -37,6 +37,7 @@ namespace WorkforceManagement.Views.PayrollSummaries
         private decimal revenueTotal;
         private bool isEditingEnabled;
         private bool requiresSave;
+        private bool isWarned;
         private int updating;
 
         public PayrollSummaryView()
@@ -262,6 +263,7 @@ namespace WorkforceManagement.Views.PayrollSummaries
 
         public void DisplayWarning(string text, string title)
         {
+            isWarned = true;
             MessageBox.Show(this, text, title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
@@ -296,7 +298,15 @@ namespace WorkforceManagement.Views.PayrollSummaries
 
             if (value != revenueTotal)
             {
+                // The presenter warns of an amount it does not take; the revenue shown stays.
+                isWarned = false;
                 presenter.SetPayRevenue(value);
+                if (isWarned)
+                {
+                    revenue.Text = revenueTotal.ToString("0.00", CultureInfo.CurrentCulture);
+                    return false;
+                }
+
                 revenueTotal = value;
                 ShowTotals();
             }

@@ -66,7 +66,7 @@ namespace WorkforceManagement.Views.WeeklyFinancials
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
-            costType.Items.AddRange(new object[] { CostType.Actual, CostType.Budget });
+            costType.Items.AddRange(new object[] { "Actual", "Budget" });
             show.Items.AddRange(new object[] { "All items", "All sundries", "Sundries", "Weekly sundries", "Salary adjustments" });
             show.SelectedIndex = 0;
             SetupGrid();
@@ -101,7 +101,7 @@ namespace WorkforceManagement.Views.WeeklyFinancials
             weekending.ValueChanged += (s, e) => { if (updating == 0 && presenter != null) presenter.ChangeWeekending(weekending.Value.Date); };
             previousWeek.Click += (s, e) => weekending.Value = weekending.Value.AddDays(-CycleDays);
             nextWeek.Click += (s, e) => weekending.Value = weekending.Value.AddDays(CycleDays);
-            costType.SelectedIndexChanged += (s, e) => { if (updating == 0 && presenter != null) presenter.ChangeCostType((CostType)costType.SelectedItem); };
+            costType.SelectedIndexChanged += (s, e) => { if (updating == 0 && presenter != null) presenter.ChangeCostType(CostType); };
             unprocessedOnly.CheckedChanged += (s, e) => presenter.ShowUnprocessedOnly(unprocessedOnly.Checked);
             show.SelectedIndexChanged += (s, e) => OnShow();
             process.Click += (s, e) => ShowWarnings(presenter.Process(), "Process");
@@ -132,13 +132,13 @@ namespace WorkforceManagement.Views.WeeklyFinancials
 
         public CostType CostType
         {
-            get { return costType.SelectedItem == null ? CostType.Actual : (CostType)costType.SelectedItem; }
+            get { return costType.SelectedIndex == 1 ? CostType.Budget : CostType.Actual; }
             set
             {
                 updating++;
                 try
                 {
-                    costType.SelectedItem = value == CostType.Actual ? CostType.Actual : CostType.Budget;
+                    costType.SelectedIndex = value == CostType.Actual ? 0 : 1;
                 }
                 finally
                 {
