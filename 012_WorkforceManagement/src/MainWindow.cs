@@ -92,8 +92,7 @@ namespace WorkforceManagement
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
             var rosters = new ToolStripMenuItem("&Rosters");
-            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
-                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
+            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(), ThisWeekending())));
 
             var timeAttendance = new ToolStripMenuItem("&Time && Attendance");
             timeAttendance.DropDownItems.Add("&Timesheets...", null, (s, e) => Open<TimeAttendanceRosterPresenter>(p => p.Display(FirstSite(), DateTime.Today)));
@@ -112,11 +111,16 @@ namespace WorkforceManagement
             payroll.DropDownItems.Add("&Penalties and Allowances...", null, (s, e) => Open<PenaltyPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("E&xport...", null, (s, e) => OpenPayrollScreen<IPayrollExportPresenter>(ExportPresenters, "export", p => p.Display()));
             payroll.DropDownItems.Add("&Import...", null, (s, e) => OpenPayrollScreen<IPayrollImportPresenter>(ImportPresenters, "import", p => p.Display()));
+            payroll.DropDownItems.Add("Weekly &Financials...", null, (s, e) => Open<WeeklyFinancialPresenter>(p => p.Display(FirstSite(), ThisWeekending())));
+            payroll.DropDownItems.Add("&Recurring Allowances and Deductions...", null, (s, e) => Open<RecurringAllowancesDeductionsPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Pay &Entitlements...", null, (s, e) => Open<EmployeeEntitlementPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("&Item Codes...", null, (s, e) => Open<ItemCodeItemEditorPresenter>(p => p.Display()));
+            payroll.DropDownItems.Add("Item Code &Links...", null, (s, e) => Open<ItemCodeLinkEditorPresenter>(p => p.Display()));
 
             var reports = new ToolStripMenuItem("&Reports");
             reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
             {
-                p.Display(DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)));
+                p.Display(ThisWeekending());
                 ((Form)p.View).ShowDialog(this);
             }));
 
@@ -128,6 +132,14 @@ namespace WorkforceManagement
             var status = new StatusStrip();
             status.Items.Add("Logged in as " + user.UserName);
             Controls.Add(status);
+        }
+
+        /// <summary>
+        /// The week ending of today, by the group's first day of the week.
+        /// </summary>
+        private static DateTime ThisWeekending()
+        {
+            return DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek));
         }
 
         /// <summary>
