@@ -15,20 +15,36 @@ namespace Workforce.LorlaTor.Services.Database
     {
         public static T Run<T>(this BaseDBManager manager, string sql, Action<DbCommand> addParameters, Func<DbCommand, T> execute)
         {
+            return manager.Run(Prepare(sql, addParameters), execute);
+        }
+
+        /// <summary>
+        /// One command on a new connection, given its SQL and parameters by prepare (for SQL that is
+        /// made while its parameters are added).
+        /// </summary>
+        public static T Run<T>(this BaseDBManager manager, Action<DbCommand> prepare, Func<DbCommand, T> execute)
+        {
             using (DbConnection connection = manager.GetConnection())
             {
                 connection.Open();
                 using (DbCommand command = connection.CreateDefaultCommand())
                 {
-                    command.CommandText = sql;
-                    if (addParameters != null)
-                    {
-                        addParameters(command);
-                    }
-
+                    prepare(command);
                     return execute(command);
                 }
             }
+        }
+
+        private static Action<DbCommand> Prepare(string sql, Action<DbCommand> addParameters)
+        {
+            return command =>
+            {
+                command.CommandText = sql;
+                if (addParameters != null)
+                {
+                    addParameters(command);
+                }
+            };
         }
 
         public static int Execute(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
@@ -68,14 +84,33 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public static List<T> ReadList<T>(this BaseDBManager manager, string sql, Action<DbCommand> addParameters, Func<DbDataReader, T> read)
         {
-            return manager.Run(sql, addParameters, command =>
+            return manager.ReadList(sql, addParameters, reader => reader, (reader, unused) => read(reader));
+        }
+
+        /// <summary>
+        /// Each row of the query as read by read, given what columns made of the reader before the
+        /// first row (such as the ordinals of its columns).
+        /// </summary>
+        public static List<T> ReadList<TColumns, T>(this BaseDBManager manager, string sql, Action<DbCommand> addParameters, Func<DbDataReader, TColumns> columns, Func<DbDataReader, TColumns, T> read)
+        {
+            return manager.ReadList(Prepare(sql, addParameters), columns, read);
+        }
+
+        /// <summary>
+        /// Each row of the command that prepare makes, as read by read given what columns made of
+        /// the reader before the first row.
+        /// </summary>
+        public static List<T> ReadList<TColumns, T>(this BaseDBManager manager, Action<DbCommand> prepare, Func<DbDataReader, TColumns> columns, Func<DbDataReader, TColumns, T> read)
+        {
+            return manager.Run(prepare, command =>
             {
                 var list = new List<T>();
                 using (DbDataReader reader = command.ExecuteReader())
                 {
+                    TColumns ordinals = columns(reader);
                     while (reader.Read())
                     {
-                        list.Add(read(reader));
+                        list.Add(read(reader, ordinals));
                     }
                 }
 
