@@ -70,37 +70,13 @@ namespace Workforce.LorlaTor.Services.Database
 
         private Collection<EmployeeType> Select(string where, Guid id)
         {
-            var list = new Collection<EmployeeType>();
-            using (DbConnection connection = GetConnection())
+            return new Collection<EmployeeType>(this.ReadList(SelectEmployeeType + where + " ORDER BY et.Description", cmd =>
             {
-                connection.Open();
-
-                try
+                if (id != Guid.Empty)
                 {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectEmployeeType + where + " ORDER BY et.Description";
-                        if (id != Guid.Empty)
-                        {
-                            DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id);
-                        }
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader));
-                            }
-                        }
-                    }
+                    DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id);
                 }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+            }, ReadCurrentRow));
         }
 
         public Collection<EmployeeType> RetrieveActiveList()
@@ -127,28 +103,10 @@ namespace Workforce.LorlaTor.Services.Database
         public Dictionary<Guid, int> RetrieveEmployeeCounts()
         {
             var counts = new Dictionary<Guid, int>();
-            using (DbConnection connection = GetConnection())
+            foreach (KeyValuePair<Guid, int> count in this.ReadList("SELECT EmployeeTypeId, COUNT(EmployeeId) FROM EmployeeEmployeeType GROUP BY EmployeeTypeId", null,
+                reader => new KeyValuePair<Guid, int>(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture))))
             {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT EmployeeTypeId, COUNT(EmployeeId) FROM EmployeeEmployeeType GROUP BY EmployeeTypeId";
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                counts.Add(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
+                counts.Add(count.Key, count.Value);
             }
 
             return counts;
@@ -303,16 +261,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<EmployeeClassificationDefault> RetrieveClassificationDefaults(Guid employeeId, EmployeeClassificationDefaultReferenceType referenceType)
         {
-            var list = new List<EmployeeClassificationDefault>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + StringUtilities.ColumnSelectList("ecd", ClassificationDefaultColumns) + ", "
+            return this.ReadList("SELECT " + StringUtilities.ColumnSelectList("ecd", ClassificationDefaultColumns) + ", "
                             + StringUtilities.ColumnSelectList("wrd", WageRateDbManager.WageRateDetailColumns) + ", "
                             + @"et.Description AS etDescription, ref.Description AS refDescription, ref.IsStatic AS refIsStatic, ref.IsNoLongerUsed AS refIsNoLongerUsed
                                 FROM EmployeeClassificationDefault ecd
@@ -320,37 +269,25 @@ namespace Workforce.LorlaTor.Services.Database
                                 LEFT JOIN WageRateDetail wrd ON wrd.Id = ecd.WageRateDetailId
                                 LEFT JOIN Code ref ON ref.Id = ecd.ReferenceId
                                 WHERE ecd.EmployeeId=@EmployeeId AND ecd.ReferenceType=@ReferenceType
-                                ORDER BY ref.Description";
-                        DBUtilities.CreateParameter(cmd, "@EmployeeId", DbType.Guid, employeeId);
-                        DBUtilities.CreateParameter(cmd, "@ReferenceType", DbType.Int32, (int)referenceType);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                var record = new EmployeeClassificationDefault();
-                                record.ReferenceType = (EmployeeClassificationDefaultReferenceType)DBUtilities.ValueAsInt(reader, "ecdReferenceType");
-                                record.Reference.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdReferenceId");
-                                record.Reference.Description = DBUtilities.ValueAsString(reader, "refDescription");
-                                record.Reference.IsStatic = DBUtilities.ValueAsBoolean(reader, "refIsStatic");
-                                record.Reference.IsNoLongerUsed = DBUtilities.ValueAsBoolean(reader, "refIsNoLongerUsed");
-                                record.Classification.Employee.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdEmployeeId");
-                                record.Classification.EmployeeType.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdEmployeeTypeId");
-                                record.Classification.EmployeeType.Description = DBUtilities.ValueAsString(reader, "etDescription");
-                                record.Classification.WageClassification = WageRateDbManager.ReadWageClassification("wrd", reader);
-                                record.Classification.WageClassification.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdWageRateDetailId");
-                                list.Add(record);
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+                                ORDER BY ref.Description", cmd =>
+            {
+                DBUtilities.CreateParameter(cmd, "@EmployeeId", DbType.Guid, employeeId);
+                DBUtilities.CreateParameter(cmd, "@ReferenceType", DbType.Int32, (int)referenceType);
+            }, reader =>
+            {
+                var record = new EmployeeClassificationDefault();
+                record.ReferenceType = (EmployeeClassificationDefaultReferenceType)DBUtilities.ValueAsInt(reader, "ecdReferenceType");
+                record.Reference.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdReferenceId");
+                record.Reference.Description = DBUtilities.ValueAsString(reader, "refDescription");
+                record.Reference.IsStatic = DBUtilities.ValueAsBoolean(reader, "refIsStatic");
+                record.Reference.IsNoLongerUsed = DBUtilities.ValueAsBoolean(reader, "refIsNoLongerUsed");
+                record.Classification.Employee.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdEmployeeId");
+                record.Classification.EmployeeType.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdEmployeeTypeId");
+                record.Classification.EmployeeType.Description = DBUtilities.ValueAsString(reader, "etDescription");
+                record.Classification.WageClassification = WageRateDbManager.ReadWageClassification("wrd", reader);
+                record.Classification.WageClassification.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "ecdWageRateDetailId");
+                return record;
+            });
         }
         #endregion
     }

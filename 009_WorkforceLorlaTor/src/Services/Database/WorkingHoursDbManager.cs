@@ -102,35 +102,16 @@ namespace Workforce.LorlaTor.Services.Database
         public Dictionary<Guid, Collection<WorkingHoursDetail>> RetrieveWorkingHoursLookup()
         {
             var lookup = new Dictionary<Guid, Collection<WorkingHoursDetail>>();
-            using (DbConnection connection = GetConnection())
+            foreach (KeyValuePair<Guid, WorkingHoursDetail> row in this.ReadList(SelectDetails, null,
+                reader => new KeyValuePair<Guid, WorkingHoursDetail>(DBUtilities.ValueAsUniqueIdentifier(reader, "whdWorkingHoursId"), ReadCurrentDetail(reader))))
             {
-                connection.Open();
-
-                try
+                Guid workingHoursId = row.Key;
+                if (!lookup.ContainsKey(workingHoursId))
                 {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectDetails;
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                Guid workingHoursId = DBUtilities.ValueAsUniqueIdentifier(reader, "whdWorkingHoursId");
-                                if (!lookup.ContainsKey(workingHoursId))
-                                {
-                                    lookup.Add(workingHoursId, new Collection<WorkingHoursDetail>());
-                                }
-
-                                lookup[workingHoursId].Add(ReadCurrentDetail(reader));
-                            }
-                        }
-                    }
+                    lookup.Add(workingHoursId, new Collection<WorkingHoursDetail>());
                 }
-                finally
-                {
-                    connection.Close();
-                }
+
+                lookup[workingHoursId].Add(row.Value);
             }
 
             return lookup;
@@ -142,37 +123,14 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public WorkingHoursDetail Retrieve(Employee employee, DateTime rosterDate, WorkingHoursCategory category, int weekCycleId)
         {
-            using (DbConnection connection = GetConnection())
+            return this.ReadFirst(SelectDetails + @" WHERE whd.WorkingHoursId=@WorkingHoursId AND whd.CategoryId=@CategoryId
+                                                            AND whd.DayOfWeek=@DayOfWeek AND whd.RosterCycleId=@RosterCycleId", cmd =>
             {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectDetails + @" WHERE whd.WorkingHoursId=@WorkingHoursId AND whd.CategoryId=@CategoryId
-                                                            AND whd.DayOfWeek=@DayOfWeek AND whd.RosterCycleId=@RosterCycleId";
-                        DBUtilities.CreateParameter(cmd, "@WorkingHoursId", DbType.Guid, employee.WorkingHours.Id);
-                        DBUtilities.CreateParameter(cmd, "@CategoryId", DbType.Guid, category.Id);
-                        DBUtilities.CreateParameter(cmd, "@DayOfWeek", DbType.Int32, (int)rosterDate.DayOfWeek);
-                        DBUtilities.CreateParameter(cmd, "@RosterCycleId", DbType.Int32, weekCycleId);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            if (reader.Read())
-                            {
-                                return ReadCurrentDetail(reader);
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return null;
+                DBUtilities.CreateParameter(cmd, "@WorkingHoursId", DbType.Guid, employee.WorkingHours.Id);
+                DBUtilities.CreateParameter(cmd, "@CategoryId", DbType.Guid, category.Id);
+                DBUtilities.CreateParameter(cmd, "@DayOfWeek", DbType.Int32, (int)rosterDate.DayOfWeek);
+                DBUtilities.CreateParameter(cmd, "@RosterCycleId", DbType.Int32, weekCycleId);
+            }, ReadCurrentDetail);
         }
 
         public decimal CalculateMinimumHours(Employee employee, DateTime rosterDate, WorkingHoursCategory category, int weekCycleId)
@@ -210,28 +168,10 @@ namespace Workforce.LorlaTor.Services.Database
         public Dictionary<Guid, int> RetrieveEmployeeCounts()
         {
             var counts = new Dictionary<Guid, int>();
-            using (DbConnection connection = GetConnection())
+            foreach (KeyValuePair<Guid, int> count in this.ReadList("SELECT WorkingHoursId, COUNT(Id) FROM Employee WHERE WorkingHoursId IS NOT NULL GROUP BY WorkingHoursId", null,
+                reader => new KeyValuePair<Guid, int>(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture))))
             {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT WorkingHoursId, COUNT(Id) FROM Employee WHERE WorkingHoursId IS NOT NULL GROUP BY WorkingHoursId";
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                counts.Add(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
+                counts.Add(count.Key, count.Value);
             }
 
             return counts;
@@ -421,34 +361,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         private Collection<WorkingHours> Select(string where, Action<DbCommand> parameters)
         {
-            var list = new Collection<WorkingHours>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectWorkingHours + where + " ORDER BY wh.Description";
-                        parameters(cmd);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+            return new Collection<WorkingHours>(this.ReadList(SelectWorkingHours + where + " ORDER BY wh.Description", parameters, ReadCurrentRow));
         }
         #endregion
 
@@ -492,35 +405,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         private Collection<WorkingHoursCategory> SelectCategories(string where, Action<DbCommand> parameters)
         {
-            var list = new Collection<WorkingHoursCategory>();
-            using (DbConnection connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + StringUtilities.ColumnSelectList("whc", CategoryColumns) + " FROM WorkingHoursCategory whc"
-                            + where + " ORDER BY whc.Description";
-                        parameters(cmd);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentCategory("whc", reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+            return new Collection<WorkingHoursCategory>(this.ReadList("SELECT " + StringUtilities.ColumnSelectList("whc", CategoryColumns) + " FROM WorkingHoursCategory whc"
+                            + where + " ORDER BY whc.Description", parameters, reader => ReadCurrentCategory("whc", reader)));
         }
 
         /// <summary>
