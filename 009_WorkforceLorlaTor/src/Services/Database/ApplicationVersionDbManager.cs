@@ -31,31 +31,8 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public ApplicationVersion RetrieveCurrentVersion()
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT TOP 1 DatabaseVersion FROM ApplicationVersion ORDER BY Id DESC";
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            if (reader.Read())
-                            {
-                                return new ApplicationVersion { DatabaseVersion = new Version(DBUtilities.ValueAsString(reader, "DatabaseVersion")) };
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return null;
+            return this.ReadFirst("SELECT TOP 1 DatabaseVersion FROM ApplicationVersion ORDER BY Id DESC", null,
+                reader => new ApplicationVersion { DatabaseVersion = new Version(DBUtilities.ValueAsString(reader, "DatabaseVersion")) });
         }
     }
 }

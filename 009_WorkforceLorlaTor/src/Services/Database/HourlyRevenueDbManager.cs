@@ -52,25 +52,11 @@ namespace Workforce.LorlaTor.Services.Database
             }
 
             log.DebugFormat("Creating hourly revenue for stream {0} at {1}", revenue.RevenueStreamId, revenue.RevenueDateTime);
-            using (DbConnection conn = GetConnection())
+            this.Execute("INSERT INTO HourlyRevenue (RevStreamId, SiteId, DateTime, ActualsInd, Amount) VALUES (@RevStreamId, @SiteId, @DateTime, @ActualsInd, @Amount)", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(conn))
-                    {
-                        cmd.CommandText = "INSERT INTO HourlyRevenue (RevStreamId, SiteId, DateTime, ActualsInd, Amount) VALUES (@RevStreamId, @SiteId, @DateTime, @ActualsInd, @Amount)";
-                        AddKeyParameters(cmd, revenue);
-                        DBUtilities.CreateParameter(cmd, "@Amount", DbType.Currency, revenue.Amount);
-
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                AddKeyParameters(cmd, revenue);
+                DBUtilities.CreateParameter(cmd, "@Amount", DbType.Currency, revenue.Amount);
+            });
         }
 
         public void Delete(HourlyRevenue revenue)
@@ -80,24 +66,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         public bool Exists(HourlyRevenue revenue)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(conn))
-                    {
-                        cmd.CommandText = "SELECT COUNT(*) FROM HourlyRevenue WHERE RevStreamId=@RevStreamId AND SiteId=@SiteId AND DateTime=@DateTime AND ActualsInd=@ActualsInd";
-                        AddKeyParameters(cmd, revenue);
-
-                        return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture) > 0;
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            return this.Count("SELECT COUNT(*) FROM HourlyRevenue WHERE RevStreamId=@RevStreamId AND SiteId=@SiteId AND DateTime=@DateTime AND ActualsInd=@ActualsInd",
+                cmd => AddKeyParameters(cmd, revenue)) > 0;
         }
 
         public HourlyRevenue Retrieve(Guid siteId, Guid revenueStreamId, DateTime dateTime, CostType costType)
@@ -125,61 +95,23 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<HourlyRevenue> RetrieveList(Guid siteId, DateTime startDate, DateTime endDate, CostType costType)
         {
-            var list = new List<HourlyRevenue>();
-            using (DbConnection conn = GetConnection())
+            return this.ReadList("SELECT " + StringUtilities.ColumnSelectList(Columns) + @" FROM HourlyRevenue
+                                            WHERE SiteId=@SiteId AND DateTime BETWEEN @StartDate AND @EndDate AND ActualsInd=@ActualsInd", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(conn))
-                    {
-                        cmd.CommandText = "SELECT " + StringUtilities.ColumnSelectList(Columns) + @" FROM HourlyRevenue
-                                            WHERE SiteId=@SiteId AND DateTime BETWEEN @StartDate AND @EndDate AND ActualsInd=@ActualsInd";
-                        DBUtilities.CreateParameter(cmd, "@SiteId", DbType.Guid, siteId);
-                        DBUtilities.CreateParameter(cmd, "@StartDate", DbType.DateTime, startDate);
-                        DBUtilities.CreateParameter(cmd, "@EndDate", DbType.DateTime, endDate);
-                        DBUtilities.CreateParameter(cmd, "@ActualsInd", DbType.Boolean, costType == CostType.Actual);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            DatabaseOrdinalMapping mapping = new DatabaseOrdinalMapping(reader, Columns);
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return list;
+                DBUtilities.CreateParameter(cmd, "@SiteId", DbType.Guid, siteId);
+                DBUtilities.CreateParameter(cmd, "@StartDate", DbType.DateTime, startDate);
+                DBUtilities.CreateParameter(cmd, "@EndDate", DbType.DateTime, endDate);
+                DBUtilities.CreateParameter(cmd, "@ActualsInd", DbType.Boolean, costType == CostType.Actual);
+            }, reader => new DatabaseOrdinalMapping(reader, Columns), ReadCurrentRow);
         }
 
         public void Update(HourlyRevenue revenue)
         {
-            using (DbConnection conn = GetConnection())
+            this.Execute("UPDATE HourlyRevenue SET Amount=@Amount WHERE RevStreamId=@RevStreamId AND SiteId=@SiteId AND DateTime=@DateTime AND ActualsInd=@ActualsInd", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = DBUtilities.CreateDefaultCommand(conn))
-                    {
-                        cmd.CommandText = "UPDATE HourlyRevenue SET Amount=@Amount WHERE RevStreamId=@RevStreamId AND SiteId=@SiteId AND DateTime=@DateTime AND ActualsInd=@ActualsInd";
-                        AddKeyParameters(cmd, revenue);
-                        DBUtilities.CreateParameter(cmd, "@Amount", DbType.Currency, revenue.Amount);
-
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                AddKeyParameters(cmd, revenue);
+                DBUtilities.CreateParameter(cmd, "@Amount", DbType.Currency, revenue.Amount);
+            });
         }
 
         private static void AddKeyParameters(DbCommand cmd, HourlyRevenue revenue)

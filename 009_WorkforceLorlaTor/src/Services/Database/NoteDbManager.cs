@@ -43,33 +43,11 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Collection<string> RetrievePayrollNotes(DateTime weekending, Guid groupId)
         {
-            var notes = new Collection<string>();
-            using (DbConnection connection = GetConnection())
+            return new Collection<string>(this.ReadList("SELECT Note FROM PayrollNote WHERE WeekendingDate=@Weekending AND GroupId=@GroupId ORDER BY Id", cmd =>
             {
-                connection.Open();
-                try
-                {
-                    using (DbCommand cmd = connection.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT Note FROM PayrollNote WHERE WeekendingDate=@Weekending AND GroupId=@GroupId ORDER BY Id";
-                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                notes.Add(reader.ValueAs(0, string.Empty));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return notes;
+                cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+            }, reader => reader.ValueAs(0, string.Empty)));
         }
     }
 }

@@ -25,34 +25,20 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Create(PayImport record)
         {
-            using (var connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText =
+            this.Execute(
                             @"INSERT INTO ifIPayImport (PayPeriodId, EmployeeId, DepartmentId, ItemId, ItemCode, JobNumber, PayDate, Hours, Amount)
-                                            VALUES (@PayPeriodId, @EmployeeId, @DepartmentId, @ItemId, @ItemCode, @JobNumber, @PayDate, @Hours, @Amount)";
-                        command.CreateParameter("@PayPeriodId", DbType.Guid, record.PayPeriodId);
-                        command.CreateParameter("@EmployeeId", DbType.Guid, record.EmployeeId.NullIfDefault());
-                        command.CreateParameter("@DepartmentId", DbType.Guid, record.DepartmentId.NullIfDefault());
-                        command.CreateParameter("@ItemId", DbType.Guid, record.ItemId.NullIfDefault());
-                        command.CreateParameter("@ItemCode", DbType.String, record.ItemCode);
-                        command.CreateParameter("@JobNumber", DbType.String, record.JobNumber);
-                        command.CreateParameter("@PayDate", DbType.DateTime, record.PayDate.NullIfDefault());
-                        command.CreateParameter("@Hours", DbType.Decimal, record.Hours);
-                        command.CreateParameter("@Amount", DbType.Decimal, record.Amount);
-                        command.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
+                                            VALUES (@PayPeriodId, @EmployeeId, @DepartmentId, @ItemId, @ItemCode, @JobNumber, @PayDate, @Hours, @Amount)", command =>
+            {
+                command.CreateParameter("@PayPeriodId", DbType.Guid, record.PayPeriodId);
+                command.CreateParameter("@EmployeeId", DbType.Guid, record.EmployeeId.NullIfDefault());
+                command.CreateParameter("@DepartmentId", DbType.Guid, record.DepartmentId.NullIfDefault());
+                command.CreateParameter("@ItemId", DbType.Guid, record.ItemId.NullIfDefault());
+                command.CreateParameter("@ItemCode", DbType.String, record.ItemCode);
+                command.CreateParameter("@JobNumber", DbType.String, record.JobNumber);
+                command.CreateParameter("@PayDate", DbType.DateTime, record.PayDate.NullIfDefault());
+                command.CreateParameter("@Hours", DbType.Decimal, record.Hours);
+                command.CreateParameter("@Amount", DbType.Decimal, record.Amount);
+            });
         }
     }
 }

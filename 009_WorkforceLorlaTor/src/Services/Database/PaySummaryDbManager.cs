@@ -59,41 +59,18 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public Collection<PayrollSummary> RetrieveList(Guid groupId, DateTime weekending, Area area)
         {
-            var list = new Collection<PayrollSummary>();
-            using (var connection = GetConnection())
-            {
-                connection.Open();
-
-                try
-                {
-                    using (var command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText =
+            return new Collection<PayrollSummary>(this.ReadList(
                             @"SELECT s.Id, s.AreaId, s.PeriodEndingId, s.CategoryId, s.CalculatedHours, s.CalculatedAmount, s.ActualHours, s.ActualAmount
                                             FROM ifIPaySummary s
                                             INNER JOIN ifIPayPayPeriods p ON p.Id = s.PeriodEndingId
                                             WHERE p.GroupId=@GroupId AND p.PeriodEnding=@Weekending
                                             AND (s.AreaId=@AreaId OR s.AreaId IN (SELECT Id FROM Area WHERE SiteId=@AreaId))
-                                            ORDER BY s.CategoryId";
-                        command.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        command.CreateParameter("@Weekending", DbType.Date, weekending.Date);
-                        command.CreateParameter("@AreaId", DbType.Guid, area.Id);
-                        using (var reader = command.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    connection.Close();
-                }
-            }
-
-            return list;
+                                            ORDER BY s.CategoryId", command =>
+            {
+                command.CreateParameter("@GroupId", DbType.Guid, groupId);
+                command.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                command.CreateParameter("@AreaId", DbType.Guid, area.Id);
+            }, ReadCurrentRow));
         }
 
         public void Update(PayrollSummary summary)

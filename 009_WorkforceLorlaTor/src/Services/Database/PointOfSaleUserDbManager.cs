@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Extensions;
@@ -42,29 +43,14 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Create(PointOfSaleUser user)
         {
-            using (DbConnection con = GetConnection())
+            user.Id = Guid.NewGuid().ToComb();
+            this.Execute("INSERT INTO ifPointOfSaleUser (Id,UserId,ShortName,IsRemoved) VALUES (@Id,@UserId,@ShortName,@IsRemoved)", com =>
             {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        user.Id = Guid.NewGuid().ToComb();
-                        com.CommandText = "INSERT INTO ifPointOfSaleUser (Id,UserId,ShortName,IsRemoved) VALUES (@Id,@UserId,@ShortName,@IsRemoved)";
-                        DBUtilities.CreateParameter(com, "@Id", DbType.Guid, user.Id);
-                        DBUtilities.CreateParameter(com, "@UserId", DbType.Int32, user.UserId);
-                        DBUtilities.CreateParameter(com, "@ShortName", DbType.String, user.ShortName);
-                        DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, user.IsRemoved);
-
-                        com.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
+                DBUtilities.CreateParameter(com, "@Id", DbType.Guid, user.Id);
+                DBUtilities.CreateParameter(com, "@UserId", DbType.Int32, user.UserId);
+                DBUtilities.CreateParameter(com, "@ShortName", DbType.String, user.ShortName);
+                DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, user.IsRemoved);
+            });
         }
 
         public void Delete(Guid id)
@@ -74,29 +60,14 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Update(Guid id, PointOfSaleUser user)
         {
-            using (DbConnection con = GetConnection())
+            this.Execute("UPDATE ifPointOfSaleUser SET UserId=@UserId,ShortName=@ShortName,IsRemoved=@IsRemoved WHERE Id=@Id", com =>
             {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText = "UPDATE ifPointOfSaleUser SET UserId=@UserId,ShortName=@ShortName,IsRemoved=@IsRemoved WHERE Id=@Id";
-                        DBUtilities.CreateParameter(com, "@Id", DbType.Guid, id);
-                        DBUtilities.CreateParameter(com, "@UserId", DbType.Int32, user.UserId);
-                        DBUtilities.CreateParameter(com, "@ShortName", DbType.String, user.ShortName);
-                        DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, user.IsRemoved);
-
-                        com.ExecuteNonQuery();
-                        user.Id = id;
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
+                DBUtilities.CreateParameter(com, "@Id", DbType.Guid, id);
+                DBUtilities.CreateParameter(com, "@UserId", DbType.Int32, user.UserId);
+                DBUtilities.CreateParameter(com, "@ShortName", DbType.String, user.ShortName);
+                DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, user.IsRemoved);
+            });
+            user.Id = id;
         }
 
         public PointOfSaleUser Retrieve(Guid id)
@@ -136,33 +107,11 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Guid SolvevioSiteIdToWorkforceGroupId(int siteId)
         {
-            using (DbConnection con = GetConnection())
-            {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText = @"SELECT TOP 1 A.GroupId FROM Area A
+            return this.ReadList(@"SELECT TOP 1 A.GroupId FROM Area A
                                             INNER JOIN ifRevenueSite S ON A.RevenueSiteId = S.Id
-                                            WHERE S.SiteId = @SiteId AND A.GroupId IS NOT NULL";
-                        DBUtilities.CreateParameter(com, "@SiteId", DbType.Int32, siteId);
-
-                        using (DbDataReader reader = com.ExecuteReader())
-                        {
-                            if (reader.Read())
-                                return DBUtilities.ValueAsUniqueIdentifier(reader, "GroupId");
-                        }
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
-
-            return Guid.Empty;
+                                            WHERE S.SiteId = @SiteId AND A.GroupId IS NOT NULL",
+                com => DBUtilities.CreateParameter(com, "@SiteId", DbType.Int32, siteId),
+                reader => DBUtilities.ValueAsUniqueIdentifier(reader, "GroupId")).FirstOrDefault();
         }
 
         public PointOfSaleUser RetrieveFromEmployeeId(Guid employeeId)
@@ -178,31 +127,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Guid RetrieveLinkedEmployeeIdFromPOSId(Guid posId)
         {
-            using (DbConnection con = GetConnection())
-            {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText = "SELECT TOP 1 Id FROM Employee WHERE PointOfSaleUserId=@PointOfSaleUserId";
-                        DBUtilities.CreateParameter(com, "@PointOfSaleUserId", DbType.Guid, posId);
-
-                        using (DbDataReader reader = com.ExecuteReader())
-                        {
-                            if (reader.Read())
-                                return DBUtilities.ValueAsUniqueIdentifier(reader, "Id");
-                        }
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
-
-            return Guid.Empty;
+            return this.ReadList("SELECT TOP 1 Id FROM Employee WHERE PointOfSaleUserId=@PointOfSaleUserId",
+                com => DBUtilities.CreateParameter(com, "@PointOfSaleUserId", DbType.Guid, posId),
+                reader => DBUtilities.ValueAsUniqueIdentifier(reader, "Id")).FirstOrDefault();
         }
 
         /// <summary>
@@ -210,39 +137,8 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private IEnumerable<PointOfSaleUser> RetrieveUsers(string condition, Action<DbCommand> addParameters)
         {
-            List<PointOfSaleUser> returnValue = new List<PointOfSaleUser>();
-            using (DbConnection con = GetConnection())
-            {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText = "SELECT " + StringUtilities.ColumnSelectList("p", Columns) + " FROM ifPointOfSaleUser p";
-                        if (condition != null)
-                        {
-                            com.CommandText += " WHERE " + condition;
-                        }
-                        addParameters(com);
-
-                        using (DbDataReader reader = com.ExecuteReader())
-                        {
-                            DatabaseOrdinalMapping mapping = new DatabaseOrdinalMapping(reader, "p", Columns);
-                            while (reader.Read())
-                            {
-                                returnValue.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
-
-            return returnValue;
+            return this.ReadList("SELECT " + StringUtilities.ColumnSelectList("p", Columns) + " FROM ifPointOfSaleUser p" + (condition != null ? " WHERE " + condition : string.Empty),
+                addParameters, reader => new DatabaseOrdinalMapping(reader, "p", Columns), ReadCurrentRow);
         }
     }
 }

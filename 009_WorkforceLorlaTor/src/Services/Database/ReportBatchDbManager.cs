@@ -59,32 +59,8 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<ReportBatch> RetrieveList(Guid groupId)
         {
-            var list = new List<ReportBatch>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + Columns.ColumnSelectList() + " FROM ReportBatch WHERE GroupId=@GroupId ORDER BY Description";
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, Columns);
-                            while (reader.Read())
-                            {
-                                list.Add(ReadCurrentRow(reader, mapping));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            List<ReportBatch> list = this.ReadList("SELECT " + Columns.ColumnSelectList() + " FROM ReportBatch WHERE GroupId=@GroupId ORDER BY Description",
+                cmd => cmd.CreateParameter("@GroupId", DbType.Guid, groupId), reader => new DatabaseOrdinalMapping(reader, Columns), ReadCurrentRow);
 
             foreach (ReportBatch batch in list)
             {
@@ -99,33 +75,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         public IEnumerable<Guid> RetrieveReports(Guid batchId)
         {
-            var list = new List<Guid>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT ReportId FROM ReportBatchReport WHERE ReportBatchId=@ReportBatchId";
-                        cmd.CreateParameter("@ReportBatchId", DbType.Guid, batchId);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                list.Add(reader.ValueAs<Guid>(0, Guid.Empty));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return list;
+            return this.ReadList("SELECT ReportId FROM ReportBatchReport WHERE ReportBatchId=@ReportBatchId",
+                cmd => cmd.CreateParameter("@ReportBatchId", DbType.Guid, batchId), reader => reader.ValueAs<Guid>(0, Guid.Empty));
         }
 
         /// <summary>
@@ -134,30 +85,16 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Update(Guid batchId, ReportBatch batch)
         {
-            int updated;
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"UPDATE ReportBatch SET
+            int updated = this.Execute(@"UPDATE ReportBatch SET
                                                 GroupId=@GroupId, Description=@Description, Recipients=@Recipients, IncludePayroll=@IncludePayroll
-                                            WHERE Id=@Id";
-                        cmd.CreateParameter("@Id", DbType.Guid, batchId);
-                        cmd.CreateParameter("@GroupId", DbType.Guid, batch.GroupId);
-                        cmd.CreateParameter("@Description", DbType.String, batch.Description);
-                        cmd.CreateParameter("@Recipients", DbType.String, batch.Recipients);
-                        cmd.CreateParameter("@IncludePayroll", DbType.Boolean, batch.IncludePayroll);
-                        updated = cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                                            WHERE Id=@Id", cmd =>
+            {
+                cmd.CreateParameter("@Id", DbType.Guid, batchId);
+                cmd.CreateParameter("@GroupId", DbType.Guid, batch.GroupId);
+                cmd.CreateParameter("@Description", DbType.String, batch.Description);
+                cmd.CreateParameter("@Recipients", DbType.String, batch.Recipients);
+                cmd.CreateParameter("@IncludePayroll", DbType.Boolean, batch.IncludePayroll);
+            });
 
             batch.Id = batchId;
             if (updated == 0)

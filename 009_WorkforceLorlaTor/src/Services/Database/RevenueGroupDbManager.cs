@@ -29,56 +29,26 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Create(RevenueGroup revenueGroup)
         {
-            using (DbConnection con = GetConnection())
+            revenueGroup.Id = Guid.NewGuid().ToComb();
+            this.Execute("INSERT INTO ifRevenueGroup (Id,RevenueGroupId,Description,IsRemoved) VALUES (@Id,@RevenueGroupId,@Description,@IsRemoved)", com =>
             {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        revenueGroup.Id = Guid.NewGuid().ToComb();
-                        com.CommandText = "INSERT INTO ifRevenueGroup (Id,RevenueGroupId,Description,IsRemoved) VALUES (@Id,@RevenueGroupId,@Description,@IsRemoved)";
-                        DBUtilities.CreateParameter(com, "@Id", DbType.Guid, revenueGroup.Id);
-                        DBUtilities.CreateParameter(com, "@RevenueGroupId", DbType.Int32, revenueGroup.RevenueGroupId);
-                        DBUtilities.CreateParameter(com, "@Description", DbType.String, revenueGroup.Description);
-                        DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, revenueGroup.IsRemoved);
-
-                        com.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
+                DBUtilities.CreateParameter(com, "@Id", DbType.Guid, revenueGroup.Id);
+                DBUtilities.CreateParameter(com, "@RevenueGroupId", DbType.Int32, revenueGroup.RevenueGroupId);
+                DBUtilities.CreateParameter(com, "@Description", DbType.String, revenueGroup.Description);
+                DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, revenueGroup.IsRemoved);
+            });
         }
 
         public void Update(Guid id, RevenueGroup revenueGroup)
         {
-            using (DbConnection con = GetConnection())
+            this.Execute("UPDATE ifRevenueGroup SET RevenueGroupId=@RevenueGroupId,Description=@Description,IsRemoved=@IsRemoved WHERE Id=@Id", com =>
             {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText = "UPDATE ifRevenueGroup SET RevenueGroupId=@RevenueGroupId,Description=@Description,IsRemoved=@IsRemoved WHERE Id=@Id";
-                        DBUtilities.CreateParameter(com, "@Id", DbType.Guid, id);
-                        DBUtilities.CreateParameter(com, "@RevenueGroupId", DbType.Int32, revenueGroup.RevenueGroupId);
-                        DBUtilities.CreateParameter(com, "@Description", DbType.String, revenueGroup.Description);
-                        DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, revenueGroup.IsRemoved);
-
-                        com.ExecuteNonQuery();
-                        revenueGroup.Id = id;
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
+                DBUtilities.CreateParameter(com, "@Id", DbType.Guid, id);
+                DBUtilities.CreateParameter(com, "@RevenueGroupId", DbType.Int32, revenueGroup.RevenueGroupId);
+                DBUtilities.CreateParameter(com, "@Description", DbType.String, revenueGroup.Description);
+                DBUtilities.CreateParameter(com, "@IsRemoved", DbType.Boolean, revenueGroup.IsRemoved);
+            });
+            revenueGroup.Id = id;
         }
 
         public void Delete(Guid id)
@@ -112,35 +82,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         public IEnumerable<RevenueGroup> RetrieveList()
         {
-            List<RevenueGroup> returnValue = new List<RevenueGroup>();
-            using (DbConnection con = GetConnection())
-            {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText =
-                            String.Format(CultureInfo.InvariantCulture,
+            return this.ReadList(String.Format(CultureInfo.InvariantCulture,
                                           "SELECT {0} FROM ifRevenueGroup rg",
-                                          StringUtilities.ColumnSelectList("rg", Columns));
-
-                        using (DbDataReader reader = com.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                returnValue.Add(ReadRevenueGroup("rg", reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
-            return returnValue;
+                                          StringUtilities.ColumnSelectList("rg", Columns)), null, reader => ReadRevenueGroup("rg", reader));
         }
 
         /// <summary>
@@ -148,39 +92,12 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<RevenueGroup> RetrieveAvailablForRevenueStream(Guid revenueStreamId)
         {
-            List<RevenueGroup> returnValue = new List<RevenueGroup>();
-            using (DbConnection con = GetConnection())
-            {
-                con.Open();
-
-                try
-                {
-                    using (DbCommand com = DBUtilities.CreateDefaultCommand(con))
-                    {
-                        com.CommandText =
-                            String.Format(CultureInfo.InvariantCulture,
+            return this.ReadList(String.Format(CultureInfo.InvariantCulture,
                                         "SELECT {0} FROM ifRevenueGroup rg",
-                                        StringUtilities.ColumnSelectList("rg", Columns));
-                        com.CommandText += " WHERE rg.Id NOT IN (SELECT DISTINCT RevenueGroupId FROM RevenueStream " +
-                                          " WHERE RevGroupId=@RevenueStreamId AND RevenueGroupId IS NOT NULL)";
-
-                        DBUtilities.CreateParameter(com, "@RevenueStreamId", DbType.Guid, revenueStreamId);
-
-                        using (DbDataReader reader = com.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                returnValue.Add(ReadRevenueGroup("rg", reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    con.Close();
-                }
-            }
-            return returnValue;
+                                        StringUtilities.ColumnSelectList("rg", Columns)) +
+                                 " WHERE rg.Id NOT IN (SELECT DISTINCT RevenueGroupId FROM RevenueStream " +
+                                 " WHERE RevGroupId=@RevenueStreamId AND RevenueGroupId IS NOT NULL)",
+                com => DBUtilities.CreateParameter(com, "@RevenueStreamId", DbType.Guid, revenueStreamId), reader => ReadRevenueGroup("rg", reader));
         }
 
         #endregion

@@ -84,24 +84,11 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private int Set(Guid areaId, string assignment, Action<DbCommand> addValue)
         {
-            using (DbConnection conn = GetConnection())
+            return this.Execute("UPDATE SyncInfo SET " + assignment + " WHERE AreaId=@AreaId", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "UPDATE SyncInfo SET " + assignment + " WHERE AreaId=@AreaId";
-                        cmd.CreateParameter("@AreaId", DbType.Guid, areaId);
-                        addValue(cmd);
-                        return cmd.ExecuteNonQuery();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@AreaId", DbType.Guid, areaId);
+                addValue(cmd);
+            });
         }
     }
 }
