@@ -98,31 +98,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         private Collection<Kiosk> RetrieveKiosks(string where, string parameterName, Guid value)
         {
-            Collection<Kiosk> kiosks = new Collection<Kiosk>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectKiosks() + " WHERE " + where + " ORDER BY k.Name";
-                        cmd.CreateParameter(parameterName, DbType.Guid, value);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                kiosks.Add(ReadCurrentRow(reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            Collection<Kiosk> kiosks = new Collection<Kiosk>(this.ReadList(SelectKiosks() + " WHERE " + where + " ORDER BY k.Name",
+                cmd => cmd.CreateParameter(parameterName, DbType.Guid, value), ReadCurrentRow));
 
             foreach (Kiosk kiosk in kiosks)
             {
@@ -137,34 +114,9 @@ namespace Workforce.LorlaTor.Services.Database
 
         private IEnumerable<Area> RetrieveKioskAreas(Guid kioskId)
         {
-            List<Area> areas = new List<Area>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + "a".ColumnSelectList(AreaDbManager.Columns) +
-                            " FROM KioskArea INNER JOIN Area a ON a.Id = KioskArea.AreaId WHERE KioskArea.KioskId=@KioskId ORDER BY a.Description";
-                        cmd.CreateParameter("@KioskId", DbType.Guid, kioskId);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                areas.Add(AreaDbManager.ReadCurrentAreaRecord("a", reader));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return areas;
+            return this.ReadList("SELECT " + "a".ColumnSelectList(AreaDbManager.Columns) +
+                            " FROM KioskArea INNER JOIN Area a ON a.Id = KioskArea.AreaId WHERE KioskArea.KioskId=@KioskId ORDER BY a.Description",
+                cmd => cmd.CreateParameter("@KioskId", DbType.Guid, kioskId), reader => AreaDbManager.ReadCurrentAreaRecord("a", reader));
         }
 
         public Kiosk Retrieve(Guid id)

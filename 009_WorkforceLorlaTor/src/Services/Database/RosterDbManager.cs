@@ -73,32 +73,10 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private Collection<Roster> RetrieveRosters(Func<DbCommand, string> condition)
         {
-            var rosters = new Collection<Roster>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + "r".ColumnSelectList(Columns) + ", " + "a".ColumnSelectList(AreaDbManager.Columns) +
+            return new Collection<Roster>(this.ReadList(cmd => cmd.CommandText = "SELECT " + "r".ColumnSelectList(Columns) + ", " + "a".ColumnSelectList(AreaDbManager.Columns) +
                                           @" FROM Roster r INNER JOIN Area a ON a.Id = r.AreaId
-                                            WHERE " + condition(cmd) + " ORDER BY r.WeekendingDate DESC, r.Description";
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, "r", Columns);
-                            while (reader.Read()) { rosters.Add(ReadCurrentRow(reader, mapping)); }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return rosters;
+                                            WHERE " + condition(cmd) + " ORDER BY r.WeekendingDate DESC, r.Description",
+                reader => new DatabaseOrdinalMapping(reader, "r", Columns), ReadCurrentRow));
         }
 
         /// <summary>
@@ -185,47 +163,36 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public WeeklyRosterStatus RetrieveRosterCycleStatus(Guid groupId, Guid siteId, DateTime firstWeekending, DateTime lastWeekending)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"SELECT COUNT(*) AS Rosters,
+            return this.Run(@"SELECT COUNT(*) AS Rosters,
                                                 SUM(CASE WHEN r.RosterStatusCodeId = @Completed THEN 1 ELSE 0 END) AS Completed,
                                                 SUM(CASE WHEN r.RosterStatusCodeId = @Completed OR r.IsActivated = 1 THEN 1 ELSE 0 END) AS Worked
                                             FROM Roster r INNER JOIN Area a ON a.Id = r.AreaId
                                             WHERE a.GroupId=@GroupId AND (@SiteId IS NULL OR a.SiteId=@SiteId)
                                             AND r.WeekendingDate BETWEEN @FirstWeekending AND @LastWeekending
-                                            AND r.RosterStatusCodeId NOT IN (@Template, @Shift)";
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        cmd.CreateParameter("@SiteId", DbType.Guid, siteId.NullIfDefault());
-                        cmd.CreateParameter("@FirstWeekending", DbType.Date, firstWeekending.Date);
-                        cmd.CreateParameter("@LastWeekending", DbType.Date, lastWeekending.Date);
-                        cmd.CreateParameter("@Completed", DbType.Int32, RosterStatus.Completed);
-                        cmd.CreateParameter("@Template", DbType.Int32, RosterStatus.Template);
-                        cmd.CreateParameter("@Shift", DbType.Int32, RosterStatus.Shift);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            reader.Read();
-                            int rosters = reader.ValueAs(0, 0);
-                            int completed = reader.ValueAs(1, 0);
-                            int worked = reader.ValueAs(2, 0);
-
-                            if (rosters == 0) return WeeklyRosterStatus.NotStarted;
-                            if (completed == rosters) return WeeklyRosterStatus.Completed;
-                            if (worked > 0) return WeeklyRosterStatus.Activated;
-                            return WeeklyRosterStatus.Pending;
-                        }
-                    }
-                }
-                finally
+                                            AND r.RosterStatusCodeId NOT IN (@Template, @Shift)", cmd =>
+            {
+                cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                cmd.CreateParameter("@SiteId", DbType.Guid, siteId.NullIfDefault());
+                cmd.CreateParameter("@FirstWeekending", DbType.Date, firstWeekending.Date);
+                cmd.CreateParameter("@LastWeekending", DbType.Date, lastWeekending.Date);
+                cmd.CreateParameter("@Completed", DbType.Int32, RosterStatus.Completed);
+                cmd.CreateParameter("@Template", DbType.Int32, RosterStatus.Template);
+                cmd.CreateParameter("@Shift", DbType.Int32, RosterStatus.Shift);
+            }, cmd =>
+            {
+                using (DbDataReader reader = cmd.ExecuteReader())
                 {
-                    conn.Close();
+                    reader.Read();
+                    int rosters = reader.ValueAs(0, 0);
+                    int completed = reader.ValueAs(1, 0);
+                    int worked = reader.ValueAs(2, 0);
+
+                    if (rosters == 0) return WeeklyRosterStatus.NotStarted;
+                    if (completed == rosters) return WeeklyRosterStatus.Completed;
+                    if (worked > 0) return WeeklyRosterStatus.Activated;
+                    return WeeklyRosterStatus.Pending;
                 }
-            }
+            });
         }
 
         public Collection<Roster> RetrieveAreaList(Guid areaId, DateTime weekending, params RosterStatus[] status)
@@ -428,29 +395,11 @@ namespace Workforce.LorlaTor.Services.Database
                     break;
             }
 
-            var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            using (DbConnection conn = GetConnection())
+            var names = new HashSet<string>(this.ReadList("SELECT Description FROM Roster WHERE AreaId=@AreaId AND Description LIKE @Name", cmd =>
             {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT Description FROM Roster WHERE AreaId=@AreaId AND Description LIKE @Name";
-                        cmd.CreateParameter("@AreaId", DbType.Guid, roster.Area.Id);
-                        cmd.CreateParameter("@Name", DbType.String, name + "%");
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read()) { names.Add(reader.ValueAs(0, string.Empty)); }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                cmd.CreateParameter("@AreaId", DbType.Guid, roster.Area.Id);
+                cmd.CreateParameter("@Name", DbType.String, name + "%");
+            }, reader => reader.ValueAs(0, string.Empty)), StringComparer.OrdinalIgnoreCase);
 
             string unique = name;
             for (int number = 2; names.Contains(unique); number++)

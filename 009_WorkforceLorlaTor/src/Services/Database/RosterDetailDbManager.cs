@@ -116,15 +116,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         private Collection<RosterDetail> RetrieveShifts(Func<DbCommand, string> condition)
         {
-            var details = new Collection<RosterDetail>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT " + "rd".ColumnSelectList(Columns) + ", " + "a".ColumnSelectList(AreaDbManager.Columns) + ", " +
+            return new Collection<RosterDetail>(this.ReadList(cmd => cmd.CommandText = "SELECT " + "rd".ColumnSelectList(Columns) + ", " + "a".ColumnSelectList(AreaDbManager.Columns) + ", " +
                                           "emp".ColumnSelectList(EmployeeDbManager.Columns) +
                                           @", sd.Description AS SchedDutyDescription, ad.Description AS ActualDutyDescription
                                             FROM RosterDetail rd
@@ -133,22 +125,8 @@ namespace Workforce.LorlaTor.Services.Database
                                             LEFT JOIN Employee emp ON emp.Id = rd.EmployeeId
                                             LEFT JOIN Code sd ON sd.Id = rd.SchedDutyCodeId
                                             LEFT JOIN Code ad ON ad.Id = rd.ActualDutyCodeId
-                                            WHERE " + condition(cmd) + " ORDER BY rd.RosterDetailDate, rd.SchedStartTime, rd.ActualStartTime";
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            var mapping = new DatabaseOrdinalMapping(reader, "rd", Columns);
-                            while (reader.Read()) { details.Add(ReadCurrentRow(reader, mapping)); }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-
-            return details;
+                                            WHERE " + condition(cmd) + " ORDER BY rd.RosterDetailDate, rd.SchedStartTime, rd.ActualStartTime",
+                reader => new DatabaseOrdinalMapping(reader, "rd", Columns), ReadCurrentRow));
         }
 
         /// <summary>

@@ -121,52 +121,33 @@ namespace Workforce.LorlaTor.Services.Database
         /// <summary>
         /// Reads the rows of a query built on SelectRosterDetails.
         /// </summary>
-        private static Collection<RosterDetail> ReadRosterDetails(DbCommand cmd)
+        private Collection<RosterDetail> ReadRosterDetails(string sql, Action<DbCommand> addParameters)
         {
-            Collection<RosterDetail> details = new Collection<RosterDetail>();
-            using (DbDataReader reader = cmd.ExecuteReader())
+            return new Collection<RosterDetail>(this.ReadList(sql, addParameters, reader => new
             {
-                DatabaseOrdinalMapping mapping = new DatabaseOrdinalMapping(reader, "rd", Columns);
-                DatabaseOrdinalMapping schedDuty = new DatabaseOrdinalMapping(reader, "schedDuty", DescriptionColumn);
-                DatabaseOrdinalMapping actDuty = new DatabaseOrdinalMapping(reader, "actDuty", DescriptionColumn);
-
-                while (reader.Read())
+                Detail = new DatabaseOrdinalMapping(reader, "rd", Columns),
+                SchedDuty = new DatabaseOrdinalMapping(reader, "schedDuty", DescriptionColumn),
+                ActDuty = new DatabaseOrdinalMapping(reader, "actDuty", DescriptionColumn)
+            }, (reader, columns) =>
+            {
+                DatabaseOrdinalMapping mapping = columns.Detail;
+                RosterDetail detail = ReadCurrentRow(reader, mapping);
+                detail.Area = AreaDbManager.ReadCurrentAreaRecord("a", reader);
+                if (reader.ValueAs(mapping["EmployeeId"], Guid.Empty) != Guid.Empty)
                 {
-                    RosterDetail detail = ReadCurrentRow(reader, mapping);
-                    detail.Area = AreaDbManager.ReadCurrentAreaRecord("a", reader);
-                    if (reader.ValueAs(mapping["EmployeeId"], Guid.Empty) != Guid.Empty)
-                    {
-                        detail.Employee = EmployeeDbManager.ReadCurrentDBEmployee("e", reader);
-                    }
-                    detail.ScheduledDutyCode.Id = reader.ValueAs(mapping["SchedDutyCodeId"], Guid.Empty);
-                    detail.ScheduledDutyCode.Description = reader.ValueAs(schedDuty["Description"], string.Empty);
-                    detail.ActualDutyCode.Id = reader.ValueAs(mapping["ActualDutyCodeId"], Guid.Empty);
-                    detail.ActualDutyCode.Description = reader.ValueAs(actDuty["Description"], string.Empty);
-                    details.Add(detail);
+                    detail.Employee = EmployeeDbManager.ReadCurrentDBEmployee("e", reader);
                 }
-            }
-            return details;
+                detail.ScheduledDutyCode.Id = reader.ValueAs(mapping["SchedDutyCodeId"], Guid.Empty);
+                detail.ScheduledDutyCode.Description = reader.ValueAs(columns.SchedDuty["Description"], string.Empty);
+                detail.ActualDutyCode.Id = reader.ValueAs(mapping["ActualDutyCodeId"], Guid.Empty);
+                detail.ActualDutyCode.Description = reader.ValueAs(columns.ActDuty["Description"], string.Empty);
+                return detail;
+            }));
         }
 
         public RosterDetail Retrieve(Guid id)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectRosterDetails("LEFT") + " WHERE rd.Id=@Id";
-                        cmd.CreateParameter("@Id", DbType.Guid, id);
-                        return ReadRosterDetails(cmd).FirstOrDefault();
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+            return ReadRosterDetails(SelectRosterDetails("LEFT") + " WHERE rd.Id=@Id", cmd => cmd.CreateParameter("@Id", DbType.Guid, id)).FirstOrDefault();
         }
 
         /// <summary>
@@ -175,27 +156,14 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public Collection<RosterDetail> RetrieveList(Guid employeeId, DateTime rosterDate)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectRosterDetails("INNER") +
+            return ReadRosterDetails(SelectRosterDetails("INNER") +
                             @" INNER JOIN dbo.UserDepartments(@UserId) ud ON ud.AreaId = a.Id
                                WHERE rd.RosterDetailDate=@RosterDate
-                               ORDER BY e.LastName, e.FirstName, rd.SchedStartTime";
-                        cmd.CreateParameter("@UserId", DbType.Guid, employeeId);
-                        cmd.CreateParameter("@RosterDate", DbType.Date, rosterDate.Date);
-                        return ReadRosterDetails(cmd);
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                               ORDER BY e.LastName, e.FirstName, rd.SchedStartTime", cmd =>
+            {
+                cmd.CreateParameter("@UserId", DbType.Guid, employeeId);
+                cmd.CreateParameter("@RosterDate", DbType.Date, rosterDate.Date);
+            });
         }
 
         /// <summary>
@@ -204,28 +172,15 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<RosterDetail> RetrieveList(Guid siteId, Guid employeeId, DateTime weekending)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = SelectRosterDetails("INNER") +
+            return ReadRosterDetails(SelectRosterDetails("INNER") +
                             @" INNER JOIN dbo.UserDepartments(@UserId) ud ON ud.AreaId = a.Id
                                WHERE r.WeekendingDate=@Weekending AND a.SiteId=@SiteId
-                               ORDER BY e.LastName, e.FirstName, rd.RosterDetailDate, rd.SchedStartTime";
-                        cmd.CreateParameter("@UserId", DbType.Guid, employeeId);
-                        cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
-                        cmd.CreateParameter("@SiteId", DbType.Guid, siteId);
-                        return ReadRosterDetails(cmd);
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
+                               ORDER BY e.LastName, e.FirstName, rd.RosterDetailDate, rd.SchedStartTime", cmd =>
+            {
+                cmd.CreateParameter("@UserId", DbType.Guid, employeeId);
+                cmd.CreateParameter("@Weekending", DbType.Date, weekending.Date);
+                cmd.CreateParameter("@SiteId", DbType.Guid, siteId);
+            });
         }
 
         /// <summary>
@@ -233,30 +188,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<Guid> RetrieveLockedRosters()
         {
-            List<Guid> rosters = new List<Guid>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT Id FROM Roster WHERE IsUserLocked=1";
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                rosters.Add(reader.ValueAs(0, Guid.Empty));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-            return rosters;
+            return this.ReadList("SELECT Id FROM Roster WHERE IsUserLocked=1", null, reader => reader.ValueAs(0, Guid.Empty));
         }
 
         /// <summary>
@@ -265,37 +197,16 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public GracePeriod RetrieveGracePeriod(RosterDetail rosterDetail)
         {
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = "SELECT TOP 1 " + GracePeriodDbManager.Columns.ColumnSelectList() +
+            return this.ReadFirst("SELECT TOP 1 " + GracePeriodDbManager.Columns.ColumnSelectList() +
                             @" FROM GracePeriod
                                WHERE (RefCode=@EmployeeCode AND RefId=@EmployeeId) OR (RefCode=@AreaCode AND RefId=@AreaId)
-                               ORDER BY RefCode DESC";
-                        cmd.CreateParameter("@EmployeeCode", DbType.Int32, GracePeriodReferenceCode.Employee);
-                        cmd.CreateParameter("@EmployeeId", DbType.Guid, rosterDetail.Employee.Id);
-                        cmd.CreateParameter("@AreaCode", DbType.Int32, GracePeriodReferenceCode.Area);
-                        cmd.CreateParameter("@AreaId", DbType.Guid, rosterDetail.Area.Id);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            if (reader.Read())
-                            {
-                                return GracePeriodDbManager.ReadCurrentRow(reader, new DatabaseOrdinalMapping(reader, GracePeriodDbManager.Columns));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-            return new GracePeriod();
+                               ORDER BY RefCode DESC", cmd =>
+            {
+                cmd.CreateParameter("@EmployeeCode", DbType.Int32, GracePeriodReferenceCode.Employee);
+                cmd.CreateParameter("@EmployeeId", DbType.Guid, rosterDetail.Employee.Id);
+                cmd.CreateParameter("@AreaCode", DbType.Int32, GracePeriodReferenceCode.Area);
+                cmd.CreateParameter("@AreaId", DbType.Guid, rosterDetail.Area.Id);
+            }, reader => GracePeriodDbManager.ReadCurrentRow(reader, new DatabaseOrdinalMapping(reader, GracePeriodDbManager.Columns))) ?? new GracePeriod();
         }
 
         /// <summary>
@@ -303,38 +214,16 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public IEnumerable<Guid> RetrieveRecordsWithSundries(Guid groupId, DateTime startDate, DateTime endDate)
         {
-            List<Guid> details = new List<Guid>();
-            using (DbConnection conn = GetConnection())
-            {
-                conn.Open();
-                try
-                {
-                    using (DbCommand cmd = conn.CreateDefaultCommand())
-                    {
-                        cmd.CommandText = @"SELECT DISTINCT RosterSundry.RosterDetailId FROM RosterSundry
+            return this.ReadList(@"SELECT DISTINCT RosterSundry.RosterDetailId FROM RosterSundry
                                             INNER JOIN RosterDetail rd ON rd.Id = RosterSundry.RosterDetailId
                                             INNER JOIN Roster r ON r.Id = rd.RosterId
                                             INNER JOIN Area a ON a.Id = r.AreaId
-                                            WHERE a.GroupId=@GroupId AND rd.RosterDetailDate BETWEEN @StartDate AND @EndDate";
-                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
-                        cmd.CreateParameter("@StartDate", DbType.Date, startDate.Date);
-                        cmd.CreateParameter("@EndDate", DbType.Date, endDate.Date);
-
-                        using (DbDataReader reader = cmd.ExecuteReader())
-                        {
-                            while (reader.Read())
-                            {
-                                details.Add(reader.ValueAs(0, Guid.Empty));
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    conn.Close();
-                }
-            }
-            return details;
+                                            WHERE a.GroupId=@GroupId AND rd.RosterDetailDate BETWEEN @StartDate AND @EndDate", cmd =>
+            {
+                cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
+                cmd.CreateParameter("@StartDate", DbType.Date, startDate.Date);
+                cmd.CreateParameter("@EndDate", DbType.Date, endDate.Date);
+            }, reader => reader.ValueAs(0, Guid.Empty));
         }
         #endregion
 
