@@ -66,6 +66,22 @@ namespace Workforce.LorlaTor.Services.Database
         }
 
         /// <summary>
+        /// The counts (second column) that the query returns for each id (first column), such as
+        /// those of a GROUP BY.
+        /// </summary>
+        public static Dictionary<Guid, int> ReadCounts(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)
+        {
+            var counts = new Dictionary<Guid, int>();
+            foreach (KeyValuePair<Guid, int> count in manager.ReadList(sql, addParameters,
+                reader => new KeyValuePair<Guid, int>(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture))))
+            {
+                counts.Add(count.Key, count.Value);
+            }
+
+            return counts;
+        }
+
+        /// <summary>
         /// True when the query returns a row.
         /// </summary>
         public static bool Exists(this BaseDBManager manager, string sql, Action<DbCommand> addParameters)

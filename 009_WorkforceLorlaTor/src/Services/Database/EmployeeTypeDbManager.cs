@@ -102,14 +102,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public Dictionary<Guid, int> RetrieveEmployeeCounts()
         {
-            var counts = new Dictionary<Guid, int>();
-            foreach (KeyValuePair<Guid, int> count in this.ReadList("SELECT EmployeeTypeId, COUNT(EmployeeId) FROM EmployeeEmployeeType GROUP BY EmployeeTypeId", null,
-                reader => new KeyValuePair<Guid, int>(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture))))
-            {
-                counts.Add(count.Key, count.Value);
-            }
-
-            return counts;
+            return this.ReadCounts("SELECT EmployeeTypeId, COUNT(EmployeeId) FROM EmployeeEmployeeType GROUP BY EmployeeTypeId", null);
         }
 
         public void Create(EmployeeType employeeType)

@@ -136,7 +136,7 @@ namespace Workforce.LorlaTor.Services.Database
 
         public int KioskCount(Guid groupId)
         {
-            return Convert.ToInt32(this.Scalar("SELECT COUNT(*) FROM KioskParam k INNER JOIN Area s ON s.Id = k.SiteId WHERE s.GroupId=@GroupId", cmd => cmd.CreateParameter("@GroupId", DbType.Guid, groupId)), CultureInfo.InvariantCulture);
+            return this.Count("SELECT COUNT(*) FROM KioskParam k INNER JOIN Area s ON s.Id = k.SiteId WHERE s.GroupId=@GroupId", cmd => cmd.CreateParameter("@GroupId", DbType.Guid, groupId));
         }
 
         private static void CreateKioskParameters(DbCommand cmd, Guid id, Kiosk kiosk)

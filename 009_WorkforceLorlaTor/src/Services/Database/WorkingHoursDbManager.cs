@@ -162,19 +162,12 @@ namespace Workforce.LorlaTor.Services.Database
         #region Employees
         public int EmployeeCount(WorkingHours workingHour)
         {
-            return Convert.ToInt32(this.Scalar("SELECT COUNT(*) FROM Employee WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, workingHour.Id)), CultureInfo.InvariantCulture);
+            return this.Count("SELECT COUNT(*) FROM Employee WHERE WorkingHoursId=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, workingHour.Id));
         }
 
         public Dictionary<Guid, int> RetrieveEmployeeCounts()
         {
-            var counts = new Dictionary<Guid, int>();
-            foreach (KeyValuePair<Guid, int> count in this.ReadList("SELECT WorkingHoursId, COUNT(Id) FROM Employee WHERE WorkingHoursId IS NOT NULL GROUP BY WorkingHoursId", null,
-                reader => new KeyValuePair<Guid, int>(DBUtilities.ValueAs(reader, 0, Guid.Empty), Convert.ToInt32(reader.GetValue(1), CultureInfo.InvariantCulture))))
-            {
-                counts.Add(count.Key, count.Value);
-            }
-
-            return counts;
+            return this.ReadCounts("SELECT WorkingHoursId, COUNT(Id) FROM Employee WHERE WorkingHoursId IS NOT NULL GROUP BY WorkingHoursId", null);
         }
         #endregion
 
