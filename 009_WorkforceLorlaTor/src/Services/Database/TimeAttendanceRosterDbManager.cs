@@ -49,19 +49,46 @@ namespace Workforce.LorlaTor.Services.Database
         #region Reading
         /// <summary>
         /// The shifts with their roster's area, their employee (only shifts that have one when
-        /// employeeJoin is INNER) and their duties' descriptions.
+        /// employeeJoin is INNER), their duties' descriptions and the employee's calendar day (ce,
+        /// with its day type dt) on the shift's date, whose leave is that of the shift.
         /// </summary>
         private static string SelectRosterDetails(string employeeJoin)
         {
             return "SELECT " + "rd".ColumnSelectList(Columns) + ", " + "e".ColumnSelectList(EmployeeDbManager.Columns) + ", " +
                 "a".ColumnSelectList(AreaDbManager.Columns) + ", " + "schedDuty".ColumnSelectList(DescriptionColumn) + ", " +
-                "actDuty".ColumnSelectList(DescriptionColumn) +
+                "actDuty".ColumnSelectList(DescriptionColumn) + ", " + "ce".ColumnSelectList(CalendarDbManager.EmployeeColumns) + ", " +
+                "dt".ColumnSelectList(DayTypeDbManager.Columns) +
                 @" FROM RosterDetail rd
                    INNER JOIN Roster r ON r.Id = rd.RosterId
                    INNER JOIN Area a ON a.Id = r.AreaId
                    " + employeeJoin + @" JOIN Employee e ON e.Id = rd.EmployeeId
                    LEFT JOIN Code schedDuty ON schedDuty.Id = rd.SchedDutyCodeId
-                   LEFT JOIN Code actDuty ON actDuty.Id = rd.ActualDutyCodeId";
+                   LEFT JOIN Code actDuty ON actDuty.Id = rd.ActualDutyCodeId
+                   LEFT JOIN CalendarEmployee ce ON ce.EmployeeId = rd.EmployeeId AND ce.CalendarDate = rd.RosterDetailDate
+                   LEFT JOIN DayType dt ON dt.Id = ce.DayTypeId";
+        }
+
+        /// <summary>
+        /// The leave of the calendar day read with the shift (see SelectRosterDetails).
+        /// </summary>
+        private static Leave ReadLeave(DbDataReader reader, DatabaseOrdinalMapping mapping, DatabaseOrdinalMapping dayTypeMapping)
+        {
+            Leave leave = new Leave
+            {
+                IsFullDay = reader.ValueAs(mapping["IsFullDay"], false),
+                StartTime = reader.ValueAs(mapping["StartTime"], 0),
+                EndTime = reader.ValueAs(mapping["EndTime"], 0),
+                IsPaid = reader.ValueAs(mapping["IsPaid"], false),
+                IsPaidInAdvance = reader.ValueAs(mapping["IsPaidInAdvance"], false),
+                IsPaidInWeekending = reader.ValueAs(mapping["IsPaidInWeekending"], DateTime.MinValue),
+                IsCertificateRequired = reader.ValueAs(mapping["IsCertificateRequired"], false)
+            };
+            if (!reader.IsDBNull(dayTypeMapping["Id"]))
+            {
+                leave.DayType = DayTypeDbManager.ReadCurrentRow(reader, dayTypeMapping);
+            }
+            leave.Area.Id = reader.ValueAs(mapping["AreaId"], Guid.Empty);
+            return leave;
         }
 
         private static RosterTimeSpan ReadSpan(DbDataReader reader, DatabaseOrdinalMapping mapping, string start, string end, string isPaid)
@@ -129,6 +156,8 @@ namespace Workforce.LorlaTor.Services.Database
                 DatabaseOrdinalMapping mapping = new DatabaseOrdinalMapping(reader, "rd", Columns);
                 DatabaseOrdinalMapping schedDuty = new DatabaseOrdinalMapping(reader, "schedDuty", DescriptionColumn);
                 DatabaseOrdinalMapping actDuty = new DatabaseOrdinalMapping(reader, "actDuty", DescriptionColumn);
+                DatabaseOrdinalMapping calendarDay = new DatabaseOrdinalMapping(reader, "ce", CalendarDbManager.EmployeeColumns);
+                DatabaseOrdinalMapping dayType = new DatabaseOrdinalMapping(reader, "dt", DayTypeDbManager.Columns);
 
                 while (reader.Read())
                 {
@@ -142,6 +171,10 @@ namespace Workforce.LorlaTor.Services.Database
                     detail.ScheduledDutyCode.Description = reader.ValueAs(schedDuty["Description"], string.Empty);
                     detail.ActualDutyCode.Id = reader.ValueAs(mapping["ActualDutyCodeId"], Guid.Empty);
                     detail.ActualDutyCode.Description = reader.ValueAs(actDuty["Description"], string.Empty);
+                    if (!reader.IsDBNull(calendarDay["Id"]))
+                    {
+                        detail.NotAvailable = ReadLeave(reader, calendarDay, dayType);
+                    }
                     details.Add(detail);
                 }
             }
@@ -413,7 +446,11 @@ namespace Workforce.LorlaTor.Services.Database
         }
 
         /// <summary>
-        /// Keeps a clock read from a time clock.
+        /// Keeps a clock read from a time clock and applies it to the employee's shift: the employee
+        /// whose FaceID number (AlvotoFaceId) the record carries as its payroll number, in the
+        /// employee's default area where that is an area of the kiosk (TerminalName) that read it,
+        /// on the shift that LoadCurrentRosterDetail finds for the clock. A clock that finds no
+        /// shift is only kept.
         /// </summary>
         public void Create(TimeAttendanceLog record)
         {
@@ -426,6 +463,132 @@ namespace Workforce.LorlaTor.Services.Database
                 cmd.CreateParameter("@TerminalName", DbType.String, record.TerminalName);
                 cmd.CreateParameter("@ApplicationCode", DbType.String, record.ApplicationCode);
             });
+
+            Guid employeeId = Guid.Empty;
+            Guid areaId = Guid.Empty;
+            using (DbConnection conn = GetConnection())
+            {
+                conn.Open();
+                try
+                {
+                    using (DbCommand cmd = conn.CreateDefaultCommand())
+                    {
+                        cmd.CommandText = @"SELECT TOP 1 f.EmployeeId, e.DefaultAreaId FROM AlvotoFaceId f
+                                            INNER JOIN Employee e ON e.Id = f.EmployeeId
+                                            INNER JOIN KioskArea ka ON ka.AreaId = e.DefaultAreaId
+                                            INNER JOIN KioskParam k ON k.Id = ka.KioskId
+                                            WHERE CAST(f.FaceId AS varchar(20))=@PayrollNumber AND k.Name=@TerminalName";
+                        cmd.CreateParameter("@PayrollNumber", DbType.String, record.PayrollNumber);
+                        cmd.CreateParameter("@TerminalName", DbType.String, record.TerminalName);
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            if (reader.Read())
+                            {
+                                employeeId = reader.ValueAs(0, Guid.Empty);
+                                areaId = reader.ValueAs(1, Guid.Empty);
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            if (employeeId == Guid.Empty)
+            {
+                return;
+            }
+
+            RosterDetail detail = LoadCurrentRosterDetail(employeeId, areaId, record.ActivityDateTime, record.ActivityType);
+            if (detail == null)
+            {
+                log.WarnFormat("No shift of employee {0} for the clock at {1}", employeeId, record.ActivityDateTime);
+                return;
+            }
+            switch (record.ActivityType)
+            {
+                case TimeAttendanceType.ClockOn:
+                    StartShift(detail, record.ActivityDateTime);
+                    break;
+                case TimeAttendanceType.ClockOff:
+                    EndShift(detail, record.ActivityDateTime);
+                    break;
+                case TimeAttendanceType.BreakStart:
+                    StartBreak(detail, record.ActivityDateTime, (detail.Clock.Break1.Start == DateTime.MinValue ? detail.Scheduled.Break1 : detail.Scheduled.Break2).IsPaid);
+                    break;
+                case TimeAttendanceType.BreakEnd:
+                    EndBreak(detail, record.ActivityDateTime);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The shift of the employee in the area that a clock of the given type at rosterDate
+        /// belongs to (see TimeAttendanceActivityListBuilder.RetrieveCurrentRosterDetail), or null.
+        /// </summary>
+        public RosterDetail LoadCurrentRosterDetail(Guid employeeId, Guid areaId, DateTime rosterDate, TimeAttendanceType activityType)
+        {
+            Guid id = new TimeAttendanceActivityListBuilder(new AreaDbManager(ConnectionString), ConnectionString).RetrieveCurrentRosterDetail(employeeId, areaId, rosterDate, activityType);
+            return id == Guid.Empty ? null : Retrieve(id);
+        }
+
+        /// <summary>
+        /// Clocks the shift on: the clocked and the actual start.
+        /// </summary>
+        public void StartShift(RosterDetail rosterDetail, DateTime activityDateTime)
+        {
+            rosterDetail.Clock.Clock.Start = activityDateTime;
+            rosterDetail.Actual.Clock.Start = activityDateTime;
+            Update(rosterDetail.Id, rosterDetail);
+        }
+
+        /// <summary>
+        /// Clocks the shift off: the clocked and the actual end.
+        /// </summary>
+        public void EndShift(RosterDetail rosterDetail, DateTime activityDateTime)
+        {
+            rosterDetail.Clock.Clock.End = activityDateTime;
+            rosterDetail.Actual.Clock.End = activityDateTime;
+            Update(rosterDetail.Id, rosterDetail);
+        }
+
+        /// <summary>
+        /// Starts the first clocked break not yet started (of the two a clock keeps), clocked and actual.
+        /// </summary>
+        public void StartBreak(RosterDetail rosterDetail, DateTime activityDateTime, bool isBreakPaid)
+        {
+            if (rosterDetail.Clock.Break1.Start == DateTime.MinValue)
+            {
+                rosterDetail.Clock.Break1.Start = activityDateTime;
+                rosterDetail.Actual.Break1.Start = activityDateTime;
+                rosterDetail.Actual.Break1.IsPaid = isBreakPaid;
+            }
+            else if (rosterDetail.Clock.Break2.Start == DateTime.MinValue)
+            {
+                rosterDetail.Clock.Break2.Start = activityDateTime;
+                rosterDetail.Actual.Break2.Start = activityDateTime;
+                rosterDetail.Actual.Break2.IsPaid = isBreakPaid;
+            }
+            Update(rosterDetail.Id, rosterDetail);
+        }
+
+        /// <summary>
+        /// Ends the clocked break that was started and not ended, clocked and actual.
+        /// </summary>
+        public void EndBreak(RosterDetail rosterDetail, DateTime activityDateTime)
+        {
+            if (rosterDetail.Clock.Break1.Start != DateTime.MinValue && rosterDetail.Clock.Break1.End == DateTime.MinValue)
+            {
+                rosterDetail.Clock.Break1.End = activityDateTime;
+                rosterDetail.Actual.Break1.End = activityDateTime;
+            }
+            else if (rosterDetail.Clock.Break2.Start != DateTime.MinValue && rosterDetail.Clock.Break2.End == DateTime.MinValue)
+            {
+                rosterDetail.Clock.Break2.End = activityDateTime;
+                rosterDetail.Actual.Break2.End = activityDateTime;
+            }
+            Update(rosterDetail.Id, rosterDetail);
         }
 
         /// <summary>
@@ -561,21 +724,6 @@ namespace Workforce.LorlaTor.Services.Database
             throw new NotSupportedException();
         }
 
-        public void EndBreak(RosterDetail rosterDetail, DateTime activityDateTime)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void EndShift(RosterDetail rosterDetail, DateTime activityDateTime)
-        {
-            throw new NotSupportedException();
-        }
-
-        public RosterDetail LoadCurrentRosterDetail(Guid employeeId, Guid areaId, DateTime rosterDate, TimeAttendanceType activityType)
-        {
-            throw new NotSupportedException();
-        }
-
         public Collection<RosterDetail> RetrieveList(Guid rosterId)
         {
             throw new NotSupportedException();
@@ -587,16 +735,6 @@ namespace Workforce.LorlaTor.Services.Database
         }
 
         public Collection<RosterDetail> RetrieveAvailableShiftsForKiosk(Guid employeeId, Guid kioskId, DateTime rosterDateTime)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void StartBreak(RosterDetail rosterDetail, DateTime activityDateTime, bool isBreakPaid)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void StartShift(RosterDetail rosterDetail, DateTime activityDateTime)
         {
             throw new NotSupportedException();
         }
