@@ -3,8 +3,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services;
 using Workforce.Views.Presenters;
+using Workforce.Views.XeroPayrollExport;
 using WorkforceManagement.Views.EmployeeTypeEditor;
 using WorkforceManagement.Views.NonStaticCodesEditor;
 
@@ -57,6 +59,19 @@ namespace WorkforceManagement
             payroll.DropDownItems.Add("Wage &Categories...", null, (s, e) => Open<WageCategoryEditorListPresenter>(p => p.DisplayList()));
             payroll.DropDownItems.Add("Interface &Audit...", null, (s, e) => Open<AuditHubPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("&Penalties and Allowances...", null, (s, e) => Open<PenaltyPresenter>(p => p.Display()));
+
+            // The chosen payroll product's own screens, shown for that product only.
+            var xeroEmployees = new ToolStripMenuItem("&Xero Employee Links...", null, (s, e) => Open<XeroPayrollLinkEmployeePresenter>(p => p.Display()));
+            var wageEasyPayRates = new ToolStripMenuItem("WageEasy Pay &Rates...", null, (s, e) => Open<WageEasyPayRateImportPresenter>(p => p.Display()));
+            var wageEasyAwards = new ToolStripMenuItem("WageEasy &Award Mapping...", null, (s, e) => Open<WageEasyAwardMappingPresenter>(p => p.Display()));
+            var wageEasyDatabase = new ToolStripMenuItem("WageEasy &Database...", null, (s, e) => Open<WageEasyEditorPresenter>(p => p.Display()));
+            payroll.DropDownItems.AddRange(new ToolStripItem[] { xeroEmployees, wageEasyPayRates, wageEasyAwards, wageEasyDatabase });
+            payroll.DropDownOpening += (s, e) =>
+            {
+                var product = (PayrollInterfaceType)IoC.Resolve<IConfiguration>().GetInt(SiteSettingConfigSwitches.InterfaceApplicationId, 0);
+                xeroEmployees.Visible = product == PayrollInterfaceType.Xero;
+                wageEasyPayRates.Visible = wageEasyAwards.Visible = wageEasyDatabase.Visible = product == PayrollInterfaceType.WageEasy;
+            };
 
             var reports = new ToolStripMenuItem("&Reports");
             reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>

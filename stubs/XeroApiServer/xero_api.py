@@ -23,6 +23,11 @@ It serves plain HTTP on 127.0.0.1 and keeps what it is sent in memory; nothing i
   document or "where" it cannot read, 404 for an unknown id. A request without an OAuth
   Authorization header carrying oauth_consumer_key and oauth_token is refused with 401
   (oauth_problem=token_rejected).
+- The user's authorisation (OAuth 1.0, as the XeroApi session asks for it): GET /oauth/RequestToken
+  gives a request token ("oauth_token=...&oauth_token_secret=..."); GET /oauth/Authorize?oauth_token=
+  (the page the user opens) allows it at once and shows its verification code; GET
+  /oauth/AccessToken?oauth_verifier=<code>, signed with the allowed request token, gives an access
+  token, and refuses a wrong code with 401 (oauth_problem=permission_denied).
 - The first line printed is "READY http://127.0.0.1:<port>". --port 0 (the default) takes a free
   port. With --stop-on-stdin-eof it stops when its standard input is closed (the test run that
   started it has ended).
@@ -40,6 +45,7 @@ from urllib.parse import parse_qs, unquote, urlsplit
 PREFIX = "/payroll.xro/1.0/"
 
 store = {}          # endpoint name -> list of kept items (Elements)
+request_tokens = {} # request token -> its verification code once the user has allowed it (else None)
 lock = threading.Lock()
 
 
@@ -121,11 +127,40 @@ class Handler(BaseHTTPRequestHandler):
         self.end_headers()
         self.wfile.write(body)
 
+    def authorise(self, address, authorization):
+        """The /oauth/ addresses: request token, the user's authorisation page, access token."""
+        query = parse_qs(address.query)
+        token = re.search(r'oauth_token="([^"]*)"', authorization)
+        token = unquote(token.group(1)) if token else ""
+        with lock:
+            if address.path == "/oauth/RequestToken":
+                token = uuid.uuid4().hex
+                request_tokens[token] = None
+                answer = "oauth_token=%s&oauth_token_secret=%s&oauth_callback_confirmed=true" % (token, uuid.uuid4().hex)
+            elif address.path == "/oauth/Authorize" and query.get("oauth_token", [""])[0] in request_tokens:
+                token = query["oauth_token"][0]
+                request_tokens[token] = request_tokens[token] or "%06d" % (uuid.uuid4().int % 1000000)
+                page = "<html><body><p>Access allowed: %s</p><p>Verification code: <b>%s</b></p></body></html>" % (
+                    ", ".join(query.get("scope", [])), request_tokens[token])
+                self.answer(200, page.encode("utf-8"), "text/html; charset=utf-8")
+                return
+            elif address.path == "/oauth/AccessToken" and request_tokens.get(token) is not None \
+                    and request_tokens[token] == query.get("oauth_verifier", [""])[0]:
+                del request_tokens[token]
+                answer = "oauth_token=%s&oauth_token_secret=%s" % (uuid.uuid4().hex, uuid.uuid4().hex)
+            else:
+                self.answer(401, b"oauth_problem=permission_denied", "text/plain; charset=utf-8")
+                return
+        self.answer(200, answer.encode("utf-8"), "text/plain; charset=utf-8")
+
     def handle_request(self, method):
         try:
             length = int(self.headers.get("Content-Length") or 0)
             body = self.rfile.read(length).decode("utf-8") if length else ""
             authorization = self.headers.get("Authorization") or ""
+            if self.path.startswith("/oauth/"):
+                self.authorise(urlsplit(self.path), authorization)
+                return
             if not re.search(r'oauth_consumer_key="[^"]+"', authorization) or not re.search(r'oauth_token="[^"]+"', authorization):
                 self.answer(401, b"oauth_problem=token_rejected&oauth_problem_advice=Token%20not%20given",
                             "text/plain; charset=utf-8")
