@@ -39,11 +39,7 @@ namespace WorkforceManagement.Views.MyobPowerPay
             CancelButton = close;
 
             browse.Click += OnBrowse;
-            import.Click += (s, e) =>
-            {
-                presenter.Import(fileName.Text);
-                DialogResult = DialogResult.OK;
-            };
+            import.Click += (s, e) => presenter.Import(fileName.Text);
         }
 
         public void AttachPresenter(MyobPowerPayImportPresenter presenter)

@@ -15,7 +15,7 @@ namespace WorkforceManagement.Views.WageEasy
         private readonly TextBox databasePath = new TextBox { Width = 260 };
         private readonly TextBox databasePassword = new TextBox { Width = 160, UseSystemPasswordChar = true };
         private readonly TextBox dataProvider = new TextBox { Width = 260 };
-        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, AutoSize = true, Padding = new Padding(8) };
+        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
         private WageEasyEditorPresenter presenter;
 
         public WageEasyEditorView()

@@ -17,15 +17,20 @@ namespace WorkforceManagement.Views.WageEasy
     /// </summary>
     public class WageEasyExportView : Form, IWageEasyExportView
     {
+        /// <summary>
+        /// The pay cycles by name (their enum has several names for each).
+        /// </summary>
+        private static readonly string[] CycleNames = { "Default", "Weekly", "Fortnightly", "Monthly", "Daily", "Twice weekly", "Twice monthly", "Every 4 weeks" };
+
         private readonly ComboBox exportType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260, FormattingEnabled = true };
         private readonly ComboBox weeks = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260, FormattingEnabled = true };
         private readonly CheckBox includeSent = new CheckBox { Text = "Include weeks already sent", AutoSize = true };
-        private readonly ComboBox payCycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
+        private readonly ComboBox payCycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260, FormattingEnabled = true };
         private readonly CheckBox exportLeave = new CheckBox { Text = "Export leave", AutoSize = true };
         private readonly CheckBox exportPayRates = new CheckBox { Text = "Export pay rates", AutoSize = true };
         private readonly CheckBox terminated = new CheckBox { Text = "Include terminated employees", AutoSize = true };
         private readonly TextBox fileName = new TextBox { Width = 260 };
-        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, AutoSize = true, Padding = new Padding(8) };
+        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
         private WageEasyExportPresenter presenter;
         private bool exported;
 
@@ -42,7 +47,7 @@ namespace WorkforceManagement.Views.WageEasy
             exportType.Format += (s, e) => e.Value = Describe((ExportType)e.ListItem);
             payCycles.Items.AddRange(new object[] { PayrollCycle.Week1, PayrollCycle.Week2, PayrollCycle.Last2WeeksInMonthly });
             var browse = new Button { Text = "Browse...", AutoSize = true };
-            var filePanel = new FlowLayoutPanel { AutoSize = true, Margin = Padding.Empty };
+            var filePanel = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = Padding.Empty };
             filePanel.Controls.AddRange(new Control[] { fileName, browse });
 
             Add("Export", exportType);
@@ -66,6 +71,7 @@ namespace WorkforceManagement.Views.WageEasy
             weeks.Format += (s, e) => e.Value = ((WeeklyStatus)e.ListItem).Weekending.ToShortDateString();
             weeks.SelectedIndexChanged += (s, e) => presenter?.SetWeeklyStatus((WeeklyStatus)weeks.SelectedItem);
             includeSent.CheckedChanged += (s, e) => presenter?.IncludeSentPeriods(includeSent.Checked);
+            payCycles.Format += (s, e) => e.Value = CycleNames[(int)(PayrollCycle)e.ListItem];
             payCycles.SelectedIndexChanged += (s, e) => presenter?.SetPayrollCycle((PayrollCycle)payCycles.SelectedItem);
             exportLeave.CheckedChanged += (s, e) => presenter?.SetExportLeave(exportLeave.Checked);
             exportPayRates.CheckedChanged += (s, e) => presenter?.SetExportPayRates(exportPayRates.Checked);

@@ -52,21 +52,21 @@ namespace WorkforceManagement.Views.XeroPayroll
 
         /// <summary>
         /// The access token for the access asked for (Xero's scopes, comma-separated); none when the
-        /// user cancels or Xero refuses the verification code.
+        /// user cancels, Xero refuses the verification code or cannot be reached.
         /// </summary>
         public IToken GenerateXeroAccessToken(XeroApiPublicSession session, string authorisationEndpointSuffix)
         {
-            session.GetRequestToken(null);
-            scopes.Text = "Open this address, sign in to Xero and allow Workforce Management access to " + authorisationEndpointSuffix
-                + "; then enter the verification code that Xero shows.";
-            address.Text = session.GetUserAuthorizationUrl() + "&scope=" + authorisationEndpointSuffix;
-            if (ShowDialog() != DialogResult.OK || string.IsNullOrEmpty(VerificationCode))
-            {
-                return null;
-            }
-
             try
             {
+                session.GetRequestToken(null);
+                scopes.Text = "Open this address, sign in to Xero and allow Workforce Management access to " + authorisationEndpointSuffix
+                    + "; then enter the verification code that Xero shows.";
+                address.Text = session.GetUserAuthorizationUrl() + "&scope=" + authorisationEndpointSuffix;
+                if (ShowDialog() != DialogResult.OK || string.IsNullOrEmpty(VerificationCode))
+                {
+                    return null;
+                }
+
                 return session.ExchangeRequestTokenForAccessToken(VerificationCode.Trim());
             }
             catch (WebException)

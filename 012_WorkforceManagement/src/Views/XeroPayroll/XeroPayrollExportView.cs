@@ -14,9 +14,14 @@ namespace WorkforceManagement.Views.XeroPayroll
     /// </summary>
     public class XeroPayrollExportView : Form, IXeroPayrollExportView
     {
-        private readonly ComboBox exportType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
+        /// <summary>
+        /// The pay cycles by name (their enum has several names for each).
+        /// </summary>
+        private static readonly string[] CycleNames = { "Default", "Weekly", "Fortnightly", "Monthly", "Daily", "Twice weekly", "Twice monthly", "Every 4 weeks" };
+
+        private readonly ComboBox exportType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, FormattingEnabled = true };
         private readonly ComboBox weeks = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, FormattingEnabled = true };
-        private readonly ComboBox payCycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
+        private readonly ComboBox payCycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, FormattingEnabled = true };
         private readonly CheckBox terminated = new CheckBox { Text = "Include terminated employees", AutoSize = true };
         private readonly CheckBox updateExisting = new CheckBox { Text = "Update employees already in Xero", AutoSize = true };
         private readonly ListView messages = new ListView { View = View.Details, FullRowSelect = true, Dock = DockStyle.Fill };
@@ -33,6 +38,7 @@ namespace WorkforceManagement.Views.XeroPayroll
 
             exportType.Items.Add(ExportType.Payroll);
             exportType.Items.Add(ExportType.Employees);
+            exportType.Format += (s, e) => e.Value = (ExportType)e.ListItem == ExportType.Payroll ? "Timesheets of the week" : "Employees";
             Add("Export", exportType);
             Add("Week ending", weeks);
             Add("Pay cycle", payCycles);
@@ -59,6 +65,7 @@ namespace WorkforceManagement.Views.XeroPayroll
             };
             weeks.Format += (s, e) => e.Value = ((WeeklyStatus)e.ListItem).Weekending.ToShortDateString();
             weeks.SelectedIndexChanged += (s, e) => presenter?.SetWeeklyStatus((WeeklyStatus)weeks.SelectedItem);
+            payCycles.Format += (s, e) => e.Value = CycleNames[(int)(PayrollCycle)e.ListItem];
             payCycles.SelectedIndexChanged += (s, e) => presenter?.SetPaycycle((PayrollCycle)payCycles.SelectedItem);
             terminated.CheckedChanged += (s, e) => presenter?.IsExportingTerminatedEmployees(terminated.Checked);
             updateExisting.CheckedChanged += (s, e) => presenter?.IsUpdatingExistingRecords(updateExisting.Checked);

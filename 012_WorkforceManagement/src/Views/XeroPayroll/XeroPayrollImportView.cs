@@ -13,11 +13,16 @@ namespace WorkforceManagement.Views.XeroPayroll
     /// </summary>
     public class XeroPayrollImportView : Form, IXeroPayrollImportView
     {
-        private readonly ComboBox importType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
+        /// <summary>
+        /// The pay cycles by name (their enum has several names for each).
+        /// </summary>
+        private static readonly string[] CycleNames = { "Default", "Weekly", "Fortnightly", "Monthly", "Daily", "Twice weekly", "Twice monthly", "Every 4 weeks" };
+
+        private readonly ComboBox importType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, FormattingEnabled = true };
         private readonly ComboBox weeks = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, FormattingEnabled = true };
-        private readonly ComboBox payCycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
+        private readonly ComboBox payCycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220, FormattingEnabled = true };
         private readonly Button import = new Button { Text = "Import" };
-        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, AutoSize = true, Padding = new Padding(8) };
+        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true, Padding = new Padding(8) };
         private XeroPayrollImportPresenter presenter;
         private bool imported;
 
@@ -33,7 +38,6 @@ namespace WorkforceManagement.Views.XeroPayroll
             importType.Items.Add(ImportType.ItemCodes);
             importType.Items.Add(ImportType.PayrollAdjustments);
             importType.Format += (s, e) => e.Value = (ImportType)e.ListItem == ImportType.ItemCodes ? "Pay items (item codes)" : "Posted pay run";
-            importType.FormattingEnabled = true;
             Add("Import", importType);
             Add("Week ending", weeks);
             Add("Pay cycle", payCycles);
@@ -48,6 +52,7 @@ namespace WorkforceManagement.Views.XeroPayroll
             importType.SelectedIndexChanged += (s, e) => presenter?.SetImportType((ImportType)importType.SelectedItem);
             weeks.Format += (s, e) => e.Value = ((WeeklyStatus)e.ListItem).Weekending.ToShortDateString();
             weeks.SelectedIndexChanged += (s, e) => presenter?.SetWeeklyStatus((WeeklyStatus)weeks.SelectedItem);
+            payCycles.Format += (s, e) => e.Value = CycleNames[(int)(PayrollCycle)e.ListItem];
             payCycles.SelectedIndexChanged += (s, e) => presenter?.SetPaycycle((PayrollCycle)payCycles.SelectedItem);
             import.Click += OnImport;
         }
