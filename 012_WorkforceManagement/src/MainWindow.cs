@@ -117,6 +117,19 @@ namespace WorkforceManagement
             payroll.DropDownItems.Add("&Item Codes...", null, (s, e) => Open<ItemCodeItemEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Item Code &Links...", null, (s, e) => Open<ItemCodeLinkEditorPresenter>(p => p.Display()));
 
+            // The chosen payroll product's own screens, shown for that product only.
+            var xeroEmployees = new ToolStripMenuItem("&Xero Employee Links...", null, (s, e) => Open<XeroPayrollLinkEmployeePresenter>(p => p.Display()));
+            var wageEasyPayRates = new ToolStripMenuItem("WageEasy Pay &Rates...", null, (s, e) => Open<WageEasyPayRateImportPresenter>(p => p.Display()));
+            var wageEasyAwards = new ToolStripMenuItem("WageEasy &Award Mapping...", null, (s, e) => Open<WageEasyAwardMappingPresenter>(p => p.Display()));
+            var wageEasyDatabase = new ToolStripMenuItem("WageEasy &Database...", null, (s, e) => Open<WageEasyEditorPresenter>(p => p.Display()));
+            payroll.DropDownItems.AddRange(new ToolStripItem[] { xeroEmployees, wageEasyPayRates, wageEasyAwards, wageEasyDatabase });
+            payroll.DropDownOpening += (s, e) =>
+            {
+                var product = (PayrollInterfaceType)IoC.Resolve<IConfiguration>().GetInt(SiteSettingConfigSwitches.InterfaceApplicationId, 0);
+                xeroEmployees.Visible = product == PayrollInterfaceType.Xero;
+                wageEasyPayRates.Visible = wageEasyAwards.Visible = wageEasyDatabase.Visible = product == PayrollInterfaceType.WageEasy;
+            };
+
             var reports = new ToolStripMenuItem("&Reports");
             reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
             {
