@@ -105,41 +105,29 @@ DELETE FROM KibanaSyncStatus;
 INSERT INTO KibanaSyncStatus (LastSync) VALUES ($1);
 $$;
 
--- The Solvevio point of sale database's routines (its tables are the other product's, defined with
--- its stand-in); PL/pgSQL, so that they load where those tables are absent.
-
--- dbo.getThisSiteID(): the point of sale site of this database.
-CREATE FUNCTION getThisSiteID() RETURNS int
-    LANGUAGE plpgsql STABLE
+-- dbo.ReportEmployeeList(@UserId): the employees a user may report on, those whose default area is
+-- one of the user's departments (dbo.UserDepartments).
+CREATE FUNCTION ReportEmployeeList(userid uuid) RETURNS TABLE (EmployeeId uuid)
+    LANGUAGE sql STABLE
     AS $$
-BEGIN
-    RETURN (SELECT ThisSiteID FROM Company WHERE CompanyID = 1);
-END
+SELECT e.Id FROM Employee e WHERE e.DefaultAreaId IN (SELECT AreaId FROM UserDepartments($1))
 $$;
 
--- SaveUserMessage: saves a message (a new one when @MessageId is empty) and its recipients, the
--- comma-separated point of sale user ids of @RecipientList; hands back the message id and a return
--- value of 1 (0 when it failed).
-CREATE FUNCTION SaveUserMessage(INOUT messageid uuid, siteid int, messagetype int, subject text, message text,
-    importance int, fromuserid int, messageexpiry timestamp, messagedate timestamp, sentstatus int,
-    recipientlist text, OUT return_value int)
-    LANGUAGE plpgsql
-    AS $$
-BEGIN
-    IF messageid IS NULL OR messageid = '00000000-0000-0000-0000-000000000000' THEN
-        messageid := gen_random_uuid();
-    END IF;
-    DELETE FROM UserMessagesRecipients r WHERE r.MessageId = SaveUserMessage.messageid AND r.SiteId = SaveUserMessage.siteid;
-    DELETE FROM UserMessages m WHERE m.MessageId = SaveUserMessage.messageid AND m.SiteId = SaveUserMessage.siteid;
-    INSERT INTO UserMessages (MessageId, SiteId, SentStatus, MessageDate, MessageType, Subject, Message, Importance, FromUserId, MessageExpiry)
-    VALUES (SaveUserMessage.messageid, SaveUserMessage.siteid, SaveUserMessage.sentstatus, SaveUserMessage.messagedate,
-        SaveUserMessage.messagetype, SaveUserMessage.subject, SaveUserMessage.message, SaveUserMessage.importance,
-        SaveUserMessage.fromuserid, SaveUserMessage.messageexpiry);
-    INSERT INTO UserMessagesRecipients (MessageId, SiteId, UserId, Status, IgnoredCount)
-    SELECT SaveUserMessage.messageid, SaveUserMessage.siteid, u::int, 0, 0
-    FROM unnest(string_to_array(NULLIF(recipientlist, ''), ',')) AS u;
-    return_value := 1;
-EXCEPTION WHEN OTHERS THEN
-    return_value := 0;
-END
-$$;
+-- vSelectUserMessageRecipients: whom a message can be sent to, as the message screen picks them: the
+-- employees not terminated (RecipientType 0, of their group, RemoteId their point of sale user),
+-- the active employee types (1) and the active departments and cost centres (2), whose employees
+-- receive it.
+CREATE VIEW vSelectUserMessageRecipients AS
+SELECT e.Id, e.LastName || ', ' || e.FirstName AS Description, 0 AS RecipientType, 'Employee' AS TypeDescription,
+    p.UserId AS RemoteId, e.GroupId
+FROM Employee e
+LEFT JOIN ifPointOfSaleUser p ON p.Id = e.PointOfSaleUserId
+WHERE e.EmployStatusCodeId <> 3
+UNION ALL
+SELECT et.Id, et.Description, 1, 'Employee Type', NULL, NULL
+FROM EmployeeType et
+WHERE et.IsActive = 1
+UNION ALL
+SELECT a.Id, a.Description, 2, 'Area', NULL, a.GroupId
+FROM Area a
+WHERE a.IsActive = 1 AND a.AreaType IN (2, 3);

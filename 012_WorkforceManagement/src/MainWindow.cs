@@ -8,6 +8,7 @@ using Workforce.LorlaTor.Services;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
 using WorkforceManagement.Views.EmployeeTypeEditor;
+using WorkforceManagement.Views.EmployeeWeeklyHours;
 using WorkforceManagement.Views.NonStaticCodesEditor;
 using WorkforceManagement.Views.TimeAttendanceRosterEditor;
 
@@ -44,9 +45,15 @@ namespace WorkforceManagement
 
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Import Employees...", null, (s, e) => Open<EmployeeImportPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Data Import...", null, (s, e) => Open<DataImportPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Point of Sale Users...", null, (s, e) => Open<EmployeeMappingPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Messages...", null, (s, e) => Open<SentMessageListPresenter>(p => p.Display()));
 
             var rosters = new ToolStripMenuItem("&Rosters");
             rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
+                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
+            rosters.DropDownItems.Add("Weekly &Hours...", null, (s, e) => Open<EmployeeWeeklyHoursPresenter>(p => p.Display(
                 DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
 
             var timeAttendance = new ToolStripMenuItem("&Time && Attendance");
@@ -92,13 +99,22 @@ namespace WorkforceManagement
             return IoC.Resolve<IAreaManager>().RetrieveSiteList(groupId).FirstOrDefault() ?? new Area();
         }
 
-        private void Open<T>(Action<T> display) where T : IDisposable
+        private void Open<T>(Action<T> display)
         {
             try
             {
-                using (var presenter = IoC.Resolve<T>())
+                T presenter = IoC.Resolve<T>();
+                try
                 {
                     display(presenter);
+                }
+                finally
+                {
+                    var disposable = presenter as IDisposable;
+                    if (disposable != null)
+                    {
+                        disposable.Dispose();
+                    }
                 }
             }
             catch (Exception ex)

@@ -1,16 +1,17 @@
 -- Solvevio POS database stand-in: the tables of the Solvevio point of sale product's own database (SQL
 -- Server) that Workforce reads and writes, 009's Services/Solvevio (SolvevioDataImporter,
--- HourlyRevenueImporter, SolvevioUserSynchroniser), with only the columns that code uses, taken from its
--- SQL. The real database belongs to the other product and holds much more. Load it as a second database
--- on the SQL Server stand-in:
---     WFM_DB_NAME=solvevio stubs/SqlServerStandIn/start-db.sh stubs/SolvevioPos/Solvevio.sql
--- and hand the printed connection string to the Solvevio classes (tests/Services.Tests does the same
--- itself on the server named by WFM_DB_CONNECTION).
+-- HourlyRevenueImporter, SolvevioUserSynchroniser) and the messages of SolvevioMessageDbManager, with only
+-- the columns that code uses, taken from its SQL; its routines are in Solvevio.pg.sql. The real database
+-- belongs to the other product and holds much more. Load it as a second database on the SQL Server stand-in:
+--     WFM_DB_NAME=solvevio stubs/SqlServerStandIn/start-db.sh stubs/SolvevioPos/Solvevio.sql stubs/SolvevioPos/Solvevio.pg.sql
+-- and hand the printed connection string to the Solvevio classes (run.sh names it in the Solvevio data
+-- link file; tests/Services.Tests does the same itself on the server named by WFM_DB_CONNECTION).
 
 -- This installation of the POS: its own site.
 CREATE TABLE Company (
     CompanyId int NOT NULL PRIMARY KEY,
-    ThisSiteId int NOT NULL
+    ThisSiteId int NOT NULL,
+    DatabaseVersion nvarchar(20) NULL
 )
 GO
 
@@ -88,5 +89,36 @@ CREATE TABLE sales_facts (
     unit_tax2_value money NOT NULL,
     unit_tax3_value money NOT NULL,
     internal_sale bit NOT NULL DEFAULT 0
+)
+GO
+
+-- Messages to the point of sale's users (sent from Workforce to employees and kiosks), per site, and
+-- their recipients with what each made of it (Status as EmployeeMessageReadStatus).
+CREATE TABLE UserMessages (
+    MessageId uniqueidentifier NOT NULL,
+    SiteId int NOT NULL,
+    SentStatus int NOT NULL DEFAULT 0,
+    MessageDate datetime NULL,
+    MessageType int NOT NULL DEFAULT 0,
+    Subject nvarchar(100) NULL,
+    Message nvarchar(max) NULL,
+    Importance int NOT NULL DEFAULT 0,
+    FromUserId int NULL,
+    MessageExpiry datetime NULL,
+    RetractedUserId int NULL,
+    RetractedDate datetime NULL,
+    PRIMARY KEY (MessageId, SiteId)
+)
+GO
+
+CREATE TABLE UserMessagesRecipients (
+    MessageId uniqueidentifier NOT NULL,
+    SiteId int NOT NULL,
+    UserId int NOT NULL,
+    Status int NOT NULL DEFAULT 0,
+    LastActionDate datetime NULL,
+    LastActionSiteId int NULL,
+    IgnoredCount smallint NOT NULL DEFAULT 0,
+    PRIMARY KEY (MessageId, SiteId, UserId)
 )
 GO

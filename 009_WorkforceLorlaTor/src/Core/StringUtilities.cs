@@ -108,7 +108,8 @@ namespace Workforce.LorlaTor.Core
         /// The columns of the table aliased as prefix, each named prefix + column so that joined
         /// tables' columns stay apart: "DT".ColumnSelectList({"Id", "Description"}) gives
         /// "DT.Id AS DTId, DT.Description AS DTDescription". Read back with a
-        /// DatabaseOrdinalMapping made with the same prefix.
+        /// DatabaseOrdinalMapping made with the same prefix. A column given as "Name = expression"
+        /// is that expression named prefix + Name.
         /// </summary>
         public static string ColumnSelectList(this string prefix, IEnumerable<string> columns)
         {
@@ -117,7 +118,18 @@ namespace Workforce.LorlaTor.Core
                 return string.Join(", ", columns.ToArray());
             }
 
-            return string.Join(", ", columns.Select(o => prefix + "." + o + " AS " + prefix + o).ToArray());
+            return string.Join(", ", columns.Select(o => PrefixedColumn(prefix, o)).ToArray());
+        }
+
+        private static string PrefixedColumn(string prefix, string column)
+        {
+            int assignment = column.IndexOf('=');
+            if (assignment < 0)
+            {
+                return prefix + "." + column + " AS " + prefix + column;
+            }
+
+            return column.Substring(assignment + 1).Trim() + " AS " + prefix + column.Substring(0, assignment).Trim();
         }
     }
 }

@@ -3,8 +3,10 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
+using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
+using Workforce.LorlaTor.Services.Database;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Adp;
@@ -20,6 +22,7 @@ using Workforce.LorlaTor.Services.PayrollInterfaces.Tabs;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Validator;
 using Workforce.LorlaTor.Services.PayrollInterfaces.WageEasyPayroll;
 using Workforce.LorlaTor.Services.PayrollInterfaces.Xero;
+using Workforce.LorlaTor.Services.Solvevio;
 
 namespace Workforce.LorlaTor.Services
 {
@@ -30,7 +33,9 @@ namespace Workforce.LorlaTor.Services
     /// from the container, through a constructor that takes no connection string where they have one.
     /// The payroll interface and identification are those of the payroll product chosen on the
     /// Registration screen (the group's setting ifApplicationId), read when they are resolved, the
-    /// configuration being registered only after the login.
+    /// configuration being registered only after the login. The classes that work on the Solvevio
+    /// point of sale's database get its connection, which Solvevio's data link file names
+    /// (BaseDBManager.SolvevioUdl).
     /// </summary>
     public class ServicesConfigurator : IUnityContainerConfigurator
     {
@@ -45,6 +50,13 @@ namespace Workforce.LorlaTor.Services
                 WithLifetime.Transient,
                 t => t.GetConstructor(Type.EmptyTypes) != null ? new InjectionMember[] { new InjectionConstructor() } : ConstructorWithoutConnectionString(t),
                 true);
+
+            string solvevio = UdlReader.LoadUdl(BaseDBManager.SolvevioUdl).ToString();
+            foreach (Type type in new[] { typeof(SolvevioDataImporter), typeof(HourlyRevenueImporter), typeof(SolvevioUserSynchroniser), typeof(SolvevioMessageDbManager) })
+            {
+                destination.RegisterType(type, new InjectionConstructor(type.GetConstructors().Single().GetParameters()
+                    .Select(p => p.ParameterType == typeof(string) ? solvevio : (object)p.ParameterType).ToArray()));
+            }
 
             destination.RegisterType<IPayrollIdentification>(new InjectionFactory(c => PayrollProduct(c).Item1));
             destination.RegisterType<IPayrollInterface>(new InjectionFactory(c =>
