@@ -10,7 +10,8 @@ namespace Services.Tests
     /// <summary>
     /// The Solvevio POS database stand-in: a database of its own, made for this run on the SQL Server
     /// stand-in's server (the one WFM_DB_CONNECTION names, which stubs/SqlServerStandIn/start-db.sh
-    /// started), with the tables of stubs/SolvevioPos/Solvevio.sql; dropped at the end.
+    /// started), with the tables of stubs/SolvevioPos/Solvevio.sql and the routines of Solvevio.pg.sql;
+    /// dropped at the end.
     /// </summary>
     public sealed class SolvevioDatabase : IDisposable
     {
@@ -44,6 +45,8 @@ namespace Services.Tests
                 translate.WaitForExit();
                 Execute(schema);
             }
+
+            Execute(File.ReadAllText(Path.Combine(folder, "Solvevio.pg.sql")));
         }
 
         public string ConnectionString { get; private set; }
