@@ -41,9 +41,10 @@ namespace Workforce.LorlaTor.Services.Database
         /// Employees e with their default area (da), work type, visa (v) and codes, read with ReadEmployee.
         /// </summary>
         private static readonly string EmployeeSelect = "SELECT " + "e".ColumnSelectList(AllColumns) + ", " + "da".ColumnSelectList(AreaDbManager.Columns) + ", " +
-            WorkTypeDbManager.WorkTypeColumns + ", " + "v".ColumnSelectList(EmployeeVisaDbManager.Columns) +
+            WorkTypeDbManager.WorkTypeColumns + ", " + "v".ColumnSelectList(EmployeeVisaDbManager.Columns) + ", " + "wh".ColumnSelectList(WorkingHoursDbManager.Columns) +
             @", sal.Description AS SalutationDescription, st.Description AS StateDescription, sf.Description AS SuperfundDescription
             FROM Employee e LEFT JOIN Area da ON da.Id = e.DefaultAreaId LEFT JOIN WorkType ON WorkType.Id = e.WorkTypeId
+            LEFT JOIN WorkingHours wh ON wh.Id = e.WorkingHoursId
             LEFT JOIN EmployeeVisa v ON v.Id = e.EmployeeVisaId LEFT JOIN Code sal ON sal.Id = e.SalutationCodeId
             LEFT JOIN Code st ON st.Id = e.StateCodeId LEFT JOIN Code sf ON sf.Id = e.SuperfundCodeId";
 
@@ -122,6 +123,11 @@ namespace Workforce.LorlaTor.Services.Database
             employee.WorkType = WorkTypeDbManager.ReadCurrentDBWorkType(reader);
             employee.WageAward.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "eWageAwardId");
             employee.WorkingHours.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "eWorkingHoursId");
+            employee.WorkingHours.Description = DBUtilities.ValueAsString(reader, "whDescription");
+            employee.WorkingHours.WorkType.Id = DBUtilities.ValueAsInt(reader, "whWorkTypeId");
+            employee.WorkingHours.WeekCycleCount = DBUtilities.ValueAs(reader, reader.GetOrdinal("whWeekCycleCount"), (short)1);
+            employee.WorkingHours.DefaultHoursPerWeek = DBUtilities.ValueAs(reader, reader.GetOrdinal("whDefaultHoursPerWeek"), 0d);
+            employee.WorkingHours.LeaveHoursPerDay = DBUtilities.ValueAsDecimal(reader, "whLeaveHoursPerDay");
             employee.PreferredHours = reader.ValueAs(reader.GetOrdinal("ePreferredHours"), 0.0);
             employee.SalaryWeeklyAmount = DBUtilities.ValueAsDecimal(reader, "eSalaryWeeklyAmount");
             employee.PayrollReporting = (PayrollReporting)DBUtilities.ValueAsInt(reader, "ePayrollReportingId");
