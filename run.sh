@@ -6,10 +6,19 @@ set -e
 cd "$(dirname "$0")"
 dotnet build 012_WorkforceManagement/WorkforceManagement.csproj -nologo -v:q
 export WFM_DB_NAME="${WFM_DB_NAME:-workforce_program}"
+# The Solvevio point of sale's database beside the program's, on the same server (its tables loaded on
+# the first start only).
+WFM_DB_NAME=solvevio stubs/SqlServerStandIn/start-db.sh --keep stubs/SolvevioPos/Solvevio.sql stubs/SolvevioPos/Solvevio.pg.sql >/dev/null
 eval "$(stubs/SqlServerStandIn/start-db.sh --keep 009_WorkforceLorlaTor/Schema/Workforce.sql 009_WorkforceLorlaTor/Schema/Routines.pg.sql)"
 export MONO_IOMAP=all
 # The folder that the installer makes for the program's connection file (ApplicationData under Mono).
 mkdir -p "${XDG_CONFIG_HOME:-$HOME/.config}/Vendor Co/Workforce"
+# Solvevio's data link file (ApplicationData\Contoso\Solvevio.udl), which names its database to the
+# program's Solvevio classes; its third line is the connection.
+mkdir -p "${XDG_CONFIG_HOME:-$HOME/.config}/Contoso"
+server="$(sed -E 's/.*Host=([^;]*);Port=([^;]*).*/\1:\2/' <<<"$WFM_DB_CONNECTION")"
+printf '[oledb]\n; Everything after this line is an OLE DB initstring\nProvider=SQLOLEDB.1;Persist Security Info=False;User ID=postgres;Database=solvevio;Server=%s\n' \
+    "$server" >"${XDG_CONFIG_HOME:-$HOME/.config}/Contoso/Solvevio.udl"
 # The stand-ins of the outside hosts, their received mail, SMS, uploads, device and calendar kept under
 # WFM_RUN_DIR (default .run/ here); the settings file beside the program points the program at them.
 run="${WFM_RUN_DIR:-$PWD/.run}"
