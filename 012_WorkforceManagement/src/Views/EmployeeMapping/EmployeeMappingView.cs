@@ -192,12 +192,6 @@ namespace WorkforceManagement.Views.EmployeeMapping
 
         private void OnLink(object sender, EventArgs e)
         {
-            if (SelectedEmployee == null || SelectedUser == null)
-            {
-                MessageBox.Show(this, "Select an employee and the point of sale user to link it to.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return;
-            }
-
             presenter.Link(SelectedEmployee, SelectedUser);
             Fill();
         }

@@ -31,7 +31,7 @@ namespace WorkforceManagement.Views.EmployeeMessages
         public EmployeeMessageView()
         {
             Text = "Employee Message";
-            ClientSize = new Size(560, 470);
+            ClientSize = new Size(640, 470);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
             MaximizeBox = false;
