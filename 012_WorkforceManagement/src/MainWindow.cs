@@ -51,10 +51,8 @@ namespace WorkforceManagement
             employees.DropDownItems.Add("&Messages...", null, (s, e) => Open<SentMessageListPresenter>(p => p.Display()));
 
             var rosters = new ToolStripMenuItem("&Rosters");
-            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(),
-                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
-            rosters.DropDownItems.Add("Weekly &Hours...", null, (s, e) => Open<EmployeeWeeklyHoursPresenter>(p => p.Display(
-                DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)))));
+            rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(), ThisWeekending())));
+            rosters.DropDownItems.Add("Weekly &Hours...", null, (s, e) => Open<EmployeeWeeklyHoursPresenter>(p => p.Display(ThisWeekending())));
 
             var timeAttendance = new ToolStripMenuItem("&Time && Attendance");
             timeAttendance.DropDownItems.Add("&Timesheets...", null, (s, e) => Open<TimeAttendanceRosterPresenter>(p => p.Display(FirstSite(), DateTime.Today)));
@@ -75,7 +73,7 @@ namespace WorkforceManagement
             var reports = new ToolStripMenuItem("&Reports");
             reports.DropDownItems.Add("&Reports...", null, (s, e) => Open<ReportEditorPresenter>(p =>
             {
-                p.Display(DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek)));
+                p.Display(ThisWeekending());
                 ((Form)p.View).ShowDialog(this);
             }));
 
@@ -99,22 +97,22 @@ namespace WorkforceManagement
             return IoC.Resolve<IAreaManager>().RetrieveSiteList(groupId).FirstOrDefault() ?? new Area();
         }
 
+        /// <summary>
+        /// The last day of this week, the weeks starting on the group's first day of the week.
+        /// </summary>
+        private static DateTime ThisWeekending()
+        {
+            return DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek));
+        }
+
         private void Open<T>(Action<T> display)
         {
             try
             {
                 T presenter = IoC.Resolve<T>();
-                try
+                using (presenter as IDisposable)
                 {
                     display(presenter);
-                }
-                finally
-                {
-                    var disposable = presenter as IDisposable;
-                    if (disposable != null)
-                    {
-                        disposable.Dispose();
-                    }
                 }
             }
             catch (Exception ex)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using Microsoft.Practices.Unity;
@@ -53,24 +52,24 @@ namespace Screens.Tests
 
             // The group's site with its bar (a cost centre), known to the payroll product by the site's code.
             Guid siteId = Guid.NewGuid();
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p0, @p1, @p2, 1, 1)", siteId, m_groupId, Site);
-            Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p1, @p1, @p2, 'Bar', 3, 1)", m_areaId, siteId, m_groupId);
-            Execute("INSERT INTO ifLocation (Id, AreaId, Code, Label, ApplicationId) VALUES (@p0, @p1, @p2, @p3, @p4)", Guid.NewGuid(), siteId, SiteCode, Site, (int)Product);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p0, @p1, @p2, 1, 1)", siteId, m_groupId, Site);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p1, @p1, @p2, 'Bar', 3, 1)", m_areaId, siteId, m_groupId);
+            Sql.Execute("INSERT INTO ifLocation (Id, AreaId, Code, Label, ApplicationId) VALUES (@p0, @p1, @p2, @p3, @p4)", Guid.NewGuid(), siteId, SiteCode, Site, (int)Product);
 
             // A part-time bar attendant of the award, at $25 (category 1), on 20 hours a week.
             Guid awardId = Guid.NewGuid(), wageRateId = Guid.NewGuid();
-            Execute("INSERT INTO WageAward (Id, Description) VALUES (@p0, @p1)", awardId, Award);
-            Execute("INSERT INTO WageRate (Id, Description, WorkTypeId, WageAwardId) VALUES (@p0, 'Bar', 2, @p1)", wageRateId, awardId);
-            Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 1, 25, 'Level 1')", Guid.NewGuid(), wageRateId);
-            Execute("INSERT INTO EmployeeType (Id, Description, IsActive, WorkTypeId, WageRateId) VALUES (@p0, @p1, 1, 2, @p2)", m_employeeTypeId, EmployeeType, wageRateId);
-            Execute("INSERT INTO WorkingHours (Id, Description, WorkTypeId, DefaultHoursPerWeek) VALUES (@p0, @p1, 2, 20)", m_workingHoursId, WorkingHours);
-            Execute("INSERT INTO Calendar (Id, Description) VALUES (@p0, @p1)", m_calendarId, Calendar);
+            Sql.Execute("INSERT INTO WageAward (Id, Description) VALUES (@p0, @p1)", awardId, Award);
+            Sql.Execute("INSERT INTO WageRate (Id, Description, WorkTypeId, WageAwardId) VALUES (@p0, 'Bar', 2, @p1)", wageRateId, awardId);
+            Sql.Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 1, 25, 'Level 1')", Guid.NewGuid(), wageRateId);
+            Sql.Execute("INSERT INTO EmployeeType (Id, Description, IsActive, WorkTypeId, WageRateId) VALUES (@p0, @p1, 1, 2, @p2)", m_employeeTypeId, EmployeeType, wageRateId);
+            Sql.Execute("INSERT INTO WorkingHours (Id, Description, WorkTypeId, DefaultHoursPerWeek) VALUES (@p0, @p1, 2, 20)", m_workingHoursId, WorkingHours);
+            Sql.Execute("INSERT INTO Calendar (Id, Description) VALUES (@p0, @p1)", m_calendarId, Calendar);
 
             // The lookup codes and the tax scale of employees set up in the payroll product, as the
             // lookup codes screen and the payroll product's import make them.
-            Execute("INSERT INTO Code (Id, CodesMasterID, Description, Sequence) SELECT @p0, @p1, 'Mr', 0 WHERE NOT EXISTS (SELECT 1 FROM Code WHERE CodesMasterID=@p1 AND Description='Mr')", Guid.NewGuid(), NonStaticCode.Salutation);
-            Execute("INSERT INTO Code (Id, CodesMasterID, Description, Sequence) SELECT @p0, @p1, 'SA', 0 WHERE NOT EXISTS (SELECT 1 FROM Code WHERE CodesMasterID=@p1 AND Description='SA')", Guid.NewGuid(), NonStaticCode.State);
-            Execute("INSERT INTO TaxScale (Id, Description) SELECT @p0, 'Setup in Payroll (do not interface)' WHERE NOT EXISTS (SELECT 1 FROM TaxScale WHERE Description='Setup in Payroll (do not interface)')", Guid.NewGuid());
+            Sql.Execute("INSERT INTO Code (Id, CodesMasterID, Description, Sequence) SELECT @p0, @p1, 'Mr', 0 WHERE NOT EXISTS (SELECT 1 FROM Code WHERE CodesMasterID=@p1 AND Description='Mr')", Guid.NewGuid(), NonStaticCode.Salutation);
+            Sql.Execute("INSERT INTO Code (Id, CodesMasterID, Description, Sequence) SELECT @p0, @p1, 'SA', 0 WHERE NOT EXISTS (SELECT 1 FROM Code WHERE CodesMasterID=@p1 AND Description='SA')", Guid.NewGuid(), NonStaticCode.State);
+            Sql.Execute("INSERT INTO TaxScale (Id, Description) SELECT @p0, 'Setup in Payroll (do not interface)' WHERE NOT EXISTS (SELECT 1 FROM TaxScale WHERE Description='Setup in Payroll (do not interface)')", Guid.NewGuid());
         }
 
         public void Dispose()
@@ -272,25 +271,6 @@ namespace Screens.Tests
             Assert.Contains("EMPLOYEECODE", aliases);
             Assert.Equal(sql, new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, m_groupId).GetString(SiteSettingConfigSwitches.GenericImportDatabaseSQL));
             Assert.Equal(new[] { "Quinn: Duplicate record", "Quade: Duplicate record", "Reid: " }, records.Select(o => o.LastName + ": " + o.ErrorMessage));
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                DbCommand command = connection.CreateDefaultCommand();
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                {
-                    DbParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = "@p" + i;
-                    parameter.Value = values[i];
-                    command.Parameters.Add(parameter);
-                }
-
-                command.ExecuteNonQuery();
-            }
         }
     }
 }

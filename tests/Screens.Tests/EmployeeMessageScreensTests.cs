@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data.Common;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
-using RENDALOR.Database.Core;
 using RENDALOR.Select;
 using Select.Presentation;
 using Services.Tests;
@@ -58,7 +56,7 @@ namespace Screens.Tests
                 typeof(IPointOfSaleUserManager), typeof(IEmployeeManager), typeof(ISecurityUserManager)));
             IoC.Container = m_session;
 
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p0, @p1, 'Bar', 2, 1)", m_areaId, program.GroupId);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p0, @p1, 'Bar', 2, 1)", m_areaId, program.GroupId);
         }
 
         public void Dispose()
@@ -248,25 +246,6 @@ namespace Screens.Tests
             }
 
             Assert.Equal(new[] { "User is required to be linked to a point of sale account" }, warnings);
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                DbCommand command = connection.CreateDefaultCommand();
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                {
-                    DbParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = "@p" + i;
-                    parameter.Value = values[i];
-                    command.Parameters.Add(parameter);
-                }
-
-                command.ExecuteNonQuery();
-            }
         }
     }
 }

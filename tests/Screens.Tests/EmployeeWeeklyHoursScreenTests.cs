@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Drawing;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.Views.EmployeeWeeklyHours;
 using Workforce.Views.Interfaces;
@@ -35,9 +33,9 @@ namespace Screens.Tests
         public void HoursOfTheEmployeesOverTheCycleAreShownAgainstTheHoursToBeWorked()
         {
             Guid siteId = Guid.NewGuid(), areaId = Guid.NewGuid(), rosterId = Guid.NewGuid();
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p0, @p1, 'Harbour', 1, 1)", siteId, m_program.GroupId);
-            Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p1, @p1, @p2, 'Bar', 2, 1)", areaId, siteId, m_program.GroupId);
-            Execute("INSERT INTO Roster (Id, AreaId, WeekStartingDate, WeekendingDate, RosterStatusCodeId) VALUES (@p0, @p1, @p2, @p3, 2)",
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p0, @p1, 'Harbour', 1, 1)", siteId, m_program.GroupId);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType, IsActive) VALUES (@p0, @p1, @p1, @p2, 'Bar', 2, 1)", areaId, siteId, m_program.GroupId);
+            Sql.Execute("INSERT INTO Roster (Id, AreaId, WeekStartingDate, WeekendingDate, RosterStatusCodeId) VALUES (@p0, @p1, @p2, @p3, 2)",
                 rosterId, areaId, Weekending.AddDays(-6), Weekending);
             Guid partTime = Employee(areaId, rosterId, "Parker", WorkTypeCode.PartTime, 20);
             Guid fullTime = Employee(areaId, rosterId, "Fuller", WorkTypeCode.FullTime, 38);
@@ -87,38 +85,19 @@ namespace Screens.Tests
             if (hoursPerWeek.HasValue)
             {
                 workingHoursId = Guid.NewGuid();
-                Execute("INSERT INTO WorkingHours (Id, Description, WorkTypeId, DefaultHoursPerWeek) VALUES (@p0, @p1, @p2, @p3)",
+                Sql.Execute("INSERT INTO WorkingHours (Id, Description, WorkTypeId, DefaultHoursPerWeek) VALUES (@p0, @p1, @p2, @p3)",
                     workingHoursId, hoursPerWeek + " hours", (int)workType, hoursPerWeek);
             }
 
-            Execute(@"INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, WorkingHoursId, WorkTypeId, EmployStatusCodeId, StartDate, PreferredHours)
+            Sql.Execute(@"INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, WorkingHoursId, WorkTypeId, EmployStatusCodeId, StartDate, PreferredHours)
                 VALUES (@p0, @p1, 'Pat', @p2, @p3, @p4, @p5, 2, '2024-01-01', 24)", id, m_program.GroupId, lastName, areaId, (object)workingHoursId ?? DBNull.Value, (int)workType);
-            Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime,
+            Sql.Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime,
                 ActualBreakStart1, ActualBreakEnd1, IsApproved) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p4, @p5, @p6, @p7, 1)",
                 Guid.NewGuid(), rosterId, id, Monday, Monday.AddHours(9), Monday.AddHours(17), Monday.AddHours(12), Monday.AddHours(12.5));
             DateTime tuesday = Monday.AddDays(1);
-            Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime, IsApproved)
+            Sql.Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime, IsApproved)
                 VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p4, @p6, 0)", Guid.NewGuid(), rosterId, id, tuesday, tuesday.AddHours(9), tuesday.AddHours(17), tuesday.AddHours(18));
             return id;
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                DbCommand command = connection.CreateDefaultCommand();
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                {
-                    DbParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = "@p" + i;
-                    parameter.Value = values[i];
-                    command.Parameters.Add(parameter);
-                }
-
-                command.ExecuteNonQuery();
-            }
         }
     }
 }

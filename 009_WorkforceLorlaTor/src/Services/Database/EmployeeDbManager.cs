@@ -38,7 +38,7 @@ namespace Workforce.LorlaTor.Services.Database
         private static readonly string[] AllColumns = Columns.Concat(DetailColumns).ToArray();
 
         /// <summary>
-        /// Employees e with their default area (da), work type, visa (v) and codes, read with ReadEmployee.
+        /// Employees e with their default area (da), work type, visa (v), working hours (wh) and codes, read with ReadEmployee.
         /// </summary>
         private static readonly string EmployeeSelect = "SELECT " + "e".ColumnSelectList(AllColumns) + ", " + "da".ColumnSelectList(AreaDbManager.Columns) + ", " +
             WorkTypeDbManager.WorkTypeColumns + ", " + "v".ColumnSelectList(EmployeeVisaDbManager.Columns) + ", " + "wh".ColumnSelectList(WorkingHoursDbManager.Columns) +
