@@ -13,6 +13,7 @@ using Workforce.Views.InfoTelPayrollExport;
 using Workforce.Views.Presenters;
 using Workforce.Views.XeroPayrollExport;
 using WorkforceManagement.Views.EmployeeTypeEditor;
+using WorkforceManagement.Views.EmployeeWeeklyHours;
 using WorkforceManagement.Views.NonStaticCodesEditor;
 using WorkforceManagement.Views.TimeAttendanceRosterEditor;
 
@@ -90,9 +91,14 @@ namespace WorkforceManagement
             employees.DropDownItems.Add("&Employees...", null, (s, e) => Open<EmployeeDetailsListPresenter>(p => p.Display()));
             employees.DropDownItems.Add("&Standard Working Week...", null, (s, e) => Open<EmployeeStandardWeekPresenter>(p => p.Display(DateTime.Today)));
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Import Employees...", null, (s, e) => Open<EmployeeImportPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Data Import...", null, (s, e) => Open<DataImportPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Point of Sale Users...", null, (s, e) => Open<EmployeeMappingPresenter>(p => p.Display()));
+            employees.DropDownItems.Add("&Messages...", null, (s, e) => Open<SentMessageListPresenter>(p => p.Display()));
 
             var rosters = new ToolStripMenuItem("&Rosters");
             rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(), ThisWeekending())));
+            rosters.DropDownItems.Add("Weekly &Hours...", null, (s, e) => Open<EmployeeWeeklyHoursPresenter>(p => p.Display(ThisWeekending())));
 
             var timeAttendance = new ToolStripMenuItem("&Time && Attendance");
             timeAttendance.DropDownItems.Add("&Timesheets...", null, (s, e) => Open<TimeAttendanceRosterPresenter>(p => p.Display(FirstSite(), DateTime.Today)));
@@ -181,7 +187,7 @@ namespace WorkforceManagement
             get { return IoC.Resolve<IAreaManager>().RetrieveGroupList().First(o => o.Id == GroupId); }
         }
 
-        private void Open<T>(Action<T> display) where T : IDisposable
+        private void Open<T>(Action<T> display)
         {
             Open(IoC.Resolve<T>, display);
         }
@@ -206,11 +212,12 @@ namespace WorkforceManagement
             }
         }
 
-        private void Open<T>(Func<T> resolve, Action<T> display) where T : IDisposable
+        private void Open<T>(Func<T> resolve, Action<T> display)
         {
             try
             {
-                using (var presenter = resolve())
+                T presenter = resolve();
+                using (presenter as IDisposable)
                 {
                     display(presenter);
                 }
