@@ -51,7 +51,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// The SELECT of a classification (EmployeeEmployeeType eet) with its employee type (et) and
         /// wage classification (wrd), read with RetrieveClassifications.
         /// </summary>
-        private static readonly string ClassificationColumns = "SELECT eet.EmployeeId, eet.IsFirst, et.Id AS EmployeeTypeId, et.Description AS EmployeeTypeDescription, et.WageRateId, " +
+        private static readonly string ClassificationColumns = "SELECT eet.EmployeeId, eet.IsFirst, et.Id AS EmployeeTypeId, et.Description AS EmployeeTypeDescription, et.WageRateId, et.BreakTimeSetupId, " +
             "wrd".ColumnSelectList(WageRateDbManager.WageRateDetailColumns);
 
         private static readonly string ClassificationSelect = ClassificationColumns + @" FROM EmployeeEmployeeType eet
@@ -469,12 +469,15 @@ namespace Workforce.LorlaTor.Services.Database
 
         /// <summary>
         /// Reads the classifications of the query (made from ClassificationSelect), each employee type
-        /// with its wage rate; employeeId stands in for the rows that have none.
+        /// with its wage rate and its break time setup (whose breaks the payroll engine checks);
+        /// employeeId stands in for the rows that have none.
         /// </summary>
         private Collection<EmployeeTypeClassification> RetrieveClassifications(string sql, Action<DbCommand> addParameters, int? atAge, Guid employeeId)
         {
             var wageRates = new WageRateDbManager(ConnectionString);
             var rates = new Dictionary<Guid, WageRate>();
+            var breakTimes = new BreakTimeSetupDbManager(ConnectionString);
+            var setups = new Dictionary<Guid, BreakTimeSetup>();
             var result = new Collection<EmployeeTypeClassification>();
             foreach (EmployeeTypeClassification classification in this.ReadList(sql, addParameters, reader =>
             {
@@ -486,9 +489,23 @@ namespace Workforce.LorlaTor.Services.Database
                 };
                 read.Employee.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "EmployeeId", employeeId);
                 read.EmployeeType.WageRate.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "WageRateId");
+                read.EmployeeType.BreakTimeSetup.Id = DBUtilities.ValueAsUniqueIdentifier(reader, "BreakTimeSetupId");
                 return read;
             }))
             {
+                Guid setupId = classification.EmployeeType.BreakTimeSetup.Id;
+                if (setupId != Guid.Empty)
+                {
+                    BreakTimeSetup setup;
+                    if (!setups.TryGetValue(setupId, out setup))
+                    {
+                        setup = breakTimes.Retrieve(setupId) ?? classification.EmployeeType.BreakTimeSetup;
+                        setups.Add(setupId, setup);
+                    }
+
+                    classification.EmployeeType.BreakTimeSetup = setup;
+                }
+
                 Guid wageRateId = classification.EmployeeType.WageRate.Id;
                 WageRate rate;
                 if (!rates.TryGetValue(wageRateId, out rate))

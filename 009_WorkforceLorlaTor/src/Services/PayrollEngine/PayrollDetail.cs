@@ -16,6 +16,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
     {
         private List<PayrollActivity> m_payroll = new List<PayrollActivity>();
         private List<PayrollWarning> m_warnings = new List<PayrollWarning>();
+        private bool m_isApproved;
 
         public PayrollDetail()
         {
@@ -51,7 +52,17 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         public decimal LeaveHourlyRate { get; set; }
 
         public bool IsRostered { get; set; }
-        public bool IsApproved { get; set; }
+        /// <summary>
+        /// Approved for payment. A record of scheduled times is approved as it is scheduled (the
+        /// preprocessor reads schedules as approved, the roster editor saves them so); only actual
+        /// times wait for approval.
+        /// </summary>
+        public bool IsApproved
+        {
+            get { return m_isApproved || CostType == CostType.Scheduled; }
+            set { m_isApproved = value; }
+        }
+
         public bool IsLeave { get; set; }
         public bool IsUnavailablePay { get; set; }
         public bool IsPublicHoliday { get; set; }
