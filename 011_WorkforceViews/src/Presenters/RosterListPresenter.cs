@@ -155,7 +155,7 @@ namespace Workforce.Views.Presenters
                 m_rosterExportManager = rosterExportManager;
             }
             m_cycle = ( RosterCycle )m_configuration.GetInt( SiteSettingConfigSwitches.RosterCycleId, 0 );
-            m_startDayOfWeek = m_configuration.GetInt( SiteSettingConfigSwitches.StartDayOfWeek, 1 );
+            m_startDayOfWeek = ( int )m_configuration.GetValue( SiteSettingConfigSwitches.StartDayOfWeek, DayOfWeek.Monday );
 			m_rosterCycleStart = m_configuration.GetValue<DateTime>( SiteSettingConfigSwitches.RosterCycleStartDate );
 
         }

@@ -34,7 +34,7 @@ namespace WorkforceManagement.Views.Rosters
         private readonly RadioButton sourceTemplate = new RadioButton { Text = "From a roster template", Left = 20, Top = 90, Width = 300 };
         private readonly RadioButton sourceExisting = new RadioButton { Text = "From an existing roster", Left = 20, Top = 115, Width = 300 };
         private readonly Label weekendingLabel = new Label { Text = "Week ending", Left = 20, Top = 153, Width = 100 };
-        private readonly DateTimePicker weekending = new DateTimePicker { Left = 120, Top = 150, Width = 160, Format = DateTimePickerFormat.Long };
+        private readonly DateTimePicker weekending = new DateTimePicker { Left = 120, Top = 150, Width = 250, Format = DateTimePickerFormat.Long };
 
         private readonly Panel basePage = new Panel { Dock = DockStyle.Fill };
         private readonly Label baseTitle = new Label { Left = 20, Top = 10, Width = 500 };
@@ -93,6 +93,7 @@ namespace WorkforceManagement.Views.Rosters
             CancelButton = cancel;
 
             filterStatus.Items.AddRange(new object[] { RosterStatus.Schedule, RosterStatus.Completed });
+            filterStatus.SelectedItem = RosterStatus.Locked;
             filterStatus.Format += (s, e) => e.Value = TypeDescriptor.GetConverter(e.ListItem).ConvertToString(e.ListItem);
 
             site.SelectionChangeCommitted += (s, e) => presenter.ChangeSite((Area)site.SelectedItem);

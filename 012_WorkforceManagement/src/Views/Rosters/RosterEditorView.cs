@@ -36,6 +36,7 @@ namespace WorkforceManagement.Views.Rosters
         private readonly Button complete = new Button { Text = "Complete" };
         private readonly Button recalculate = new Button { Text = "Recalculate Costs", Width = 115 };
         private readonly Button timesheet = new Button { Text = "Timesheet" };
+        private readonly Button close = new Button { Text = "Close" };
         private readonly CheckBox extraDetails = new CheckBox { Text = "Details", AutoSize = true, Appearance = Appearance.Button };
         private readonly CheckBox overlay = new CheckBox { Text = "Scheduled times", AutoSize = true, Appearance = Appearance.Button };
         private readonly ComboBox sortBy = new ComboBox { Width = 110, DropDownStyle = ComboBoxStyle.DropDownList };
@@ -44,9 +45,9 @@ namespace WorkforceManagement.Views.Rosters
         private readonly Label caption = new Label { Dock = DockStyle.Top, Height = 22, Padding = new Padding(4), Font = new Font(Control.DefaultFont, FontStyle.Bold) };
         private readonly ListView grid = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, Dock = DockStyle.Fill };
         private readonly FlowLayoutPanel side = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 250, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
-        private readonly DateTimePicker timeFrom = new DateTimePicker { Width = 80, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true };
-        private readonly DateTimePicker timeTo = new DateTimePicker { Width = 80, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true };
-        private readonly GroupBox timesGroup = new GroupBox { Text = "Shift times", Width = 230, Height = 210 };
+        private readonly DateTimePicker timeFrom = new DateTimePicker { Width = 70, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true, Value = DateTime.Today.AddHours(9) };
+        private readonly DateTimePicker timeTo = new DateTimePicker { Width = 70, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true, Value = DateTime.Today.AddHours(17) };
+        private readonly GroupBox timesGroup = new GroupBox { Text = "Shift times", Width = 230, Height = 240 };
         private readonly GroupBox employeeGroup = new GroupBox { Text = "Employees", Width = 230, Height = 150 };
         private readonly GroupBox copyGroup = new GroupBox { Text = "Copy", Width = 230, Height = 80 };
         private readonly GroupBox shiftGroup = new GroupBox { Text = "Employee type", Width = 230, Height = 110 };
@@ -88,7 +89,7 @@ namespace WorkforceManagement.Views.Rosters
             grid.Columns.Add("End", 50);
             grid.Columns.Add("Breaks", 120);
             grid.Columns.Add("Hours", 50, HorizontalAlignment.Right);
-            grid.Columns.Add("Cost", 75, HorizontalAlignment.Right);
+            grid.Columns.Add("Cost", 85, HorizontalAlignment.Right);
             grid.Columns.Add("Scheduled", 0);
             grid.Columns.Add("Rate", 0, HorizontalAlignment.Right);
             grid.Columns.Add("Area", 0);
@@ -102,12 +103,12 @@ namespace WorkforceManagement.Views.Rosters
             sortBy.Items.AddRange(new object[] { "By start time", "By employee", "By duty" });
             sortBy.SelectedIndex = 0;
             toolbar.Controls.AddRange(new Control[] { save, reload, activate, deactivate, complete, recalculate, timesheet, extraDetails, overlay,
-                new Label { Text = "Sort", AutoSize = true, Padding = new Padding(6, 6, 0, 0) }, sortBy, reverse });
+                new Label { Text = "Sort", AutoSize = true, Padding = new Padding(6, 6, 0, 0) }, sortBy, reverse, close });
 
             BuildSide();
 
             financials.Controls.AddRange(new Control[] { wageCostDay, wageCostWeek, revenueDay, revenueWeek, wagePercentDay, wagePercentWeek });
-            var footer = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 44, FlowDirection = FlowDirection.LeftToRight };
+            var footer = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 52, FlowDirection = FlowDirection.LeftToRight };
             footer.Controls.AddRange(new Control[] { totalHours, financials, warningCount, targetWage, targetWagePercent });
             foreach (Control label in footer.Controls.Cast<Control>().Concat(financials.Controls.Cast<Control>()))
             {
@@ -144,6 +145,7 @@ namespace WorkforceManagement.Views.Rosters
             complete.Click += (s, e) => presenter.CompleteRoster();
             recalculate.Click += (s, e) => presenter.CalculateCosts();
             timesheet.Click += (s, e) => presenter.OpenTAGrid();
+            close.Click += (s, e) => Close();
             extraDetails.Click += (s, e) => presenter.ToggleExtraDetails();
             overlay.Click += (s, e) => presenter.ToggleOverlayLayer();
             sortBy.SelectionChangeCommitted += (s, e) =>
@@ -177,7 +179,7 @@ namespace WorkforceManagement.Views.Rosters
                 Command("Clear", d => presenter.ClearDay(d)),
                 Command("Until Required", d => presenter.ToggleUntilRequired(d)),
                 Command("Approve", d => presenter.ToggleDetailRecordApproval(d)),
-                Commands("Worked as Rostered", rows => presenter.ScheduledToActuals(rows.ToArray())),
+                Commands("As Rostered", rows => presenter.ScheduledToActuals(rows.ToArray())),
                 Command("Remove", d => presenter.RemovePayroll(d))
             });
             timesGroup.Controls.Add(times);
@@ -381,7 +383,7 @@ namespace WorkforceManagement.Views.Rosters
             set
             {
                 financials.Visible = value;
-                grid.Columns[7].Width = value ? 75 : 0;
+                grid.Columns[7].Width = value ? 85 : 0;
             }
         }
 

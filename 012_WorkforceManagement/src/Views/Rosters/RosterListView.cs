@@ -214,7 +214,7 @@ namespace WorkforceManagement.Views.Rosters
             rosters.Add(roster);
             if (presenter.IsVisible(roster))
             {
-                list.Items.Add(Row(roster));
+                AddRow(roster);
             }
         }
 
@@ -265,7 +265,22 @@ namespace WorkforceManagement.Views.Rosters
             list.Items.Clear();
             foreach (Roster roster in rosters.Where(o => presenter.IsVisible(o)))
             {
-                list.Items.Add(Row(roster));
+                AddRow(roster);
+            }
+        }
+
+        /// <summary>
+        /// The roster's row, selected when it is the presenter's selection.
+        /// </summary>
+        private void AddRow(Roster roster)
+        {
+            ListViewItem row = list.Items.Add(Row(roster));
+            if (roster == presenter.SelectedRoster)
+            {
+                bool wasUpdating = updating;
+                updating = true;
+                row.Selected = true;
+                updating = wasUpdating;
             }
         }
 
