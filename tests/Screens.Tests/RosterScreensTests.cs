@@ -326,7 +326,7 @@ namespace Screens.Tests
                 presenter.DisplaySchedules(site.Venue);
             }
 
-            Assert.Contains("cannot be completed before its week ending", completion.Single().Message);
+            Assert.Equal(string.Format("Roster {0} cannot be completed before its week ending {1:dd/MM/yyyy} has passed", toActivate.Description, weekending), completion.Single().Message);
             Assert.Empty(activation);
             Assert.True(Resolve<IRosterManager>().Retrieve(toActivate.Id).IsActivated);
             Assert.Null(Resolve<IRosterManager>().Retrieve(toDelete.Id));

@@ -37,7 +37,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
             if (roster.Weekending.Date >= DateTime.Today)
             {
                 warnings.Add(new PayrollWarning(
-                    string.Format(CultureInfo.CurrentCulture, "Roster {0} cannot be completed before its week ending {1:dd/MM/yyyy} has passed", roster, roster.Weekending),
+                    string.Format(CultureInfo.CurrentCulture, "Roster {0} cannot be completed before its week ending {1:dd/MM/yyyy} has passed", roster.Description, roster.Weekending),
                     string.Empty, roster.Weekending, PayrollWarningType.CompletionBeforeWeekending, false));
             }
 

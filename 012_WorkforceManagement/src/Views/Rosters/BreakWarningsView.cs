@@ -21,7 +21,7 @@ namespace WorkforceManagement.Views.Rosters
         public BreakWarningsView()
         {
             Text = "Break Warnings";
-            ClientSize = new Size(800, 320);
+            ClientSize = new Size(900, 320);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
@@ -29,7 +29,7 @@ namespace WorkforceManagement.Views.Rosters
             list.Columns.Add("Date", 90);
             list.Columns.Add("Shift", 100);
             list.Columns.Add("Breaks", 150);
-            list.Columns.Add("Warning", 280);
+            list.Columns.Add("Warning", 380);
 
             var note = new Label { Dock = DockStyle.Top, Height = 30, Padding = new Padding(6), Text = "These shifts lack breaks that their employee type needs." };
             var addBreaks = new Button { Text = "Add Breaks", Width = 90, DialogResult = DialogResult.OK };

@@ -56,6 +56,7 @@ namespace WorkforceManagement.Views.Rosters
         private readonly Button create = new Button { Text = "Create" };
         private readonly List<Roster> rosters = new List<Roster>();
         private RosterCreatePresenter presenter;
+        private DateTime shownWeekending;
         private bool updating;
 
         public RosterCreateView()
@@ -114,8 +115,11 @@ namespace WorkforceManagement.Views.Rosters
             {
                 if (!updating)
                 {
-                    // Rosters run for whole weeks: the date picked stands for the week it ends.
-                    Weekending = DateUtilities.Weekending(weekending.Value.Date, presenter.StartDayOfWeek);
+                    // Rosters run for whole weeks: the date picked stands for the week it ends, and
+                    // a step back from a week ending goes to the week before.
+                    DateTime picked = weekending.Value.Date;
+                    DateTime weekend = DateUtilities.Weekending(picked, presenter.StartDayOfWeek);
+                    Weekending = weekend == shownWeekending && picked < shownWeekending ? weekend.AddDays(-7) : weekend;
                     presenter.ChangeWeekending(Weekending);
                 }
             };
@@ -203,6 +207,7 @@ namespace WorkforceManagement.Views.Rosters
                 if (value != DateTime.MinValue)
                 {
                     weekending.Value = value;
+                    shownWeekending = value;
                 }
 
                 updating = wasUpdating;

@@ -43,13 +43,13 @@ namespace WorkforceManagement.Views.Rosters
         private readonly CheckBox reverse = new CheckBox { Text = "Reverse", AutoSize = true };
         private readonly TabControl days = new TabControl { Dock = DockStyle.Top, Height = 24 };
         private readonly Label caption = new Label { Dock = DockStyle.Top, Height = 22, Padding = new Padding(4), Font = new Font(Control.DefaultFont, FontStyle.Bold) };
-        private readonly ListView grid = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, Dock = DockStyle.Fill };
+        private readonly ListView grid = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, Dock = DockStyle.Fill, ShowItemToolTips = true };
         private readonly FlowLayoutPanel side = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 250, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
         private readonly DateTimePicker timeFrom = new DateTimePicker { Width = 70, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true, Value = DateTime.Today.AddHours(9) };
         private readonly DateTimePicker timeTo = new DateTimePicker { Width = 70, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true, Value = DateTime.Today.AddHours(17) };
         private readonly GroupBox timesGroup = new GroupBox { Text = "Shift times", Width = 230, Height = 240 };
         private readonly GroupBox employeeGroup = new GroupBox { Text = "Employees", Width = 230, Height = 150 };
-        private readonly GroupBox copyGroup = new GroupBox { Text = "Copy", Width = 230, Height = 80 };
+        private readonly GroupBox copyGroup = new GroupBox { Text = "Copy", Width = 230, Height = 110 };
         private readonly GroupBox shiftGroup = new GroupBox { Text = "Employee type", Width = 230, Height = 110 };
         private readonly Button pasteTimes = new Button { Text = "Paste Times", Width = 105 };
         private readonly Button calendar = new Button { Text = "Calendar...", Width = 105 };
@@ -82,12 +82,12 @@ namespace WorkforceManagement.Views.Rosters
             ClientSize = new Size(1180, 680);
             StartPosition = FormStartPosition.CenterParent;
 
-            grid.Columns.Add("Employee", 170);
-            grid.Columns.Add("Classification", 170);
-            grid.Columns.Add("Duty", 80);
+            grid.Columns.Add("Employee", 130);
+            grid.Columns.Add("Classification", 150);
+            grid.Columns.Add("Duty", 60);
             grid.Columns.Add("Start", 50);
             grid.Columns.Add("End", 50);
-            grid.Columns.Add("Breaks", 120);
+            grid.Columns.Add("Breaks", 110);
             grid.Columns.Add("Hours", 50, HorizontalAlignment.Right);
             grid.Columns.Add("Cost", 85, HorizontalAlignment.Right);
             grid.Columns.Add("Scheduled", 0);
@@ -680,6 +680,7 @@ namespace WorkforceManagement.Views.Rosters
             row.SubItems[9].Text = detail.AppliedHourlyRate.ToString("0.00");
             row.SubItems[10].Text = detail.Area.Description;
             row.SubItems[11].Text = string.Join("; ", detail.Warnings.Where(o => !o.IsIgnored).Select(o => o.Message).ToArray());
+            row.ToolTipText = row.SubItems[11].Text;
 
             row.BackColor = !detail.IsApproved ? UnapprovedColour : detail.UntilRequired ? UntilRequiredColour : grid.BackColor;
             row.ForeColor = detail.IsAuctioned ? AuctionedColour : detail.Warnings.Any(o => !o.IsIgnored) ? Color.DarkRed : grid.ForeColor;
