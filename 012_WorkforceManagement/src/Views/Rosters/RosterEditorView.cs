@@ -47,8 +47,8 @@ namespace WorkforceManagement.Views.Rosters
         private readonly FlowLayoutPanel side = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 250, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
         private readonly DateTimePicker timeFrom = new DateTimePicker { Width = 70, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true, Value = DateTime.Today.AddHours(9) };
         private readonly DateTimePicker timeTo = new DateTimePicker { Width = 70, Format = DateTimePickerFormat.Custom, CustomFormat = "HH:mm", ShowUpDown = true, Value = DateTime.Today.AddHours(17) };
-        private readonly GroupBox timesGroup = new GroupBox { Text = "Shift times", Width = 230, Height = 240 };
-        private readonly GroupBox employeeGroup = new GroupBox { Text = "Employees", Width = 230, Height = 150 };
+        private readonly GroupBox timesGroup = new GroupBox { Text = "Shift times", Width = 230, Height = 225 };
+        private readonly GroupBox employeeGroup = new GroupBox { Text = "Employees", Width = 230, Height = 125 };
         private readonly GroupBox copyGroup = new GroupBox { Text = "Copy", Width = 230, Height = 110 };
         private readonly GroupBox shiftGroup = new GroupBox { Text = "Employee type", Width = 230, Height = 110 };
         private readonly Button pasteTimes = new Button { Text = "Paste Times", Width = 105 };
@@ -90,10 +90,10 @@ namespace WorkforceManagement.Views.Rosters
             grid.Columns.Add("Breaks", 110);
             grid.Columns.Add("Hours", 50, HorizontalAlignment.Right);
             grid.Columns.Add("Cost", 85, HorizontalAlignment.Right);
+            grid.Columns.Add("Warnings", 300);
             grid.Columns.Add("Scheduled", 0);
             grid.Columns.Add("Rate", 0, HorizontalAlignment.Right);
             grid.Columns.Add("Area", 0);
-            grid.Columns.Add("Warnings", 300);
 
             var top = new Panel { Dock = DockStyle.Top, Height = 60 };
             top.Controls.AddRange(new Control[] { header, headerDescription, status, scheduledPicture,
@@ -332,7 +332,7 @@ namespace WorkforceManagement.Views.Rosters
             {
                 isOverlayLayerEnabled = value;
                 overlay.Checked = value;
-                grid.Columns[8].Width = value ? 90 : 0;
+                grid.Columns[9].Width = value ? 90 : 0;
             }
         }
 
@@ -403,6 +403,7 @@ namespace WorkforceManagement.Views.Rosters
         {
             this.presenter = presenter;
             auction.Visible = closeAuction.Visible = presenter.IsShiftAuctionsEnabled;
+            employeeGroup.Height = presenter.IsShiftAuctionsEnabled ? 155 : 125;
         }
 
         public void RemovePresenter()
@@ -623,8 +624,8 @@ namespace WorkforceManagement.Views.Rosters
         public void ShowExtraDetails(bool isShown)
         {
             extraDetails.Checked = isShown;
-            grid.Columns[9].Width = isShown ? 60 : 0;
-            grid.Columns[10].Width = isShown ? 100 : 0;
+            grid.Columns[10].Width = isShown ? 60 : 0;
+            grid.Columns[11].Width = isShown ? 100 : 0;
         }
 
         public void InitialiseEmployeeTypes(IEnumerable<EmployeeType> types)
@@ -676,11 +677,11 @@ namespace WorkforceManagement.Views.Rosters
                 .Select(o => string.Format("{0:HH:mm}-{1:HH:mm}{2}", o.Start, o.End, o.IsPaid ? " paid" : string.Empty)).ToArray());
             row.SubItems[6].Text = detail.TotalHours.ToString("0.00");
             row.SubItems[7].Text = detail.Payroll.Sum(o => o.PayItemAmount).ToString("c");
-            row.SubItems[8].Text = detail.Scheduled.Clock.IsValid ? string.Format("{0:HH:mm}-{1:HH:mm}", detail.Scheduled.Clock.Start, detail.Scheduled.Clock.End) : string.Empty;
-            row.SubItems[9].Text = detail.AppliedHourlyRate.ToString("0.00");
-            row.SubItems[10].Text = detail.Area.Description;
-            row.SubItems[11].Text = string.Join("; ", detail.Warnings.Where(o => !o.IsIgnored).Select(o => o.Message).ToArray());
-            row.ToolTipText = row.SubItems[11].Text;
+            row.SubItems[8].Text = string.Join("; ", detail.Warnings.Where(o => !o.IsIgnored).Select(o => o.Message).ToArray());
+            row.SubItems[9].Text = detail.Scheduled.Clock.IsValid ? string.Format("{0:HH:mm}-{1:HH:mm}", detail.Scheduled.Clock.Start, detail.Scheduled.Clock.End) : string.Empty;
+            row.SubItems[10].Text = detail.AppliedHourlyRate.ToString("0.00");
+            row.SubItems[11].Text = detail.Area.Description;
+            row.ToolTipText = row.SubItems[8].Text;
 
             row.BackColor = !detail.IsApproved ? UnapprovedColour : detail.UntilRequired ? UntilRequiredColour : grid.BackColor;
             row.ForeColor = detail.IsAuctioned ? AuctionedColour : detail.Warnings.Any(o => !o.IsIgnored) ? Color.DarkRed : grid.ForeColor;

@@ -33,9 +33,9 @@ namespace WorkforceManagement.Views.Rosters
         private readonly Button uncomplete = new Button { Text = "Reactivate", Width = 120 };
         private readonly Button recalculate = new Button { Text = "Recalculate Costs", Width = 120 };
         private readonly Button delete = new Button { Text = "Delete", Width = 120 };
-        private readonly Button lockRoster = new Button { Text = "Lock", Width = 120 };
-        private readonly Button unlockRoster = new Button { Text = "Unlock", Width = 120 };
-        private readonly Button select = new Button { Text = "Open", DialogResult = DialogResult.OK };
+        private readonly Button lockRoster = new Button { Text = "Lock", Width = 120, Enabled = false };
+        private readonly Button unlockRoster = new Button { Text = "Unlock", Width = 120, Enabled = false };
+        private readonly Button select = new Button { Text = "Open", DialogResult = DialogResult.OK, Enabled = false };
         private readonly Label message = new Label { AutoSize = true, Padding = new Padding(6) };
         private readonly List<Roster> rosters = new List<Roster>();
         private RosterListPresenter presenter;
