@@ -97,6 +97,10 @@ namespace WorkforceManagement
             employees.DropDownItems.Add("&Messages...", null, (s, e) => Open<SentMessageListPresenter>(p => p.Display()));
 
             var rosters = new ToolStripMenuItem("&Rosters");
+            rosters.DropDownItems.Add("&New Roster...", null, (s, e) => EditRoster(Choose<RosterCreatePresenter>(p => p.Display(ThisWeekending()))));
+            rosters.DropDownItems.Add("&Schedules...", null, (s, e) => EditRoster(Choose<RosterListPresenter>(p => p.DisplaySchedules(FirstSite()))));
+            rosters.DropDownItems.Add("S&hifts...", null, (s, e) => EditRoster(Choose<RosterListPresenter>(p => p.DisplayShifts(FirstSite()))));
+            rosters.DropDownItems.Add("&Completed Rosters...", null, (s, e) => EditRoster(Choose<RosterListPresenter>(p => p.DisplayCompleted(FirstSite()))));
             rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(), ThisWeekending())));
             rosters.DropDownItems.Add("Weekly &Hours...", null, (s, e) => Open<EmployeeWeeklyHoursPresenter>(p => p.Display(ThisWeekending())));
 
@@ -185,6 +189,24 @@ namespace WorkforceManagement
         private static Area Group
         {
             get { return IoC.Resolve<IAreaManager>().RetrieveGroupList().First(o => o.Id == GroupId); }
+        }
+
+        /// <summary>
+        /// The roster chosen or made on a screen, opened in the roster editor.
+        /// </summary>
+        private void EditRoster(Guid rosterId)
+        {
+            if (rosterId != Guid.Empty)
+            {
+                Open<RosterEditorPresenter>(p => p.Display(rosterId));
+            }
+        }
+
+        private Guid Choose<T>(Func<T, Guid> display)
+        {
+            Guid chosen = Guid.Empty;
+            Open<T>(p => chosen = display(p));
+            return chosen;
         }
 
         private void Open<T>(Action<T> display)
