@@ -783,7 +783,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         public void RetrievePublicHolidays(PayrollContainer container, DateTime weekending)
         {       
             DateTime startDateCheck = m_siteConfig.GetValue(SiteSettingConfigSwitches.RosterCycleStartDate, new DateTime(1950, 1, 1));
-            int siteStartDayOfWeek = m_siteConfig.GetInt(SiteSettingConfigSwitches.StartDayOfWeek, 1);
+            int siteStartDayOfWeek = (int)m_siteConfig.GetValue(SiteSettingConfigSwitches.StartDayOfWeek, DayOfWeek.Monday);
             RosterCycle rosterCycle = (RosterCycle)m_siteConfig.GetInt(SiteSettingConfigSwitches.RosterCycleId, 0);
 
             DateTime endDate = DateUtilities.RosterCycleEndDate(weekending, startDateCheck, rosterCycle);
