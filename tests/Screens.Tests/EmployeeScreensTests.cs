@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using Microsoft.Practices.Unity;
@@ -56,48 +55,27 @@ namespace Screens.Tests
 
             Guid siteId = Guid.NewGuid();
             Guid kitchenId = Guid.NewGuid();
-            Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive) VALUES (@p0, @p0, @p1, @p1, 'Main Street', 'MS', 1, 1)", siteId, m_groupId);
-            Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive) VALUES (@p0, @p1, @p1, @p2, 'Kitchen', 'K', 2, 1)", kitchenId, siteId, m_groupId);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive) VALUES (@p0, @p0, @p1, @p1, 'Main Street', 'MS', 1, 1)", siteId, m_groupId);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, ADesc, AreaType, IsActive) VALUES (@p0, @p1, @p1, @p2, 'Kitchen', 'K', 2, 1)", kitchenId, siteId, m_groupId);
             m_site = Resolve<IAreaManager>().Retrieve(siteId);
             m_kitchen = Resolve<IAreaManager>().Retrieve(kitchenId);
 
             // A work type with a standard working week, an award with a wage rate of two levels, and
             // two employee types paid under it.
             int workTypeId = 1000000 + Math.Abs(Guid.NewGuid().GetHashCode() % 1000000000);
-            Execute("INSERT INTO WorkType (Id, Code, Description, RequiresStandardWorkingWeek) VALUES (@p0, 'FT', 'Full Time', 1)", workTypeId);
+            Sql.Execute("INSERT INTO WorkType (Id, Code, Description, RequiresStandardWorkingWeek) VALUES (@p0, 'FT', 'Full Time', 1)", workTypeId);
             m_fullTime = Resolve<IWorkTypeManager>().Retrieve(workTypeId);
-            Execute("INSERT INTO WageAward (Id, Description) VALUES (@p0, 'Hospitality')", m_awardId);
-            Execute("INSERT INTO WageRate (Id, Description, DerivationMethodCodeId, IsActive, WorkTypeId, WageAwardId) VALUES (@p0, 'Hospitality rates', 54, 1, @p1, @p2)", m_rateId, workTypeId, m_awardId);
-            Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 1, 24, 'Level 1')", m_level1Id, m_rateId);
-            Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 2, 26, 'Level 2')", m_level2Id, m_rateId);
-            Execute("INSERT INTO EmployeeType (Id, Description, IsActive, WorkTypeId, WageRateId) VALUES (@p0, 'Cook', 1, @p1, @p2)", m_cookId, workTypeId, m_rateId);
-            Execute("INSERT INTO EmployeeType (Id, Description, IsActive, WorkTypeId, WageRateId) VALUES (@p0, 'Chef', 1, @p1, @p2)", m_chefId, workTypeId, m_rateId);
+            Sql.Execute("INSERT INTO WageAward (Id, Description) VALUES (@p0, 'Hospitality')", m_awardId);
+            Sql.Execute("INSERT INTO WageRate (Id, Description, DerivationMethodCodeId, IsActive, WorkTypeId, WageAwardId) VALUES (@p0, 'Hospitality rates', 54, 1, @p1, @p2)", m_rateId, workTypeId, m_awardId);
+            Sql.Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 1, 24, 'Level 1')", m_level1Id, m_rateId);
+            Sql.Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 2, 26, 'Level 2')", m_level2Id, m_rateId);
+            Sql.Execute("INSERT INTO EmployeeType (Id, Description, IsActive, WorkTypeId, WageRateId) VALUES (@p0, 'Cook', 1, @p1, @p2)", m_cookId, workTypeId, m_rateId);
+            Sql.Execute("INSERT INTO EmployeeType (Id, Description, IsActive, WorkTypeId, WageRateId) VALUES (@p0, 'Chef', 1, @p1, @p2)", m_chefId, workTypeId, m_rateId);
         }
 
         private T Resolve<T>()
         {
             return m_session.Resolve<T>();
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i];
-                        command.Parameters.Add(parameter);
-                    }
-
-                    command.ExecuteNonQuery();
-                }
-            }
         }
 
         /// <summary>
@@ -337,7 +315,7 @@ namespace Screens.Tests
         {
             Employee employee = NewEmployee("Leave");
             int dayTypeId = 1000000 + Math.Abs(Guid.NewGuid().GetHashCode() % 1000000000);
-            Execute("INSERT INTO DayType (Id, Description, IsActive, IsLeave, IsLeavePaid) VALUES (@p0, @p1, 1, 1, 1)", dayTypeId, "Annual " + dayTypeId);
+            Sql.Execute("INSERT INTO DayType (Id, Description, IsActive, IsLeave, IsLeavePaid) VALUES (@p0, @p1, 1, 1, 1)", dayTypeId, "Annual " + dayTypeId);
             var month = new DateTime(2030, 3, 1);
             foreach (var day in new[] { Tuple.Create(4, EmployeeLeaveRequestApprovalStatus.Approved), Tuple.Create(12, EmployeeLeaveRequestApprovalStatus.Unapproved) })
             {

@@ -1,10 +1,8 @@
 using System;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Tests;
@@ -34,7 +32,7 @@ namespace Screens.Tests
         {
             m_program = program;
             m_site = new Area(Guid.NewGuid(), "Harbour Hotel") { GroupId = program.GroupId };
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType) VALUES (@p0, @p0, @p1, @p2, @p3)",
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType) VALUES (@p0, @p0, @p1, @p2, @p3)",
                 m_site.Id, m_site.GroupId, m_site.Description, (int)AreaType.Site);
             Environment.SetEnvironmentVariable("HWDEV_STATE_FILE", m_stateFile);
         }
@@ -136,27 +134,6 @@ namespace Screens.Tests
             Assert.Equal("Device Error", error);
             Assert.Equal(0, kiosk.GracePeriod.ClockOn);
             Assert.Empty(m_program.Container.Resolve<IKioskManager>().RetrieveList(m_site.Id));
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i] ?? DBNull.Value;
-                        command.Parameters.Add(parameter);
-                    }
-
-                    command.ExecuteNonQuery();
-                }
-            }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using Microsoft.Practices.Unity;
@@ -280,21 +279,21 @@ namespace Screens.Tests
                 settings.Save();
 
                 int applicationId = (int)product;
-                Execute("INSERT INTO Area (Id, SiteId, GroupId, Description) VALUES (@p0, @p0, @p1, 'Bondi')", m_siteId, GroupId);
-                Execute("INSERT INTO Area (Id, SiteId, GroupId, Description) VALUES (@p0, @p1, @p2, 'Bar')", m_barId, m_siteId, GroupId);
-                Execute("INSERT INTO WageRate (Id, Description, WorkTypeId) VALUES (@p0, 'Bar Staff', 2)", m_wageRateId);
-                Execute("INSERT INTO WageRateDetail (Id, WageRateId, Rate, Description) VALUES (@p0, @p1, 24, 'Level 1')", m_classificationId, m_wageRateId);
+                Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description) VALUES (@p0, @p0, @p1, 'Bondi')", m_siteId, GroupId);
+                Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description) VALUES (@p0, @p1, @p2, 'Bar')", m_barId, m_siteId, GroupId);
+                Sql.Execute("INSERT INTO WageRate (Id, Description, WorkTypeId) VALUES (@p0, 'Bar Staff', 2)", m_wageRateId);
+                Sql.Execute("INSERT INTO WageRateDetail (Id, WageRateId, Rate, Description) VALUES (@p0, @p1, 24, 'Level 1')", m_classificationId, m_wageRateId);
                 Guid itemCodeId = Guid.NewGuid();
-                Execute("INSERT INTO ItemCode (Id, ItemCode, CategoryId, ApplicationId) VALUES (@p0, 'ORD', 1, @p1)", itemCodeId, applicationId);
-                Execute("INSERT INTO ItemCodeLink (ItemCodeId, WageRateId, WageRateDetailId, PenaltyId, DayTypeId, SubTargetId, ApplicationId) VALUES (@p0, @p1, @p2, @p2, 0, 0, @p3)",
+                Sql.Execute("INSERT INTO ItemCode (Id, ItemCode, CategoryId, ApplicationId) VALUES (@p0, 'ORD', 1, @p1)", itemCodeId, applicationId);
+                Sql.Execute("INSERT INTO ItemCodeLink (ItemCodeId, WageRateId, WageRateDetailId, PenaltyId, DayTypeId, SubTargetId, ApplicationId) VALUES (@p0, @p1, @p2, @p2, 0, 0, @p3)",
                     itemCodeId, m_wageRateId, Guid.Empty, applicationId);
-                Execute("INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode) SELECT 0, 0, 'Normal Wages', 0 WHERE NOT EXISTS (SELECT 1 FROM PayItemType WHERE Id=0 AND PayItemSubTargetId=0)");
-                Execute("INSERT INTO Roster (Id, AreaId, WeekendingDate) VALUES (@p0, @p1, @p2)", m_rosterId, m_barId, Weekending);
+                Sql.Execute("INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode) SELECT 0, 0, 'Normal Wages', 0 WHERE NOT EXISTS (SELECT 1 FROM PayItemType WHERE Id=0 AND PayItemSubTargetId=0)");
+                Sql.Execute("INSERT INTO Roster (Id, AreaId, WeekendingDate) VALUES (@p0, @p1, @p2)", m_rosterId, m_barId, Weekending);
                 m_ann = Employee("Ann", "Lee");
                 m_bob = Employee("Bob", "Ray");
                 Shift(m_ann, Weekending.AddDays(-6), 9, 17, 24m, true);
                 Shift(m_bob, Weekending.AddDays(-5), 10, 16, 25m, false);
-                Execute("INSERT INTO WeeklyStatus (WeekendingDate, GroupId, WeeklyStatusId) VALUES (@p0, @p1, @p2)", Weekending, GroupId, (int)status);
+                Sql.Execute("INSERT INTO WeeklyStatus (WeekendingDate, GroupId, WeeklyStatusId) VALUES (@p0, @p1, @p2)", Weekending, GroupId, (int)status);
             }
 
             /// <summary>
@@ -316,7 +315,7 @@ namespace Screens.Tests
             private Guid Employee(string firstName, string lastName)
             {
                 Guid id = Guid.NewGuid();
-                Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, PayrollReportingId, WorkTypeId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 2)",
+                Sql.Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, PayrollReportingId, WorkTypeId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 2)",
                     id, GroupId, firstName, lastName, m_barId, (int)PayrollReporting.Normal);
                 return id;
             }
@@ -327,34 +326,13 @@ namespace Screens.Tests
                 DateTime from = day.AddHours(start);
                 DateTime to = day.AddHours(end);
                 decimal hours = end - start - (halfHourBreak ? 0.5m : 0m);
-                Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, IsApproved, ActualStartTime, ActualEndTime, ActualBreakStart1, ActualBreakEnd1)
+                Sql.Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, IsApproved, ActualStartTime, ActualEndTime, ActualBreakStart1, ActualBreakEnd1)
                           VALUES (@p0, @p1, @p2, @p3, 1, @p4, @p5, @p6, @p7)",
                     detailId, m_rosterId, employeeId, day, from, to, halfHourBreak ? (object)day.AddHours(12) : null, halfHourBreak ? (object)day.AddHours(12.5) : null);
-                Execute(@"INSERT INTO PayrollActivity (Id, AreaId, RosterId, RosterDetailId, EmployeeId, PayItemTypeId, ActualsInd, ApplicableFrom, ApplicableTo,
+                Sql.Execute(@"INSERT INTO PayrollActivity (Id, AreaId, RosterId, RosterDetailId, EmployeeId, PayItemTypeId, ActualsInd, ApplicableFrom, ApplicableTo,
                           PayItemUnits, PayItemRate, PayItemAmount, ProcessRecord, WeekendingDate, BaseHourlyRate, GroupId, ClassificationId, EmployeeTypeWageRateId)
                           VALUES (@p0, @p1, @p2, @p3, @p4, 0, 1, @p5, @p6, @p7, @p8, @p9, 1, @p10, @p8, @p11, @p12, @p13)",
                     Guid.NewGuid(), m_barId, m_rosterId, detailId, employeeId, from, to, hours, rate, hours * rate, Weekending, GroupId, m_classificationId, m_wageRateId);
-            }
-
-            private static void Execute(string sql, params object[] values)
-            {
-                using (DbConnection connection = new BaseDBManager().GetConnection())
-                {
-                    connection.Open();
-                    using (DbCommand command = connection.CreateDefaultCommand())
-                    {
-                        command.CommandText = sql;
-                        for (int i = 0; i < values.Length; i++)
-                        {
-                            DbParameter parameter = command.CreateParameter();
-                            parameter.ParameterName = "@p" + i;
-                            parameter.Value = values[i] ?? DBNull.Value;
-                            command.Parameters.Add(parameter);
-                        }
-
-                        command.ExecuteNonQuery();
-                    }
-                }
             }
         }
     }

@@ -37,7 +37,7 @@ namespace Screens.Tests
                 allowance.PenaltyAllowanceType = PenaltyAllowanceType.LoadingPerDay;
                 allowance.PenaltyAllowanceRate = 8;
             });
-            PayrollWeekRows.Execute("INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@p0, @p1, @p2)", Guid.NewGuid(), week.GraceShiftId, tools.Id);
+            Sql.Execute("INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@p0, @p1, @p2)", Guid.NewGuid(), week.GraceShiftId, tools.Id);
             PayrollContainer container = week.Session.Resolve<IRosterCalculator>().CalculateContainer(SecurityUser.SupportUser.Id, PayrollWeekRows.Weekending, week.GroupId, CostType.Actual);
             Roster roster = week.Session.Resolve<IRosterManager>().Retrieve(week.RosterId);
 
@@ -71,7 +71,7 @@ namespace Screens.Tests
             doing.ThrowFailure();
             Assert.Equal("Roster Sundries for 'Bar'", title);
             Assert.Empty(container.RetrieveRosterSundries(week.GraceShiftId));
-            Assert.Equal(0, Convert.ToInt32(PayrollWeekRows.Scalar("SELECT COUNT(*) FROM RosterSundry WHERE RosterDetailId=@p0", week.GraceShiftId)));
+            Assert.Equal(0, Convert.ToInt32(Sql.Scalar("SELECT COUNT(*) FROM RosterSundry WHERE RosterDetailId=@p0", week.GraceShiftId)));
         }
     }
 }

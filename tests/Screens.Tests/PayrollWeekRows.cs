@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 using Microsoft.Practices.Unity;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
@@ -46,20 +45,20 @@ namespace Screens.Tests
             m_program = program;
             string name = Name = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
             Guid awardId = Guid.NewGuid(), workingHoursId = Guid.NewGuid(), dutyId = Guid.NewGuid();
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, ADesc, IsActive) VALUES (@p0, @p0, @p1, @p2, 'SIT', 1)", SiteId, GroupId, "Site " + name);
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, ADesc, IsActive) VALUES (@p0, @p1, @p2, 'Bar', 'BAR', 1)", AreaId, SiteId, GroupId);
-            Execute("INSERT INTO WageAward (Id, Description) VALUES (@p0, @p1)", awardId, "Award " + name);
-            Execute(@"INSERT INTO WageRate (Id, Description, DerivationMethodCodeId, IsActive, WorkTypeId, WageAwardId)
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, ADesc, IsActive) VALUES (@p0, @p0, @p1, @p2, 'SIT', 1)", SiteId, GroupId, "Site " + name);
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, ADesc, IsActive) VALUES (@p0, @p1, @p2, 'Bar', 'BAR', 1)", AreaId, SiteId, GroupId);
+            Sql.Execute("INSERT INTO WageAward (Id, Description) VALUES (@p0, @p1)", awardId, "Award " + name);
+            Sql.Execute(@"INSERT INTO WageRate (Id, Description, DerivationMethodCodeId, IsActive, WorkTypeId, WageAwardId)
                 VALUES (@p0, @p1, @p2, 1, 0, @p3)", WageRateId, "Casual " + name, (int)WageRateDerivationMethod.Classification, awardId);
-            Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 1, 25.5, 'Level 1')", LevelId, WageRateId);
-            Execute("INSERT INTO WorkingHours (Id, Description, WeekCycleCount) VALUES (@p0, @p1, 1)", workingHoursId, "Hours " + name);
+            Sql.Execute("INSERT INTO WageRateDetail (Id, WageRateId, Category, Rate, Description) VALUES (@p0, @p1, 1, 25.5, 'Level 1')", LevelId, WageRateId);
+            Sql.Execute("INSERT INTO WorkingHours (Id, Description, WeekCycleCount) VALUES (@p0, @p1, 1)", workingHoursId, "Hours " + name);
             for (int day = 0; day < 7; day++)
             {
-                Execute(@"INSERT INTO WorkingHoursDetail (WorkingHoursId, CategoryId, DayOfWeek, RosterCycleId, NormalHours, LeaveHours, PublicHolidayLeaveHours)
+                Sql.Execute(@"INSERT INTO WorkingHoursDetail (WorkingHoursId, CategoryId, DayOfWeek, RosterCycleId, NormalHours, LeaveHours, PublicHolidayLeaveHours)
                     VALUES (@p0, @p1, @p2, 1, 8, 8, 8)", workingHoursId, WorkingHoursCategory.Normal.Id, day);
             }
 
-            Execute("INSERT INTO EmployeeType (Id, WageRateId, Description) VALUES (@p0, @p1, @p2)", EmployeeTypeId, WageRateId, "Bar casual " + name);
+            Sql.Execute("INSERT INTO EmployeeType (Id, WageRateId, Description) VALUES (@p0, @p1, @p2)", EmployeeTypeId, WageRateId, "Bar casual " + name);
             Overtime = "Overtime " + name;
             OvertimeId = NewPenalty(PenaltyClassification.Overtime, Overtime, 3, penalty =>
             {
@@ -69,21 +68,21 @@ namespace Screens.Tests
                 overtime.SecondRange = new PenaltyRule(150, PenaltyRuleProcessingInstruction.NextBlockOfTimeSpecified, 2);
                 overtime.ThirdRange = new PenaltyRule(200, PenaltyRuleProcessingInstruction.ThenBlockOfTimeSpecified, 0);
             }).Id;
-            Execute("INSERT INTO EmployeeTypePenalty (EmployeeTypeId, PenaltyId) VALUES (@p0, @p1)", EmployeeTypeId, OvertimeId);
-            Execute("INSERT INTO Code (Id, CodesMasterID, Description) VALUES (@p0, @p1, 'Bar')", dutyId, NonStaticCode.Duties);
+            Sql.Execute("INSERT INTO EmployeeTypePenalty (EmployeeTypeId, PenaltyId) VALUES (@p0, @p1)", EmployeeTypeId, OvertimeId);
+            Sql.Execute("INSERT INTO Code (Id, CodesMasterID, Description) VALUES (@p0, @p1, 'Bar')", dutyId, NonStaticCode.Duties);
             foreach (var employee in new[] { Tuple.Create(GraceId, "Grace", "Hopper"), Tuple.Create(AlanId, "Alan", "Turing") })
             {
-                Execute(@"INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, EmployStatusCodeId, WorkTypeId, WorkingHoursId, PayrollReportingId)
+                Sql.Execute(@"INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId, EmployStatusCodeId, WorkTypeId, WorkingHoursId, PayrollReportingId)
                     VALUES (@p0, @p1, @p2, @p3, @p4, 2, 0, @p5, @p6)", employee.Item1, GroupId, employee.Item2, employee.Item3, AreaId, workingHoursId, (int)PayrollReporting.Normal);
-                Execute("INSERT INTO EmployeeEmployeeType (EmployeeId, EmployeeTypeId, WageRateDetailId, IsFirst) VALUES (@p0, @p1, @p2, 1)",
+                Sql.Execute("INSERT INTO EmployeeEmployeeType (EmployeeId, EmployeeTypeId, WageRateDetailId, IsFirst) VALUES (@p0, @p1, @p2, 1)",
                     employee.Item1, EmployeeTypeId, LevelId);
             }
 
-            Execute("INSERT INTO Roster (Id, AreaId, Description, WeekStartingDate, WeekendingDate, RosterStatusCodeId, IsActivated) VALUES (@p0, @p1, 'Bar', @p2, @p3, @p4, 1)",
+            Sql.Execute("INSERT INTO Roster (Id, AreaId, Description, WeekStartingDate, WeekendingDate, RosterStatusCodeId, IsActivated) VALUES (@p0, @p1, 'Bar', @p2, @p3, @p4, 1)",
                 RosterId, AreaId, Monday, Weekending, (int)rosterStatus);
             GraceShiftId = Shift(GraceId, Monday, 9, 17, dutyId);
             Shift(AlanId, Wednesday, 8, 19, dutyId);
-            Execute("INSERT INTO WeeklyStatus (GroupId, WeekendingDate, WeeklyStatusId) VALUES (@p0, @p1, @p2)", GroupId, Weekending, (int)WeeklyStatusCode.Rostering);
+            Sql.Execute("INSERT INTO WeeklyStatus (GroupId, WeekendingDate, WeeklyStatusId) VALUES (@p0, @p1, @p2)", GroupId, Weekending, (int)WeeklyStatusCode.Rostering);
 
             var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, GroupId);
             settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Preceda);
@@ -103,7 +102,7 @@ namespace Screens.Tests
         private Guid Shift(Guid employeeId, DateTime day, int start, int end, Guid dutyId)
         {
             Guid id = Guid.NewGuid();
-            Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, IsApproved,
+            Sql.Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, IsApproved,
                 SchedStartTime, SchedEndTime, SchedBreakStart1, SchedBreakEnd1, SchedEmployeeTypeId, SchedClassificationCodeId, SchedDutyCodeId,
                 ActualStartTime, ActualEndTime, ActualBreakStart1, ActualBreakEnd1, ActualEmployeeTypeId, ActualClassificationCodeId, ActualDutyCodeId)
                 VALUES (@p0, @p1, @p2, @p3, 1, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
@@ -119,7 +118,7 @@ namespace Screens.Tests
         public Penalty NewPenalty(PenaltyClassification classification, string description, int subTargetCount, Action<Penalty> configure)
         {
             Guid typeId = Guid.NewGuid();
-            Execute("INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES (@p0, @p1, @p2, @p3)",
+            Sql.Execute("INSERT INTO PenaltyType (Id, Description, Classification, SubTargetCount) VALUES (@p0, @p1, @p2, @p3)",
                 typeId, classification.ToString(), (int)classification, subTargetCount);
             var penalty = new Penalty(Guid.Empty, description);
             penalty.PenaltyType.Id = typeId;
@@ -129,40 +128,6 @@ namespace Screens.Tests
             configure(penalty);
             m_program.Container.Resolve<IPenaltyManager>().Create(penalty);
             return penalty;
-        }
-
-        public static void Execute(string sql, params object[] values)
-        {
-            Run(sql, values, command => command.ExecuteNonQuery());
-        }
-
-        /// <summary>
-        /// The first value of the first row of a query.
-        /// </summary>
-        public static object Scalar(string sql, params object[] values)
-        {
-            return Run(sql, values, command => command.ExecuteScalar());
-        }
-
-        private static object Run(string sql, object[] values, Func<DbCommand, object> run)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i] ?? DBNull.Value;
-                        command.Parameters.Add(parameter);
-                    }
-
-                    return run(command);
-                }
-            }
         }
     }
 }

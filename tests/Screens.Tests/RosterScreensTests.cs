@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.LorlaTor.Services.PayrollEngine;
@@ -59,27 +57,6 @@ namespace Screens.Tests
             lock (Weeks)
             {
                 return new DateTime(2031, 1, 4).AddDays(7 * Weeks.Next(0, 5000));
-            }
-        }
-
-        private static object Scalar(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i] ?? DBNull.Value;
-                        command.Parameters.Add(parameter);
-                    }
-
-                    return command.ExecuteScalar();
-                }
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Data.Common;
 using RENDALOR.Database.Core;
 
@@ -11,20 +12,35 @@ namespace Screens.Tests
     {
         public static void Execute(string sql, params object[] values)
         {
+            Run(sql, values, command => command.ExecuteNonQuery());
+        }
+
+        /// <summary>
+        /// The first value of the first row of a query.
+        /// </summary>
+        public static object Scalar(string sql, params object[] values)
+        {
+            return Run(sql, values, command => command.ExecuteScalar());
+        }
+
+        private static object Run(string sql, object[] values, Func<DbCommand, object> run)
+        {
             using (DbConnection connection = new BaseDBManager().GetConnection())
             {
                 connection.Open();
-                DbCommand command = connection.CreateDefaultCommand();
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
+                using (DbCommand command = connection.CreateDefaultCommand())
                 {
-                    DbParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = "@p" + i;
-                    parameter.Value = values[i];
-                    command.Parameters.Add(parameter);
-                }
+                    command.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        DbParameter parameter = command.CreateParameter();
+                        parameter.ParameterName = "@p" + i;
+                        parameter.Value = values[i] ?? DBNull.Value;
+                        command.Parameters.Add(parameter);
+                    }
 
-                command.ExecuteNonQuery();
+                    return run(command);
+                }
             }
         }
     }

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Tests;
@@ -41,13 +39,13 @@ namespace Screens.Tests
         {
             m_program = program;
             m_site = new Area(Guid.NewGuid(), "Harbour Hotel") { GroupId = program.GroupId };
-            Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType) VALUES (@p0, @p0, @p1, @p2, @p3)",
+            Sql.Execute("INSERT INTO Area (Id, SiteId, GroupId, Description, AreaType) VALUES (@p0, @p0, @p1, @p2, @p3)",
                 m_site.Id, m_site.GroupId, m_site.Description, (int)AreaType.Site);
-            Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType) VALUES (@p0, @p1, @p1, @p2, 'Kitchen', @p3)",
+            Sql.Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType) VALUES (@p0, @p1, @p1, @p2, 'Kitchen', @p3)",
                 m_areaId, m_site.Id, m_site.GroupId, (int)AreaType.Department);
-            Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId) VALUES (@p0, @p1, 'Alice', 'Smith', @p2)",
+            Sql.Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, DefaultAreaId) VALUES (@p0, @p1, 'Alice', 'Smith', @p2)",
                 m_employeeId, m_site.GroupId, m_areaId);
-            Execute("INSERT INTO Roster (Id, AreaId, WeekStartingDate, WeekendingDate, RosterStatusCodeId) VALUES (@p0, @p1, @p2, @p3, 2)",
+            Sql.Execute("INSERT INTO Roster (Id, AreaId, WeekStartingDate, WeekendingDate, RosterStatusCodeId) VALUES (@p0, @p1, @p2, @p3, 2)",
                 m_rosterId, m_areaId, Day.AddDays(-1), Day.AddDays(5));
             Environment.SetEnvironmentVariable("HWDEV_STATE_FILE", m_stateFile);
         }
@@ -64,7 +62,7 @@ namespace Screens.Tests
         private Guid InsertShift(DateTime actualStart, DateTime actualEnd)
         {
             Guid id = Guid.NewGuid();
-            Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime)
+            Sql.Execute(@"INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate, SchedStartTime, SchedEndTime, ActualStartTime, ActualEndTime)
                 VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)", id, m_rosterId, m_employeeId, Day, Day.AddHours(9), Day.AddHours(17), actualStart, actualEnd);
             return id;
         }
@@ -191,48 +189,9 @@ namespace Screens.Tests
 
             Assert.True(polled);
             Assert.Null(error);
-            Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TimeAttendanceLog WHERE PayrollNumber=@p0 AND TerminalName=@p1 AND ActivityDateTime IN (@p2, @p3)",
+            Assert.Equal(2L, Convert.ToInt64(Sql.Scalar("SELECT COUNT(*) FROM TimeAttendanceLog WHERE PayrollNumber=@p0 AND TerminalName=@p1 AND ActivityDateTime IN (@p2, @p3)",
                 faceId.ToString(), kiosk.Name, Day.AddHours(8).AddMinutes(57), Day.AddHours(17).AddMinutes(4))));
             Assert.NotEqual(DateTime.MinValue, kiosks.Retrieve(kiosk.Id).LastPoll);
-        }
-
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = Command(connection, sql, values))
-                {
-                    command.ExecuteNonQuery();
-                }
-            }
-        }
-
-        private static object Scalar(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = Command(connection, sql, values))
-                {
-                    return command.ExecuteScalar();
-                }
-            }
-        }
-
-        private static DbCommand Command(DbConnection connection, string sql, object[] values)
-        {
-            DbCommand command = connection.CreateDefaultCommand();
-            command.CommandText = sql;
-            for (int i = 0; i < values.Length; i++)
-            {
-                DbParameter parameter = command.CreateParameter();
-                parameter.ParameterName = "@p" + i;
-                parameter.Value = values[i] ?? DBNull.Value;
-                command.Parameters.Add(parameter);
-            }
-
-            return command;
         }
     }
 }

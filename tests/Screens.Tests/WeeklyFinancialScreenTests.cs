@@ -209,7 +209,7 @@ namespace Screens.Tests
             });
 
             // The pay import made for the payroll: all hours but the half hour left unapproved.
-            Assert.Equal(7.5m + 8m + 2m, Convert.ToDecimal(PayrollWeekRows.Scalar(
+            Assert.Equal(7.5m + 8m + 2m, Convert.ToDecimal(Sql.Scalar(
                 "SELECT SUM(i.Hours) FROM ifIPayImport i INNER JOIN ifIPayPayPeriods p ON p.Id = i.PayPeriodId WHERE p.GroupId=@p0", week.GroupId)));
         }
     }

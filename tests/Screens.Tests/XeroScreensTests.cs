@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data.Common;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -60,27 +59,6 @@ namespace Screens.Tests
             return session;
         }
 
-        private static void Execute(string sql, params object[] values)
-        {
-            using (DbConnection connection = new BaseDBManager().GetConnection())
-            {
-                connection.Open();
-                using (DbCommand command = connection.CreateDefaultCommand())
-                {
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i] ?? DBNull.Value;
-                        command.Parameters.Add(parameter);
-                    }
-
-                    command.ExecuteNonQuery();
-                }
-            }
-        }
-
         private static string Send(string method, string endpoint, string xml)
         {
             string response;
@@ -113,8 +91,8 @@ namespace Screens.Tests
             payroll.EmployeeCodeManager.Create(ann.Id, ids["AnnXero"].ToString());
             payroll.EmployeeCodeManager.Create(bob.Id, ids["BobXero"].ToString());
             Guid wageRateId = Guid.NewGuid(), classificationId = Guid.NewGuid(), penaltyId = Guid.NewGuid();
-            Execute("INSERT INTO WageRate (Id, Description) VALUES (@p0, 'Bar attendant')", wageRateId);
-            Execute("INSERT INTO WageRateDetail (Id, WageRateId, Description, Rate) VALUES (@p0, @p1, 'Level 1', 25)", classificationId, wageRateId);
+            Sql.Execute("INSERT INTO WageRate (Id, Description) VALUES (@p0, 'Bar attendant')", wageRateId);
+            Sql.Execute("INSERT INTO WageRateDetail (Id, WageRateId, Description, Rate) VALUES (@p0, @p1, 'Level 1', 25)", classificationId, wageRateId);
             var ordinary = new ItemCode(ids["Ordinary"], LeaveScreensTests.Unique("ORD")) { CategoryId = (int)ItemCodeCategory.Ordinary, ExportToXero = true };
             var saturday = new ItemCode(ids["Saturday"], LeaveScreensTests.Unique("SAT")) { CategoryId = (int)ItemCodeCategory.Overtime, ExportToXero = true };
             payroll.ItemCodeManager.Create(ordinary);
@@ -133,8 +111,8 @@ namespace Screens.Tests
         private void Activity(Area area, Employee employee, int day, decimal hours, Guid? penaltyId, Guid wageRateId, Guid classificationId)
         {
             Guid rosterDetailId = Guid.NewGuid();
-            Execute("INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate) VALUES (@p0, @p1, @p2, @p3)", rosterDetailId, Guid.NewGuid(), employee.Id, Weekending.AddDays(day - 6));
-            Execute(@"INSERT INTO PayrollActivity (Id, AreaId, RosterDetailId, EmployeeId, ActualsInd, PayItemUnits, PayItemRate, PayItemAmount, WeekendingDate, GroupId, ClassificationId, PenaltyId, EmployeeTypeWageRateId)
+            Sql.Execute("INSERT INTO RosterDetail (Id, RosterId, EmployeeId, RosterDetailDate) VALUES (@p0, @p1, @p2, @p3)", rosterDetailId, Guid.NewGuid(), employee.Id, Weekending.AddDays(day - 6));
+            Sql.Execute(@"INSERT INTO PayrollActivity (Id, AreaId, RosterDetailId, EmployeeId, ActualsInd, PayItemUnits, PayItemRate, PayItemAmount, WeekendingDate, GroupId, ClassificationId, PenaltyId, EmployeeTypeWageRateId)
                       VALUES (@p0, @p1, @p2, @p3, 1, @p4, 25, @p5, @p6, @p7, @p8, @p9, @p10)",
                 Guid.NewGuid(), area.Id, rosterDetailId, employee.Id, hours, hours * 25, Weekending, m_groupId, classificationId, penaltyId, wageRateId);
         }
