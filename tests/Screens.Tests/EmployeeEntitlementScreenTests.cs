@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -27,21 +26,10 @@ namespace Screens.Tests
             m_program = program;
         }
 
-        private IUnityContainer SessionWithProduct(PayrollInterfaceType product)
-        {
-            Guid groupId = Guid.NewGuid();
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
-            settings.Save();
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
-            return session;
-        }
-
         [Fact]
         public void CodesAreAddedChangedAndRemovedAsTheProductAllows()
         {
-            IUnityContainer session = SessionWithProduct(PayrollInterfaceType.Preceda);
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.Preceda);
             string name = Guid.NewGuid().ToString("N").Substring(0, 4).ToUpperInvariant();
             var shown = new List<PayEntitlement>();
             EmployeeEntitlementPresenter attached = null;

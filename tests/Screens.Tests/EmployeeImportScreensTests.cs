@@ -42,11 +42,7 @@ namespace Screens.Tests
         public EmployeeImportScreensTests(ProgramFixture program)
         {
             m_program = program;
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, m_groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)Product);
-            settings.Save();
-            m_session = program.Container.CreateChildContainer();
-            Program.StartSession(m_session, m_groupId, program.User);
+            m_session = program.SessionWithProduct(Product, m_groupId);
             m_session.RegisterInstance<IDirectDataImportSQLView>(TestViews.Quiet<IDirectDataImportSQLView>().Object);
             IoC.Container = m_session;
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using RENDALOR.Configuration;
-using RENDALOR.Database.Core;
 using RENDALOR.Select;
 using Select.Presentation;
 using Workforce.LorlaTor.Core;
@@ -47,11 +46,7 @@ namespace Screens.Tests
         public EmployeeScreensTests(ProgramFixture program)
         {
             m_program = program;
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, m_groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.MyobPowerPay);
-            settings.Save();
-            m_session = program.Container.CreateChildContainer();
-            Program.StartSession(m_session, m_groupId, program.User);
+            m_session = program.SessionWithProduct(PayrollInterfaceType.MyobPowerPay, m_groupId);
 
             Guid siteId = Guid.NewGuid();
             Guid kitchenId = Guid.NewGuid();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Core.Registration;
@@ -27,17 +26,6 @@ namespace Screens.Tests
         public ItemCodeScreensTests(ProgramFixture program)
         {
             m_program = program;
-        }
-
-        private IUnityContainer SessionWithProduct(PayrollInterfaceType product)
-        {
-            Guid groupId = Guid.NewGuid();
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
-            settings.Save();
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
-            return session;
         }
 
         /// <summary>
@@ -114,7 +102,7 @@ namespace Screens.Tests
         [Fact]
         public void XerosItemCodesAreNotAddedAndOnlyTheirCategoryEdited()
         {
-            Dictionary<string, bool> editable = EditCodes(SessionWithProduct(PayrollInterfaceType.Xero), new List<string>(), (presenter, codes, categories) => { });
+            Dictionary<string, bool> editable = EditCodes(m_program.SessionWithProduct(PayrollInterfaceType.Xero), new List<string>(), (presenter, codes, categories) => { });
             Assert.Equal(new object[] { false, false, true, true },
                 new object[] { editable["IsAddEnabled"], editable["CanEditDescription"], editable["CanEditCategory"], editable["IsRemoveEnabled"] });
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -86,12 +85,7 @@ namespace Screens.Tests
                 });
 
             // The screen needs the group's payroll product, which the Registration screen saves.
-            Guid groupId = Guid.NewGuid();
-            var configuration = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            configuration.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Xero);
-            configuration.Save();
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.Xero);
             session.RegisterInstance(view.Object);
 
             using (var settings = session.Resolve<LeaveSettingPresenter>())

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -28,13 +27,7 @@ namespace Screens.Tests
         [Fact]
         public void SessionGivesThePayrollInterfaceOfTheGroupsProduct()
         {
-            Guid groupId = Guid.NewGuid();
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Xero);
-            settings.Save();
-
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.Xero);
 
             Assert.Equal((int)PayrollInterfaceType.Xero, session.Resolve<IPayrollInterface>().Identification.ApplicationId);
             Assert.IsType<XeroIdentification>(session.Resolve<IPayrollIdentification>());

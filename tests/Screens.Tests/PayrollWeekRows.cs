@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Core.Registration;
@@ -84,11 +83,7 @@ namespace Screens.Tests
             Shift(AlanId, Wednesday, 8, 19, dutyId);
             Sql.Execute("INSERT INTO WeeklyStatus (GroupId, WeekendingDate, WeeklyStatusId) VALUES (@p0, @p1, @p2)", GroupId, Weekending, (int)WeeklyStatusCode.Rostering);
 
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, GroupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Preceda);
-            settings.Save();
-            Session = program.Container.CreateChildContainer();
-            Program.StartSession(Session, GroupId, program.User);
+            Session = program.SessionWithProduct(PayrollInterfaceType.Preceda, GroupId);
         }
 
         public Area Site

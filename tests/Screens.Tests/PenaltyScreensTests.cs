@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using Payroll.Tests;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Penalties;
 using Workforce.LorlaTor.Core.Registration;
@@ -49,13 +48,7 @@ namespace Screens.Tests
         /// </summary>
         private PenaltyEditPresenter Editor()
         {
-            Guid groupId = Guid.NewGuid();
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.Preceda);
-            settings.Save();
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
-            return session.Resolve<PenaltyEditPresenter>();
+            return m_program.SessionWithProduct(PayrollInterfaceType.Preceda).Resolve<PenaltyEditPresenter>();
         }
 
         private PenaltyType Type(PenaltyClassification classification)

@@ -3,6 +3,7 @@ using System.Linq;
 using Microsoft.Practices.Unity;
 using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
+using Workforce.LorlaTor.Core.Registration;
 using WorkforceManagement;
 using Xunit;
 
@@ -38,6 +39,29 @@ namespace Screens.Tests
         public Guid GroupId { get; private set; }
 
         public SecurityUser User { get; private set; }
+
+        /// <summary>
+        /// A session of a new group whose payroll product is the one given, as the Registration
+        /// screen saves it.
+        /// </summary>
+        public IUnityContainer SessionWithProduct(PayrollInterfaceType product)
+        {
+            return SessionWithProduct(product, Guid.NewGuid());
+        }
+
+        /// <summary>
+        /// A session of the group given, whose payroll product is the one given, as the Registration
+        /// screen saves it.
+        /// </summary>
+        public IUnityContainer SessionWithProduct(PayrollInterfaceType product, Guid groupId)
+        {
+            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
+            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
+            settings.Save();
+            IUnityContainer session = Container.CreateChildContainer();
+            Program.StartSession(session, groupId, User);
+            return session;
+        }
     }
 
     [CollectionDefinition("Program")]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -157,22 +156,6 @@ namespace Screens.Tests
         }
 
         /// <summary>
-        /// A session of a new group whose payroll product is the one given, as the Registration
-        /// screen saves it: the category's and classification's editors check payroll codes with
-        /// the product's validator.
-        /// </summary>
-        private IUnityContainer SessionWithProduct(PayrollInterfaceType product)
-        {
-            Guid groupId = Guid.NewGuid();
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
-            settings.Save();
-            IUnityContainer session = m_program.Container.CreateChildContainer();
-            Program.StartSession(session, groupId, m_program.User);
-            return session;
-        }
-
-        /// <summary>
         /// The category's editor with a test view that keeps what the presenter shows and whose
         /// Display does what the user does; the description, award and open age are read back as
         /// shown.
@@ -204,7 +187,7 @@ namespace Screens.Tests
         [Fact]
         public void ClassificationsAreAddedTheirRatesChangedAndOneRemoved()
         {
-            IUnityContainer session = SessionWithProduct(PayrollInterfaceType.Preceda);
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.Preceda);
             WageRate saved = SavedCategory(WorkTypeCode.Casual);
             string description = NewDescription("Kitchen");
             Edit(session, saved, (presenter, shown) =>
@@ -233,7 +216,7 @@ namespace Screens.Tests
         [Fact]
         public void PayrollCodeIsCheckedByThePayrollProductsValidator()
         {
-            IUnityContainer session = SessionWithProduct(PayrollInterfaceType.Preceda);
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.Preceda);
             Edit(session, SavedCategory(WorkTypeCode.Casual), (presenter, shown) =>
             {
                 Assert.Equal(string.Empty, presenter.ValidatePayrollCode("A1"));
@@ -266,7 +249,7 @@ namespace Screens.Tests
                     Assert.Equal(string.Empty, attached.ValidateRate("60"));
                     return true;
                 });
-            IUnityContainer session = SessionWithProduct(PayrollInterfaceType.Preceda);
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.Preceda);
             session.RegisterInstance<IWageClassificationEditView>(view.Object);
 
             using (var presenter = session.Resolve<WageClassificationEditPresenter>())

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using RENDALOR.Database.Core;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services.Database;
@@ -34,11 +33,7 @@ namespace Screens.Tests
         public WageEasyScreensTests(ProgramFixture program)
         {
             m_program = program;
-            var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, m_groupId);
-            settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)PayrollInterfaceType.WageEasy);
-            settings.Save();
-            m_session = m_program.Container.CreateChildContainer();
-            Program.StartSession(m_session, m_groupId, m_program.User);
+            m_session = m_program.SessionWithProduct(PayrollInterfaceType.WageEasy, m_groupId);
             Directory.CreateDirectory(m_folder);
         }
 
