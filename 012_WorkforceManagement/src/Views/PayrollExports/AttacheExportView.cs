@@ -10,10 +10,8 @@ namespace WorkforceManagement.Views.PayrollExports
     /// The Attache export: a finalised week's hours per employee, line type and item code (PAYTSHT.INP), or the
     /// employees (EMPLOYEE.KFI), the terminated ones too when the sent periods are included.
     /// </summary>
-    public class AttacheExportView : PayrollExportForm, IAttacheExportView
+    public class AttacheExportView : PayrollExportForm<AttacheExportPresenter>, IAttacheExportView
     {
-        private AttacheExportPresenter presenter;
-
         public AttacheExportView()
             : base("Attache Export", "File", ExportType.PayrollProcess, ExportType.Employee)
         {
@@ -25,49 +23,34 @@ namespace WorkforceManagement.Views.PayrollExports
             set { FileText = value; }
         }
 
-        public void AttachPresenter(AttacheExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
-        }
-
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void ChooseExportType(ExportType exportType)
         {
-            presenter.SetExportType(exportType);
+            Presenter.SetExportType(exportType);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         protected override void ChooseFile(string name)
         {
-            presenter.Filename = name;
+            Presenter.Filename = name;
         }
 
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
-            return presenter.Export(ref messages);
+            return Presenter.Export(ref messages);
         }
     }
 }

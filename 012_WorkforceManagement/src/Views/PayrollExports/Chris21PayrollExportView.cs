@@ -9,10 +9,8 @@ namespace WorkforceManagement.Views.PayrollExports
     /// <summary>
     /// The Chris21 payroll export: a finalised week's hours per employee and adjustment code as a time card batch.
     /// </summary>
-    public class Chris21PayrollExportView : PayrollExportForm, IChris21PayrollExportView
+    public class Chris21PayrollExportView : PayrollExportForm<Chris21PayrollExportPresenter>, IChris21PayrollExportView
     {
-        private Chris21PayrollExportPresenter presenter;
-
         public Chris21PayrollExportView()
             : base("Chris21 Payroll Export", "File", ExportType.Payroll)
         {
@@ -24,49 +22,34 @@ namespace WorkforceManagement.Views.PayrollExports
             set { FileText = value; }
         }
 
-        public void AttachPresenter(Chris21PayrollExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
-        }
-
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void ChooseExportType(ExportType exportType)
         {
-            presenter.SetExportType(exportType);
+            Presenter.SetExportType(exportType);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         protected override void ChooseFile(string name)
         {
-            presenter.SetExportFileName(name);
+            Presenter.SetExportFileName(name);
         }
 
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
-            return presenter.Export(ref messages);
+            return Presenter.Export(ref messages);
         }
     }
 }

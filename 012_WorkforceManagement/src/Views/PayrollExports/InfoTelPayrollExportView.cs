@@ -9,10 +9,8 @@ namespace WorkforceManagement.Views.PayrollExports
     /// The InfoTel payroll export: a finalised week's hours per employee, time key and department as
     /// a CSV file named after the week in the folder chosen.
     /// </summary>
-    public class InfoTelPayrollExportView : PayrollExportForm, IInfoTelPayrollExportView
+    public class InfoTelPayrollExportView : PayrollExportForm<InfoTelPayrollExportPresenter>, IInfoTelPayrollExportView
     {
-        private InfoTelPayrollExportPresenter presenter;
-
         public InfoTelPayrollExportView()
             : base("InfoTel Payroll Export", "Folder", ExportType.Export)
         {
@@ -25,54 +23,39 @@ namespace WorkforceManagement.Views.PayrollExports
             set { FileText = value; }
         }
 
-        public void AttachPresenter(InfoTelPayrollExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
         protected override string ExportedFile
         {
-            get { return presenter.Filename; }
-        }
-
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
+            get { return Presenter.Filename; }
         }
 
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void ChooseExportType(ExportType exportType)
         {
-            presenter.SetExportType(exportType);
+            Presenter.SetExportType(exportType);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         protected override void ChooseFile(string name)
         {
-            presenter.ExportPath = name;
+            Presenter.ExportPath = name;
         }
 
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
-            return presenter.Export(ref messages);
+            return Presenter.Export(ref messages);
         }
     }
 }

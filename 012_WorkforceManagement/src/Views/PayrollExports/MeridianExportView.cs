@@ -9,10 +9,8 @@ namespace WorkforceManagement.Views.PayrollExports
     /// <summary>
     /// The Meridian export: a finalised week's hours and rates per employee as a Meridian import file.
     /// </summary>
-    public class MeridianExportView : PayrollExportForm, IMeridianExportView
+    public class MeridianExportView : PayrollExportForm<MeridianExportPresenter>, IMeridianExportView
     {
-        private MeridianExportPresenter presenter;
-
         public MeridianExportView()
             : base("Meridian Export", "File", ExportType.Payroll)
         {
@@ -24,49 +22,34 @@ namespace WorkforceManagement.Views.PayrollExports
             set { FileText = value; }
         }
 
-        public void AttachPresenter(MeridianExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
-        }
-
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void ChooseExportType(ExportType exportType)
         {
-            presenter.SetExportType(exportType);
+            Presenter.SetExportType(exportType);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         protected override void ChooseFile(string name)
         {
-            presenter.Filename = name;
+            Presenter.Filename = name;
         }
 
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
-            return presenter.Export(ref messages);
+            return Presenter.Export(ref messages);
         }
     }
 }

@@ -12,19 +12,18 @@ namespace WorkforceManagement.Views.PayrollExports
     /// employee, payroll category and day, the departments as jobs on asking), or the employees
     /// (the terminated ones too on asking), each as a tab-separated MYOB import file.
     /// </summary>
-    public class MyobPremierExportView : PayrollExportForm, IMyobPremierExportView
+    public class MyobPremierExportView : PayrollExportForm<MyobPremierExportPresenter>, IMyobPremierExportView
     {
         private readonly CheckBox terminated = new CheckBox { Text = "Include terminated employees", AutoSize = true };
         private readonly CheckBox jobCodes = new CheckBox { Text = "Export departments as jobs", AutoSize = true };
-        private MyobPremierExportPresenter presenter;
 
         public MyobPremierExportView()
             : base("MYOB AccountRight Export", "File", ExportType.PAYROLL, ExportType.EMPLOYEES)
         {
             AddOption(terminated);
             AddOption(jobCodes);
-            terminated.CheckedChanged += (s, e) => { if (IsAttached) presenter.IsExportingTerminatedEmployees(terminated.Checked); };
-            jobCodes.CheckedChanged += (s, e) => { if (IsAttached) presenter.IncludeDepartmentCodes = jobCodes.Checked; };
+            terminated.CheckedChanged += (s, e) => { if (IsAttached) Presenter.IsExportingTerminatedEmployees(terminated.Checked); };
+            jobCodes.CheckedChanged += (s, e) => { if (IsAttached) Presenter.IncludeDepartmentCodes = jobCodes.Checked; };
         }
 
         public string ExportFileName
@@ -45,54 +44,39 @@ namespace WorkforceManagement.Views.PayrollExports
             set { Text = value; }
         }
 
-        public void AttachPresenter(MyobPremierExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
         public void SetIsTerminatedEmployeeDisplayed(bool isChecked)
         {
             terminated.Checked = isChecked;
         }
 
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
-        }
-
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void ChooseExportType(ExportType exportType)
         {
-            presenter.SetExportType(exportType);
+            Presenter.SetExportType(exportType);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         protected override void ChooseFile(string name)
         {
-            presenter.SetExportFileName(name);
+            Presenter.SetExportFileName(name);
         }
 
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
-            return presenter.Export(ref messages);
+            return Presenter.Export(ref messages);
         }
     }
 }

@@ -16,16 +16,15 @@ namespace WorkforceManagement.Views.PayrollExports
     /// employee and cost centre (the department, on asking), one XML timesheet per site, written in
     /// the folder of the file chosen.
     /// </summary>
-    public class PaylinePayExportView : PayrollExportForm, IPaylinePayExportView
+    public class PaylinePayExportView : PayrollExportForm<PaylinePayExportPresenter>, IPaylinePayExportView
     {
         private readonly CheckBox costAccount = new CheckBox { Text = "Export departments as cost accounts", AutoSize = true, Checked = true };
-        private PaylinePayExportPresenter presenter;
 
         public PaylinePayExportView()
             : base("Payline Export", "File")
         {
             AddOption(costAccount);
-            costAccount.CheckedChanged += (s, e) => { if (IsAttached) presenter.UseCostAccount(costAccount.Checked); };
+            costAccount.CheckedChanged += (s, e) => { if (IsAttached) Presenter.UseCostAccount(costAccount.Checked); };
         }
 
         public string ExportFilename
@@ -34,34 +33,19 @@ namespace WorkforceManagement.Views.PayrollExports
             set { FileText = value; }
         }
 
-        public void AttachPresenter(PaylinePayExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
-        }
-
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         /// <summary>
@@ -71,10 +55,10 @@ namespace WorkforceManagement.Views.PayrollExports
         {
             if (!string.IsNullOrEmpty(name))
             {
-                presenter.SetExportPath(Path.GetDirectoryName(name));
+                Presenter.SetExportPath(Path.GetDirectoryName(name));
             }
 
-            presenter.SetExportFileName(name);
+            Presenter.SetExportFileName(name);
         }
 
         /// <summary>
@@ -83,7 +67,7 @@ namespace WorkforceManagement.Views.PayrollExports
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
             DateTime weekending = ChosenWeek == null ? DateTime.MinValue : ChosenWeek.Weekending;
-            return presenter.Export(ExportType.Payroll, weekending, IoC.Resolve<IConfiguration>().GetValue<Guid>(SiteSettingConfigSwitches.GroupId), ref messages);
+            return Presenter.Export(ExportType.Payroll, weekending, IoC.Resolve<IConfiguration>().GetValue<Guid>(SiteSettingConfigSwitches.GroupId), ref messages);
         }
     }
 }

@@ -13,7 +13,8 @@ namespace WorkforceManagement.Views.PayrollExports
     /// asking), the pay cycle, what to export, the file and the export itself, with its messages.
     /// Each form hands the choices to its own presenter.
     /// </summary>
-    public abstract class PayrollExportForm : Form
+    public abstract class PayrollExportForm<TPresenter> : Form
+        where TPresenter : class
     {
         private readonly ListBox weeks = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
         private readonly ComboBox cycles = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
@@ -74,9 +75,17 @@ namespace WorkforceManagement.Views.PayrollExports
         }
 
         /// <summary>
+        /// The presenter the form hands the choices to, or null.
+        /// </summary>
+        protected TPresenter Presenter { get; private set; }
+
+        /// <summary>
         /// Whether the form has a presenter to hand the choices to.
         /// </summary>
-        protected abstract bool IsAttached { get; }
+        protected bool IsAttached
+        {
+            get { return Presenter != null; }
+        }
 
         protected abstract void ChooseWeek(WeeklyStatus weeklyStatus);
 
@@ -131,6 +140,16 @@ namespace WorkforceManagement.Views.PayrollExports
         protected void AddOption(Control option)
         {
             options.Controls.Add(option);
+        }
+
+        public void AttachPresenter(TPresenter presenter)
+        {
+            Presenter = presenter;
+        }
+
+        public void RemovePresenter()
+        {
+            Presenter = null;
         }
 
         public bool Display()

@@ -9,10 +9,8 @@ namespace WorkforceManagement.Views.PayrollExports
     /// <summary>
     /// The Talent2 payroll export: a finalised week's hours and rates per employee and pay component as a pay file.
     /// </summary>
-    public class Talent2PayrollExportView : PayrollExportForm, ITalent2PayrollExportView
+    public class Talent2PayrollExportView : PayrollExportForm<Talent2ExportPresenter>, ITalent2PayrollExportView
     {
-        private Talent2ExportPresenter presenter;
-
         public Talent2PayrollExportView()
             : base("Talent2 Payroll Export", "File", ExportType.Processed)
         {
@@ -24,49 +22,34 @@ namespace WorkforceManagement.Views.PayrollExports
             set { FileText = value; }
         }
 
-        public void AttachPresenter(Talent2ExportPresenter presenter)
-        {
-            this.presenter = presenter;
-        }
-
-        public void RemovePresenter()
-        {
-            presenter = null;
-        }
-
-        protected override bool IsAttached
-        {
-            get { return presenter != null; }
-        }
-
         protected override void ChooseWeek(WeeklyStatus weeklyStatus)
         {
-            presenter.SetWeeklyStatus(weeklyStatus);
+            Presenter.SetWeeklyStatus(weeklyStatus);
         }
 
         protected override void ChooseCycle(PayrollCycle payCycle)
         {
-            presenter.SetPaycycle(payCycle);
+            Presenter.SetPaycycle(payCycle);
         }
 
         protected override void ChooseExportType(ExportType exportType)
         {
-            presenter.SetExportType(exportType);
+            Presenter.SetExportType(exportType);
         }
 
         protected override void IncludeSentPeriods(bool value)
         {
-            presenter.IncludeSentPeriods(value);
+            Presenter.IncludeSentPeriods(value);
         }
 
         protected override void ChooseFile(string name)
         {
-            presenter.SetExportFileName(name);
+            Presenter.SetExportFileName(name);
         }
 
         protected override bool Export(ref Collection<PayrollMessage> messages)
         {
-            return presenter.Export(ref messages);
+            return Presenter.Export(ref messages);
         }
     }
 }
