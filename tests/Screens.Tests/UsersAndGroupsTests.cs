@@ -27,11 +27,6 @@ namespace Screens.Tests
             m_program = program;
         }
 
-        private static string NewName(string prefix)
-        {
-            return prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         private static byte[] Key(params int[] bits)
         {
             var key = new byte[128];
@@ -74,7 +69,7 @@ namespace Screens.Tests
         {
             var groups = m_program.Container.Resolve<ISecurityGroupManager>();
             var shown = new Dictionary<string, object>();
-            string name = NewName("Managers");
+            string name = SiteScreensTests.NewName("Managers");
             GroupEditor(name, Key(SecurityFlag.SecurityAdd, SecurityFlag.SecurityEdit), shown);
             using (var presenter = m_program.Container.Resolve<UserGroupPresenter>())
             {
@@ -85,7 +80,7 @@ namespace Screens.Tests
             SecurityGroup added = groups.RetrieveList().Single(o => o.Description == name);
             Assert.Equal(Key(SecurityFlag.SecurityAdd, SecurityFlag.SecurityEdit), added.AccessKey);
 
-            string newName = NewName("Supervisors");
+            string newName = SiteScreensTests.NewName("Supervisors");
             GroupEditor(newName, Key(SecurityFlag.SecurityDelete), shown);
             using (var presenter = m_program.Container.Resolve<UserGroupPresenter>())
             {
@@ -109,7 +104,7 @@ namespace Screens.Tests
         public void ScreenListsTheGroupsWithTheCountsAndLocksTheAdminGroup()
         {
             var groups = m_program.Container.Resolve<ISecurityGroupManager>();
-            string name = NewName("Kitchen");
+            string name = SiteScreensTests.NewName("Kitchen");
             groups.Create(new SecurityGroup { Description = name, AccessKey = new byte[128] });
 
             Collection<SecurityGroup> listed = null;
@@ -182,10 +177,10 @@ namespace Screens.Tests
         {
             var groups = m_program.Container.Resolve<ISecurityGroupManager>();
             var users = m_program.Container.Resolve<ISecurityUserManager>();
-            var group = new SecurityGroup { Description = NewName("Bar"), AccessKey = Key(SecurityFlag.SecurityAdd) };
+            var group = new SecurityGroup { Description = SiteScreensTests.NewName("Bar"), AccessKey = Key(SecurityFlag.SecurityAdd) };
             groups.Create(group);
             group = groups.RetrieveList().Single(o => o.Description == group.Description);
-            string name = NewName("anna");
+            string name = SiteScreensTests.NewName("anna");
             Guid department = Guid.NewGuid();
             var details = new Dictionary<string, object>
             {
@@ -243,7 +238,7 @@ namespace Screens.Tests
         public void UserChangesItsPassword()
         {
             var users = m_program.Container.Resolve<ISecurityUserManager>();
-            var user = new SecurityUser { UserName = NewName("ben"), Password = "old".MD5(SecurityUser.PasswordSalt) };
+            var user = new SecurityUser { UserName = SiteScreensTests.NewName("ben"), Password = "old".MD5(SecurityUser.PasswordSalt) };
             user.Group.Id = SecurityGroup.AdminGroup.Id;
             users.Create(user);
 
