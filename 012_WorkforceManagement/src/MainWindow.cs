@@ -1,12 +1,16 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
+using Workforce.LorlaTor.Services.Interfaces;
 using Workforce.Views.Presenters;
 using WorkforceManagement.Views.EmployeeTypeEditor;
 using WorkforceManagement.Views.NonStaticCodesEditor;
+using WorkforceManagement.Views.RosterExporter;
+using WorkforceManagement.Views.RosterSummaryView;
 
 namespace WorkforceManagement
 {
@@ -39,6 +43,24 @@ namespace WorkforceManagement
             var employees = new ToolStripMenuItem("&Employees");
             employees.DropDownItems.Add("&Visas...", null, (s, e) => Open<VisaEditorPresenter>(p => p.Display()));
 
+            var rosters = new ToolStripMenuItem("&Rosters");
+            rosters.DropDownItems.Add("Roster by &Employee...", null, (s, e) => Open<RosterEditorEmployeePresenter>(p => p.Display(FirstSite(), ThisWeekending())));
+            rosters.DropDownItems.Add("&Completed Rosters...", null, (s, e) => Open<RosterListPresenter>(p =>
+            {
+                Guid rosterId = p.DisplayCompleted(FirstSite());
+                if (rosterId != Guid.Empty)
+                {
+                    Open<RosterCompletedPresenter>(o => o.Display(rosterId));
+                }
+            }));
+            rosters.DropDownItems.Add("Roster &Summary...", null, (s, e) => Open<RosterSummaryPresenter>(p =>
+            {
+                p.view.Parent = this;
+                p.DisplayRoster(FirstSite().Id, ThisWeekending());
+                ((Form)p.view).ShowDialog(this);
+            }));
+            rosters.DropDownItems.Add("&Publish Rosters...", null, (s, e) => Open<RosterExportPresenter>(p => p.Display(FirstSite(), ThisWeekending())));
+
             var payroll = new ToolStripMenuItem("&Payroll");
             payroll.DropDownItems.Add("&Wage Awards...", null, (s, e) => Open<WageAwardEditorPresenter>(p => p.Display()));
             payroll.DropDownItems.Add("Wage &Categories...", null, (s, e) => Open<WageCategoryEditorListPresenter>(p => p.DisplayList()));
@@ -53,13 +75,31 @@ namespace WorkforceManagement
             }));
 
             var menu = new MenuStrip();
-            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, payroll, reports });
+            menu.Items.AddRange(new ToolStripItem[] { file, setup, employees, rosters, payroll, reports });
             MainMenuStrip = menu;
             Controls.Add(menu);
 
             var status = new StatusStrip();
             status.Items.Add("Logged in as " + user.UserName);
             Controls.Add(status);
+        }
+
+        /// <summary>
+        /// The first site of the logged-in group, where a screen of one site opens (it offers the
+        /// others).
+        /// </summary>
+        private static Area FirstSite()
+        {
+            Guid groupId = IoC.Resolve<IConfiguration>().GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
+            return IoC.Resolve<IAreaManager>().RetrieveSiteList(groupId).FirstOrDefault() ?? new Area();
+        }
+
+        /// <summary>
+        /// The week ending of today's week.
+        /// </summary>
+        private static DateTime ThisWeekending()
+        {
+            return DateUtilities.Weekending(DateTime.Today, IoC.Resolve<IConfiguration>().GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek));
         }
 
         private void Open<T>(Action<T> display) where T : IDisposable
