@@ -11,7 +11,8 @@ export MONO_IOMAP=all
 # The folder that the installer makes for the program's connection file (ApplicationData under Mono).
 mkdir -p "${XDG_CONFIG_HOME:-$HOME/.config}/Vendor Co/Workforce"
 # The stand-ins of the outside hosts, their received mail, SMS, uploads, device and calendar kept under
-# WFM_RUN_DIR (default .run/ here); the settings file beside the program points the program at them.
+# WFM_RUN_DIR (default .run/ here); the settings file beside the program points the program at them
+# (the roster upload is put together in RosterURLDomain, under WFM_RUN_DIR, before it is sent).
 run="${WFM_RUN_DIR:-$PWD/.run}"
 mkdir -p "$run"
 pids=()
@@ -36,6 +37,7 @@ SMTPPort=${smtp##*:}
 Zen.Sms.Url=$zen/sms
 Zen.Upload.Url=$zen/upload
 RosterUploadURL=$upload
+RosterURLDomain=$run/rosterWebUpload
 [Registration]
 Url=$registration
 INI

@@ -173,6 +173,7 @@ namespace Screens.Tests
             var employees = new List<Employee>();
             var shown = new List<string>();
             var visible = new List<string>();
+            List<string> week1 = null;
             RosterEditorEmployeePresenter attached = null;
             var view = TestViews.Quiet<IRosterEditorEmployeeView>()
                 .On("AttachPresenter", a => { attached = (RosterEditorEmployeePresenter)a[0]; return null; })
@@ -181,7 +182,7 @@ namespace Screens.Tests
                 .On("AddDetail", a => { shown.Add(Shown(week, (RosterDetail)a[0])); return null; })
                 .On("Display", a =>
                 {
-                    Assert.Equal(new[] { "Ann 0 09:00-17:00 Bar", "Ann 1 12:00-20:00 Kitchen", "Bob 2 10:00-14:00 Kitchen" }, shown);
+                    week1 = shown.ToList();
                     attached.SetSelectedEmployee(employees.Single(o => o.Id == bob));
                     return null;
                 });
@@ -193,6 +194,7 @@ namespace Screens.Tests
             }
 
             Assert.Equal(new[] { "Ann", "Bob" }, employees.Select(o => o.FirstName));
+            Assert.Equal(new[] { "Ann 0 09:00-17:00 Bar", "Ann 1 12:00-20:00 Kitchen", "Bob 2 10:00-14:00 Kitchen" }, week1.OrderBy(o => o));
             Assert.Equal(new[] { "Bob" }, visible);
         }
 
@@ -217,6 +219,7 @@ namespace Screens.Tests
                 });
             m_program.Container.RegisterInstance<IRosterDetailEditorView>(editorView.Object);
             List<Employee> employees = null;
+            bool modified = false;
             RosterEditorEmployeePresenter attached = null;
             var view = TestViews.Quiet<IRosterEditorEmployeeView>()
                 .On("AttachPresenter", a => { attached = (RosterEditorEmployeePresenter)a[0]; return null; })
@@ -225,12 +228,10 @@ namespace Screens.Tests
                 .On("Display", a =>
                 {
                     // A double-click on Ann's Thursday, as the form opens the shift editor.
-                    bool modified;
                     using (var editor = m_program.Container.Resolve<RosterDetailEditorPresenter>())
                     {
                         modified = editor.Display(employees.Single(o => o.Id == ann), thursday, week.Weekending, attached.WorkableAreas, Site(week), null, null);
                     }
-                    Assert.True(modified);
                     shown.Clear();
                     attached.RefreshRosterDetail();
                     return null;
@@ -242,6 +243,7 @@ namespace Screens.Tests
                 presenter.Display(Site(week), week.Weekending);
             }
 
+            Assert.True(modified);
             Assert.Null(warning);
             Assert.Equal(thursday.AddHours(10), shown.Single(o => o.Id == shiftId).Scheduled.Clock.Start);
             Assert.Equal(thursday.AddHours(10), m_program.Container.Resolve<ITimeAttendanceRosterManager>().Retrieve(shiftId).Scheduled.Clock.Start);

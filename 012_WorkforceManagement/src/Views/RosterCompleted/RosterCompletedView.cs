@@ -15,12 +15,12 @@ namespace WorkforceManagement.Views.RosterCompleted
     public class RosterCompletedView : Form, IRosterCompletedView
     {
         private readonly Label roster = new Label { AutoSize = true, Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold) };
-        private readonly Label area = new Label { AutoSize = true };
-        private readonly Label weekending = new Label { AutoSize = true };
-        private readonly Label target = new Label { AutoSize = true };
-        private readonly Label revenue = new Label { AutoSize = true };
-        private readonly Label wageCost = new Label { AutoSize = true };
-        private readonly Label wageCostPercent = new Label { AutoSize = true };
+        private readonly Label area = new Label { AutoSize = true, Margin = new Padding(3, 3, 24, 3) };
+        private readonly Label weekending = new Label { AutoSize = true, Margin = new Padding(3, 3, 24, 3) };
+        private readonly Label target = new Label { AutoSize = true, Margin = new Padding(3, 3, 24, 3) };
+        private readonly Label revenue = new Label { AutoSize = true, Margin = new Padding(3, 3, 24, 3) };
+        private readonly Label wageCost = new Label { AutoSize = true, Margin = new Padding(3, 3, 24, 3) };
+        private readonly Label wageCostPercent = new Label { AutoSize = true, Margin = new Padding(3, 3, 24, 3) };
         private readonly ListView list = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill };
         private string rosterDescription;
         private string areaDescription;

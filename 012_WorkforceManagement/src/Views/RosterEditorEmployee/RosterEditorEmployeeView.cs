@@ -37,14 +37,18 @@ namespace WorkforceManagement.Views.RosterEditorEmployee
         public RosterEditorEmployeeView()
         {
             Text = "Roster by Employee";
-            ClientSize = new Size(1000, 480);
+            ClientSize = new Size(1020, 480);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
 
-            var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 36, Padding = new Padding(6, 6, 6, 0) };
+            var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 64, Padding = new Padding(6, 6, 6, 0) };
             top.Controls.AddRange(new Control[]
             {
-                Caption("Site"), sites, Caption("Department"), departments, Caption("Area"), areas, Caption("Employee"), employees,
+                Caption("Site"), sites, Caption("Department"), departments, Caption("Area"), areas, Caption("Employee"), employees
+            });
+            top.SetFlowBreak(employees, true);
+            top.Controls.AddRange(new Control[]
+            {
                 Caption("Week ending"), previous, weekending, next
             });
 
@@ -114,7 +118,7 @@ namespace WorkforceManagement.Views.RosterEditorEmployee
             list.Columns.Add("Employee", 160);
             for (int day = -6; day <= 0; day++)
             {
-                list.Columns.Add(week.AddDays(day).ToString("ddd d/MM", CultureInfo.CurrentCulture), 115);
+                list.Columns.Add(week.AddDays(day).ToString("ddd d/MM", CultureInfo.CurrentCulture), 120);
             }
         }
 
@@ -150,17 +154,13 @@ namespace WorkforceManagement.Views.RosterEditorEmployee
             Fill(this.employees, new object[] { All }.Concat(employees), o => o is Employee && ((Employee)o).Id == selected);
         }
 
+        /// <summary>
+        /// The date the screen navigates from: shown in the date picker, whose change navigates the
+        /// presenter to it.
+        /// </summary>
         public void SetNavigationDate(DateTime date)
         {
-            filling = true;
-            try
-            {
-                weekending.Value = date;
-            }
-            finally
-            {
-                filling = false;
-            }
+            weekending.Value = date;
         }
 
         /// <summary>
