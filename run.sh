@@ -20,7 +20,8 @@ server="$(sed -E 's/.*Host=([^;]*);Port=([^;]*).*/\1:\2/' <<<"$WFM_DB_CONNECTION
 printf '[oledb]\n; Everything after this line is an OLE DB initstring\nProvider=SQLOLEDB.1;Persist Security Info=False;User ID=postgres;Database=solvevio;Server=%s\n' \
     "$server" >"${XDG_CONFIG_HOME:-$HOME/.config}/Contoso/Solvevio.udl"
 # The stand-ins of the outside hosts, their received mail, SMS, uploads, device and calendar kept under
-# WFM_RUN_DIR (default .run/ here); the settings file beside the program points the program at them.
+# WFM_RUN_DIR (default .run/ here); the settings file beside the program points the program at them
+# (the roster upload is put together in RosterURLDomain, under WFM_RUN_DIR, before it is sent).
 run="${WFM_RUN_DIR:-$PWD/.run}"
 mkdir -p "$run"
 pids=()
@@ -45,6 +46,7 @@ SMTPPort=${smtp##*:}
 Zen.Sms.Url=$zen/sms
 Zen.Upload.Url=$zen/upload
 RosterUploadURL=$upload
+RosterURLDomain=$run/rosterWebUpload
 [Registration]
 Url=$registration
 INI

@@ -16,6 +16,8 @@ using WorkforceManagement.Views.EmployeeTypeEditor;
 using WorkforceManagement.Views.EmployeeWeeklyHours;
 using WorkforceManagement.Views.NonStaticCodesEditor;
 using WorkforceManagement.Views.TimeAttendanceRosterEditor;
+using WorkforceManagement.Views.RosterExporter;
+using WorkforceManagement.Views.RosterSummaryView;
 
 namespace WorkforceManagement
 {
@@ -100,7 +102,22 @@ namespace WorkforceManagement
             rosters.DropDownItems.Add("&New Roster...", null, (s, e) => EditRoster(Choose<RosterCreatePresenter>(p => p.Display(ThisWeekending()))));
             rosters.DropDownItems.Add("&Schedules...", null, (s, e) => EditRoster(Choose<RosterListPresenter>(p => p.DisplaySchedules(FirstSite()))));
             rosters.DropDownItems.Add("S&hifts...", null, (s, e) => EditRoster(Choose<RosterListPresenter>(p => p.DisplayShifts(FirstSite()))));
-            rosters.DropDownItems.Add("&Completed Rosters...", null, (s, e) => EditRoster(Choose<RosterListPresenter>(p => p.DisplayCompleted(FirstSite()))));
+            rosters.DropDownItems.Add("Roster by &Employee...", null, (s, e) => Open<RosterEditorEmployeePresenter>(p => p.Display(FirstSite(), ThisWeekending())));
+            rosters.DropDownItems.Add("&Completed Rosters...", null, (s, e) => Open<RosterListPresenter>(p =>
+            {
+                Guid rosterId = p.DisplayCompleted(FirstSite());
+                if (rosterId != Guid.Empty)
+                {
+                    Open<RosterCompletedPresenter>(o => o.Display(rosterId));
+                }
+            }));
+            rosters.DropDownItems.Add("Roster &Summary...", null, (s, e) => Open<RosterSummaryPresenter>(p =>
+            {
+                p.view.Parent = this;
+                p.DisplayRoster(FirstSite().Id, ThisWeekending());
+                ((Form)p.view).ShowDialog(this);
+            }));
+            rosters.DropDownItems.Add("&Publish Rosters...", null, (s, e) => Open<RosterExportPresenter>(p => p.Display(FirstSite(), ThisWeekending())));
             rosters.DropDownItems.Add("Weekly &Revenue...", null, (s, e) => Open<RevenueEditorPresenter>(p => p.Display(new Area(), ThisWeekending())));
             rosters.DropDownItems.Add("Weekly &Hours...", null, (s, e) => Open<EmployeeWeeklyHoursPresenter>(p => p.Display(ThisWeekending())));
 
