@@ -556,14 +556,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public Guid AddRosterSundry(Guid rosterDetailId, Guid penaltyId)
         {
-            Guid id = Guid.NewGuid().ToComb();
-            this.Execute("INSERT INTO RosterSundry (Id, RosterDetailId, PenaltyId) VALUES (@Id, @RosterDetailId, @PenaltyId)", cmd =>
-            {
-                cmd.CreateParameter("@Id", DbType.Guid, id);
-                cmd.CreateParameter("@RosterDetailId", DbType.Guid, rosterDetailId);
-                cmd.CreateParameter("@PenaltyId", DbType.Guid, penaltyId);
-            });
-            return id;
+            return new RosterDetailDbManager(ConnectionString).AddRosterSundry(rosterDetailId, penaltyId);
         }
 
         public void ClearRosterSundries(Guid rosterDetailId)
