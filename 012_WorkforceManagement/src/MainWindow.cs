@@ -245,7 +245,7 @@ namespace WorkforceManagement
             else
             {
                 string text = product == PayrollInterfaceType.None
-                    ? "No payroll product is chosen: choose it on Setup > Registration."
+                    ? ServicesConfigurator.NoPayrollProduct
                     : "The payroll product " + product + " has no " + name + ".";
                 MessageBox.Show(this, text, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -263,8 +263,17 @@ namespace WorkforceManagement
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, Cause(ex), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+        }
+
+        /// <summary>
+        /// What a failed opening tells the user: the container's failure tells its whole chain, so
+        /// of that only the exception that caused it.
+        /// </summary>
+        internal static string Cause(Exception ex)
+        {
+            return (ex is ResolutionFailedException && ex.InnerException != null ? ex.InnerException : ex).Message;
         }
     }
 }

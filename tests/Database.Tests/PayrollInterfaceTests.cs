@@ -37,13 +37,6 @@ namespace Database.Tests
         }
 
         [Fact]
-        public void NoPayrollInterfaceWhileNoProductIsChosen()
-        {
-            var e = Assert.Throws<ResolutionFailedException>(() => PayrollInterface(Guid.NewGuid(), PayrollInterfaceType.None));
-            Assert.Equal("identification", Assert.IsType<ArgumentNullException>(e.InnerException).ParamName);
-        }
-
-        [Fact]
         public void GeneratedCodesAreReadBack()
         {
             Guid groupId = Guid.NewGuid();

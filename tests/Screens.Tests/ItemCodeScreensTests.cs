@@ -97,6 +97,31 @@ namespace Screens.Tests
         }
 
         /// <summary>
+        /// New codes are told apart until they are saved: each added before one Save is created, and
+        /// one added and removed again is not.
+        /// </summary>
+        [Fact]
+        public void EveryCodeAddedBeforeOneSaveIsKept()
+        {
+            IUnityContainer session = m_program.SessionWithProduct(PayrollInterfaceType.MyobPowerPay);
+            string name = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            EditCodes(session, new List<string>(), (presenter, codes, categories) =>
+            {
+                foreach (string code in new[] { "A", "B", "C" })
+                {
+                    presenter.NewItemCode();
+                    presenter.SetItemCode(codes.Last(), code + name);
+                }
+
+                presenter.Remove(codes.Last());
+                presenter.Save();
+            });
+
+            IItemCodeManager itemCodes = session.Resolve<IPayrollInterface>().ItemCodeManager;
+            Assert.Equal(new[] { true, true, false }, new[] { "A", "B", "C" }.Select(o => itemCodes.Retrieve(o + name) != null));
+        }
+
+        /// <summary>
         /// Xero's item codes come from Xero: none is added there, and only their category is edited.
         /// </summary>
         [Fact]

@@ -135,6 +135,33 @@ namespace Screens.Tests
             Assert.False(Stored().GetBoolean(SiteSettingConfigSwitches.LeaveEmailsEnabled));
         }
 
+        /// <summary>
+        /// The money settings are read with GetDecimal: text that is not a number is refused, so
+        /// the screen still opens.
+        /// </summary>
+        [Fact]
+        public void MoneySettingThatIsNotANumberIsRefused()
+        {
+            using (var presenter = m_program.Container.Resolve<ConfigurationPresenter>())
+            {
+                presenter.Display();
+                Property maxTargetPay = Setting(SiteSettingConfigSwitches.MaxTargetPayAmount);
+                Property onCost = Setting(SiteSettingConfigSwitches.OnCostPercentage);
+
+                Assert.Equal("0", presenter.SetPropertyValue(maxTargetPay, "abc"));
+                Assert.Equal("0", presenter.SetPropertyValue(onCost, "12%"));
+                Assert.Equal(new[] { "The maximum target pay amount must be a number", "The on-cost percentage must be a number" }, m_errors);
+
+                presenter.SetPropertyValue(maxTargetPay, "2500.50");
+                presenter.SetPropertyValue(onCost, "12.5");
+                Assert.True(presenter.Save());
+                presenter.Display();
+                Assert.Equal("2500.50", Setting(SiteSettingConfigSwitches.MaxTargetPayAmount).Value);
+            }
+
+            Assert.Equal(12.5m, Stored().GetDecimal(SiteSettingConfigSwitches.OnCostPercentage));
+        }
+
         [Fact]
         public void SavingPurgesTheWarningsWhoseSwitchIsOff()
         {

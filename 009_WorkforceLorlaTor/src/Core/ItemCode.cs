@@ -3,6 +3,7 @@
  * holds an ItemCodeCategory number.
  */
 using System;
+using Workforce.LorlaTor.Core.Extensions;
 
 namespace Workforce.LorlaTor.Core
 {
@@ -13,9 +14,15 @@ namespace Workforce.LorlaTor.Core
         /// </summary>
         public const int ItemCategory_Base = (int)ItemCodeCategory.Ordinary;
 
+        /// <summary>
+        /// A new code keeps Guid.Empty as its Id until it is saved (so that it is created, not
+        /// updated), but has a key of its own to be told apart from other new codes in a list of
+        /// changes (IIdentifiable.Id).
+        /// </summary>
         public ItemCode()
         {
             Code = string.Empty;
+            m_newKey = Guid.NewGuid().ToComb();
         }
 
         public ItemCode(Guid id, string code)
@@ -24,7 +31,14 @@ namespace Workforce.LorlaTor.Core
             Code = code;
         }
 
+        private readonly Guid m_newKey;
+
         public Guid Id { get; set; }
+
+        Guid IIdentifiable.Id
+        {
+            get { return Id == Guid.Empty ? m_newKey : Id; }
+        }
 
         public string Code { get; set; }
 

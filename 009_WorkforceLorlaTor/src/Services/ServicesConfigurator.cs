@@ -71,8 +71,13 @@ namespace Workforce.LorlaTor.Services
         }
 
         /// <summary>
-        /// The identification, code validator and code generator of the chosen payroll product; none
-        /// while no product is chosen (0).
+        /// What the screens that need the payroll product say while none is chosen.
+        /// </summary>
+        public const string NoPayrollProduct = "No payroll product is chosen: choose it on Setup > Registration.";
+
+        /// <summary>
+        /// The identification, code validator and code generator of the chosen payroll product; while
+        /// no product is chosen (0) they cannot be composed.
         /// </summary>
         private static Tuple<IPayrollIdentification, IPayrollCodeValidator, IPayrollCodeGenerater> PayrollProduct(IUnityContainer container)
         {
@@ -111,7 +116,7 @@ namespace Workforce.LorlaTor.Services
                 case PayrollInterfaceType.InfoTel:
                     return Product(new InfoTelIdentification(), new InfoTelCodeValidator(), new InfoTelCodeGenerator());
                 default:
-                    return Product(null, null, null);
+                    throw new InvalidOperationException(NoPayrollProduct);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Reflection;
 using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
@@ -37,7 +38,8 @@ namespace Workforce.Views.Core {
     /// imports), those the program keeps for itself, and switches with no default (which the
     /// presenter cannot read) are not among them. A setting that another needs is checked when it
     /// is set (Property.Validating cancels an empty value while it is needed) and again by
-    /// Validate; each failure is reported through PropertyValidationFailed.
+    /// Validate, and so is a money setting that is not a number; each failure is reported
+    /// through PropertyValidationFailed.
     /// </summary>
     public class ConfigurationModel : IConfigurationModel {
         private readonly Collection<PropertyGroup> m_groups = new Collection<PropertyGroup>();
@@ -61,8 +63,8 @@ namespace Workforce.Views.Core {
             rosters.AddProperty(new Property("Weeks in the standard working week", SiteSettingConfigSwitches.StandardWorkingWeekCount, PropertyEditorType.Integer));
             rosters.AddProperty(new Property("Enforce the standard working week's limits", SiteSettingConfigSwitches.StandardWorkingWeekEnforceLimits, PropertyEditorType.Boolean));
             rosters.AddProperty(new Property("Roster pay increment (minutes)", SiteSettingConfigSwitches.RosterPayIncrement, PropertyEditorType.Integer));
-            rosters.AddProperty(new Property("Maximum target pay amount", SiteSettingConfigSwitches.MaxTargetPayAmount, PropertyEditorType.Currency));
-            rosters.AddProperty(new Property("On-cost percentage", SiteSettingConfigSwitches.OnCostPercentage, PropertyEditorType.Currency));
+            Property maxTargetPay = rosters.AddProperty(new Property("Maximum target pay amount", SiteSettingConfigSwitches.MaxTargetPayAmount, PropertyEditorType.Currency));
+            Property onCost = rosters.AddProperty(new Property("On-cost percentage", SiteSettingConfigSwitches.OnCostPercentage, PropertyEditorType.Currency));
             rosters.AddProperty(new Property("Days' notice of unavailability", SiteSettingConfigSwitches.UnavailabilityDaysNotice, PropertyEditorType.Integer));
             rosters.AddProperty(new Property("Roster export folder", SiteSettingConfigSwitches.RosterExportDirectory, PropertyEditorType.String));
             rosters.AddProperty(new Property("Roster upload address", SiteSettingConfigSwitches.RosterUploadUrl, PropertyEditorType.String));
@@ -167,6 +169,9 @@ namespace Workforce.Views.Core {
             Require(calendarId, googleEnabled, "The Google calendar id must be given to send leave to Google Calendar");
             Require(serviceEmail, googleEnabled, "The Google service account e-mail must be given to send leave to Google Calendar");
             Require(keyFile, googleEnabled, "The Google service account key file must be given to send leave to Google Calendar");
+            // The money settings are read with GetDecimal (the settings screen, the payroll exports).
+            RequireNumber(maxTargetPay, "The maximum target pay amount must be a number");
+            RequireNumber(onCost, "The on-cost percentage must be a number");
         }
 
         public ReadOnlyCollection<PropertyGroup> Groups {
@@ -240,9 +245,19 @@ namespace Workforce.Views.Core {
         /// is set, and Validate reports it when the switch is turned on without it.
         /// </summary>
         private void Require(Property property, Property whileOn, string message) {
-            Func<string, string> check = value =>
-                IsOn(whileOn) && string.IsNullOrEmpty(value) ? message : null;
+            AddRule(property, value => IsOn(whileOn) && string.IsNullOrEmpty(value) ? message : null);
+        }
 
+        /// <summary>
+        /// The property must be a number as GetDecimal reads it: other text is refused when it is
+        /// set, and Validate reports it.
+        /// </summary>
+        private void RequireNumber(Property property, string message) {
+            decimal number;
+            AddRule(property, value => decimal.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? null : message);
+        }
+
+        private void AddRule(Property property, Func<string, string> check) {
             m_rules.Add(() => check(property.Value));
             property.Validating += delegate(object sender, CancelEventArgs e) {
                 string failure = check(property.Value);

@@ -14,13 +14,13 @@ namespace WorkforceManagement.Views.Areas
 {
     /// <summary>
     /// The area picker: one site's areas as a tree, with the site to show chosen above it. One area
-    /// is picked by selecting it, or several by ticking them; Edit opens the selected area's
-    /// clocking settings.
+    /// is picked by selecting it once the presenter makes it single-select (Search), else several
+    /// by ticking them, as the presenter starts; Edit opens the selected area's clocking settings.
     /// </summary>
     public class AreaTreeSelectView : Form, IAreaTreeSelectView
     {
         private readonly ComboBox sites = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
-        private readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false, CheckBoxes = true };
         private readonly Button edit = new Button { Text = "Edit..." };
         private readonly Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
         private AreaTreeSelectPresenter presenter;

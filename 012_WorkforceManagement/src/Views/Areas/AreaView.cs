@@ -63,7 +63,7 @@ namespace WorkforceManagement.Views.Areas
 
         private static NumericUpDown Minutes()
         {
-            return new NumericUpDown { Maximum = 99, Width = 60 };
+            return new NumberBox { Maximum = 99, Width = 60 };
         }
 
         private static void AddRow(TableLayoutPanel grid, string caption, Control control)

@@ -16,11 +16,11 @@ namespace WorkforceManagement.Views.BreakTimeSetups
         private readonly TextBox description = new TextBox { Width = 300 };
         private readonly BreakTimeSetupDetail[] details = new BreakTimeSetupDetail[3];
         private readonly CheckBox[] enabled = new CheckBox[3];
-        private readonly NumericUpDown[] minutesWorked = new NumericUpDown[3];
+        private readonly NumericUpDown[] minutesWorked = new NumberBox[3];
         private readonly CheckBox[] fromStartOfDay = new CheckBox[3];
-        private readonly NumericUpDown[] entitlement = new NumericUpDown[3];
+        private readonly NumericUpDown[] entitlement = new NumberBox[3];
         private readonly CheckBox[] paid = new CheckBox[3];
-        private readonly NumericUpDown[] minutesAfterRestart = new NumericUpDown[3];
+        private readonly NumericUpDown[] minutesAfterRestart = new NumberBox[3];
         private BreakTimeSetupEditorPresenter presenter;
 
         public BreakTimeSetupEditorView()
@@ -45,11 +45,11 @@ namespace WorkforceManagement.Views.BreakTimeSetups
             for (int i = 0; i < 3; i++)
             {
                 enabled[i] = new CheckBox { Width = 20 };
-                minutesWorked[i] = new NumericUpDown { Maximum = 1440, Width = 70 };
+                minutesWorked[i] = new NumberBox { Maximum = 1440, Width = 70 };
                 fromStartOfDay[i] = new CheckBox { Width = 20 };
-                entitlement[i] = new NumericUpDown { Maximum = 1440, Width = 70 };
+                entitlement[i] = new NumberBox { Maximum = 1440, Width = 70 };
                 paid[i] = new CheckBox { Width = 20 };
-                minutesAfterRestart[i] = new NumericUpDown { Maximum = 1440, Width = 70 };
+                minutesAfterRestart[i] = new NumberBox { Maximum = 1440, Width = 70 };
                 grid.Controls.AddRange(new Control[]
                 {
                     new Label { Text = (i + 1).ToString(), AutoSize = true, Anchor = AnchorStyles.Left },

@@ -18,7 +18,7 @@ namespace WorkforceManagement.Views.EmployeeCalendar
     {
         private readonly ComboBox employees = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
         private readonly ComboBox month = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 110 };
-        private readonly NumericUpDown year = new NumericUpDown { Width = 70 };
+        private readonly NumericUpDown year = new NumberBox { Width = 70 };
         private readonly Button previous = new Button { Text = "<", Width = 30 };
         private readonly Button next = new Button { Text = ">", Width = 30 };
         private readonly ListView days = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill };

@@ -154,7 +154,7 @@ namespace WorkforceManagement.Views.EmployeeClocking
 
         private static NumericUpDown Minutes()
         {
-            return new NumericUpDown { Maximum = 10, Width = 70 };
+            return new NumberBox { Maximum = 10, Width = 70 };
         }
 
         private static void Add(TableLayoutPanel fields, string caption, Control control)

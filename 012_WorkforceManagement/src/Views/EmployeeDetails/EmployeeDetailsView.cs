@@ -62,8 +62,8 @@ namespace WorkforceManagement.Views.EmployeeDetails
         private readonly ComboBox workType = Choice();
         private readonly ComboBox wageAward = Choice();
         private readonly ComboBox workingHours = Choice();
-        private readonly NumericUpDown preferredHours = new NumericUpDown { Maximum = 168, DecimalPlaces = 2, Width = 80 };
-        private readonly NumericUpDown salaryWeeklyAmount = new NumericUpDown { Maximum = 1000000, DecimalPlaces = 2, Width = 110 };
+        private readonly NumericUpDown preferredHours = new NumberBox { Maximum = 168, DecimalPlaces = 2, Width = 80 };
+        private readonly NumericUpDown salaryWeeklyAmount = new NumberBox { Maximum = 1000000, DecimalPlaces = 2, Width = 110 };
         private readonly ComboBox calendar = Choice();
 
         private readonly TextBox payrollCode = Box(140);
@@ -1273,7 +1273,7 @@ namespace WorkforceManagement.Views.EmployeeDetails
             }
 
             var balance = (EmployeeLeaveBalance)balances.SelectedItems[0].Tag;
-            var amount = new NumericUpDown { Minimum = -10000, Maximum = 10000, DecimalPlaces = 2, Width = 100 };
+            var amount = new NumberBox { Minimum = -10000, Maximum = 10000, DecimalPlaces = 2, Width = 100 };
             var reason = new TextBox { Width = 240 };
             if (Ask("Adjust " + balance.DayType.Description, new Control[] { new Label { Text = "Hours", AutoSize = true }, amount, new Label { Text = "Reason", AutoSize = true }, reason }))
             {
@@ -1305,7 +1305,7 @@ namespace WorkforceManagement.Views.EmployeeDetails
 
         private static NumericUpDown Number(int maximum)
         {
-            return new NumericUpDown { Maximum = maximum, Width = 80 };
+            return new NumberBox { Maximum = maximum, Width = 80 };
         }
 
         private static ListView List(params object[] columns)

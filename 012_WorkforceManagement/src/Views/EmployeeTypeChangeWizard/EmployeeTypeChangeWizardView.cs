@@ -25,7 +25,7 @@ namespace WorkforceManagement.Views.EmployeeTypeChangeWizard
         private readonly ListBox wageAwards = new ListBox { Width = 240, Height = 100 };
         private readonly ComboBox workingHours = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 240 };
         private readonly Label weeklySalaryLabel = new Label { Text = "Weekly salary", AutoSize = true, Anchor = AnchorStyles.Left, Visible = false };
-        private readonly NumericUpDown weeklySalary = new NumericUpDown { Maximum = 1000000, DecimalPlaces = 2, Width = 120, Visible = false };
+        private readonly NumericUpDown weeklySalary = new NumberBox { Maximum = 1000000, DecimalPlaces = 2, Width = 120, Visible = false };
         private readonly ListView mappings = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill };
         private readonly Label summary = new Label { Dock = DockStyle.Fill, Padding = new Padding(8) };
         private readonly Button previous = new Button { Text = "< Previous", AutoSize = true };

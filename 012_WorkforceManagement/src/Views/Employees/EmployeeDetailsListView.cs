@@ -193,7 +193,7 @@ namespace WorkforceManagement.Views.Employees
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, MainWindow.Cause(ex), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

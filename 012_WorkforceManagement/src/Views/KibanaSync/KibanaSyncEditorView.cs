@@ -72,7 +72,7 @@ namespace WorkforceManagement.Views.KibanaSync
 
         private static NumericUpDown Number()
         {
-            return new NumericUpDown { Maximum = int.MaxValue, Width = 100 };
+            return new NumberBox { Maximum = int.MaxValue, Width = 100 };
         }
 
         private void Add(string caption, Control control)

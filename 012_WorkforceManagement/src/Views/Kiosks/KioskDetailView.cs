@@ -500,7 +500,7 @@ namespace WorkforceManagement.Views.Kiosks
 
         private static NumericUpDown Number(int minimum, int maximum)
         {
-            return new NumericUpDown { Minimum = minimum, Maximum = maximum, Width = 100 };
+            return new NumberBox { Minimum = minimum, Maximum = maximum, Width = 100 };
         }
 
         private static CheckBox Check(string text)

@@ -31,11 +31,11 @@ namespace WorkforceManagement.Views.LeaveEntitlements
         private readonly TextBox description = new TextBox { Width = 260 };
         private readonly ComboBox leaveType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
         private readonly ComboBox rule = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
-        private readonly NumericUpDown amount = new NumericUpDown { Maximum = 100000, DecimalPlaces = 4, Width = 100 };
-        private readonly NumericUpDown minimumLimit = new NumericUpDown { Maximum = 100000, DecimalPlaces = 2, Width = 100 };
-        private readonly NumericUpDown maximumLimit = new NumericUpDown { Maximum = 100000, DecimalPlaces = 2, Width = 100 };
+        private readonly NumericUpDown amount = new NumberBox { Maximum = 100000, DecimalPlaces = 4, Width = 100 };
+        private readonly NumericUpDown minimumLimit = new NumberBox { Maximum = 100000, DecimalPlaces = 2, Width = 100 };
+        private readonly NumericUpDown maximumLimit = new NumberBox { Maximum = 100000, DecimalPlaces = 2, Width = 100 };
         private readonly ComboBox payrollCycle = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
-        private readonly NumericUpDown paymentLoading = new NumericUpDown { Maximum = 1000, DecimalPlaces = 2, Width = 100 };
+        private readonly NumericUpDown paymentLoading = new NumberBox { Maximum = 1000, DecimalPlaces = 2, Width = 100 };
         private readonly CheckBox ordinaryHours = new CheckBox { Text = "Ordinary hours", AutoSize = true };
         private readonly CheckBox overtimeHours = new CheckBox { Text = "Overtime hours", AutoSize = true };
         private readonly CheckedListBox applicableHours = new CheckedListBox { Width = 200, Height = 110, CheckOnClick = true };

@@ -16,7 +16,7 @@ namespace WorkforceManagement.Views.LeaveTypes
         private readonly CheckBox paidLeave = new CheckBox { Text = "Paid leave", AutoSize = true };
         private readonly CheckBox kioskLeaveRequest = new CheckBox { Text = "May be requested at the kiosk", AutoSize = true };
         private readonly CheckBox liability = new CheckBox { Text = "Liability, shown after (years)", AutoSize = true };
-        private readonly NumericUpDown liabilityYears = new NumericUpDown { Maximum = 100, Width = 60, Enabled = false };
+        private readonly NumericUpDown liabilityYears = new NumberBox { Maximum = 100, Width = 60, Enabled = false };
         private readonly CheckBox active = new CheckBox { Text = "Active", AutoSize = true };
         private readonly Button ok = new Button { Text = "OK" };
         private LeaveEditorPresenter presenter;

@@ -20,9 +20,9 @@ namespace WorkforceManagement.Views.Penalties
             { BrokeWorkdayMethod.AboveStandardRange, "Hours above the standard range" },
             { BrokeWorkdayMethod.TimeBetweenPeriodOfWork, "Time between periods of work" }
         });
-        private readonly NumericUpDown[] hoursFrom = new NumericUpDown[3];
-        private readonly NumericUpDown[] hoursTo = new NumericUpDown[3];
-        private readonly NumericUpDown[] allowancePerDay = new NumericUpDown[3];
+        private readonly NumericUpDown[] hoursFrom = new NumberBox[3];
+        private readonly NumericUpDown[] hoursTo = new NumberBox[3];
+        private readonly NumericUpDown[] allowancePerDay = new NumberBox[3];
         private readonly PenaltyBrokenWorkDay[] ranges = { new PenaltyBrokenWorkDay(), new PenaltyBrokenWorkDay(), new PenaltyBrokenWorkDay() };
         private readonly CheckBox percentageOfBaseSalary = new CheckBox { Text = "The allowance is a percentage of the base salary", AutoSize = true };
         private bool updating;

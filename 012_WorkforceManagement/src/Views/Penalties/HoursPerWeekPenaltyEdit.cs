@@ -12,9 +12,9 @@ namespace WorkforceManagement.Views.Penalties
     /// </summary>
     public class HoursPerWeekPenaltyEdit : UserControl, IHoursPerWeekPenaltyEdit
     {
-        private readonly NumericUpDown[] hoursFrom = new NumericUpDown[2];
-        private readonly NumericUpDown[] hoursTo = new NumericUpDown[2];
-        private readonly NumericUpDown[] loading = new NumericUpDown[2];
+        private readonly NumericUpDown[] hoursFrom = new NumberBox[2];
+        private readonly NumericUpDown[] hoursTo = new NumberBox[2];
+        private readonly NumericUpDown[] loading = new NumberBox[2];
         private bool updating;
 
         public HoursPerWeekPenaltyEdit()

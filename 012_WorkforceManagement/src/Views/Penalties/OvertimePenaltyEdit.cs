@@ -24,8 +24,8 @@ namespace WorkforceManagement.Views.Penalties
         });
         private readonly CheckBox weekdays = new CheckBox(), saturday = new CheckBox(), sunday = new CheckBox(), everyDay = new CheckBox();
         private readonly ComboBox[] instruction = new ComboBox[3];
-        private readonly NumericUpDown[] duration = new NumericUpDown[3];
-        private readonly NumericUpDown[] loading = new NumericUpDown[3];
+        private readonly NumericUpDown[] duration = new NumberBox[3];
+        private readonly NumericUpDown[] loading = new NumberBox[3];
         private readonly PenaltyRule[] rules = { new PenaltyRule(), new PenaltyRule(), new PenaltyRule() };
         private readonly CheckBox fixedRateLoading = new CheckBox { Text = "Loadings are fixed amounts, not percentages", AutoSize = true };
         private readonly NumericUpDown minimumBreak = PenaltyEditView.Hours(24);

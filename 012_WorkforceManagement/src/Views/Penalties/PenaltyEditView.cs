@@ -365,7 +365,7 @@ namespace WorkforceManagement.Views.Penalties
 
         internal static NumericUpDown Number(decimal minimum, decimal maximum, int decimalPlaces, decimal increment)
         {
-            return new NumericUpDown { Minimum = minimum, Maximum = maximum, DecimalPlaces = decimalPlaces, Increment = increment, Width = 90 };
+            return new NumberBox { Minimum = minimum, Maximum = maximum, DecimalPlaces = decimalPlaces, Increment = increment, Width = 90 };
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace WorkforceManagement.Views.Registration
 
         private static NumericUpDown Number(int tabIndex)
         {
-            return new NumericUpDown { Maximum = 1000000, Width = 100, TabIndex = tabIndex };
+            return new NumberBox { Maximum = 1000000, Width = 100, TabIndex = tabIndex };
         }
 
         private static ComboBox Choice(Type enumType)

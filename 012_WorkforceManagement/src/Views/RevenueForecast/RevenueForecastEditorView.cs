@@ -91,7 +91,7 @@ namespace WorkforceManagement.Views.RevenueForecast
 
         private static NumericUpDown Amount()
         {
-            return new NumericUpDown { Minimum = -10000000, Maximum = 10000000, DecimalPlaces = 2, Width = 120 };
+            return new NumberBox { Minimum = -10000000, Maximum = 10000000, DecimalPlaces = 2, Width = 120 };
         }
 
         private void Add(string caption, Control control)

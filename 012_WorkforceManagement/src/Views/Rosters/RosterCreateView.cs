@@ -26,7 +26,7 @@ namespace WorkforceManagement.Views.Rosters
         private readonly RadioButton typeRoster = new RadioButton { Text = "A roster for a week", Left = 20, Top = 40, Width = 300, Checked = true };
         private readonly RadioButton typeShift = new RadioButton { Text = "A set of shifts", Left = 20, Top = 65, Width = 300 };
         private readonly RadioButton typeTemplate = new RadioButton { Text = "A roster template for standard working week", Left = 20, Top = 90, Width = 300 };
-        private readonly NumericUpDown workWeek = new NumericUpDown { Left = 330, Top = 90, Width = 50, Minimum = 1, Maximum = 1, Enabled = false };
+        private readonly NumericUpDown workWeek = new NumberBox { Left = 330, Top = 90, Width = 50, Minimum = 1, Maximum = 1, Enabled = false };
 
         private readonly Panel sourcePage = new Panel { Dock = DockStyle.Fill };
         private readonly RadioButton sourceNew = new RadioButton { Text = "A new, empty roster", Left = 20, Top = 40, Width = 300 };

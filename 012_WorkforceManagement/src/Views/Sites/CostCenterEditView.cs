@@ -22,7 +22,7 @@ namespace WorkforceManagement.Views.Sites
         private readonly ComboBox startHour = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 80 };
         private readonly List<DateTime> startHours = new List<DateTime>();
         private readonly Label siteDayEnds = new Label { AutoSize = true, Anchor = AnchorStyles.Left };
-        private readonly NumericUpDown hoursOfOperation = new NumericUpDown { DecimalPlaces = 2, Maximum = 99, Increment = 0.5m, Width = 80 };
+        private readonly NumericUpDown hoursOfOperation = new NumberBox { DecimalPlaces = 2, Maximum = 99, Increment = 0.5m, Width = 80 };
         private readonly Dictionary<DayOfWeek, CheckBox> days = new Dictionary<DayOfWeek, CheckBox>();
         private readonly Dictionary<DayOfWeek, bool> canWork = new Dictionary<DayOfWeek, bool>();
         private readonly CheckBox isSpecificEmployeeType = new CheckBox { Text = "Only these employee types", AutoSize = true };

@@ -17,7 +17,7 @@ namespace WorkforceManagement.Views.Sites
         private readonly TextBox description = new TextBox { Width = 260, MaxLength = 50 };
         private readonly ComboBox startHour = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 80 };
         private readonly List<DateTime> startHours = new List<DateTime>();
-        private readonly NumericUpDown hoursOfOperation = new NumericUpDown { DecimalPlaces = 2, Maximum = 99, Increment = 0.5m, Width = 80 };
+        private readonly NumericUpDown hoursOfOperation = new NumberBox { DecimalPlaces = 2, Maximum = 99, Increment = 0.5m, Width = 80 };
         private readonly Dictionary<DayOfWeek, CheckBox> days = new Dictionary<DayOfWeek, CheckBox>();
         private readonly Button ok = new Button { Text = "OK" };
         private SiteEditPresenter presenter;

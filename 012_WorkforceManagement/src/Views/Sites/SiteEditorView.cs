@@ -32,7 +32,7 @@ namespace WorkforceManagement.Views.Sites
         private readonly TextBox payrollCode = new TextBox { Width = 100 };
         private readonly Button generatePayrollCode = new Button { Text = "Generate", AutoSize = true };
         private readonly ComboBox targetType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 180 };
-        private readonly NumericUpDown wageCost = new NumericUpDown { DecimalPlaces = 2, Maximum = Area.MaxBudgetedWageCost, Width = 100 };
+        private readonly NumericUpDown wageCost = new NumberBox { DecimalPlaces = 2, Maximum = Area.MaxBudgetedWageCost, Width = 100 };
         private readonly ComboBox revenueSite = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
         private readonly ComboBox revenueLocation = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
         private readonly Label revenueSiteLabel = new Label { Text = "POS site", AutoSize = true, Anchor = AnchorStyles.Left };
@@ -40,7 +40,7 @@ namespace WorkforceManagement.Views.Sites
         private readonly ListView streams = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Width = 330, Height = 140 };
         private readonly ComboBox streamChoice = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
         private readonly List<RevenueStream> streamChoices = new List<RevenueStream>();
-        private readonly NumericUpDown streamPercent = new NumericUpDown { DecimalPlaces = 2, Maximum = 99999, Width = 80 };
+        private readonly NumericUpDown streamPercent = new NumberBox { DecimalPlaces = 2, Maximum = 99999, Width = 80 };
         private readonly Button addStream = new Button { Text = "Add", AutoSize = true };
         private readonly Button removeStream = new Button { Text = "Remove", AutoSize = true };
         private readonly Button save = new Button { Text = "Save", Enabled = false };

@@ -13,8 +13,8 @@ namespace WorkforceManagement.Views.Visas
     public class VisaEditorItemView : Form, IVisaEditorItemView
     {
         private readonly TextBox description = new TextBox { Left = 170, Top = 15, Width = 220 };
-        private readonly NumericUpDown expiryMonths = new NumericUpDown { Left = 170, Top = 50, Width = 80, Maximum = 1200 };
-        private readonly NumericUpDown maximumHours = new NumericUpDown { Left = 170, Top = 85, Width = 80, Maximum = 168 };
+        private readonly NumericUpDown expiryMonths = new NumberBox { Left = 170, Top = 50, Width = 80, Maximum = 1200 };
+        private readonly NumericUpDown maximumHours = new NumberBox { Left = 170, Top = 85, Width = 80, Maximum = 168 };
         private EmployeeVisa visa;
 
         public VisaEditorItemView()

@@ -13,7 +13,7 @@ namespace WorkforceManagement.Views.WFMC
     public class WFMCEditorView : Form, IWFMCEditorView
     {
         private readonly CheckBox enabled = new CheckBox { Text = "Send WFMC events", AutoSize = true };
-        private readonly NumericUpDown environment = new NumericUpDown { Maximum = int.MaxValue, Width = 100 };
+        private readonly NumericUpDown environment = new NumberBox { Maximum = int.MaxValue, Width = 100 };
         private readonly TextBox clientId = new TextBox { Width = 260 };
         private readonly TextBox clientSecret = new TextBox { Width = 260, UseSystemPasswordChar = true };
         private readonly TextBox subscriptionId = new TextBox { Width = 260 };

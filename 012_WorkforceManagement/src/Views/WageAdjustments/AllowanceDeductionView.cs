@@ -13,7 +13,7 @@ namespace WorkforceManagement.Views.WageAdjustments
     public class AllowanceDeductionView : Form, IAllowanceDeductionView
     {
         private readonly Label description = new Label { Left = 15, Top = 12, Width = 340, Height = 32 };
-        private readonly NumericUpDown amount = new NumericUpDown { Left = 130, Top = 50, Width = 100, DecimalPlaces = 2, Maximum = 1000000 };
+        private readonly NumericUpDown amount = new NumberBox { Left = 130, Top = 50, Width = 100, DecimalPlaces = 2, Maximum = 1000000 };
         private WageAdjustmentsPresenter presenter;
 
         public AllowanceDeductionView()

@@ -11,7 +11,7 @@ namespace WorkforceManagement.Views.WageAdjustments
     /// </summary>
     public class ManualSalaryAdjustmentView : Form, IManualSalaryAdjustmentView
     {
-        private readonly NumericUpDown units = new NumericUpDown { Left = 130, Top = 20, Width = 90, DecimalPlaces = 2, Minimum = -1000, Maximum = 1000, Increment = 0.25m };
+        private readonly NumericUpDown units = new NumberBox { Left = 130, Top = 20, Width = 90, DecimalPlaces = 2, Minimum = -1000, Maximum = 1000, Increment = 0.25m };
         private WageAdjustmentsPresenter presenter;
 
         public ManualSalaryAdjustmentView()

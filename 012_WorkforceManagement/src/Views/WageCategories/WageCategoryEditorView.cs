@@ -22,7 +22,7 @@ namespace WorkforceManagement.Views.WageCategories
         private readonly Label derivationMethod = new Label { Left = 130, Top = 58, Width = 300 };
         private readonly ComboBox wageAward = new ComboBox { Left = 130, Top = 80, Width = 300, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly Label openAgeLabel = new Label { Text = "Open age", Left = 15, Top = 113, Width = 110 };
-        private readonly NumericUpDown openAge = new NumericUpDown { Left = 130, Top = 110, Width = 70, Maximum = 99 };
+        private readonly NumericUpDown openAge = new NumberBox { Left = 130, Top = 110, Width = 70, Maximum = 99 };
         private readonly Label loadingLabel = new Label { Text = "Base rate loading %", Left = 15, Top = 113, Width = 110 };
         private readonly TextBox loading = new TextBox { Left = 130, Top = 110, Width = 70 };
         private readonly ListView classifications = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Left = 15, Top = 145, Width = 610, Height = 220, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };

@@ -14,7 +14,7 @@ namespace WorkforceManagement.Views.WageCategories
     public class WageClassificationEditView : Form, IWageClassificationEditView
     {
         private readonly Label classificationCaption = new Label { Text = "Classification", Left = 15, Top = 18, Width = 110 };
-        private readonly NumericUpDown classification = new NumericUpDown { Left = 130, Top = 15, Width = 80, Maximum = 999 };
+        private readonly NumericUpDown classification = new NumberBox { Left = 130, Top = 15, Width = 80, Maximum = 999 };
         private readonly TextBox description = new TextBox { Left = 130, Top = 50, Width = 250 };
         private readonly Label rateLabel = new Label { Text = "$", Left = 215, Top = 88, Width = 30 };
         private readonly TextBox rate = new TextBox { Left = 130, Top = 85, Width = 80 };

@@ -24,11 +24,11 @@ namespace WorkforceManagement.Views.WorkingHoursSetup
 
         private readonly TextBox description = new TextBox { Left = 150, Top = 12, Width = 260 };
         private readonly ComboBox workType = new ComboBox { Left = 150, Top = 42, Width = 180, DropDownStyle = ComboBoxStyle.DropDownList };
-        private readonly NumericUpDown weekCycleCount = new NumericUpDown { Left = 150, Top = 72, Width = 60, Minimum = 1, Maximum = 52 };
+        private readonly NumericUpDown weekCycleCount = new NumberBox { Left = 150, Top = 72, Width = 60, Minimum = 1, Maximum = 52 };
         private readonly ComboBox week = new ComboBox { Left = 340, Top = 72, Width = 70, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly Label rosterCycle = new Label { Left = 430, Top = 75, Width = 180 };
-        private readonly NumericUpDown defaultWeeklyHours = new NumericUpDown { Left = 150, Top = 102, Width = 80, Maximum = 168, DecimalPlaces = 2 };
-        private readonly NumericUpDown leaveHoursPerDay = new NumericUpDown { Left = 365, Top = 102, Width = 80, Maximum = 24, DecimalPlaces = 2 };
+        private readonly NumericUpDown defaultWeeklyHours = new NumberBox { Left = 150, Top = 102, Width = 80, Maximum = 168, DecimalPlaces = 2 };
+        private readonly NumericUpDown leaveHoursPerDay = new NumberBox { Left = 365, Top = 102, Width = 80, Maximum = 24, DecimalPlaces = 2 };
         private readonly DataGridView hours = new DataGridView
         {
             Left = 15, Top = 135, Width = 610, Height = 340,
