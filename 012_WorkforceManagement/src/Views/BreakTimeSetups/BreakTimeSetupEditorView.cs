@@ -16,11 +16,11 @@ namespace WorkforceManagement.Views.BreakTimeSetups
         private readonly TextBox description = new TextBox { Width = 300 };
         private readonly BreakTimeSetupDetail[] details = new BreakTimeSetupDetail[3];
         private readonly CheckBox[] enabled = new CheckBox[3];
-        private readonly NumericUpDown[] minutesWorked = new NumberBox[3];
+        private readonly NumericUpDown[] minutesWorked = new NumericUpDown[3];
         private readonly CheckBox[] fromStartOfDay = new CheckBox[3];
-        private readonly NumericUpDown[] entitlement = new NumberBox[3];
+        private readonly NumericUpDown[] entitlement = new NumericUpDown[3];
         private readonly CheckBox[] paid = new CheckBox[3];
-        private readonly NumericUpDown[] minutesAfterRestart = new NumberBox[3];
+        private readonly NumericUpDown[] minutesAfterRestart = new NumericUpDown[3];
         private BreakTimeSetupEditorPresenter presenter;
 
         public BreakTimeSetupEditorView()
