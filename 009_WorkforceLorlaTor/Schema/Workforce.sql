@@ -1396,7 +1396,8 @@ GO
 INSERT INTO PayItemType (Id, PayItemSubTargetId, Description, PayItemCode, IsForweekending, IsExported, SundryType, ApprovalMode, CanBeUnfinalised) VALUES (10, 0, 'Manual Salary Adjustment', 0, 1, 1, 3, 1, 1)
 GO
 
--- The work types of WorkTypeCode, which wage categories and working hours join to and nothing makes,
+-- The work types of WorkTypeCode, which wage categories and working hours join to and nothing makes
+-- (a Full Time employee has a standard working week, whose days its leave takes its hours from),
 -- and the award of a wage category that has none (WageRateDbManager.Create saves a new category's
 -- WageAwardId as the empty Guid, and Retrieve joins it to WageAward).
 INSERT INTO WorkType (Id, Description) VALUES (0, 'Casual')
@@ -1408,7 +1409,7 @@ GO
 INSERT INTO WorkType (Id, Description) VALUES (2, 'Part Time')
 GO
 
-INSERT INTO WorkType (Id, Description) VALUES (3, 'Full Time')
+INSERT INTO WorkType (Id, Description, RequiresStandardWorkingWeek) VALUES (3, 'Full Time', 1)
 GO
 
 INSERT INTO WorkType (Id, Description) VALUES (4, 'Fixed Term')

@@ -23,6 +23,9 @@ namespace WorkforceManagement
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An exception that a screen does not catch is shown and the program goes on, as Windows
+            // Forms' own dialog does on .NET Framework (Mono's Windows Forms would end the program).
+            Application.ThreadException += (sender, e) => MessageBox.Show(MainWindow.Cause(e.Exception), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
             // A connection named by the environment (the start script's database) is saved first,
             // so that the connection is read as always, through the repository.

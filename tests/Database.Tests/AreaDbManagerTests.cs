@@ -65,7 +65,7 @@ namespace Database.Tests
 
             manager.Delete(department.Id);
             Assert.Null(manager.Retrieve(costCentre.Id));
-            Assert.Empty(manager.RetrieveAreaListFromParent(site.Id));
+            Assert.Equal(new[] { site.Id }, manager.RetrieveAreaListFromParent(site.Id).Select(o => o.Id));
         }
 
         [Fact]

@@ -93,5 +93,21 @@ namespace Database.Tests
             Assert.All(pay, o => Assert.Equal(25.5m, o.PayItemRate));
             Assert.Equal(293.25m, pay.Sum(o => o.PayItemAmount));
         }
+
+        [Fact]
+        public void LeaveOfAnEmployeeWithoutAnEmployeeTypeIsTakenIn()
+        {
+            Guid employeeId = Guid.NewGuid();
+            DatabaseFixture.Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, EmployStatusCodeId) VALUES (@p0, @p1, 'Anna', 'Smith', 2)", employeeId, Guid.NewGuid());
+            var program = new UnityContainer();
+            new ServicesConfigurator().Configure(program);
+            program.RegisterInstance<IConfiguration>(WorkforceDefaultConfiguration.DefaultConfiguration());
+            PayrollEmployee employee = new PayrollContainer().AddPayrollEmployee(employeeId);
+            employee.Employee = program.Resolve<IEmployeeManager>().Retrieve(employeeId);
+
+            program.Resolve<PayrollPreprocesser>().ProcessLeave(employee.AddPayrollDate(new DateTime(2024, 7, 15)), new Leave { DayType = new DayType { IsLeave = true } }, Guid.Empty);
+
+            Assert.True(employee.PayrollDates.Single().Summary.Single().IsLeave);
+        }
     }
 }

@@ -191,11 +191,12 @@ namespace Payroll.Tests
         }
 
         [Fact]
-        public void RecurringPenaltyIsPaidOnceOnTheWeeksLastShift()
+        public void RecurringPenaltyIsPaidOnceOnTheWeeksLastShiftAndADeductionTakenOff()
         {
-            Penalty uniform = new Penalty(Guid.NewGuid(), "Uniform allowance");
+            Penalty uniform = new Penalty(Guid.NewGuid(), "Uniform allowance"), parking = new Penalty(Guid.NewGuid(), "Parking") { IsDeduction = true };
             uniform.PenaltyType.Classification = PenaltyClassification.GeneralAllowance;
             m_week.Container.RecurringPenalties.Add(new RecurringPenalty { Employee = m_week.Employee, Penalty = uniform, Amount = 25 });
+            m_week.Container.RecurringPenalties.Add(new RecurringPenalty { Employee = m_week.Employee, Penalty = parking, Amount = 5 });
 
             m_week.Calculate();
 
@@ -204,6 +205,7 @@ namespace Payroll.Tests
             Assert.Equal("Uniform allowance 4 1 x 25.00", PayrollWeek.Describe(recurring));
             Assert.Equal(PayrollWeek.Weekending, recurring.ApplicableFrom);
             Assert.Contains(recurring, m_overnight.Payroll);
+            Assert.Equal(-5m, m_overnight.Payroll.Single(o => o.PenaltyId == parking.Id).PayItemRate);
         }
 
         [Fact]

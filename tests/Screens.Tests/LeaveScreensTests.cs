@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
+using RENDALOR.Configuration;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Core.Registration;
 using Workforce.LorlaTor.Services.Interfaces;
@@ -257,6 +258,33 @@ namespace Screens.Tests
             var calendar = Open<ICalendarManager>();
             Assert.Equal(new[] { annual.Id, annual.Id }, new[] { monday, monday.AddDays(1) }.Select(o => calendar.RetrieveEmployeeCalendar(employee.Id, o).NotAvailable.DayType.Id));
             Assert.Null(calendar.RetrieveEmployeeCalendar(employee.Id, monday.AddDays(7)));
+        }
+
+        [Fact]
+        public void FullTimeEmployeesLeaveIsApprovedOnItsStandardWeek()
+        {
+            Employee employee = NewEmployee(m_program);
+            employee.WorkType = Open<IWorkTypeManager>().Retrieve((int)WorkTypeCode.FullTime);
+            Open<IEmployeeManager>().Update(employee.Id, employee);
+            var calendar = Open<ICalendarManager>();
+            calendar.InitialiseStandardWorkingWeek(employee, Open<IConfiguration>().GetInt(SiteSettingConfigSwitches.StandardWorkingWeekCount));
+            DateTime monday = new DateTime(2031, 4, 7);
+            var request = new EmployeeLeaveRequest { GroupId = m_program.GroupId, Employee = employee, DayType = NewLeaveType(m_program.Container, true), FromDateTime = monday, ToDateTime = monday, RequestedDateTime = DateTime.Now };
+            Open<IEmployeeLeaveRequestManager>().Save(request);
+            LeaveRequestListPresenter presenter = null;
+            var shown = new List<EmployeeLeaveRequest>();
+            var view = TestViews.Quiet<ILeaveRequestListView>()
+                .On("AttachPresenter", a => { presenter = (LeaveRequestListPresenter)a[0]; return null; })
+                .On("AddLeaveRequest", a => { shown.Add((EmployeeLeaveRequest)a[0]); return null; })
+                .On("Display", a => presenter.Approve(shown.Single(o => o.Id == request.Id)));
+            m_program.Container.RegisterInstance(view.Object);
+
+            using (var list = Open<LeaveRequestListPresenter>())
+            {
+                list.Display();
+            }
+
+            Assert.Equal(WorkingHoursCategory.Normal.Id, calendar.RetrieveEmployeeCalendar(employee.Id, monday).Category.Id);
         }
 
         [Fact]

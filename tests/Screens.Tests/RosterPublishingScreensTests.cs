@@ -142,13 +142,17 @@ namespace Screens.Tests
             SiteWeek week = Week(RosterStatus.Scheduled);
             Guid ann = week.Employee("Ann", "Lee", null, null, week.BarId, week.KitchenId);
             Guid bob = week.Employee("Bob", "Ng", null, null, week.KitchenId);
+            // Cy may work anywhere and Dee only where she is listed, and neither is listed anywhere.
+            Guid cy = week.Employee("Cy", "Oh", null, null), dee = week.Employee("Dee", "Pye", null, null);
+            Sql.Execute("DELETE FROM EmployeeArea WHERE EmployeeId IN (@p0, @p1)", cy, dee);
+            Sql.Execute("UPDATE Employee SET LimitByArea=1 WHERE Id=@p0", dee);
             week.Shift(week.BarRosterId, ann, 0, 9, 17);
             week.Shift(week.KitchenRosterId, ann, 1, 12, 20);
             week.Shift(week.KitchenRosterId, bob, 2, 10, 14);
             var employees = new List<Employee>();
             var shown = new List<string>();
             var visible = new List<string>();
-            List<string> week1 = null;
+            List<string> week1 = null, visible1 = null;
             RosterEditorEmployeePresenter attached = null;
             var view = TestViews.Quiet<IRosterEditorEmployeeView>()
                 .On("AttachPresenter", a => { attached = (RosterEditorEmployeePresenter)a[0]; return null; })
@@ -158,6 +162,7 @@ namespace Screens.Tests
                 .On("Display", a =>
                 {
                     week1 = shown.ToList();
+                    visible1 = visible;
                     attached.SetSelectedEmployee(employees.Single(o => o.Id == bob));
                     return null;
                 });
@@ -168,7 +173,8 @@ namespace Screens.Tests
                 presenter.Display(Site(week), week.Weekending);
             }
 
-            Assert.Equal(new[] { "Ann", "Bob" }, employees.Select(o => o.FirstName));
+            Assert.Equal(new[] { "Ann", "Bob", "Cy", "Dee" }, employees.Select(o => o.FirstName));
+            Assert.Equal(new[] { "Ann", "Bob", "Cy" }, visible1);
             Assert.Equal(new[] { "Ann 0 09:00-17:00 Bar", "Ann 1 12:00-20:00 Kitchen", "Bob 2 10:00-14:00 Kitchen" }, week1.OrderBy(o => o));
             Assert.Equal(new[] { "Bob" }, visible);
         }
@@ -178,7 +184,11 @@ namespace Screens.Tests
         {
             SiteWeek week = Week(RosterStatus.Scheduled);
             Guid ann = week.Employee("Ann", "Lee", null, null, week.BarId);
-            Guid shiftId = week.Shift(week.BarRosterId, ann, 3, 9, 17);
+            // A cellar under the bar: the editor opened on the site alone finds areas at any depth.
+            Guid cellarId = Guid.NewGuid(), cellarRosterId = Guid.NewGuid();
+            Sql.Execute("INSERT INTO Area (Id, SiteId, SuperAreaId, GroupId, Description, AreaType) VALUES (@p0, @p1, @p2, @p3, 'Cellar', 3)", cellarId, week.SiteId, week.BarId, week.GroupId);
+            week.Roster(cellarRosterId, cellarId, RosterStatus.Scheduled);
+            Guid shiftId = week.Shift(cellarRosterId, ann, 3, 9, 17);
             DateTime thursday = week.Weekending.AddDays(-3);
             var shown = new List<RosterDetail>();
             string warning = null;

@@ -157,13 +157,13 @@ namespace Screens.Tests
         }
 
         [Fact]
-        public void CategoryIsAddedWithItsColourAndImage()
+        public void CategoriesAddedBeforeOneSaveAreKeptWithTheirColourAndImage()
         {
             string id = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             Guid imageId = m_program.Container.Resolve<IImagesManager>().Insert(new Bitmap(4, 4));
             var listed = new List<WorkingHoursCategory>();
             var errors = new List<string>();
-            WorkingHoursCategory added = null;
+            WorkingHoursCategory added = null, second = null;
             DisplayCategories(listed, errors, presenter =>
             {
                 presenter.NewCategory();
@@ -171,6 +171,9 @@ namespace Screens.Tests
                 presenter.UpdateDescription(added, "study day " + id);
                 presenter.UpdateColour(added, Color.Teal.ToArgb());
                 presenter.UpdateImage(added, new DBImage(imageId, new Bitmap(4, 4)));
+                presenter.NewCategory();
+                second = listed.Last();
+                presenter.UpdateDescription(second, "training day " + id);
                 presenter.Save();
             });
 
@@ -178,6 +181,7 @@ namespace Screens.Tests
             Assert.Contains(listed, o => o.Id == WorkingHoursCategory.RDO.Id);
             WorkingHoursCategory read = Manager.RetrieveCategory(added.Id);
             Assert.Equal(new object[] { "Study Day " + id, Color.Teal.ToArgb(), imageId }, new object[] { read.Description, read.Colour, read.ImageId });
+            Assert.Equal("Training Day " + id, Manager.RetrieveCategory(second.Id).Description);
         }
 
         [Fact]

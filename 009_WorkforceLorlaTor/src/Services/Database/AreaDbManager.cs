@@ -314,14 +314,12 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public void Delete(Guid id)
         {
-            foreach (Area child in RetrieveAreaListFromParent(id).Where(o => o.Id != id))
+            foreach (Area area in RetrieveAreaListFromParent(id))
             {
-                Delete(child.Id);
+                this.Execute("DELETE FROM AreaEmployeeType WHERE AreaId=@Id", IdParameter("@Id", area.Id));
+                this.Execute("DELETE FROM AreaRevenueStreams WHERE AreaId=@Id", IdParameter("@Id", area.Id));
+                this.Execute("DELETE FROM Area WHERE Id=@Id", IdParameter("@Id", area.Id));
             }
-
-            this.Execute("DELETE FROM AreaEmployeeType WHERE AreaId=@Id", IdParameter("@Id", id));
-            this.Execute("DELETE FROM AreaRevenueStreams WHERE AreaId=@Id", IdParameter("@Id", id));
-            this.Execute("DELETE FROM Area WHERE Id=@Id", IdParameter("@Id", id));
         }
 
         public void Delete(Guid siteId, string name)
@@ -420,9 +418,18 @@ namespace Workforce.LorlaTor.Services.Database
             return RetrieveAreas("a.SiteId=@SiteId AND a.Id<>a.SiteId", IdParameter("@SiteId", siteId));
         }
 
+        /// <summary>
+        /// The area itself and every area under it, at any depth.
+        /// </summary>
         public IEnumerable<Area> RetrieveAreaListFromParent(Guid parentId)
         {
-            return RetrieveAreas("a.SuperAreaId=@ParentId", IdParameter("@ParentId", parentId));
+            List<Area> areas = RetrieveAreas("a.Id=@ParentId", IdParameter("@ParentId", parentId)).ToList();
+            for (int i = 0; i < areas.Count; i++)
+            {
+                areas.AddRange(RetrieveAreas("a.SuperAreaId=@ParentId", IdParameter("@ParentId", areas[i].Id)));
+            }
+
+            return areas;
         }
 
         public Collection<Area> RetrieveSiteList(Guid groupId)

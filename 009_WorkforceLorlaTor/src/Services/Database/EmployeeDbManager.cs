@@ -429,7 +429,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         /// <summary>
         /// The employee type and wage classification for the employee, whether or not the employee
-        /// still holds it (IsFirst tells whether it is the default one).
+        /// still holds it (IsFirst tells whether it is the default one); an empty classification
+        /// where no employee type matches, whose ids the caller sets.
         /// </summary>
         public EmployeeTypeClassification RetrieveClassification(Guid employeeId, Guid employeeTypeId, Guid classificationId)
         {
@@ -441,7 +442,7 @@ namespace Workforce.LorlaTor.Services.Database
                     command.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
                     command.CreateParameter("@EmployeeTypeId", DbType.Guid, employeeTypeId);
                     command.CreateParameter("@ClassificationId", DbType.Guid, classificationId);
-                }, null, employeeId).FirstOrDefault();
+                }, null, employeeId).FirstOrDefault() ?? new EmployeeTypeClassification();
         }
 
         public EmployeeTypeClassification RetrieveClassification(Guid rosterDetailId, CostType costType)
@@ -638,9 +639,14 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public EmployeeAreaLookupDictionary RetrieveEmployeeAreaLookup(Guid groupId, bool includeTerminated)
         {
+            return RetrieveEmployeeAreaLookup(groupId, "SELECT ea.EmployeeId, ea.AreaId FROM EmployeeArea ea INNER JOIN Employee e ON e.Id = ea.EmployeeId WHERE e.GroupId=@GroupId" +
+                (includeTerminated ? string.Empty : NotTerminated));
+        }
+
+        private EmployeeAreaLookupDictionary RetrieveEmployeeAreaLookup(Guid groupId, string sql)
+        {
             var lookup = new EmployeeAreaLookupDictionary();
-            foreach (KeyValuePair<Guid, Guid> item in this.ReadList("SELECT ea.EmployeeId, ea.AreaId FROM EmployeeArea ea INNER JOIN Employee e ON e.Id = ea.EmployeeId WHERE e.GroupId=@GroupId" +
-                    (includeTerminated ? string.Empty : NotTerminated), command => command.CreateParameter("@GroupId", DbType.Guid, groupId),
+            foreach (KeyValuePair<Guid, Guid> item in this.ReadList(sql, command => command.CreateParameter("@GroupId", DbType.Guid, groupId),
                 reader => new KeyValuePair<Guid, Guid>(DBUtilities.ValueAsUniqueIdentifier(reader, "EmployeeId"), DBUtilities.ValueAsUniqueIdentifier(reader, "AreaId"))))
             {
                 lookup.AddEmployeeArea(item.Key, item.Value);
@@ -649,9 +655,14 @@ namespace Workforce.LorlaTor.Services.Database
             return lookup;
         }
 
+        /// <summary>
+        /// The areas each of the group's current employees may work in: those listed for an employee
+        /// limited by area, every area of the group for the others.
+        /// </summary>
         public EmployeeAreaLookupDictionary RetrieveCurrentEmployeesAreaLookup(Guid groupId)
         {
-            return RetrieveEmployeeAreaLookup(groupId, false);
+            return RetrieveEmployeeAreaLookup(groupId, "SELECT ea.EmployeeId, ea.AreaId FROM EmployeeArea ea INNER JOIN Employee e ON e.Id = ea.EmployeeId WHERE e.GroupId=@GroupId AND e.LimitByArea=1" +
+                NotTerminated + " UNION SELECT e.Id AS EmployeeId, a.Id AS AreaId FROM Employee e INNER JOIN Area a ON a.GroupId = e.GroupId WHERE e.GroupId=@GroupId AND e.LimitByArea=0" + NotTerminated);
         }
 
         /// <summary>

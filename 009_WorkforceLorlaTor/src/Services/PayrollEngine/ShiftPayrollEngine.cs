@@ -359,7 +359,8 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 activity.ApplicableFrom = container.WeekendingDate;
                 activity.ApplicableTo = container.WeekendingDate;
                 activity.PayItemUnits = 1;
-                activity.PayItemRate = (decimal)recurring.Amount;
+                // A deduction is paid as a negative amount, as a wage adjustment's is.
+                activity.PayItemRate = recurring.Penalty.IsDeduction ? -1 * Math.Abs((decimal)recurring.Amount) : (decimal)recurring.Amount;
                 activity.Classification = recurring.Penalty.PenaltyType.Classification;
                 activity.Description = recurring.Penalty.Description;
                 activity.ProcessRecord = (int)HandleActivity.Process;

@@ -279,7 +279,13 @@ namespace WorkforceManagement.Views.Penalties
 
         private void OnOk(object sender, EventArgs e)
         {
-            validationFailed = false;
+            // The presenter checks again only what has changed since its last Save; a failed check
+            // with nothing changed since keeps the editor open.
+            if (RequiresSave)
+            {
+                validationFailed = false;
+            }
+
             presenter.Save();
             if (!validationFailed)
             {
