@@ -21,6 +21,17 @@ namespace Database.Tests
     [Collection("Database")]
     public class PayrollPreprocesserTests
     {
+        /// <summary>
+        /// The program's container with the default site settings.
+        /// </summary>
+        private static IUnityContainer Program()
+        {
+            var program = new UnityContainer();
+            new ServicesConfigurator().Configure(program);
+            program.RegisterInstance<IConfiguration>(WorkforceDefaultConfiguration.DefaultConfiguration());
+            return program;
+        }
+
         [Fact]
         public void RosterOfTheWeekIsReadIntoThePayrollContainer()
         {
@@ -54,10 +65,7 @@ namespace Database.Tests
                 null, null, employeeTypeId, level1Id, dutyId);
 
             // The week's preprocessing as the program's container builds it, on these rows alone.
-            var program = new UnityContainer();
-            new ServicesConfigurator().Configure(program);
-            program.RegisterInstance<IConfiguration>(WorkforceDefaultConfiguration.DefaultConfiguration());
-            PayrollContainer container = program.Resolve<PayrollPreprocesser>().Preprocess(SecurityUser.SupportUser.Id, weekending, groupId, CostType.Projected);
+            PayrollContainer container = Program().Resolve<PayrollPreprocesser>().Preprocess(SecurityUser.SupportUser.Id, weekending, groupId, CostType.Projected);
 
             PayrollEmployee payrollEmployee = container.Employees.Single();
             Assert.Equal("Hopper", payrollEmployee.Employee.LastName);
@@ -99,9 +107,7 @@ namespace Database.Tests
         {
             Guid employeeId = Guid.NewGuid();
             DatabaseFixture.Execute("INSERT INTO Employee (Id, GroupId, FirstName, LastName, EmployStatusCodeId) VALUES (@p0, @p1, 'Anna', 'Smith', 2)", employeeId, Guid.NewGuid());
-            var program = new UnityContainer();
-            new ServicesConfigurator().Configure(program);
-            program.RegisterInstance<IConfiguration>(WorkforceDefaultConfiguration.DefaultConfiguration());
+            IUnityContainer program = Program();
             PayrollEmployee employee = new PayrollContainer().AddPayrollEmployee(employeeId);
             employee.Employee = program.Resolve<IEmployeeManager>().Retrieve(employeeId);
 

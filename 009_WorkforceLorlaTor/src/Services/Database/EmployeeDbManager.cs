@@ -167,6 +167,8 @@ namespace Workforce.LorlaTor.Services.Database
 
         private const string NotTerminated = " AND e.EmployStatusCodeId<>3";
 
+        private const string ListedAreas = "SELECT ea.EmployeeId, ea.AreaId FROM EmployeeArea ea INNER JOIN Employee e ON e.Id = ea.EmployeeId WHERE e.GroupId=@GroupId";
+
         private const string NotTerminatedBefore = " AND (e.EmployStatusCodeId<>3 OR e.TerminationDate>=@TerminatedAfter)";
 
         private const string SeenByUser = " AND e.DefaultAreaId IN (SELECT AreaId FROM dbo.UserDepartments(@UserId))";
@@ -639,8 +641,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public EmployeeAreaLookupDictionary RetrieveEmployeeAreaLookup(Guid groupId, bool includeTerminated)
         {
-            return RetrieveEmployeeAreaLookup(groupId, "SELECT ea.EmployeeId, ea.AreaId FROM EmployeeArea ea INNER JOIN Employee e ON e.Id = ea.EmployeeId WHERE e.GroupId=@GroupId" +
-                (includeTerminated ? string.Empty : NotTerminated));
+            return RetrieveEmployeeAreaLookup(groupId, ListedAreas + (includeTerminated ? string.Empty : NotTerminated));
         }
 
         private EmployeeAreaLookupDictionary RetrieveEmployeeAreaLookup(Guid groupId, string sql)
@@ -661,8 +662,8 @@ namespace Workforce.LorlaTor.Services.Database
         /// </summary>
         public EmployeeAreaLookupDictionary RetrieveCurrentEmployeesAreaLookup(Guid groupId)
         {
-            return RetrieveEmployeeAreaLookup(groupId, "SELECT ea.EmployeeId, ea.AreaId FROM EmployeeArea ea INNER JOIN Employee e ON e.Id = ea.EmployeeId WHERE e.GroupId=@GroupId AND e.LimitByArea=1" +
-                NotTerminated + " UNION SELECT e.Id AS EmployeeId, a.Id AS AreaId FROM Employee e INNER JOIN Area a ON a.GroupId = e.GroupId WHERE e.GroupId=@GroupId AND e.LimitByArea=0" + NotTerminated);
+            return RetrieveEmployeeAreaLookup(groupId, ListedAreas + " AND e.LimitByArea=1" + NotTerminated +
+                " UNION SELECT e.Id AS EmployeeId, a.Id AS AreaId FROM Employee e INNER JOIN Area a ON a.GroupId = e.GroupId WHERE e.GroupId=@GroupId AND e.LimitByArea=0" + NotTerminated);
         }
 
         /// <summary>
