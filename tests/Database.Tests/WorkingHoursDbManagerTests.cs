@@ -130,7 +130,7 @@ namespace Database.Tests
 
             manager.Delete(hours.Id);
             manager.DeleteCategory(category.Id);
-            Assert.Null(manager.RetrieveCategory(category.Id));
+            Assert.Equal(Guid.Empty, manager.RetrieveCategory(category.Id).Id);
             Assert.False(manager.CategoryExists(category.Description));
         }
     }

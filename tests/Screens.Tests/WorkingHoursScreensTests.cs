@@ -195,9 +195,12 @@ namespace Screens.Tests
                 WorkingHoursCategory partDay = listed.Single(o => o.Id == WorkingHoursCategory.PartDay.Id);
                 presenter.UpdateDescription(partDay, "RDO");
                 Assert.Equal("Part Day", partDay.Description);
+                presenter.NewCategory();
+                presenter.UpdateDescription(listed.Last(), "part day");
             });
 
-            Assert.Equal(new[] { "Cannot remove this category as it has associated working hours", "A Category with the description RDO already exists" }, errors);
+            Assert.Equal(new[] { "Cannot remove this category as it has associated working hours", "A Category with the description RDO already exists",
+                "A Category with the description Part Day already exists" }, errors);
             Assert.Equal("Part Day", Manager.RetrieveCategory(WorkingHoursCategory.PartDay.Id).Description);
         }
     }

@@ -384,10 +384,13 @@ namespace Workforce.LorlaTor.Services.Database
             this.Execute("DELETE FROM WorkingHoursCategory WHERE Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
         }
 
+        /// <summary>
+        /// The category with the id; an empty category where none matches (a new one's Id is empty).
+        /// </summary>
         public WorkingHoursCategory RetrieveCategory(Guid id)
         {
             Collection<WorkingHoursCategory> list = SelectCategories(" WHERE whc.Id=@Id", cmd => DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, id));
-            return list.Count == 0 ? null : list[0];
+            return list.Count == 0 ? new WorkingHoursCategory() : list[0];
         }
 
         public Collection<WorkingHoursCategory> RetrieveCategories()

@@ -24,7 +24,7 @@ namespace WorkforceManagement.Views.RecurringAllowancesDeductions
         private readonly ComboBox employee = new ComboBox { Left = 80, Top = 10, Width = 220, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly ListView recurring = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill };
         private readonly ComboBox penalty = new ComboBox { Left = 80, Top = 10, Width = 220, DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Description" };
-        private readonly NumericUpDown amount = new NumberBox { Left = 370, Top = 10, Width = 90, DecimalPlaces = 2, Maximum = 1000000 };
+        private readonly NumericUpDown amount = new NumberBox { Left = 370, Top = 10, Width = 90, DecimalPlaces = 2, Minimum = -1000000, Maximum = 1000000 };
         private readonly CheckBox paidIfExceedsGross = new CheckBox { Text = "Paid if it exceeds the gross", Left = 80, Top = 40, Width = 200 };
         private readonly CheckBox paidIfNotRostered = new CheckBox { Text = "Paid if not rostered", Left = 290, Top = 40, Width = 170 };
         private readonly Button add = new Button { Text = "Add" };
