@@ -33,6 +33,7 @@ namespace RENDALOR.Printing.Core
 		public PrintableElement AddElement()
 		{
 			var element = new PrintableElement();
+			element.Attribute = PrintAttribute.None;
 			Add(element);
 			return element;
 		}
