@@ -95,7 +95,7 @@ namespace Workforce.Google
                 if (calendar.NotAvailable.IsFullDay)
                 {
                     newEvent.Start = new EventDateTime() { Date = startDate.ToString("yyyy-MM-dd") };
-                    newEvent.End = new EventDateTime() { Date = endDate.ToString("yyyy-MM-dd") };
+                    newEvent.End = new EventDateTime() { Date = startDate.AddDays(days).ToString("yyyy-MM-dd") };
 
                     newEvent.Summary = calendar.Employee + " " + calendar.NotAvailable.DayType.Description;
                 }

@@ -65,7 +65,7 @@ namespace Google.Tests
             var saved = JObject.Parse(File.ReadAllText(EventFile(day)));
             Assert.Equal(day.Id.ToString("N"), (string)saved["id"]);
             Assert.Equal("2024-05-06", (string)saved["start"]["date"]);
-            Assert.Equal("2024-05-06", (string)saved["end"]["date"]);
+            Assert.Equal("2024-05-07", (string)saved["end"]["date"]);
             Assert.Equal("Smith, Anna Annual Leave", (string)saved["summary"]);
             Assert.Equal("anna.smith@example.com", (string)saved["attendees"][0]["email"]);
             Assert.Equal("Smith, Anna", (string)saved["attendees"][0]["displayName"]);
