@@ -70,10 +70,9 @@ namespace Workforce.REST
             // search=date asks the service to filter by the date range; filterOnActionedDate does
             // not reach the request.
             request.AddParameter("search", "date", ParameterType.QueryString);
-            // The DateTime values are passed to RestSharp as they are, so their text form is
-            // whatever RestSharp produces, unlike the fixed format used for public calendar dates.
-            request.AddParameter("startDate", startDate, ParameterType.QueryString);
-            request.AddParameter("endDate", endDate, ParameterType.QueryString);
+            // The DateTime values are sent in the same fixed format used for public calendar dates.
+            request.AddParameter("startDate", startDate.ToString("yyyy-MM-dd HH:mm:ss"), ParameterType.QueryString);
+            request.AddParameter("endDate", endDate.ToString("yyyy-MM-dd HH:mm:ss"), ParameterType.QueryString);
 
             WorkforceApi api = new WorkforceApi();
             List<EmployeeLeaveAuditLogDTO> list = api.Execute<List<EmployeeLeaveAuditLogDTO>>(request);
@@ -122,8 +121,8 @@ namespace Workforce.REST
             request.AddParameter("employeeId", employeeId, ParameterType.UrlSegment);
             // Same date-range search parameters as the audit log query.
             request.AddParameter("search", "date", ParameterType.QueryString);
-            request.AddParameter("startDate", startDate, ParameterType.QueryString);
-            request.AddParameter("endDate", endDate, ParameterType.QueryString);
+            request.AddParameter("startDate", startDate.ToString("yyyy-MM-dd HH:mm:ss"), ParameterType.QueryString);
+            request.AddParameter("endDate", endDate.ToString("yyyy-MM-dd HH:mm:ss"), ParameterType.QueryString);
 
             WorkforceApi api = new WorkforceApi();
             List<CalendarBlockedRangeDTO> list = api.Execute<List<CalendarBlockedRangeDTO>>(request);
