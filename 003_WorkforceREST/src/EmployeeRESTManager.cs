@@ -126,9 +126,8 @@ namespace Workforce.REST
             request.AddParameter("employeeId", employeeId, ParameterType.UrlSegment);
             WorkforceApi api = new WorkforceApi();
             var result = api.Execute<EmployeeDTO>(request);
-            // Unlike the card lookups, this checks Id without a null check first, so a null result
-            // throws here rather than returning null. An empty Id means no such employee.
-            if (result.Id == Guid.Empty)
+            // Like the card lookups, a null result returns null. An empty Id means no such employee.
+            if (result == null || result.Id == Guid.Empty)
                 return null;
             return Mapper.Map<Employee>(result);
         }
