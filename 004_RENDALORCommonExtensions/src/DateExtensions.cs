@@ -609,11 +609,12 @@ namespace RENDALOR.Common.Extensions
             
             // The extra minute is added only after the year, month, day and hour have already been
             // compared, so it can only change the minute comparison.
+            int minute = dateTime.Minute;
             if (dateTime.Second > 29)
-                dateTime = dateTime.AddMinutes(1);
-            if (dateTime.Minute > smallDateTime.Minute)
+                minute++;
+            if (minute > smallDateTime.Minute)
                 return 1;
-            else if (dateTime.Minute < smallDateTime.Minute)
+            else if (minute < smallDateTime.Minute)
                 return -1;
 
             return 0;
