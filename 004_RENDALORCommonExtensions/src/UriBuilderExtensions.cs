@@ -1,7 +1,7 @@
 /*
  * Edits the query string of a UriBuilder in place and returns the same builder so calls can be
  * chained. Each method parses the current Query with HttpUtility.ParseQueryString into a
- * NameValueCollection, changes it, and rebuilds the text through the private AsKeyValuePairs
+ * NameValueCollection, changes it, and rebuilds the text through the private AsEncodedKeyValuePairs
  * iterator and ListExtensions.ToConcatenatedString, joining key=value pairs with '&'. Entries
  * parsed without a key are written back as their bare value.
  */
@@ -37,10 +37,10 @@ namespace RENDALOR.Common.Extensions
             // not there.
             parsedParams.Set(key, value);
 
-            // Values are written back as the parsed, decoded text. A key that appeared several
-            // times comes back once, with its values joined by commas.
+            // Keys and values are written back URL-encoded, with one pair for each value of a
+            // key that appeared several times.
             string joinedParams = parsedParams
-                .AsKeyValuePairs()
+                .AsEncodedKeyValuePairs()
                 .ToConcatenatedString(pair => pair.Key == null ? pair.Value : pair.Key + "=" + pair.Value, "&");
 
             uri.Query = joinedParams;
@@ -55,7 +55,7 @@ namespace RENDALOR.Common.Extensions
         public static UriBuilder SetQueryParam(this UriBuilder uri, NameValueCollection collection)
         {
             string joinedParams = collection
-                .AsKeyValuePairs()
+                .AsEncodedKeyValuePairs()
                 .ToConcatenatedString(pair => pair.Key == null ? pair.Value : pair.Key + "=" + pair.Value, "&");
 
             uri.Query = joinedParams;
@@ -72,7 +72,7 @@ namespace RENDALOR.Common.Extensions
             parsedParams.Remove(key);
 
             string joinedParams = parsedParams
-                .AsKeyValuePairs()
+                .AsEncodedKeyValuePairs()
                 .ToConcatenatedString(pair => pair.Key == null ? pair.Value : pair.Key + "=" + pair.Value, "&");
 
             uri.Query = joinedParams;
@@ -101,6 +101,17 @@ namespace RENDALOR.Common.Extensions
             foreach (string key in collection.AllKeys)
             {
                 yield return new KeyValuePair<string, string>(key, collection.Get(key));
+            }
+        }
+
+        private static IEnumerable<KeyValuePair<string, string>> AsEncodedKeyValuePairs(this NameValueCollection collection)
+        {
+            foreach (string key in collection.AllKeys)
+            {
+                foreach (string value in collection.GetValues(key) ?? new string[] { null })
+                {
+                    yield return new KeyValuePair<string, string>(HttpUtility.UrlEncode(key), HttpUtility.UrlEncode(value));
+                }
             }
         }
 
