@@ -919,9 +919,13 @@ namespace RENDALOR.Configuration
                     // or whose first element is null....
                     Array values = (Array)value;
 
-                    if (values.GetUpperBound(0) != 0)
+                    if (values.Length != 0)
                     {
                         value = values.GetValue(0);
+                    }
+                    else
+                    {
+                        value = null;
                     }
                 }
                 else if (value is IList)
