@@ -73,7 +73,8 @@ namespace RENDALOR.Configuration
 			get { return base.ListDelimiter; }
 			set
 			{
-				((BaseConfiguration)imMemoryConfiguration).ListDelimiter = value;
+				BaseConfiguration imConfig = imMemoryConfiguration as BaseConfiguration;
+				if (imConfig != null) imConfig.ListDelimiter = value;
 				base.ListDelimiter = value;
 			}
 		}
@@ -83,7 +84,8 @@ namespace RENDALOR.Configuration
 			get { return base.IsDelimiterParsingDisblaed; }
 			set
 			{
-				((BaseConfiguration)imMemoryConfiguration).IsDelimiterParsingDisblaed = value;
+				BaseConfiguration imConfig = imMemoryConfiguration as BaseConfiguration;
+				if (imConfig != null) imConfig.IsDelimiterParsingDisblaed = value;
 				base.IsDelimiterParsingDisblaed = value;
 			}
 		}
@@ -100,14 +102,14 @@ namespace RENDALOR.Configuration
 
 		/// <summary>
 		/// Add new IConfiguration to the CompositeConfiguration object.
-		/// Later IConfiguration added would be the first file to be looked 
-		/// into the assigned IConfigurations for a particular property. 
-		/// In-Memory-Configuration will always be the first file.
+		/// Later IConfiguration added would be looked into after the
+		/// previously assigned IConfigurations for a particular property. 
+		/// In-Memory-Configuration will always be the last file.
 		/// </summary>
 		/// <param name="config">IConfiguration to be added.</param>
 		public void AddConfiguration(IConfiguration config)
 		{
-			/* In-Memory-configuration should always be the first file being looked */
+			/* In-Memory-configuration should always be the last file being looked */
 			if (!configList.Contains(config))
 			{
 				configList.Insert(configList.IndexOf(imMemoryConfiguration), config);
@@ -329,7 +331,7 @@ namespace RENDALOR.Configuration
 
 				// clone the list and the in-memory-configuration, otherwise we only get a shallow copy
                 copy.configList = new List<IConfiguration>();
-				copy.imMemoryConfiguration = (BaseConfiguration)ConfigurationUtils.Clone(InMemoryConfiguration);
+				copy.imMemoryConfiguration = (IConfiguration)ConfigurationUtils.Clone(InMemoryConfiguration);
 				copy.configList.Add(copy.InMemoryConfiguration);
 				
 				foreach(IConfiguration conf in configList)
