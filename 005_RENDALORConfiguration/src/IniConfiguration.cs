@@ -29,7 +29,7 @@ namespace RENDALOR.Configuration
 		// methods
 
 		private string FormatValue(string value) {
-			if (value.IndexOfAny(COMMENT.ToCharArray()) >= 0) {
+			if (value.IndexOfAny(COMMENT.ToCharArray()) >= 0 || value.StartsWith("\"") || value.StartsWith("\'")) {
 				return String.Format("\"{0}\"",value.Replace("\"","\\\""));
 			}
 			return value;
@@ -152,6 +152,16 @@ namespace RENDALOR.Configuration
 				
 			// enumerate through the sections
 			IEnumerable<string> sections = Sections;
+			// properties outside any section are written before the first section
+			foreach (string key in GetKeys().Where(k => k.IndexOf(".") < 0)) {
+				object value = GetProperty(key);
+				foreach (object v in (value is IList ? (IList)value : new object[] { value })) {
+					writer.Write(key);
+					writer.Write(" = ");
+					writer.Write(FormatValue(v.ToString()));
+					writer.WriteLine();
+				}
+			}
 			foreach (string section in sections) {
 				// section
 				writer.Write("[");
