@@ -46,15 +46,21 @@ namespace RENDALOR.Database.Comparator.Core
 
 		private DbTable OrderedTable(DbTable table)
 		{
+			return OrderedTable(table, new Collection<DbTable>());
+		}
+
+		private DbTable OrderedTable(DbTable table, Collection<DbTable> path)
+		{
+			path.Add(table);
 			var retVal = table;
 			for (int i = 0; i < table.ReferentialConstraints.Count; i++)
 			{
 				if (m_extractedTables.Any(o => o.TableName.Equals(table.ReferentialConstraints.ElementAt(i).PrimaryKeyTable, StringComparison.InvariantCultureIgnoreCase)) == false)
 				{
 					var newTable = Tables.FirstOrDefault(o => o.TableName.Equals(table.ReferentialConstraints.ElementAt(i).PrimaryKeyTable, StringComparison.InvariantCultureIgnoreCase));
-					if (newTable != null && !newTable.TableName.Equals(table.TableName, StringComparison.InvariantCultureIgnoreCase))
+					if (newTable != null && !newTable.TableName.Equals(table.TableName, StringComparison.InvariantCultureIgnoreCase) && !path.Contains(newTable))
 					{
-						return OrderedTable(newTable);
+						return OrderedTable(newTable, path);
 					}
 				}
 			}
