@@ -75,6 +75,7 @@ namespace RENDALOR.Database.Comparator.Core
 					isReinstall = true;
 				}
 
+				ConnectionString = package.ConnectionString;
 				if (isReinstall)
 				{
 					CreatePhysicalDb(package.DatabaseName);
@@ -412,8 +413,8 @@ namespace RENDALOR.Database.Comparator.Core
 			if (RENDALORDatabase.DatabaseExists(dbName, ConnectionString))
 			{
 				RENDALORDatabase.DropDatabase(dbName, ConnectionString);
-				RENDALORDatabase.CreateDatabase(dbName, ConnectionString);
 			}
+			RENDALORDatabase.CreateDatabase(dbName, ConnectionString);
 		}
 	}
 }
