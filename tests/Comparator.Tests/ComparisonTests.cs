@@ -159,9 +159,9 @@ namespace Comparator.Tests
 
             Assert.Equal(new[]
             {
-                "UPDATE [Staff] SET [Code]='' WHERE Code IS NULL" + NL +
+                "UPDATE [Staff] SET [Code]='' WHERE [Code] IS NULL" + NL +
                 "ALTER TABLE [Staff] ALTER COLUMN [Code] varchar (10) NOT NULL" + NL,
-                "UPDATE [Staff] SET [Hours]=0 WHERE Hours IS NULL" + NL +
+                "UPDATE [Staff] SET [Hours]=0 WHERE [Hours] IS NULL" + NL +
                 "ALTER TABLE [Staff] ALTER COLUMN [Hours] int NOT NULL" + NL
             }, sql);
         }

@@ -26,7 +26,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 if (dict.RequiresPrecision(c.XType))
                     metaData.Add(new SqlMetaData(c.ColumnName, dict.DbType(c.XType), (byte)c.NumericPrecision, (byte)c.NumericScale));
                 else if (dict.RequiresLength(c.XType))
-                    metaData.Add(new SqlMetaData(c.ColumnName, dict.DbType(c.XType), (long)c.Length));
+                    metaData.Add(new SqlMetaData(c.ColumnName, dict.DbType(c.XType), c.Length == int.MaxValue ? SqlMetaData.Max : (long)c.Length));
                 else
                     metaData.Add(new SqlMetaData(c.ColumnName, dict.DbType(c.XType)));
             }
@@ -55,6 +55,8 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                         for (int i = 0; i < defaultValue.Length; i++)
                             if (defaultValue.Substring(i).IndexOf("()") != 0)   // remove ()
                                 value += defaultValue[i];
+                            else
+                                i++;
 
                         break;
                     default:
@@ -99,7 +101,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
 
                 }
 
-                buffer.AppendLine("UPDATE [" + newColumn.ParentTable + "] SET [" + newColumn.ColumnName + "]=" + defaultValue + " WHERE " + newColumn.ColumnName + " IS NULL");
+                buffer.AppendLine("UPDATE [" + newColumn.ParentTable + "] SET [" + newColumn.ColumnName + "]=" + defaultValue + " WHERE [" + newColumn.ColumnName + "] IS NULL");
             }
 
             buffer.Append(ColumnDefinition(newColumn, false));
@@ -225,11 +227,11 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
             
             add = "CREATE " + unique + clustered + "INDEX " + index.IndexName + " ON [" + index.TableName + "] (" + columns + ")";
 
-            if (index.FillFactor != 0)
-                add += " WITH FILLFACTOR=" + index.FillFactor.ToString();
-
             if (string.IsNullOrEmpty(index.Filter) == false)
                 add += " WHERE " + index.Filter;
+
+            if (index.FillFactor != 0)
+                add += " WITH FILLFACTOR=" + index.FillFactor.ToString();
 
             return add;
         }
@@ -367,7 +369,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 return string.Empty;
 
             return string.Format("exec sp_addextendedproperty '{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'",
-                value.Name, value.Value, "user", "dbo", "table", column.ParentTable, "column", column.ColumnName);
+                value.Name, (value.Value + string.Empty).Replace("'", "''"), "user", "dbo", "table", column.ParentTable, "column", column.ColumnName);
         }
 
         public string UpdateExtendedProperty(DbColumn column, ExtendedProperty value)
@@ -377,7 +379,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 return string.Empty;
 
             return string.Format("exec sp_updateextendedproperty '{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}'",
-                value.Name, value.Value, "user", "dbo", "table", column.ParentTable, "column", column.ColumnName);
+                value.Name, (value.Value + string.Empty).Replace("'", "''"), "user", "dbo", "table", column.ParentTable, "column", column.ColumnName);
         }
 
         public string DropExtendedProperty(DbColumn column, ExtendedProperty value)
@@ -415,9 +417,6 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
 
                 buffer.Append(string.Format("ALTER TABLE [{0}]{1}[{2}] {3}", column.ParentTable, addRule, column.ColumnName, dataType));
 
-                if (isAdd && column.IsIdentity)
-                    buffer.Append(" IDENTITY(1,1)");
-
                 // Include length information where applicable
                 if (DbDictionaryFactory.Dictionary().RequiresLength(dataType))
                 {
@@ -445,6 +444,9 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                     else
                         buffer.Append(" (" + precision.ToString() + "," + scale.ToString() + ")");
                 }
+
+                if (isAdd && column.IsIdentity)
+                    buffer.Append(" IDENTITY(1,1)");
 
                 if (DbDictionaryFactory.Dictionary().RequiresCollation(dataType) && string.IsNullOrEmpty(column.Collation) == false)
                     buffer.AppendFormat(" COLLATE {0}", column.Collation);
