@@ -49,7 +49,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 }
                 StringBuilder buffer = new StringBuilder();
                 log.DebugFormat("Importing SQL from File [{0}]", filename);
-                FileStream fs = new FileStream(filename, FileMode.Open);
+                FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
                 try
                 {
@@ -114,11 +114,11 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 SQLFile file = fileList.File(i);
                 log.InfoFormat("Importing stored procedure {0}", file.SQLObjectName);
 
-                if (ObjectExists(file.SQLObjectName))
-                    DropStoredProcedure(file.SQLObjectName);
-
                 try
                 {
+                    if (ObjectExists(file.SQLObjectName))
+                        DropStoredProcedure(file.SQLObjectName);
+
                     ImportFromFile(BuildFileName(fileList.BaseDirectory, file.Name));
                 }
                 catch (Exception exc)
@@ -139,10 +139,10 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 SQLFile file = fileList.File(i);
                 log.InfoFormat("Importing trigger {0}", file.SQLObjectName);
 
-                if (ObjectExists(file.SQLObjectName))
-                    DropTrigger(file.SQLObjectName);
                 try
                 {
+                    if (ObjectExists(file.SQLObjectName))
+                        DropTrigger(file.SQLObjectName);
                     ImportFromFile(BuildFileName(fileList.BaseDirectory, file.Name));
                 }
                 catch (Exception exc)
@@ -162,11 +162,11 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
             {
                 SQLFile file = fileList.File(i);
                 log.InfoFormat("Importing view {0}", file.SQLObjectName);
-                if (ObjectExists(file.SQLObjectName))
-                    DropView(file.SQLObjectName);
-
                 try
                 {
+                    if (ObjectExists(file.SQLObjectName))
+                        DropView(file.SQLObjectName);
+
                     ImportFromFile(BuildFileName(fileList.BaseDirectory, file.Name));
                 }
                 catch (Exception exc)
