@@ -801,7 +801,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                                         INNER JOIN syscolumns 
                                             ON sysobjects.id = syscolumns.id
                                         INNER JOIN systypes 
-                                            ON syscolumns.xtype = systypes.xtype
+                                            ON syscolumns.xtype = systypes.xtype AND systypes.xusertype = systypes.xtype
                                         LEFT JOIN syscomments 
                                             ON syscolumns.cdefault = syscomments.id
                                         LEFT JOIN syscomments s2 
@@ -1305,6 +1305,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                             }
                             catch (SqlException)
                             {
+                                throw;
                             }
                         }
                     }
