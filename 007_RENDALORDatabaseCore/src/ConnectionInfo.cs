@@ -1196,22 +1196,23 @@ namespace RENDALOR.Database.Core
         /// </summary>
         private void ParseDataSource()
         {
+            DataSourceServer = string.Empty;
             // IndexOf greater than zero ignores a separator at position 0, so a value such as
             // "\inst" is not cut to an empty host. For example, "srv\inst" gives "srv".
             if (DataSource.IndexOf('\\') > 0)
             {
                 DataSourceServer = DataSource.Substring(0, DataSource.IndexOf('\\'));
             }
-            // Runs after the backslash check and overwrites it. "srv,1433" gives "srv", but
-            // "srv\inst,1433" gives "srv\inst", because the cut happens at the comma.
-            if (DataSource.IndexOf(',') > 0)
+            // Runs only when the backslash check set no host. "srv,1433" gives "srv", and
+            // "srv\inst,1433" keeps "srv" from the backslash cut.
+            if (DataSource.IndexOf(',') > 0 && DataSourceServer.Length == 0)
             {
                 DataSourceServer = DataSource.Substring(0, DataSource.IndexOf(','));
             }
 
             // Compared in lower case with the invariant culture, so "(LOCAL)" also matches and
             // becomes 127.0.0.1.
-            if (DataSource.ToLower(CultureInfo.InvariantCulture) == "(local)")
+            if ((DataSourceServer.Length == 0 ? DataSource : DataSourceServer).ToLower(CultureInfo.InvariantCulture) == "(local)")
             {
                 DataSourceServer = "127.0.0.1";
             }
