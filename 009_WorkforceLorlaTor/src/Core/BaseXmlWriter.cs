@@ -62,8 +62,13 @@ namespace Workforce.LorlaTor.Core
 		public IXPathNavigable CreateElement(IXPathNavigable parent, string nodeName)
 		{
 			XmlNode node = doc.CreateElement(nodeName);
+			XmlNode parentNode = parent as XmlNode;
 
-			if (parent != null)
+			if (parentNode != null && (parentNode == doc || parentNode.OwnerDocument == doc))
+			{
+				parentNode.AppendChild(node);
+			}
+			else if (parent != null)
 			{
 				parent.CreateNavigator().AppendChild(node.CreateNavigator());
 			}
