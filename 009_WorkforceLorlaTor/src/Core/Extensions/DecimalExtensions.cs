@@ -15,6 +15,11 @@ namespace Workforce.LorlaTor.Core.Extensions
       decimal hours = Math.Truncate(source);
       decimal minutes = Math.Abs(Math.Round(source - hours, 2) * 60M);
       hours = Math.Abs(hours);
+      if (minutes >= 60M)
+      {
+        hours += 1M;
+        minutes -= 60M;
+      }
 
       if (source < 0)
       {
