@@ -75,7 +75,16 @@ namespace Workforce.LorlaTor.Core.Notes
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + NoteType.GetHashCode();
+                hash = hash * 31 + Weekending.GetHashCode();
+                hash = hash * 31 + IsWarning.GetHashCode();
+                hash = hash * 31 + GroupId.GetHashCode();
+                hash = hash * 31 + CostType.GetHashCode();
+                return hash;
+            }
         }
 
         protected abstract string GetWarningMessage();
