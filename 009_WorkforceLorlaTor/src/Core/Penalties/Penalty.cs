@@ -428,7 +428,9 @@ namespace Workforce.LorlaTor.Core.Penalties
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone();
+            Penalty copy = (Penalty)this.MemberwiseClone();
+            copy.daysToApply = new Collection<DayOfWeek>(new List<DayOfWeek>(daysToApply));
+            return copy;
         }
 
         #endregion
