@@ -363,12 +363,14 @@ namespace Workforce.LorlaTor.Core
         #region ICloneable Members
 
         /// <summary>
-        /// MemberwiseClone copies field values, so the clone shares the same daysWorking array and
-        /// a day change on either one shows in both, while the other fields are independent.
+        /// MemberwiseClone copies field values and the daysWorking array is copied as well, so a
+        /// day change on either one does not show in the other, and the other fields are independent.
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone();
+            RevenueForecastDailyConfig clone = (RevenueForecastDailyConfig)this.MemberwiseClone();
+            clone.daysWorking = (bool[])daysWorking.Clone();
+            return clone;
         }
 
         #endregion
