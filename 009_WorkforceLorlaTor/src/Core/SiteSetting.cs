@@ -104,7 +104,7 @@ namespace Workforce.LorlaTor.Core
 		{
 			DateTime startDate = RosterCycleStartDateTime;
 			int noStandardWorkingWeeks = NoStandardWorkingWeeks;
-			if (noStandardWorkingWeeks != 1)
+			if (noStandardWorkingWeeks != 1 && noStandardWorkingWeeks != 0)
 			{
 				DateTime startOfWeek = date.AddDays(-6);
 				TimeSpan diffDateForWeek = startOfWeek - startDate;
