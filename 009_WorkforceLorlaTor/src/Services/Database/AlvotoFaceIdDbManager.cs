@@ -356,6 +356,7 @@ namespace Workforce.LorlaTor.Services.Database
 					using (DbCommand cmd = conn.CreateDefaultCommand())
 					{
 						cmd.CommandText = @"UPDATE AlvotoFaceId SET 
+                                                Authority = @Authority,
                                                 FaceData1 = @FaceData0,
                                                 FaceData2 = @FaceData1,
                                                 FaceData3 = @FaceData2,
@@ -374,6 +375,7 @@ namespace Workforce.LorlaTor.Services.Database
                                                 FaceData16 = @FaceData15,
                                                 FaceData17 = @FaceData16,
                                                 FaceData18 = @FaceData17 ";
+		                cmd.CreateParameter("@Authority", DbType.Int32, employee.Authority);
 		                if(employee.FaceId > 0)
 		                {
                             cmd.CommandText += @"WHERE FaceId = @FaceId";
@@ -416,12 +418,12 @@ namespace Workforce.LorlaTor.Services.Database
 					{
 						cmd.CommandText = @"INSERT INTO AlvotoFaceId 
                                             ( 
-                                                FaceId, EmployeeId, GroupId, FaceData1, FaceData2, FaceData3, FaceData4, FaceData5, FaceData6, FaceData7, FaceData8,
+                                                FaceId, EmployeeId, GroupId, Authority, FaceData1, FaceData2, FaceData3, FaceData4, FaceData5, FaceData6, FaceData7, FaceData8,
                                                 FaceData9, FaceData10, FaceData11, FaceData12, FaceData13, FaceData14, FaceData15, FaceData16, FaceData17, FaceData18
                                             ) 
                                             VALUES 
                                             (
-                                                @FaceId, @EmployeeId, @GroupId, @FaceData0, @FaceData1, @FaceData2, @FaceData3, @FaceData4, @FaceData5, @FaceData6, @FaceData7, 
+                                                @FaceId, @EmployeeId, @GroupId, @Authority, @FaceData0, @FaceData1, @FaceData2, @FaceData3, @FaceData4, @FaceData5, @FaceData6, @FaceData7, 
                                                 @FaceData8, @FaceData9, @FaceData10, @FaceData11, @FaceData12, @FaceData13, @FaceData14, @FaceData15, @FaceData16, @FaceData17
                                             )";
 
@@ -429,6 +431,7 @@ namespace Workforce.LorlaTor.Services.Database
 						cmd.CreateParameter("@FaceId", DbType.Int32, employee.FaceId);
 						cmd.CreateParameter("@EmployeeId", DbType.Guid, employee.Employee.Id);
 						cmd.CreateParameter("@GroupId", DbType.Guid, employee.GroupId);
+						cmd.CreateParameter("@Authority", DbType.Int32, employee.Authority);
 
                         for (int i = 0; i < AlvotoFaceIdEmployee.FaceDataImageCount; i++)
                             cmd.CreateParameter("@FaceData" + i.ToString(CultureInfo.InvariantCulture), DbType.String, employee.FaceData[i]);
