@@ -68,8 +68,9 @@ namespace Workforce.LorlaTor.Services.Database
                 {
                     using (var cmd = con.CreateDefaultCommand())
                     {
-                        cmd.CommandText = @"SELECT COALESCE(SUM(TotalWages),0) FROM AreaHourlyWages WHERE WeekendingDate=@WeekendingDate AND AreaId=@AreaId AND ActualsIndicator=@UseActuals";
+                        cmd.CommandText = @"SELECT COALESCE(SUM(TotalWages),0) FROM AreaHourlyWages WHERE WeekendingDate=@WeekendingDate AND GroupId=@GroupId AND AreaId=@AreaId AND ActualsIndicator=@UseActuals";
                         cmd.CreateParameter("@WeekendingDate", DbType.DateTime, weekending.Date);
+                        cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
                         cmd.CreateParameter("@AreaId", DbType.Guid, areaId);
                         cmd.CreateParameter("@UseActuals", DbType.Boolean, costType == CostType.Actual);
 
