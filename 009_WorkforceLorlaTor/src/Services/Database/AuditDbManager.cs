@@ -219,7 +219,8 @@ namespace Workforce.LorlaTor.Services.Database
 							while (reader.Read())
 							{
 								var audit = ReadCurrentAuditRunRecord(reader);
-                                var ar = RetrieveInterfaceType().FirstOrDefault(o => o.Id == audit.InterfaceType.Id);
+                                var interfaceTypeId = DBUtilities.ValueAsInt(reader, "InterfaceTypeId");
+                                var ar = RetrieveInterfaceType().FirstOrDefault(o => o.Id == interfaceTypeId);
                                 if (ar != null)
                                     audit.InterfaceType = ar;
 
