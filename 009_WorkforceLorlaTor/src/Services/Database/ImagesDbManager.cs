@@ -358,6 +358,7 @@ namespace Workforce.LorlaTor.Services.Database
                 // Write the output to the outStream.
                 writer.Write(outByte, 0, (int)finalBufSize); // Write the last buffer.
                 writer.Flush();
+                outStream.Position = 0;
 
                 image = new DBImage();
                 image.Id = guid;
@@ -367,8 +368,12 @@ namespace Workforce.LorlaTor.Services.Database
             }
             finally
             {
-                writer.Close();
-                outStream.Close();
+                // The image keeps using its stream, so it stays open once an image was created.
+                if (image == null || image.ImageData == null)
+                {
+                    writer.Close();
+                    outStream.Close();
+                }
             }
 
             return image;
