@@ -69,10 +69,13 @@ namespace Workforce.LorlaTor.Services.Database
                         @"SELECT " + StringUtilities.ColumnSelectList("LBA", Columns) + ", " + StringUtilities.ColumnSelectList("SU", SecurityUserDbManager.Columns) + @" FROM LeaveBalanceActivity LBA 
                                                     INNER JOIN SecUser SU ON SU.Id = LBA.SecUserId 
                                                     WHERE EmployeeId=@EmployeeId AND DayTypeId=@DayTypeId
+                                                    AND LBA.WeekendingDate >= @StartDate AND LBA.WeekendingDate <= @EndDate
                                                     ORDER BY Weekendingdate desc";
 
                         command.CreateParameter("@EmployeeId", DbType.Guid, balance.EmployeeId);
                         command.CreateParameter("@DayTypeId", DbType.Int32, balance.DayType.Id);
+                        command.CreateParameter("@StartDate", DbType.DateTime, startDate);
+                        command.CreateParameter("@EndDate", DbType.DateTime, endDate);
                         using (var reader = command.ExecuteReader())
                         {
                             DatabaseOrdinalMapping activityMap = new DatabaseOrdinalMapping(reader, "LBA", Columns);
@@ -108,9 +111,12 @@ namespace Workforce.LorlaTor.Services.Database
                         @"SELECT " + StringUtilities.ColumnSelectList("LBA", Columns) + "," + StringUtilities.ColumnSelectList("SU", SecurityUserDbManager.Columns) + @" FROM LeaveBalanceActivity LBA
                                                 INNER JOIN SecUser SU ON SU.Id = LBA.SecUserId
                                                 WHERE LBA.EmployeeId=@EmployeeId
+                                                AND LBA.WeekendingDate >= @StartDate AND LBA.WeekendingDate <= @EndDate
                                                 ORDER BY Weekendingdate desc";
 
                         command.CreateParameter("@EmployeeId", DbType.Guid, employeeId);
+                        command.CreateParameter("@StartDate", DbType.DateTime, startDate);
+                        command.CreateParameter("@EndDate", DbType.DateTime, endDate);
 
                         using (var reader = command.ExecuteReader())
                         {
