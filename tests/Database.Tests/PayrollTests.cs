@@ -24,6 +24,7 @@ namespace Database.Tests
             manager.Create(new PayPeriod(weekending.AddDays(7), groupId));
 
             Assert.Equal(first.Id, manager.Retrieve(weekending, groupId).Id);
+            Assert.Equal(2, manager.RetrieveList(groupId, false).Count());
             manager.Validate(weekending, groupId);
             PayPeriod read = manager.Retrieve(first.Id);
             Assert.True(read.IsSummaryUpdated);

@@ -73,7 +73,7 @@ namespace Workforce.LorlaTor.Services.Database
 
                         using (var reader = command.ExecuteReader())
                         {
-                            if (reader.Read())
+                            while (reader.Read())
                             {
                                 var payPeriod = new PayPeriod();
                                 payPeriod.Id = reader.ValueAsUniqueIdentifier("ID");
@@ -204,7 +204,7 @@ namespace Workforce.LorlaTor.Services.Database
                         command.CreateParameter("@SummaryUpdated", DbType.Boolean, payPeriod.IsSummaryUpdated);
                         command.CreateParameter("@GroupId", DbType.Guid, payPeriod.GroupId);
                         
-                        command.ExecuteReader();
+                        command.ExecuteNonQuery();
                     }
                 }
                 finally
