@@ -51,7 +51,8 @@ namespace Workforce.LorlaTor.Services.Database
             else
             {
                 revenue.Revenue += adjustment;
-                Update(revenue);
+                if (!Update(revenue))
+                    AdjustRevenue(area, payPeriod, adjustment);
             }
 
         }
@@ -122,7 +123,7 @@ namespace Workforce.LorlaTor.Services.Database
                             @"UPDATE ifIPayRevenue SET
                                             UpdateNumber = @UpdateNumber + 1,
                                             Revenue = @Revenue
-                                            WHERE PeriodEndingId = @PeriodEndingId AND AreaId=@AreaId";
+                                            WHERE PeriodEndingId = @PeriodEndingId AND AreaId=@AreaId AND UpdateNumber = @UpdateNumber";
 
                         DBUtilities.CreateParameter(cmd, "@PeriodEndingId", DbType.Guid, revenue.PeriodEndingId);
                         DBUtilities.CreateParameter(cmd, "@UpdateNumber", DbType.Int32, revenue.UpdateNumber);
@@ -147,6 +148,11 @@ namespace Workforce.LorlaTor.Services.Database
 
         public void Insert(PayRevenue revenue)
         {
+            // Update matches the stored update number only, so the stored row's number is taken first.
+            PayRevenue stored = RetrieveRevenueForArea(new Area(revenue.AreaId), revenue.PeriodEndingId);
+            if (stored != null)
+                revenue.UpdateNumber = stored.UpdateNumber;
+
             if (!Update(revenue))
             {
                 log.Debug("Inserting payroll revenue");
@@ -351,7 +357,7 @@ namespace Workforce.LorlaTor.Services.Database
                 {
                     using (var cmd = DBUtilities.CreateDefaultCommand(conn))
                     {
-                        cmd.CommandText = "SELECT Id FROM ifIPayPayPeriods WHERE PeriodEndingId=@Id";
+                        cmd.CommandText = "SELECT PeriodEndingId FROM ifIPayRevenue WHERE PeriodEndingId=@Id";
 
                         DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, payPeriod.Id);
 
