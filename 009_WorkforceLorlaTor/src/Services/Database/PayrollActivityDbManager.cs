@@ -218,7 +218,7 @@ namespace Workforce.LorlaTor.Services.Database
                             command.CreateParameter("@PayItemUnits", DbType.Decimal, row.PayItemUnits);
                             command.CreateParameter("@PayItemRate", DbType.Decimal, row.PayItemRate);
                             command.CreateParameter("@PayItemAmount", DbType.Decimal, row.PayItemAmount);
-                            command.CreateParameter("@ProcessRecord", DbType.Boolean, row.ProcessRecord);
+                            command.CreateParameter("@ProcessRecord", DbType.Int32, row.ProcessRecord);
                             command.CreateParameter("@weekendingDate", DbType.Date, row.Weekending.Date);
                             command.CreateParameter("@ExtraInd", DbType.Boolean, row.ExtraIndicator);
                             command.CreateParameter("@PayItemTargetId", DbType.Int32, row.PayItemTargetId);
@@ -291,7 +291,7 @@ namespace Workforce.LorlaTor.Services.Database
                         command.CreateParameter("@PayItemUnits", DbType.Decimal, payrollActivity.PayItemUnits);
                         command.CreateParameter("@PayItemRate", DbType.Decimal, payrollActivity.PayItemRate);
                         command.CreateParameter("@PayItemAmount", DbType.Decimal, payrollActivity.PayItemAmount);
-                        command.CreateParameter("@ProcessRecord", DbType.Boolean, payrollActivity.ProcessRecord);
+                        command.CreateParameter("@ProcessRecord", DbType.Int32, payrollActivity.ProcessRecord);
                         command.CreateParameter("@weekendingDate", DbType.Date, payrollActivity.Weekending.Date);
                         command.CreateParameter("@ExtraInd", DbType.Boolean, payrollActivity.ExtraIndicator);
                         command.CreateParameter("@PayItemTargetId", DbType.Int32, payrollActivity.PayItemTargetId);
@@ -616,7 +616,10 @@ namespace Workforce.LorlaTor.Services.Database
                         command.CommandText = @"SELECT Id FROM PayrollActivity WHERE ProcessRecord=1 AND ActualsInd=1 AND AreaId IS NULL AND GroupId=@GroupId AND WeekendingDate=@Weekending";
                         command.CreateParameter("@GroupId", DbType.Guid, weeklyStatus.GroupId);
                         command.CreateParameter("@Weekending", DbType.DateTime, weeklyStatus.Weekending.Date);
-                        return (command.ExecuteReader().Read());
+                        using (DbDataReader reader = command.ExecuteReader())
+                        {
+                            return reader.Read();
+                        }
                     }
                 }
                 finally
@@ -638,7 +641,10 @@ namespace Workforce.LorlaTor.Services.Database
                         command.CommandText = @"SELECT Id FROM PayrollActivity WHERE ProcessRecord=0 AND ActualsInd=1 AND PayItemTypeId<>9 AND GroupId=@GroupId AND WeekendingDate=@Weekending";
                         command.CreateParameter("@GroupId", DbType.Guid, weeklyStatus.GroupId);
                         command.CreateParameter("@Weekending", DbType.DateTime, weeklyStatus.Weekending.Date);
-                        return (command.ExecuteReader().Read());
+                        using (DbDataReader reader = command.ExecuteReader())
+                        {
+                            return reader.Read();
+                        }
                     }
                 }
                 finally
@@ -660,7 +666,10 @@ namespace Workforce.LorlaTor.Services.Database
                         command.CommandText = @"SELECT Id FROM PayrollActivity WHERE ProcessRecord=0 AND ActualsInd=1 AND PayItemTypeId=9 AND GroupId=@GroupId AND WeekendingDate=@Weekending";
                         command.CreateParameter("@GroupId", DbType.Guid, weeklyStatus.GroupId);
                         command.CreateParameter("@Weekending", DbType.DateTime, weeklyStatus.Weekending.Date);
-                        return (command.ExecuteReader().Read());
+                        using (DbDataReader reader = command.ExecuteReader())
+                        {
+                            return reader.Read();
+                        }
                     }
                 }
                 finally
