@@ -301,7 +301,7 @@ namespace Workforce.LorlaTor.Services.Database
                         cmd.CommandText = sb.ToString();
 
                         DBUtilities.CreateParameter(cmd, "@RevStreamId", DbType.Guid, revenue.RevenueStream.Id);
-                        DBUtilities.CreateParameter(cmd, "@RevenueDate", DbType.DateTime, revenue.RevenueDate);
+                        DBUtilities.CreateParameter(cmd, "@RevenueDate", DbType.Date, revenue.RevenueDate.Date);
                         DBUtilities.CreateParameter(cmd, "@EstimatedRevenueAmount", DbType.Currency, revenue.EstimatedRevenueAmount);
                         DBUtilities.CreateParameter(cmd, "@EstimatedInputTypeCodeID", DbType.Int32, revenue.EstimatedInputTypeCode);
 
@@ -421,7 +421,7 @@ namespace Workforce.LorlaTor.Services.Database
                     using (DbCommand cmd = DBUtilities.CreateDefaultCommand(conn))
                     {
                         cmd.CommandText = "SELECT LorlaTorAdjustInd FROM Revenue WHERE RevenueDate=@Date AND RevStreamId=@RevStreamId";
-                        DBUtilities.CreateParameter(cmd, "@Date", DbType.DateTime, revenueDate);
+                        DBUtilities.CreateParameter(cmd, "@Date", DbType.Date, revenueDate.Date);
                         DBUtilities.CreateParameter(cmd, "@RevStreamId", DbType.Guid, revenueStreamId);
 
                         return Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture);
