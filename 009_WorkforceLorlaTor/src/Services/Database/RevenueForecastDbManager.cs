@@ -306,7 +306,7 @@ namespace Workforce.LorlaTor.Services.Database
                                                     BasedOnWeekendingDate=@BasedOnWeekendingDate, IsDerivedFromActuals=@IsDerivedFromActuals, 
                                                     IsRevenueAdjusted=@IsRevenueAdjusted, AdjustmentAmount=@AdjustmentAmount,GroupId=@GroupId
                                                     WHERE Id=@Id";
-                        DBUtilities.CreateParameter(command, "@Id", DbType.Guid, config.Id);
+                        DBUtilities.CreateParameter(command, "@Id", DbType.Guid, id);
                         DBUtilities.CreateParameter(command, "@Description", DbType.String, config.Description);
                         DBUtilities.CreateParameter(command, "@BasedOnMethod", DbType.Int32, (int)config.BasedOnMethod);
                         DBUtilities.CreateParameter(command, "@BasedOnWeekendingDate", DbType.DateTime, config.BasedOnWeekendingDate.NullIfDefault());
@@ -340,7 +340,7 @@ namespace Workforce.LorlaTor.Services.Database
                                                     IsRevenueAdjustedByFixedAmount=@IsRevenueAdjustedByFixedAmount, 
                                                     IsRevenueAdjustedByPercentageAmount=@IsRevenueAdjustedByPercentageAmount, DaysToApply=@DaysToApply
                                                     WHERE Id=@Id";
-                        DBUtilities.CreateParameter(command, "@Id", DbType.Guid, config.Id);
+                        DBUtilities.CreateParameter(command, "@Id", DbType.Guid, id);
                         DBUtilities.CreateParameter(command, "@Description", DbType.String, config.Description);
                         DBUtilities.CreateParameter(command, "@BasedOnMethod", DbType.Int32, (int)config.BasedOnMethod);
                         DBUtilities.CreateParameter(command, "@BasedOnWeekendingDate", DbType.DateTime, config.BasedOnWeekendingDate.NullIfDefault());
