@@ -172,7 +172,8 @@ namespace Workforce.LorlaTor.Services.Database
                     using (DbCommand cmd = DBUtilities.CreateDefaultCommand(connection))
                     {
                         cmd.CommandText = @"UPDATE RosterExport SET EmployeeId=@EmployeeId, ExportType=@ExportType, Status=@Status, StatusMessage=@StatusMessage
-                                            WHERE WeekendingDate=@WeekendingDate AND GroupId=@GroupId AND SiteId=@SiteId";
+                                            WHERE WeekendingDate=@WeekendingDate AND GroupId=@GroupId AND SiteId=@SiteId AND ExportType=@ExportType
+                                            AND (EmployeeId=@EmployeeId OR (EmployeeId IS NULL AND @EmployeeId IS NULL))";
                         DBUtilities.CreateParameter(cmd, "@WeekendingDate", DbType.Date, rosterExport.WeekendingDate);
                         DBUtilities.CreateParameter(cmd, "@GroupId", DbType.Guid, rosterExport.GroupId);
                         DBUtilities.CreateParameter(cmd, "@SiteId", DbType.Guid, rosterExport.SiteId);
