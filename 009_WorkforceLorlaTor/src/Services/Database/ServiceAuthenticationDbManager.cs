@@ -61,6 +61,11 @@ namespace Workforce.LorlaTor.Services.Database
 
         private void DbUpdate(ServiceAuthentication authentication)
         {
+            var stored = Retrieve(authentication.Id);
+            var password = authentication.Password == stored.Password
+                ? authentication.Password
+                : authentication.Password.MD5(Salt);
+
             using (DbConnection conn = GetConnection())
             {
                 conn.Open();
@@ -71,7 +76,7 @@ namespace Workforce.LorlaTor.Services.Database
                     {
                         cmd.CommandText = "UPDATE ServiceAuthentication SET Username=@Username, Password=@Password WHERE Id=@Id";
                         DBUtilities.CreateParameter(cmd, "@Username", DbType.String, authentication.Username);
-                        DBUtilities.CreateParameter(cmd, "@Password", DbType.String, authentication.Password.MD5(Salt));
+                        DBUtilities.CreateParameter(cmd, "@Password", DbType.String, password);
                         DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, authentication.Id);
 
                         cmd.ExecuteNonQuery();
