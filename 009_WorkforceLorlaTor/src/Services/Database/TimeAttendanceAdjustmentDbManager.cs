@@ -298,6 +298,7 @@ namespace Workforce.LorlaTor.Services.Database
                                  UserId = DBUtilities.ValueAsUniqueIdentifier(reader, "UserId"),
                                  Source = (TimeAttendanceAdjustmentSource)DBUtilities.ValueAsInt(reader, "SourceId"),
                                  AdjustmentReason = { Id = DBUtilities.ValueAsUniqueIdentifier(reader, "AdjustReasonId") },
+                                 AuditDateTime = DBUtilities.ValueAsDateTime(reader, "AuditDateTime"),
                                  Initial =
                                      {
                                          Clock =
