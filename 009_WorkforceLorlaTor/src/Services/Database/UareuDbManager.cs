@@ -186,9 +186,9 @@ namespace Workforce.LorlaTor.Services.Database
                         var groupIdArg = "GroupId";
 
                         cmd.CommandText =
-                            "SELECT " + StringUtilities.ColumnSelectList(Columns) + " " +
+                            "SELECT UareU." + string.Join(", UareU.", Columns) + " " +
                             @"FROM UareU INNER JOIN KioskParam ON KioskParam.Id = UareU.KioskId
-                                                   INNER JOIN Area ON Area.Id = Kiosk.SiteId
+                                                   INNER JOIN Area ON Area.Id = KioskParam.SiteId
                                                    WHERE Area.GroupId=@" + groupIdArg;
 
                         DBUtilities.CreateParameter(cmd, "@" + groupIdArg, DbType.Guid, groupId);
