@@ -224,21 +224,18 @@ namespace Workforce.LorlaTor.Services.Database
                                                     e.TerminateDate, pp.Description, ed.PayRateKey, tp.Amount, e.AwardKey,
                                                     d.DeptNumber, e.Salaried, e.Id
                                                 FROM ((((((Employee AS e 
-                                                    LEFT JOIN EmpPhone AS ep 
+                                                    LEFT JOIN (SELECT * FROM EmpPhone AS p WHERE p.Default = true) AS ep 
                                                     ON e.Id = ep.EmployeeId) 
-                                                    LEFT JOIN EmpEmail AS em 
+                                                    LEFT JOIN (SELECT * FROM EmpEmail AS m WHERE m.Default = true) AS em 
                                                     ON e.Id = em.EmployeeId) 
                                                     LEFT JOIN PayPeriod AS pp 
                                                     ON e.PayPeriodId = pp.Id) 
-                                                    LEFT JOIN EmpDepart AS ed 
+                                                    LEFT JOIN (SELECT * FROM EmpDepart AS x WHERE x.DefaultDepartment = true) AS ed 
                                                     ON e.Id = ed.EmployeeId)
                                                     LEFT JOIN Todays_Payrates AS tp
                                                     ON ed.PayRateKey = tp.PayRateKey)
                                                     LEFT JOIN Department AS d
-                                                    ON ed.DepartmentId = d.Id)
-                                                    WHERE em.Default = true
-                                                    AND ep.Default = true
-                                                    AND ed.DefaultDepartment = true;";
+                                                    ON ed.DepartmentId = d.Id);";
 
                             using (OleDbDataReader reader = command.ExecuteReader())
                             {
@@ -254,7 +251,7 @@ namespace Workforce.LorlaTor.Services.Database
                                     else
                                     {
                                         _log.Warn("EmployeeId is null");
-                                        break;
+                                        continue;
                                     }
 
                                     if (reader[0] != DBNull.Value)
@@ -264,7 +261,7 @@ namespace Workforce.LorlaTor.Services.Database
                                     else
                                     {
                                         _log.Warn("EmployeeNo is null");
-                                        break;
+                                        continue;
                                     }
 
                                     if (reader[1] != DBNull.Value)
@@ -284,7 +281,7 @@ namespace Workforce.LorlaTor.Services.Database
                                     else
                                     {
                                         _log.WarnFormat("[{0}] FirstName is null", wageEasyEmployeeRecord.EmployeeNo);
-                                        break;
+                                        continue;
                                     }
 
                                     if (reader[3] != DBNull.Value)
@@ -315,7 +312,10 @@ namespace Workforce.LorlaTor.Services.Database
                                     }
                                     else
                                     {
-                                        wageEasyEmployeeRecord.Title = "Mr";
+                                        if (string.IsNullOrEmpty(wageEasyEmployeeRecord.Title))
+                                        {
+                                            wageEasyEmployeeRecord.Title = "Mr";
+                                        }
 
                                         wageEasyEmployeeRecord.Gender = "M";
 
@@ -629,7 +629,7 @@ namespace Workforce.LorlaTor.Services.Database
                                                 FROM Todays_Payrates
                                                 WHERE PayRateKey=@PayRateKey";
 
-                            command.Parameters.Add("@PayRateKey", OleDbType.VarWChar, 20, payRateKey);
+                            command.Parameters.Add("@PayRateKey", OleDbType.VarWChar, 20).Value = payRateKey;
 
                             using (OleDbDataReader reader = command.ExecuteReader())
                             {
@@ -739,7 +739,10 @@ namespace Workforce.LorlaTor.Services.Database
                                 {
                                     if (reader[0] != DBNull.Value && reader[1] != DBNull.Value)
                                     {
-                                        employeeRecord.PayRateKey.Add(reader.GetString(0), (decimal)reader.GetDouble(1));
+                                        if (!employeeRecord.PayRateKey.ContainsKey(reader.GetString(0)))
+                                        {
+                                            employeeRecord.PayRateKey.Add(reader.GetString(0), (decimal)reader.GetDouble(1));
+                                        }
                                     }
                                     else
                                     {
