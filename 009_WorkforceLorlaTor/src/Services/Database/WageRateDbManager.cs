@@ -116,7 +116,10 @@ namespace Workforce.LorlaTor.Services.Database
                         cmd.CommandText = "SELECT Id FROM WageRate WHERE Description=@Description";
                         DBUtilities.CreateParameter(cmd, "@Description", DbType.String, description);
 
-                        return cmd.ExecuteReader().Read();
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            return reader.Read();
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -146,7 +149,10 @@ namespace Workforce.LorlaTor.Services.Database
                         cmd.CommandText = "SELECT Id FROM WageRate WHERE BaseWageRateId=@Id";
                         DBUtilities.CreateParameter(cmd, "@Id", DbType.Guid, wageRate.Id);
 
-                        return cmd.ExecuteReader().Read();
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                        {
+                            return reader.Read();
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -1044,7 +1050,7 @@ namespace Workforce.LorlaTor.Services.Database
         {
             WageRateColumns = new[] {"Id", "Description", "DerivationMethodCodeId", "IsActive", "UpdateNumber", "OpenAge", "WorkTypeId", "BaseWageRateId", "JuniorWageRateDetailId", "DerivedBaseLevelLoading", "WageAwardId", "Option1"};
             WageRateDetailColumns = new[] {"ID", "WageRateID", "Category", "Rate", "UpdateNumber", "Description", "PayrollCode"};
-            log = LogManager.GetLogger(typeof (WageAwardDbManager));
+            log = LogManager.GetLogger(typeof (WageRateDbManager));
         }
     }
 }
