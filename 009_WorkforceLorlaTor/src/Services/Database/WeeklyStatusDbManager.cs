@@ -81,7 +81,7 @@ namespace Workforce.LorlaTor.Services.Database
                     {
                         cmd.CommandText = "DELETE FROM WeeklyStatus WHERE WeekendingDate=@Weekending AND GroupId=@GroupId";
 
-                        cmd.CreateParameter("@Weekending", DbType.DateTime, weekending);
+                        cmd.CreateParameter("@Weekending", DbType.DateTime, weekending.Date);
                         cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
 
                         cmd.ExecuteNonQuery();
@@ -371,7 +371,7 @@ namespace Workforce.LorlaTor.Services.Database
                                             WeeklyStatusId=@WeeklyStatusId
                                             WHERE WeekEndingDate=@Weekending AND GroupId=@GroupId";
 
-                        cmd.CreateParameter("@Weekending", DbType.DateTime, weeklyStatus.Weekending.Date);
+                        cmd.CreateParameter("@Weekending", DbType.DateTime, weekending.Date);
                         cmd.CreateParameter("@WeeklyStatusId", DbType.Int32, weeklyStatus.WeeklyStatusCode);
                         cmd.CreateParameter("@GroupId", DbType.Guid, groupId);
 
