@@ -36,7 +36,7 @@ namespace Workforce.LorlaTor.Services.Exports.ZenWeeklyStatus
                               {"file", filename},
                               {"dataLength", data.Length.ToString()},
                               {"systemId", "TRS" },
-                              {"Data", Encoding.ASCII.GetString(data) }
+                              {"Data", Encoding.UTF8.GetString(data) }
                           };
 
             using (var client = new WebClient())
