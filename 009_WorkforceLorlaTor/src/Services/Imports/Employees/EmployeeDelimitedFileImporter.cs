@@ -32,7 +32,7 @@ namespace Workforce.LorlaTor.Services.Imports.Employees
         /// </summary>
         public override IEnumerable<EmployeeImportRecord> Import()
         {
-            using (var stream = new FileStream(ImportType.Filename, FileMode.Open, FileAccess.Read))
+            using (var stream = new FileStream(ImportType.Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return Import(stream);
             }
@@ -169,7 +169,7 @@ namespace Workforce.LorlaTor.Services.Imports.Employees
                         record.Address1 = ParseString(GetField(fieldIndices, "ADDRESS1", lineArray));
                         record.Address2 = ParseString(GetField(fieldIndices, "ADDRESS2", lineArray));
                         record.Suburb = ParseString(GetField(fieldIndices, "SUBURB", lineArray));
-                        record.PostCode = ParseInt(GetField(fieldIndices, "POSTCODE", lineArray), 0).ToString();
+                        record.PostCode = ParseString(GetField(fieldIndices, "POSTCODE", lineArray));
                         record.StateDescription = ParseString(GetField(fieldIndices, "STATE", lineArray));
                         record.PhoneHome = ParseString(GetField(fieldIndices, "PHONEHOME", lineArray));
                         record.PhoneMobile = ParseString(GetField(fieldIndices, "PHONEMOBILE", lineArray));
