@@ -17,7 +17,7 @@ namespace Workforce.LorlaTor.Services.Imports
                 using (var ms = new MemoryStream())
                 {
                     ds.WriteObject(ms, t);
-                    jsonString = Encoding.Default.GetString(ms.ToArray());
+                    jsonString = Encoding.UTF8.GetString(ms.ToArray());
                 }
             }
 
@@ -31,7 +31,7 @@ namespace Workforce.LorlaTor.Services.Imports
 
             var ds = new DataContractJsonSerializer(typeof(T));
 
-            using (var jsonMs = new MemoryStream(Encoding.Default.GetBytes(jsonString)))
+            using (var jsonMs = new MemoryStream(Encoding.UTF8.GetBytes(jsonString)))
             {
                 T obj = (T)ds.ReadObject(jsonMs);
                 return obj;
