@@ -17,6 +17,7 @@ namespace Workforce.LorlaTor.Services.Notes
     public class NoteEngine
     {
         private List<INoteGenerator> m_list = new List<INoteGenerator>();
+        private List<INoteGenerator> m_addedList = new List<INoteGenerator>();
         private ISystemNoteManager m_noteManager = null;
         private IConfiguration m_config = null;
 
@@ -34,6 +35,7 @@ namespace Workforce.LorlaTor.Services.Notes
         private void Setup()
         {
             m_list.Clear();
+            m_list.AddRange(m_addedList);
 
             if (m_config.GetBoolean(SiteSettingConfigSwitches.WarningsActualRevenueNotSpecified, false))
             {
@@ -134,7 +136,7 @@ namespace Workforce.LorlaTor.Services.Notes
 
         public void AddNoteGenerator(INoteGenerator generator)
         {
-            m_list.Add(generator);
+            m_addedList.Add(generator);
         }
     }
 }
