@@ -41,7 +41,7 @@ namespace Payroll.Tests
             m_week.Calculate();
 
             PayrollActivity holiday = Assert.Single(m_holiday.Payroll);
-            Assert.Equal("RDO On Public Holiday 5 8 x 20.00", PayrollWeek.Describe(holiday));
+            Assert.Equal("Leave On Public Holiday 5 8 x 20.00", PayrollWeek.Describe(holiday));
             Assert.Equal(13, holiday.PayItemTargetId);
             Assert.Equal(0, holiday.ProcessRecord);
 

@@ -80,7 +80,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                             pa.PayItemTargetId = 13;
                             pa.PayItemType.Id = 5;
                             pa.ProcessRecord = 0; //Leave has no effect since this would otherwise be 75% of a day when the employee receives nothing for the day worked
-                            pa.Description = "RDO On Public Holiday";
+                            pa.Description = "Leave On Public Holiday";
                             pa.ActualIndicator = container.CostType == CostType.Actual;
                             pa.Break1 = leave.Break1.Clone();
                             pa.Break2 = leave.Break2.Clone();
