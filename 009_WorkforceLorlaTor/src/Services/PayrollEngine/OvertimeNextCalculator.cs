@@ -452,7 +452,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 otRange.Rule = rule;
                 otRange.Range = GetAdjustedRange(otRange, previousRange.End, rule.Duration, detail);
             }
-            return otRange;
+            return otRange.Rule != null ? otRange : null;
         }
     }
 
