@@ -291,7 +291,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine {
             foreach (var pasDate in this.PayrollDates.ToList().AsEnumerable().Reverse()) {
                 var pasLst = pasDate.RosteredRecords.Where(o => o.Area.Id  == areaId );
                 if (pasLst.Count() != 0) {
-                    return pasLst.First();
+                    return pasLst.Last();
                 }
             }
             return null;
