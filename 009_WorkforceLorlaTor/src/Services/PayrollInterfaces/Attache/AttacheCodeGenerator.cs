@@ -58,9 +58,9 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Attache
                     }
                     else
                     {
-                        // Replace last character with a number.
+                        // Replace last character with the level character.
                         sb.Remove(sb.Length - 1, 1);
-                        sb.Append(level);
+                        sb.Append(c);
                     }
                 }
             }
