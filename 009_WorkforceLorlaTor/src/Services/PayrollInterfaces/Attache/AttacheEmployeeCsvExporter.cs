@@ -149,7 +149,15 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Attache
             fields.Add(No);
             fields.Add(AcceptKey);
             fields.Add(AcceptKey);
-            return string.Join(Comma, fields);
+            return string.Join(Comma, fields.ConvertAll(EscapeField));
+        }
+
+        private static string EscapeField(string field)
+        {
+            if (string.IsNullOrEmpty(field) || field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return field;
+
+            return "\"" + field.Replace("\"", "\"\"") + "\"";
         }
 
         private static string FormatDate(DateTime date)
