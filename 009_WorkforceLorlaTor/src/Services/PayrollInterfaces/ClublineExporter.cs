@@ -109,10 +109,10 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces
                         // in ",07:30,12,105,In Entry,4821,1,0".
                         var parts = new List<string>();
                         // In a custom format the "/" is replaced by the current culture's date
-                        // separator. No culture is passed here, so the text depends on the thread
-                        // culture.
-                        parts.Add(item.EntryTime.ToString(DateFormat));
-                        parts.Add(item.EntryTime.ToString(TimeFormat));
+                        // separator. The invariant culture is passed here, so the text does not
+                        // depend on the thread culture.
+                        parts.Add(item.EntryTime.ToString(DateFormat, CultureInfo.InvariantCulture));
+                        parts.Add(item.EntryTime.ToString(TimeFormat, CultureInfo.InvariantCulture));
                         parts.Add(item.TransactionSerialNumber.ToString());
                         parts.Add(item.NodeNumber.ToString());
                         // The invariant-culture conversion yields In, Out or Break here, because
