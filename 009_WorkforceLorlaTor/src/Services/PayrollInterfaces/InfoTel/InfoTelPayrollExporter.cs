@@ -2,6 +2,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.InfoTel
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Text;
@@ -49,7 +50,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.InfoTel
 
             pieces.Add(Enquote(record.EmployeeCode));
             pieces.Add(Enquote(record.ItemCode));
-            pieces.Add(record.Quantity.ToString());
+            pieces.Add(record.Quantity.ToString(CultureInfo.InvariantCulture));
             pieces.Add(Enquote(record.DepartmentCode));
             pieces.Add(string.Empty);
             pieces.Add(string.Empty);
