@@ -125,7 +125,7 @@ namespace PayrollInterfaces.Tests
                 @"\TH\25.5\BAR\0\120.0\0\0\0\0\07052024\",
                 @"E002\01\\\\\",
                 @"\TS\25.5\BAR\456.0\\\\",
-                @"\TN\\MEAL\\12.50\\1\60\\12.50\BAR\06052024\",
+                @"\TN\\MEAL\\12.50\\1\12.50\\12.50\BAR\06052024\",
             }, lines.Skip(1));
             Assert.Equal("Failed to export due to missing Employee Code", messages.Single().Message);
 

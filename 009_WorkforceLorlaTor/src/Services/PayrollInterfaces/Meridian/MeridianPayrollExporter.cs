@@ -323,7 +323,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(@record.Rate.ToString());
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(@record.Quantity.ToString());
-            parts.Add((@record.Quantity * MinutesPerHour).ToString());
+            parts.Add((@record.Quantity * (decimal)@record.Rate).ToString());
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(@record.Rate.ToString());
             parts.Add(@record.DepartmentCode);
