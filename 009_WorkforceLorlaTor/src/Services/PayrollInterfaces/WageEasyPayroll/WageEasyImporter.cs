@@ -137,7 +137,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.WageEasyPayroll
 
                                 decimal hours = workingHours.NormalHours - leaveTime;
 
-                                if (hours != 0)
+                                if (hours > 0)
                                 {                                    
                                     ShiftHour shiftHour = new ShiftHour();
                                     shiftHour.Department = department;
