@@ -87,6 +87,12 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
             }
             catch (WebException ex)
             {
+                if (ex.Response == null)
+                {
+                    response = ex.Message;
+                    return false;
+                }
+
                 using (StreamReader httpReader = new StreamReader(ex.Response.GetResponseStream()))
                 {
                     response = httpReader.ReadToEnd();
