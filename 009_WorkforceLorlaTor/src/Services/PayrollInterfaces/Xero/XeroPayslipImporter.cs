@@ -2,6 +2,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using System.Xml;
     using Workforce.LorlaTor.Core;
@@ -109,11 +110,11 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
                 }
                 else if (nodeName == "RATEPERUNIT")
                 {
-                    payImport.Amount = Convert.ToDecimal(n.InnerText);
+                    payImport.Amount = Convert.ToDecimal(n.InnerText, CultureInfo.InvariantCulture);
                 }
                 else if (nodeName == "NUMBEROFUNITS")
                 {
-                    payImport.Hours = Convert.ToDecimal(n.InnerText);
+                    payImport.Hours = Convert.ToDecimal(n.InnerText, CultureInfo.InvariantCulture);
                 }
             }
 
@@ -247,7 +248,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
                 else if (nodeName == "EXPENSEACCOUNT") { continue; }
                 else if (nodeName == "AMOUNT")
                 {
-                    payImport.Amount = Convert.ToDecimal(n.InnerText);
+                    payImport.Amount = Convert.ToDecimal(n.InnerText, CultureInfo.InvariantCulture);
                 }
             }
 
