@@ -80,7 +80,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
 
             WriteWideString(result, "EmployeeID", employeeCode);
             WriteWideString(result, "StartDate", startDate.Date.ToString(DateTimeFormat));
-            WriteWideString(result, "EndDate", endDate.ToString(DateTimeFormat));
+            WriteWideString(result, "EndDate", endDate.Date.ToString(DateTimeFormat));
             WriteWideString(result, "Status", "DRAFT");
 
             AppendChild(result, TimesheetLinesNode(records, startDate, endDate));
