@@ -69,6 +69,11 @@ namespace Workforce.LorlaTor.Services.RosterAvailability
                             break;
                         }
                     }
+
+                    if (suitability != null)
+                    {
+                        break;
+                    }
                 }
             }
 
