@@ -66,10 +66,12 @@ namespace Workforce.LorlaTor.Services.Rosters.Transport {
             ZipBaseDirectory();
             try {
                 // Now create an http post to upload the data
-                var webClient = new WebClient();
-                webClient.Headers.Add("Content-type", "binary/octet-stream");
-                byte[] responseBytes = webClient.UploadFile(m_server + "/RosterWebsiteExtractor.php", "POST", m_baseDir + ".zip");
-                String responseString = Encoding.UTF8.GetString(responseBytes, 0, responseBytes.Length);
+                String responseString;
+                using (var webClient = new WebClient()) {
+                    webClient.Headers.Add("Content-type", "binary/octet-stream");
+                    byte[] responseBytes = webClient.UploadFile(m_server + "/RosterWebsiteExtractor.php", "POST", m_baseDir + ".zip");
+                    responseString = Encoding.UTF8.GetString(responseBytes, 0, responseBytes.Length);
+                }
 
                 if (responseString != "OK")
                     throw new TransportException(String.Format(CultureInfo.InvariantCulture, "Upload error: {0}", responseString));
