@@ -25,7 +25,6 @@ namespace Workforce.LorlaTor.Services.Rosters.Transport
             if (String.IsNullOrEmpty(m_domain)) throw new InvalidOperationException("SMS Domain must be configured");
 
             m_smtp = SmtpFactory.Create(configuration);
-            m_fromAddress = configuration.GetString(SiteSettingConfigSwitches.EmailFromAddress, String.Empty);
         }
 
         public bool CanSend(Employee employee) {
@@ -38,16 +37,17 @@ namespace Workforce.LorlaTor.Services.Rosters.Transport
         public void Send(DateTime weekending, RosterCycle cycle, Employee employee, RosterExportData data) {
             try {
                 string toAddress = employee.MobilePhone.StripChars(' ') + '@' + m_domain;
-                var message = new MailMessage(m_fromAddress, toAddress);
-                var encoding = new ASCIIEncoding();           
-                message.Body = data.RetrieveFormattedText("text/plain").Text;
-                message.IsBodyHtml = false;
-                message.BodyEncoding = encoding;
+                using (var message = new MailMessage(m_fromAddress, toAddress)) {
+                    var encoding = new ASCIIEncoding();
+                    message.Body = data.RetrieveFormattedText("text/plain").Text;
+                    message.IsBodyHtml = false;
+                    message.BodyEncoding = encoding;
 
-                if (!String.IsNullOrEmpty(m_password)) {
-                    message.Subject = String.Format(CultureInfo.InvariantCulture, "[{0}]", m_password);
+                    if (!String.IsNullOrEmpty(m_password)) {
+                        message.Subject = String.Format(CultureInfo.InvariantCulture, "[{0}]", m_password);
+                    }
+                    m_smtp.Send(message);
                 }
-                m_smtp.Send(message);
             } catch (Exception ex) {
                 log.Error(ex.Message, ex);
                 throw;
