@@ -32,49 +32,51 @@ namespace Workforce.LorlaTor.Services.Rosters.Transport {
         private void SendEmail(String plaintText, string htmlEmail, string emailAddress, DateTime weekEnding, RosterCycle cycle) {
             log.DebugFormat("Send email to {0}", emailAddress);
 
-            var mail = new MailMessage(m_fromAddress, emailAddress);
-            var encoding = new System.Text.UTF8Encoding();
+            using (var mail = new MailMessage(m_fromAddress, emailAddress)) {
+                var encoding = new System.Text.UTF8Encoding();
 
-            mail.AddPlaintextBody(plaintText, encoding);
-            mail.AddHtmlBody(htmlEmail, encoding);
+                mail.AddPlaintextBody(plaintText, encoding);
+                mail.AddHtmlBody(htmlEmail, encoding);
 
-            mail.ReplyToList.Add(new MailAddress(String.IsNullOrEmpty(m_replyTo) ? m_fromAddress : m_replyTo));
-            mail.Subject = String.Format(CultureInfo.InvariantCulture, "Roster for {0} Ending {1}", cycle.GetStringValue(), weekEnding.ToShortDateString());
-            mail.SubjectEncoding = encoding;
+                mail.ReplyToList.Add(new MailAddress(String.IsNullOrEmpty(m_replyTo) ? m_fromAddress : m_replyTo));
+                mail.Subject = String.Format(CultureInfo.InvariantCulture, "Roster for {0} Ending {1}", cycle.GetStringValue(), weekEnding.ToShortDateString());
+                mail.SubjectEncoding = encoding;
 
-            try {
-                m_smtp.Send(mail);
-                log.DebugFormat("Email sent to {0} successfully", emailAddress);
-            } catch (Exception ex) {
-                log.Error(String.Format(CultureInfo.InvariantCulture, "Error during email send: {0}", ex.Message), ex);
-                log.DebugFormat("Failed to send email to {0}", emailAddress);
-                throw;
+                try {
+                    m_smtp.Send(mail);
+                    log.DebugFormat("Email sent to {0} successfully", emailAddress);
+                } catch (Exception ex) {
+                    log.Error(String.Format(CultureInfo.InvariantCulture, "Error during email send: {0}", ex.Message), ex);
+                    log.DebugFormat("Failed to send email to {0}", emailAddress);
+                    throw;
+                }
             }
         }
 
         public void SendEmail(string plaintText, string htmlEmail, string subject, string emailAddress) {
             log.DebugFormat("Send email to {0}", emailAddress);
 
-            var mail = new MailMessage(m_fromAddress, emailAddress);
-            var encoding = new System.Text.UTF8Encoding();
+            using (var mail = new MailMessage(m_fromAddress, emailAddress)) {
+                var encoding = new System.Text.UTF8Encoding();
 
-            mail.AddPlaintextBody(plaintText, encoding);
+                mail.AddPlaintextBody(plaintText, encoding);
 
-            if (!String.IsNullOrEmpty(htmlEmail)) {
-                mail.AddHtmlBody(htmlEmail, encoding);
-            }
+                if (!String.IsNullOrEmpty(htmlEmail)) {
+                    mail.AddHtmlBody(htmlEmail, encoding);
+                }
 
-            mail.ReplyToList.Add(new MailAddress(String.IsNullOrEmpty(m_replyTo) ? m_fromAddress : m_replyTo));
-            mail.Subject = subject;
-            mail.SubjectEncoding = encoding;
+                mail.ReplyToList.Add(new MailAddress(String.IsNullOrEmpty(m_replyTo) ? m_fromAddress : m_replyTo));
+                mail.Subject = subject;
+                mail.SubjectEncoding = encoding;
 
-            try {
-                m_smtp.Send(mail);
-                log.DebugFormat("Email sent to {0} successfully", emailAddress);
-            } catch (Exception ex) {
-                log.Error(String.Format(CultureInfo.InvariantCulture, "Error during email send: {0}", ex.Message), ex);
-                log.DebugFormat("Failed to send email to {0}", emailAddress);
-                throw;
+                try {
+                    m_smtp.Send(mail);
+                    log.DebugFormat("Email sent to {0} successfully", emailAddress);
+                } catch (Exception ex) {
+                    log.Error(String.Format(CultureInfo.InvariantCulture, "Error during email send: {0}", ex.Message), ex);
+                    log.DebugFormat("Failed to send email to {0}", emailAddress);
+                    throw;
+                }
             }
         }
 
