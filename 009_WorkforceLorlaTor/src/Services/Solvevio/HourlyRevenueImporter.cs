@@ -188,7 +188,7 @@ namespace Workforce.LorlaTor.Services.Solvevio
 
         public IEnumerable<SolvevioHourlyRevenue> SolvevioImport(DateTime weekending)
         {
-            return this.SolvevioImport(weekending.AddDays(-6), weekending);
+            return this.SolvevioImport(weekending.AddDays(-6), weekending.Date.AddDays(1).AddSeconds(-1));
         }
 
         private IEnumerable<HourlyRevenue> SolvevioToWorkforceRevenue(IEnumerable<SolvevioHourlyRevenue> solvevioRevenue)
