@@ -14,7 +14,7 @@ namespace Workforce.LorlaTor.Validation.Validator
 		public void Validate(IValidatable<T> validatable)
 		{
             T input = validatable.Value;
-			if (input.CompareTo(maximum) > 0) {
+			if (input != null && input.CompareTo(maximum) > 0) {
 			    ValidationError error=new ValidationError();
 			    error.AddMessageKey("MaximumValidator");
                 error.SetVariable("maximum", maximum);
