@@ -14,6 +14,9 @@ namespace Workforce.LorlaTor.Validation.Validator
 		public void Validate(IValidatable<T> validatable)
 		{
             T input = validatable.Value;
+            if (input == null) {
+                return;
+            }
             if (input.CompareTo(minimum) < 0) {
                 ValidationError error = new ValidationError();
                 error.AddMessageKey("MinimumValidator");
