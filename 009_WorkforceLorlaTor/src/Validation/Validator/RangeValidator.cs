@@ -25,7 +25,7 @@ namespace Workforce.LorlaTor.Validation.Validator
 		public void Validate(IValidatable<T> validatable)
 		{
 			T input = validatable.Value;
-			if (input.CompareTo(minimum) < 0 || input.CompareTo(maximum) > 0) {
+			if (input != null && (input.CompareTo(minimum) < 0 || input.CompareTo(maximum) > 0)) {
 			    ValidationError error=new ValidationError();
 			    error.AddMessageKey("RangeValidator");
 			    error.SetVariable("minimum", minimum);
