@@ -133,7 +133,7 @@ namespace Workforce.LorlaTor.Validation.Validator
             }
 
             protected override string ResourceKey {
-                get { return "StringValidatorMaximum"; }
+                get { return "StringValidatorMinimum"; }
             }
 
             protected override Dictionary<string, object> VariablesMap(IValidatable<string> validatable)
