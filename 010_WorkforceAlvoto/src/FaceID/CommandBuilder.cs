@@ -96,7 +96,7 @@ namespace Workforce.Alvoto.FaceID
         /// <summary>
         /// Creates a query to get all device records
         /// </summary>
-        public static readonly String AllDeviceRecordsCommand = @"GetRecord(start_time=""1900-01-01 00:00:00""end_time=""2099-12-31 23:59:59"")";
+        public static readonly String AllDeviceRecordsCommand = @"GetRecord(start_time=""1900-01-01 00:00:00"" end_time=""2099-12-31 23:59:59"")";
 
         /// <summary>
         /// Creates a query to remove all device records
