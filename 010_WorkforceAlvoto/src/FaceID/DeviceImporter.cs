@@ -53,7 +53,7 @@ namespace Workforce.Alvoto.FaceID
 
         public void SetIPAddress(ref Kiosk kiosk, string ipAddress)
         {
-            log.DebugFormat("Set kiosk {0} IP Address to {1}", kiosk.Description, ipAddress);
+            log.DebugFormat("Set kiosk {0} IP Address to {1}", kiosk != null ? kiosk.Description : null, ipAddress);
 
             if (kiosk != null && !string.IsNullOrEmpty(ipAddress))
             {
@@ -87,6 +87,12 @@ namespace Workforce.Alvoto.FaceID
 
                         response = device.SendCommand(cmd, false);
                         success = ResponseParser.ParseSetWorkCodeListResponse(response);
+                    }
+
+                    if (!success)
+                    {
+                        log.ErrorFormat("Device rejected the work code configuration during SetIpAddress function. {0}.", ResponseParser.FailureReason(response));
+                        throw new Exception(string.Format("Error during device configuration, the work codes could not be set.\r\nDevice said: \"{0}\".", ResponseParser.FailureReason(response)));
                     }
                 }
                 catch (DeviceException e)
@@ -216,7 +222,7 @@ namespace Workforce.Alvoto.FaceID
                     PollFaceIDDevice(kiosk, device, worker, counter);
 
                 counter++;
-                worker.ReportProgress(counter / kioskCount);
+                worker.ReportProgress(counter * 100 / kioskCount);
             }
         }
 
@@ -319,6 +325,7 @@ namespace Workforce.Alvoto.FaceID
                     faceId.Employee = employee;
                     faceId.FaceData = AlvotoFaceIdEmployee.DefaultFaceData();
                     faceId.GroupId = employee.GroupId;
+                    faceId.FaceId = m_faceIdManager.NextFaceId();
 
                     m_faceIdManager.Save(faceId);
 
@@ -458,8 +465,8 @@ namespace Workforce.Alvoto.FaceID
 
                 progressCounter++;
 
-                int progress = progressCounter / totalLength;
-                if (progress > currentKioskNumber / count) progress = currentKioskNumber / count;
+                int progress = currentKioskNumber * 100 / count + progressCounter * 100 / totalLength;
+                if (progress > (currentKioskNumber + 1) * 100 / count) progress = (currentKioskNumber + 1) * 100 / count;
 
                 worker.ReportProgress(progress);
             }
@@ -467,7 +474,7 @@ namespace Workforce.Alvoto.FaceID
             kiosk.LastPoll = DateTime.Now;
             m_kioskManager.Update(kiosk.Id, kiosk);
 
-            worker.ReportProgress(currentKioskNumber / count);
+            worker.ReportProgress((currentKioskNumber + 1) * 100 / count);
         }
         #endregion
     }
