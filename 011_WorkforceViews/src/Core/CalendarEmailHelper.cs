@@ -39,6 +39,7 @@ namespace Workforce.Views.Core
                     smtpConfiguration.IsSSLEnabled = configuration.GetBoolean(SiteSettingConfigSwitches.EmailUseSSL, false);
 
                     SmtpClient s = SmtpFactory.Create(smtpConfiguration);
+                    s.Dispose();
 
                     SmtpTransport sender = new SmtpTransport(fromAddress, replyToAddress, currentUser.UserName, smtpConfiguration);
 
