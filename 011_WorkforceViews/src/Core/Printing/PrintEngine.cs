@@ -131,9 +131,11 @@ namespace Workforce.Views.Core.Printing
 
         public void ShowPrintPreview()
         {
-            PrintPreviewDialog previewDialog = new PrintPreviewDialog();
-            previewDialog.Document = this;
-            previewDialog.ShowDialog();
+            using (PrintPreviewDialog previewDialog = new PrintPreviewDialog())
+            {
+                previewDialog.Document = this;
+                previewDialog.ShowDialog();
+            }
         }
 
         public void AddPrintObject(IPrintable printObject)
