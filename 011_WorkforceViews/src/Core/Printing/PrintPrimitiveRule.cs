@@ -33,8 +33,10 @@ namespace Workforce.Views.Core.Printing
         public void Draw(PrintEngine engine, float yPos, Graphics graphics, Rectangle elementBounds)
         {
             // The pen uses the engine's brush so the rule matches the text colour.
-            Pen pen = new Pen(engine.PrintBrush, 1);
-            graphics.DrawLine(pen, elementBounds.Left, yPos + 2, elementBounds.Right, yPos + 2);
+            using (Pen pen = new Pen(engine.PrintBrush, 1))
+            {
+                graphics.DrawLine(pen, elementBounds.Left, yPos + 2, elementBounds.Right, yPos + 2);
+            }
         }
         #endregion
     }
