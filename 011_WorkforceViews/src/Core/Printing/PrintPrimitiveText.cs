@@ -42,7 +42,8 @@ namespace Workforce.Views.Core.Printing
 
             // Only a starting point is passed, not a layout rectangle, so this call does not wrap
             // long text.
-            graphics.DrawString(engine.ReplaceTokens(m_text), font, engine.PrintBrush, elementBounds.Left, yPos, new StringFormat());
+            using (StringFormat format = new StringFormat())
+                graphics.DrawString(engine.ReplaceTokens(m_text), font, engine.PrintBrush, elementBounds.Left, yPos, format);
         }
 
         #endregion
