@@ -147,13 +147,14 @@ namespace Screens.Tests
         {
             var messages = new List<string>();
             List<ViewRecord[]> rows = ImportCsv(CsvFile("PayrollCode,Salutation,FirstName,LastName,...",
-                CsvLine(Code("A"), "Ann", "Lee"), CsvLine(Code("B"), "Bob", ""), CsvLine(Code("C"), "Cat", "Stone")), messages);
+                CsvLine(Code("A"), "Ann", "Lee").Replace(",5000,", ",0800,"), "", CsvLine(Code("B"), "Bob", ""), CsvLine(Code("C"), "Cat", "Stone")), messages);
 
             Assert.Equal(new[] { "Created 2 new employee records" }, messages);
             Assert.Equal(new[] { string.Empty, "Lastname is a required field", string.Empty },
                 rows.Select(o => string.Join("|", o.Where(r => !string.IsNullOrEmpty(r.ErrorMessage)).Select(r => r.ErrorMessage))));
             Employee ann = Imported(Code("A"));
             Assert.Equal("LEE", ann.LastName);
+            Assert.Equal("0800", ann.Postcode);
             Assert.Equal(m_groupId, ann.GroupId);
             Assert.Equal(m_areaId, ann.DefaultArea.Id);
             Assert.Equal(m_calendarId, ann.CalendarId);

@@ -127,6 +127,32 @@ namespace Workforce.Views.EmployeeImporter
 
 			return false;
 		}
+
+		private static string[] SplitCsvLine(string input, int minCount)
+		{
+			var fields = new List<string>();
+			var current = new System.Text.StringBuilder();
+			var inQuotes = false;
+			for (var i = 0; i < input.Length; i++)
+			{
+				var c = input[i];
+				if (inQuotes)
+				{
+					if (c == '"')
+					{
+						if (i + 1 < input.Length && input[i + 1] == '"') { current.Append('"'); i++; }
+						else inQuotes = false;
+					}
+					else current.Append(c);
+				}
+				else if (c == '"') inQuotes = true;
+				else if (c == ',') { fields.Add(current.ToString()); current.Length = 0; }
+				else current.Append(c);
+			}
+			fields.Add(current.ToString());
+			while (fields.Count < minCount) fields.Add(string.Empty);
+			return fields.ToArray();
+		}
 		#endregion
 
 		public IEnumerable<Employee> Import(Stream stream)
@@ -140,9 +166,12 @@ namespace Workforce.Views.EmployeeImporter
 				while ((streamLine = streamReader.ReadLine()) != null)
 				{
 					line++;
-					var values = streamLine.Split(',');
+					var values = SplitCsvLine(streamLine, 37);
 
 					if (line == 1)
+					{ continue; }
+
+					if (string.IsNullOrWhiteSpace(streamLine))
 					{ continue; }
 
 					var employee = new Employee();
@@ -173,7 +202,7 @@ namespace Workforce.Views.EmployeeImporter
 					employee.Address1 = ParseString(values[18]);
 					employee.Address2 = ParseString(values[19]);
 					employee.Suburb = ParseString(values[20]);
-					employee.Postcode = ParseInt(values[21], 0).ToString();
+					employee.Postcode = ParseString(values[21]);
 					employee.State.Description = ParseString(values[22]);
 					employee.HomePhone = ParseString(values[23]);
 					employee.MobilePhone = ParseString(values[24]);
