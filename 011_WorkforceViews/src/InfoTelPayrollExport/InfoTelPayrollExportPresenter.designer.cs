@@ -294,7 +294,7 @@ namespace Workforce.Views.InfoTelPayrollExport
 				// Calculate the pay total.
                 Decimal amount = items.Sum( o => Math.Abs( o.Amount ) );
 
-                if( amount > mConfiguration.GetDecimal( SiteSettingConfigSwitches.MaxTargetPayAmount, System.Decimal.MinusOne ) )
+                if( amount > mConfiguration.GetDecimal( SiteSettingConfigSwitches.MaxTargetPayAmount, System.Decimal.MaxValue ) )
 				{
                     mView.DisplayWarning( string.Format( "WARNING: Maximum Payroll Target exceeded.\n\nVerified Total: {0:c}", amount ), "Warning" );
 
