@@ -106,9 +106,9 @@ namespace Workforce.Views.Presenters
                     {
                         AdpPayrollCSVExporter.Export(fstream, exportRecords);
                         
-                        WeeklyStatus weekEndDetails = new WeeklyStatus(groupId, m_weekending);
+                        WeeklyStatus weekEndDetails = new WeeklyStatus(groupId, weekending);
                         weekEndDetails.WeeklyStatusCode = WeeklyStatusCode.PayrollInterfaceCompleted;
-                        m_weeklyStatusManager.Update(m_weekending, groupId, weekEndDetails);
+                        m_weeklyStatusManager.Update(weekending, groupId, weekEndDetails);
                     }
 
                     m_exportPath = Path.GetDirectoryName(m_exportFileName);
