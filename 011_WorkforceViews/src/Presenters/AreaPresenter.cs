@@ -22,12 +22,12 @@ namespace Workforce.Views.Presenters
         public AreaPresenter(IAreaManager manager, IAreaView view, SecurityManager securityManager)
         {
             if (manager == null)
-                throw new ArgumentNullException("manager cannot be null","manager");
+                throw new ArgumentNullException("manager", "manager cannot be null");
 
             m_manager = manager;
 
             if (view == null)
-                throw new ArgumentNullException("View cannot be null", "view");
+                throw new ArgumentNullException("view", "View cannot be null");
 
             m_view = view;
 
@@ -57,7 +57,7 @@ namespace Workforce.Views.Presenters
         private void SetView(Area area)
         {
             if (area == null)
-                throw new ArgumentNullException("area cannot be null", "area");
+                throw new ArgumentNullException("area", "area cannot be null");
 
             m_view.Title = area.Description + " details";
             m_view.AreaDescription = area.Description;
