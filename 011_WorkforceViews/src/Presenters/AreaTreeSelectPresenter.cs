@@ -4,7 +4,7 @@
  * that returns a copy of the selection. Both passes fill the site list and then render the
  * hierarchy for m_siteId with the current selection. While attached, the view calls back into
  * Select, Unselect and ChangeSite. The site id, selection and single-select flag live on the
- * instance and carry over between calls.
+ * instance; each pass sets them again when it starts.
  */
 using System;
 using System.Collections.Generic;
@@ -150,8 +150,8 @@ namespace Workforce.Views.Presenters
             return Search(siteId, AreaType.None);
         }
         /// <summary>
-        /// m_isSingleSelect is set only here and never cleared, so later Display calls on the same
-        /// instance also run in single-select mode.
+        /// m_isSingleSelect is set here and cleared by Display, so later Display calls on the same
+        /// instance run in multi-select mode.
         /// </summary>
         public Area Search(Guid siteId, AreaType validType)
         {
@@ -224,6 +224,9 @@ namespace Workforce.Views.Presenters
             try
             {
                 m_view.IsEditEnabled = IsEditEnabled;
+
+                m_isSingleSelect = false;
+                m_view.IsSingleSelect = false;
 
                 m_currentSelection.Clear();
                 // The caller's items are stored as given, not cloned.
