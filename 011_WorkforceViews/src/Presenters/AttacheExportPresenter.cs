@@ -203,8 +203,8 @@ namespace Workforce.Views.Presenters
                 AttachePayrollCsvExporter.Export(outfilestream, records, ref messages);
             }
 
-            WeeklyStatus weeklyStatus = new WeeklyStatus(groupId, this.mWeekEnding) { WeeklyStatusCode = WeeklyStatusCode.PayrollExported };
-            this.mWeeklyStatusManager.Update(this.mWeekEnding, groupId, weeklyStatus);
+            WeeklyStatus weeklyStatus = new WeeklyStatus(groupId, weekending) { WeeklyStatusCode = WeeklyStatusCode.PayrollExported };
+            this.mWeeklyStatusManager.Update(weekending, groupId, weeklyStatus);
             this.mExportPath = Path.GetDirectoryName(this.mExportFilename);
             payrollConfig.SetProperty(PayrollExportPath, this.mExportPath);
             return true;
