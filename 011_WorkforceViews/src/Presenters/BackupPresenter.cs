@@ -389,10 +389,12 @@ namespace Workforce.Views.Presenters
 
 
         /// <summary>
-        /// Disposes only the view passed to the constructor.
+        /// Disposes the view passed to the constructor and the file dialogs.
         /// </summary>
         public void Dispose()
         {
+            m_saveDialog.Dispose();
+            m_openDialog.Dispose();
             m_view.Dispose();
         }
 
