@@ -269,17 +269,18 @@ namespace Workforce.Views.Presenters
 					records.Add(newRow);
 			}
 
-			using (FileStream stream = new FileStream(m_exportFilename, FileMode.Create))
+			using (MemoryStream stream = new MemoryStream())
 			{
 				if (!exporter.ExportPayroll(stream, records))
 				{
 					messages.AddRange(exporter.Messages);
 					return false;
 				}
+				File.WriteAllBytes(m_exportFilename, stream.ToArray());
 
-				WeeklyStatus currentStatus = new WeeklyStatus(groupId, m_weekending);
+				WeeklyStatus currentStatus = new WeeklyStatus(groupId, weekending);
 				currentStatus.WeeklyStatusCode = WeeklyStatusCode.Sent;
-				m_weeklyStatusManager.Update(m_weekending, groupId, currentStatus);
+				m_weeklyStatusManager.Update(weekending, groupId, currentStatus);
 			}
 			m_exportPath = Path.GetDirectoryName(m_exportFilename);
 			m_payollConfig.SetProperty("Path", m_exportPath);
