@@ -229,10 +229,10 @@ namespace Workforce.Views.Presenters
             
             log.DebugFormat("Converted roster detail records to {0} export records", payrollRecords.Count);
  
-            return WriteToCSV(groupId, payrollRecords, ref messages);
+            return WriteToCSV(weekending, groupId, payrollRecords, ref messages);
         }
 
-        private bool WriteToCSV(Guid groupId, IEnumerable<ClublineExportRecord> records, ref Collection<PayrollMessage> messages)
+        private bool WriteToCSV(DateTime weekending, Guid groupId, IEnumerable<ClublineExportRecord> records, ref Collection<PayrollMessage> messages)
         {
             ClublineExporter exporter = new ClublineExporter(groupId, this.mEmployeeManager);
             try
@@ -245,14 +245,15 @@ namespace Workforce.Views.Presenters
                        return false;
                    }
 
-                   WeeklyStatus status = new WeeklyStatus(groupId, mWeekEnding);
+                   WeeklyStatus status = new WeeklyStatus(groupId, weekending);
                    status.WeeklyStatusCode = WeeklyStatusCode.Exported;
-                   mWeeklyStatusManager.Update(mWeekEnding, groupId, status);
+                   mWeeklyStatusManager.Update(weekending, groupId, status);
                 }
             }
             catch (Exception ex)
             {
                 log.Error("Error occurred while writing to the CSV file stream: ", ex);
+                mView.DisplayWarning("Error occurred while exporting to Clubline: " + ex.Message, "Export Failed");
                 return false;
             }
 
