@@ -257,9 +257,9 @@ namespace Workforce.Views.Presenters {
                     if (!CheckClientUpdate(args.Schema.SchemaVersion(), args)) {
                         log.Warn("Server denied the update to this version");
 
-                        // Returning here leaves e.Result unset and raises no error, so the
-                        // completion handler logs nothing and shows no error.
-                        return;
+                        // Throwing here leaves e.Result unset and raises an error, so the
+                        // completion handler logs it and shows the error.
+                        throw new InvalidOperationException("Server denied the update to this version");
                     }
                     log.Info("Success");
                 }
