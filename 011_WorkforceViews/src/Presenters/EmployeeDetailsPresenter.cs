@@ -300,12 +300,12 @@ namespace Workforce.Views.Presenters
                     m_employee = m_empMgr.Retrieve(e.Id);
                     m_view.RequiresSave = false;
                 }
-                SetupSecurityUsers(e);
-                SetupEmployeeVisas(e);
+                SetupSecurityUsers(m_employee);
+                SetupEmployeeVisas(m_employee);
                 m_view.SetRosterCycle((RosterCycle)m_configuration.GetInt(SiteSettingConfigSwitches.RosterCycleId, 0));
                 m_view.LoadControls();
                 m_view.IsPayrollCodeEditable = m_payrollManager.Identification.AllowManualCodeSetup;
-                m_view.EmployeeName = string.Format("{0} {1} {2}", m_employee.Salutation, e.FirstName, e.LastName);
+                m_view.EmployeeName = string.Format("{0} {1} {2}", m_employee.Salutation, m_employee.FirstName, m_employee.LastName);
                 m_view.EmployeeId = m_employee.Id;
                 m_view.GivenName = m_employee.GivenName;
                 m_view.PreferredName = m_employee.FirstName;
@@ -985,6 +985,7 @@ namespace Workforce.Views.Presenters
                 m_employee.WorkType = value;
                 m_view.SetWorkType(m_employee.WorkType);
                 m_employee.WorkingHours = new WorkingHours();
+                m_view.ClearWorkingHours();
                 Collection<WorkingHours> workingHours = m_workingHoursManager.RetrieveList((WorkTypeCode)m_employee.WorkType.Id);
                 foreach (WorkingHours wh in workingHours)
                 {
