@@ -347,7 +347,7 @@ namespace Workforce.Views.Presenters
             {
                 EmployeeStreamImporter employeeImporter = new EmployeeStreamImporter();
                 List<Employee> imports = new List<Employee>();
-                using (FileStream stream = new FileStream(fileName, FileMode.Open))
+                using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     imports.AddRange(employeeImporter.Import(stream));
                 }
