@@ -341,7 +341,7 @@ namespace Workforce.Views.Presenters {
 				weeksDiff = -weeksDiff;
 			else
 				if (weeksDiff < 0)
-					weeksDiff = -weeksDiff - 2;
+					weeksDiff = -weeksDiff - 4;
 
 			fourWeeklyCycleStart = currentWeekStartDate.AddDays(7 * weeksDiff);
 			tempDate = fourWeeklyCycleStart;
