@@ -54,20 +54,22 @@ namespace Screens.Tests
             Penalty overtime = SavedPenalty(PenaltyClassification.Overtime), meal = SavedPenalty(PenaltyClassification.GeneralAllowance);
             string description = NewDescription("casual bar attendant");
             var setups = new List<BreakTimeSetup>();
+            var listed = new List<Penalty>();
             EmployeeTypePresenter attached = null;
+            Action display = () =>
+            {
+                Assert.Equal(string.Empty, attached.ValidateDescription(description));
+                attached.ChangeBreakTimeSetup(setups.Single(o => o.Id == setup.Id));
+                attached.AddPenalties(new[] { overtime, meal });
+                attached.RemovePenalty(meal);
+                attached.Save();
+            };
             var view = TestViews.Quiet<IEmployeeTypeView>()
                 .On("AttachPresenter", a => { attached = (EmployeeTypePresenter)a[0]; return null; })
                 .On("AddBreakSetup", a => { setups.Add((BreakTimeSetup)a[0]); return null; })
+                .On("AddPenalty", a => { listed.Add((Penalty)a[0]); return null; })
                 .On("get_Description", a => description)
-                .On("Display", a =>
-                {
-                    Assert.Equal(string.Empty, attached.ValidateDescription(description));
-                    attached.ChangeBreakTimeSetup(setups.Single(o => o.Id == setup.Id));
-                    attached.AddPenalties(new[] { overtime, meal });
-                    attached.RemovePenalty(meal);
-                    attached.Save();
-                    return true;
-                });
+                .On("Display", a => { display(); return true; });
             m_program.Container.RegisterInstance<IEmployeeTypeView>(view.Object);
 
             EmployeeType created;
@@ -80,6 +82,20 @@ namespace Screens.Tests
             EmployeeType read = EmployeeTypes.Retrieve(created.Id);
             Assert.Equal(new object[] { "Casual Bar Attendant " + description.Substring(21), setup.Id, true },
                 new object[] { read.Description, read.BreakTimeSetup.Id, read.IsActive });
+            Assert.Equal(new[] { overtime.Id }, m_program.Container.Resolve<IPenaltyManager>().RetrieveEmployeeTypeAllowances(created.Id).Select(o => o.Id));
+
+            // A saved penalty that is removed and then picked again stays.
+            listed.Clear();
+            display = () =>
+            {
+                attached.RemovePenalty(listed.Single());
+                attached.AddPenalties(new[] { overtime });
+                attached.Save();
+            };
+            using (var presenter = m_program.Container.Resolve<EmployeeTypePresenter>())
+            {
+                presenter.Edit(created, 0);
+            }
             Assert.Equal(new[] { overtime.Id }, m_program.Container.Resolve<IPenaltyManager>().RetrieveEmployeeTypeAllowances(created.Id).Select(o => o.Id));
         }
 

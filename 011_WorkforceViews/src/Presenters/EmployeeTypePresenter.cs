@@ -145,6 +145,7 @@ namespace Workforce.Views.Presenters
 				try
 				{
 					Cancel();
+					m_currentPenaltyList.Clear();
 
 					m_view.Clear();
 					m_view.Description = m_employeeType.Description;
@@ -258,7 +259,10 @@ namespace Workforce.Views.Presenters
 			if (!m_addedPenalties.Contains(penalty))
 			{
 				m_currentPenaltyList.Add(penalty);
-				m_addedPenalties.Add(penalty);
+				if (m_removedPenalties.RemoveAll(o => o.Id == penalty.Id) == 0)
+				{
+					m_addedPenalties.Add(penalty);
+				}
 				m_view.AddPenalty(penalty);
 				m_view.RequiresSave = true;
 			}
@@ -268,7 +272,7 @@ namespace Workforce.Views.Presenters
 		{
 			if( !m_removedPenalties.Contains( penalty ) )
 			{
-				if( penalty.Id != Guid.Empty )
+				if( !m_addedPenalties.Remove( penalty ) && penalty.Id != Guid.Empty )
 				{
 					m_removedPenalties.Add( penalty );
 				}
