@@ -139,7 +139,7 @@ namespace Workforce.Views.Presenters
 
             // Calculate the pay total.
             decimal total = records.Sum( o => Math.Abs( o.Amount ) );
-            if( total > m_configuration.GetDecimal( SiteSettingConfigSwitches.MaxTargetPayAmount, System.Decimal.MinusOne ) )
+            if( total > m_configuration.GetDecimal( SiteSettingConfigSwitches.MaxTargetPayAmount, System.Decimal.MaxValue ) )
             {
                 m_view.DisplayWarning( string.Format( "WARNING: Maximum Payroll Target exceeded.\n\nVerified Total: {0:c}", total ), "Warning" );
                 return false;
@@ -221,9 +221,9 @@ namespace Workforce.Views.Presenters
                 exporter.Export( exportStream, adjustedRecords, weekEndingDescription );
 
                 // Update this week to say that it's been processed
-                WeeklyStatus weeklyStatus = new WeeklyStatus( groupId, m_weekending );
+                WeeklyStatus weeklyStatus = new WeeklyStatus( groupId, weekending );
                 weeklyStatus.WeeklyStatusCode = WeeklyStatusCode.Created;
-                m_weeklyStatusManager.Update( m_weekending, groupId, weeklyStatus );
+                m_weeklyStatusManager.Update( weekending, groupId, weeklyStatus );
             }
 
             this.m_exportPath = System.IO.Path.GetDirectoryName( m_exportFileName );
