@@ -103,7 +103,9 @@ namespace Workforce.Views.Presenters
         public void NewItemCode()
         {
             ItemCode itemCode = new ItemCode();
-            itemCode.CategoryId = mCategories.FirstOrDefault().Id;
+            PayItemCategory firstCategory = mCategories.FirstOrDefault();
+            if (firstCategory != null)
+                itemCode.CategoryId = firstCategory.Id;
             AddToUpdated(itemCode);
             m_view.AddItemCode(itemCode);
         }
