@@ -26,10 +26,10 @@ namespace Workforce.Views.Presenters
             IConfiguration config
         )
         {
-            if( manager == null ) throw new ArgumentNullException( "manager is null", "manager" );
-            if( view == null ) throw new ArgumentNullException( "view is null", "view" );
-            if( areaManager == null ) throw new ArgumentNullException( "area manager is null", "areaManager" );
-            if( config == null ) throw new ArgumentNullException( "config is null", "config" );
+            if( manager == null ) throw new ArgumentNullException( "manager", "manager is null" );
+            if( view == null ) throw new ArgumentNullException( "view", "view is null" );
+            if( areaManager == null ) throw new ArgumentNullException( "areaManager", "area manager is null" );
+            if( config == null ) throw new ArgumentNullException( "config", "config is null" );
 
             m_mngr = manager;
             m_view = view;
