@@ -41,8 +41,8 @@ namespace Workforce.Views.Presenters
             {
                 throw new ArgumentNullException
                     (
-                        "manager cannot be null",
-                        "manager"
+                        "manager",
+                        "manager cannot be null"
                     );
             }
             m_mngr = manager;
@@ -51,8 +51,8 @@ namespace Workforce.Views.Presenters
             {
                 throw new ArgumentNullException
                     (
-                        "view cannot be null",
-                        "view"
+                        "view",
+                        "view cannot be null"
                     );
             }
             m_view = view;
