@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using RENDALOR.Security;
 using Workforce.LorlaTor.Core;
 using Workforce.LorlaTor.Services;
@@ -107,9 +108,10 @@ namespace Workforce.Views.Presenters
                 m_view.HasChanges = false;
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                m_view.DisplayMessage("Day type with the entered description already exists in the database.\r\nPlease create a unique description for the day type.", "Update Failed", System.Windows.Forms.MessageBoxIcon.Exclamation);
+                bool duplicate = m_manager.RetrieveList().Any(o => o.Id != m_dayType.Id && string.Equals(o.Description, m_dayType.Description, StringComparison.OrdinalIgnoreCase));
+                m_view.DisplayMessage(duplicate ? "Day type with the entered description already exists in the database.\r\nPlease create a unique description for the day type." : ex.Message, "Update Failed", System.Windows.Forms.MessageBoxIcon.Exclamation);
                 return false;
             }
         }
