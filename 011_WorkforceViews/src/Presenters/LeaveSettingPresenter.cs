@@ -91,6 +91,7 @@ namespace Workforce.Views.Presenters
             m_view.BeginUpdate();
             try
             {
+                List<DayType> pending = new List<DayType>(m_modifiedDayTypes);
                 m_modifiedDayTypes.Clear();
                 // Clear the list
                 m_view.Clear();
@@ -102,11 +103,18 @@ namespace Workforce.Views.Presenters
                 // Add day type list items
                 foreach (DayType dayType in dayTypes)
                 {
+                    DayType modified = pending.Find(delegate(DayType d) { return d.Id == dayType.Id; });
+                    if (modified != null)
+                    {
+                        dayType.IsLeavePaid = modified.IsLeavePaid;
+                        m_modifiedDayTypes.Add(dayType);
+                    }
                     isSelected = selected != null && dayType.Id == selected.Id;
                     m_view.AddDayType(dayType, isSelected);
                 }
 
                 m_view.Filter();
+                RequiresSave = m_modifiedDayTypes.Count != 0;
             }
             finally
             {
