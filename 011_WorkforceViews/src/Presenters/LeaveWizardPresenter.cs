@@ -276,19 +276,18 @@ namespace Workforce.Views.Presenters
     {
       if (!m_updating)
       {
-        int minutes = DateUtilities.DecodeTime(value);
         if (!m_view.IsFullDayLeave)
         {
           if (!IsWithinAreaTradeTimes(value, m_view.EndLeave))
           {
             MessageBox.Show("Start time is outside of Area trade times for the day.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            value = m_view.Area.StartOfDay(DateTime.Now);
+            value = (m_view.Area ?? m_default).StartOfDay(DateTime.Now);
           }
         }
         m_view.StartLeave = value;
         if (m_leave != null)
         {
-          m_leave.StartTime = minutes;
+          m_leave.StartTime = DateUtilities.DecodeTime(value);
         }
         m_view.SetLeaveHours(CalculateLeaveHours());
         UpdateSummary();
@@ -304,7 +303,7 @@ namespace Workforce.Views.Presenters
           if (!IsWithinAreaTradeTimes(m_view.StartLeave, value))
           {
             MessageBox.Show("End time is outside of Area trade times for the day.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            value = m_view.Area.AreaStartOfDay.AddMinutes(m_view.Area.OperationalMinutes);
+            value = (m_view.Area ?? m_default).AreaStartOfDay.AddMinutes((m_view.Area ?? m_default).OperationalMinutes);
           }
         }
         m_view.EndLeave = value;
@@ -417,7 +416,7 @@ namespace Workforce.Views.Presenters
           {
             m_view.DisplayWarning("Leave time is outside of Area trade times for the day.", "Error");
             SetLeaveStart(newArea.StartOfDay(m_view.StartLeave));
-            SetLeaveStart(newArea.StartOfDay(m_view.EndLeave));
+            SetLeaveEnd(newArea.StartOfDay(m_view.StartLeave).AddMinutes(newArea.OperationalMinutes));
           }
 
         }
