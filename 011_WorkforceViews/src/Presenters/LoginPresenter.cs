@@ -89,12 +89,13 @@ namespace Workforce.Views.Presenters
       }
 
       rk.SetValue("LastUsername", lastUsername);
+      rk.Close();
     }
 
     private string ReadLastUsername()
     {
       string regKey = "Software\\LorlaTor\\KioskMgr";
-      RegistryKey rk = Registry.CurrentUser.OpenSubKey(regKey, false);
+      using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(regKey, false))
       if (rk == null)
       {
         return string.Empty;
@@ -114,12 +115,13 @@ namespace Workforce.Views.Presenters
         rk = Registry.CurrentUser.CreateSubKey(regKey);
       }
       rk.SetValue("LastGroup", groupId.ToByteArray(), RegistryValueKind.Binary);
+      rk.Close();
     }
 
     private Guid ReadLastGroup()
     {
       string regKey = "Software\\LorlaTor\\KioskMgr";
-      RegistryKey rk = Registry.CurrentUser.OpenSubKey(regKey, false);
+      using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(regKey, false))
       if (rk == null)
       {
         return Guid.Empty;
@@ -214,9 +216,10 @@ namespace Workforce.Views.Presenters
       if (m_success)
       {
         SaveLastUserName(m_view.Username);
-        SetLastGroup(m_group.Id);
+        Guid groupId = m_group != null ? m_group.Id : Guid.Empty;
+        SetLastGroup(groupId);
  
-        return m_group.Id;
+        return groupId;
       }
       else
         return Guid.Empty;
