@@ -274,9 +274,9 @@ namespace Workforce.Views.Presenters
                 MeridianPayrollExporter.Export(stream, weekending, orderedList, ref messages);
             }
 
-            WeeklyStatus weeklyStatus = new WeeklyStatus(groupId, mWeekEnding);
+            WeeklyStatus weeklyStatus = new WeeklyStatus(groupId, weekending);
             weeklyStatus.WeeklyStatusCode = WeeklyStatusCode.Processed;
-            mWeeklyStatusManager.Update(mWeekEnding, groupId, weeklyStatus);
+            mWeeklyStatusManager.Update(weekending, groupId, weeklyStatus);
 
             mExportPath = Path.GetDirectoryName(mExportFilename);
             payrollConfig.SetProperty(PayrollExportPath, mExportPath);
