@@ -178,8 +178,9 @@ namespace Workforce.Views.Presenters
                 
                 foreach (PowerPayImportRecord payDetailRecord in payCollection)
                 {
-                    if(!weekendingDates.Contains(payDetailRecord.PayDate))
-                        weekendingDates.Add(payDetailRecord.PayDate);
+                    DateTime cycleEndDate = DateUtilities.RosterCycleEndDate(payDetailRecord.PayDate, rosterCycleStartDate, rosterCycle);
+                    if(!weekendingDates.Contains(cycleEndDate))
+                        weekendingDates.Add(cycleEndDate);
                 }
 
                 m_payrollInterface.GenerateEmployeeCodes(groupId);
@@ -202,7 +203,7 @@ namespace Workforce.Views.Presenters
                     payPeriod = new PayPeriod(weekending, groupId);
                     m_payrollInterface.PayPeriodManager.Create(payPeriod);
 
-                    IEnumerable<PowerPayImportRecord> results = payCollection.Where(o => o.PayDate == payDateEnd);
+                    IEnumerable<PowerPayImportRecord> results = payCollection.Where(o => DateUtilities.RosterCycleEndDate(o.PayDate, rosterCycleStartDate, rosterCycle) == payDateEnd);
 
                     foreach (PowerPayImportRecord result in results)
                     {
@@ -210,6 +211,7 @@ namespace Workforce.Views.Presenters
 
                         if (lId == Guid.Empty)
                         {
+                            m_view.DisplayWarning(string.Format("No Location Code Setup for {0}, Import will terminate", result.LocationCode), "No Location Code");
                             log.WarnFormat("No Location Code Setup for {0}", result.LocationCode);
                             return;
                         }
