@@ -178,20 +178,24 @@ namespace Workforce.Views.Presenters
 
         public bool Export(ref Collection<PayrollMessage> messages)
         {
-            if (File.Exists(m_exportFilename))
+            Guid groupId = m_configuration.GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
+            Collection<Area> SITES = m_areaManager.RetrieveSiteList(groupId);
+            foreach (var site in SITES)
             {
-                if (!m_view.DisplayPrompt(string.Format("{0} already exists.\nDo you wish to replace it?", m_exportFilename),
-                                          "Overwrite file"))
+                string filename = GenerateFileName(site.Id, (SITES.Count > 1));
+                if (File.Exists(filename))
                 {
-                    return false;
+                    if (!m_view.DisplayPrompt(string.Format("{0} already exists.\nDo you wish to replace it?", filename),
+                                              "Overwrite file"))
+                    {
+                        return false;
+                    }
                 }
             }
-            Guid groupId = m_configuration.GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
             var importer = new PaylinePayrollImporter(IoC.Resolve<IPayrollInterface>(), IoC.Resolve<IConfiguration>(),
                                                       IoC.Resolve<IPayrollActivityManager>(), IoC.Resolve<IPenaltyManager>(),
                                                       IoC.Resolve<IEmployeeManager>());
             var exporter = new PaylinePayrollExporter();
-            Collection<Area> SITES = m_areaManager.RetrieveSiteList(groupId);
 
             foreach (var site in SITES)
             {
