@@ -605,7 +605,7 @@ namespace Workforce.Views.Presenters
                     RequiresSave = true;
                 }
             }
-            m_view.MinimumHoursPerShiftPenaltyEditor.MinimumHoursInFirstEngagement = hours;
+            m_view.MinimumHoursPerShiftPenaltyEditor.MinimumHoursInFirstEngagement = penalty.MinimumHoursInFirstEngagement;
         }
 
         public void SetHoursInSubsequentEngagement(double hours)
@@ -619,7 +619,7 @@ namespace Workforce.Views.Presenters
                     RequiresSave = true;
                 }
             }
-            m_view.MinimumHoursPerShiftPenaltyEditor.MinimumHoursInSubsequentEngagement = hours;
+            m_view.MinimumHoursPerShiftPenaltyEditor.MinimumHoursInSubsequentEngagement = penalty.MinimumHoursInSubsequentEngagements;
         }
 
         public void SetIsPaidasLeaveOnPublicHoliday(bool value)
@@ -1026,10 +1026,9 @@ namespace Workforce.Views.Presenters
                         }
                         ts.Complete();
                     }
+                    RequiresSave = false;
                 }
             }
-
-            RequiresSave = false;
         }
 
         private bool Validate()

@@ -279,8 +279,8 @@ namespace WorkforceManagement.Views.Penalties
 
         private void OnOk(object sender, EventArgs e)
         {
-            // The presenter checks again only what has changed since its last Save; a failed check
-            // with nothing changed since keeps the editor open.
+            // A failed check keeps the changes pending, so the presenter checks them again at the
+            // next OK and the editor stays open while they fail.
             if (RequiresSave)
             {
                 validationFailed = false;
