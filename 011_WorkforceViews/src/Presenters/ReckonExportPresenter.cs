@@ -229,18 +229,19 @@ namespace Workforce.Views.Presenters
                 timeActivities.Add(timeActivity);
             }
 
-            using (var filestream = new FileStream(m_exportFilename, FileMode.Create))
+            using (var stream = new MemoryStream())
             {
-                if (!payrollIIFExporter.ExportPayroll(filestream, timeActivities))
+                if (!payrollIIFExporter.ExportPayroll(stream, timeActivities))
                 {
                     messages.AddRange(payrollIIFExporter.Messages);
 
                     return false;
                 }
+                File.WriteAllBytes(m_exportFilename, stream.ToArray());
 
-                var weeklyStatus = new WeeklyStatus(groupId, m_weekending);
+                var weeklyStatus = new WeeklyStatus(groupId, weekending);
                 weeklyStatus.WeeklyStatusCode = WeeklyStatusCode.PayrollExported;
-                m_weeklyStatusManager.Update(m_weekending, groupId, weeklyStatus);
+                m_weeklyStatusManager.Update(weekending, groupId, weeklyStatus);
             }
 
             m_exportPath = Path.GetDirectoryName(m_exportFilename);
