@@ -113,7 +113,7 @@ namespace Workforce.Views.Presenters
             if (!m_templatesAdded)
             {
                 int numberOfTemplates = m_configuration.GetInt(SiteSettingConfigSwitches.StandardWorkingWeekCount, 4);
-                for (int number = 1; number <= 4; number++)
+                for (int number = 1; number <= numberOfTemplates; number++)
                 {
                     this.m_view.AddTemplateRoster(number, number == m_templateWeekNumber);
                 }
