@@ -60,7 +60,7 @@ namespace Workforce.Views.Presenters
         /// </summary>
         private Collection<RevenueStream> m_displayedRevenueStreams = new Collection<RevenueStream>();
         /// <summary>
-        /// Rows changed since the last save, forecast or cancel; Save writes exactly these, and
+        /// Rows changed since the last load, save, forecast or cancel; Save writes exactly these, and
         /// RecordModified keeps each row object in the list once.
         /// </summary>
         private List<Revenue> m_updatedRevenue = new List<Revenue>();
@@ -432,8 +432,9 @@ namespace Workforce.Views.Presenters
                 m_view.IsRevenueImportEnabled = m_securityManager.HasAccessTo( 139 ) && 
                     m_configuration.GetBoolean( SiteSettingConfigSwitches.GarlaZaIntegration ) &&
                     m_configuration.GetBoolean( SiteSettingConfigSwitches.GarlaZaManualRevenueLoad );
-                // Resets the view's flag only; the pending list m_updatedRevenue is not touched
-                // here.
+                // Resets the view's flag and drops the pending list m_updatedRevenue, whose rows
+                // belong to the previous load.
+                m_updatedRevenue.Clear();
                 m_view.RequiresSave = false;
 
                 //Rebuild the layout of the listview if we change sites as different sites will have
