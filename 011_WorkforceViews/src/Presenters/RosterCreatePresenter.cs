@@ -260,7 +260,7 @@ namespace Workforce.Views.Presenters
 
             if (rosters.Any(o => o.RosterStatus == m_filterRosterStatus))
             {
-                m_baseRoster = rosters.First();
+                m_baseRoster = rosters.First(o => o.RosterStatus == m_filterRosterStatus);
                 m_view.IsNextButtonEnabled = true;
             }
             else
@@ -429,7 +429,7 @@ namespace Workforce.Views.Presenters
             else if (m_previousPage == RosterPage.ExistingRoster)
             {
                 ShowRosterChoice();
-                m_previousPage = RosterPage.Type;
+                m_previousPage = RosterPage.Source;
             }
         }
 
