@@ -201,6 +201,7 @@ namespace Workforce.Views.Presenters
 
             Collection<EmployeeTypeClassification> classifications = mEmployeeManager.RetrieveEmployeeClassifications(mEmployee.Id, mEmployee.Age);
 
+            mEmployee.EmployeeTypeClassification.Clear();
             mEmployee.EmployeeTypeClassification.AddRange(classifications);             
 
             mSelected = new RosterDetail {
@@ -441,8 +442,8 @@ namespace Workforce.Views.Presenters
         public void Save()
         {
             if (mSelected != null) {
-                IsModified = true;
                 if (Roster.RosterStatus == RosterStatus.Pending) {
+                    IsModified = true;
                     mTimeAttendanceRosterManager.ForceRoster(mSelected, RosterStatus.Pending);
 
                     if (mSelected.Id == Guid.Empty)
