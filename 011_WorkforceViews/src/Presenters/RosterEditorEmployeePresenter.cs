@@ -183,6 +183,7 @@ namespace Workforce.Views.Presenters
 		{
 			mSite = site;
 			mWeekending = weekending;
+			m_navigationDate = weekending;
 
 			mView.AttachPresenter( this );
 			try
@@ -228,7 +229,13 @@ namespace Workforce.Views.Presenters
 				this.mView.BeginUpdate();
 				try
 				{
-					IEnumerable<Core.Employee> terminatedEmployees = mEmployeeManager.RetrieveListBySiteId( mSite.Id, mSite.GroupId, mCurrentUser.Id, mWeekending ).Where( o => o.ExpiryDate <= mWeekending );
+					IEnumerable<Core.Employee> members = mEmployeeManager.RetrieveListBySiteId( mSite.Id, mSite.GroupId, mCurrentUser.Id, mWeekending );
+					mEmployees.Clear();
+					foreach ( Core.Employee m in members )
+					{
+						mEmployees.Add( m.Id, m );
+					}
+					IEnumerable<Core.Employee> terminatedEmployees = members.Where( o => o.ExpiryDate <= mWeekending );
 					mView.InitView( mWeekending );
 					mView.SetEmployees( mEmployees.Values );
 					mView.SetNavigationDate( m_navigationDate );
