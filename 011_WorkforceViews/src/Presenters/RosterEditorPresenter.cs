@@ -839,7 +839,6 @@ namespace Workforce.Views.Presenters
             else
             {
                 removeOriginal = true;
-                ProcessRemoval(payrollDetail);
             }
 
             if (leave.IsPaidInWeekending == DateTime.MinValue ||
@@ -1546,7 +1545,9 @@ namespace Workforce.Views.Presenters
         /// <param name="selected"></param>
         public void ToggleUntilRequired(PayrollDetail selected)
         {
-            log.DebugFormat("Setting {0} as until required", selected.PayrollDate.PayrollEmployee.Employee.Id);
+            log.DebugFormat("Setting {0} as until required",
+                selected.PayrollDate.PayrollEmployee.Employee == null ? "Shift" :
+                selected.PayrollDate.PayrollEmployee.Employee.Id.ToString());
             selected.UntilRequired = !selected.UntilRequired;
             Update(selected, false);
         }
@@ -1948,7 +1949,7 @@ namespace Workforce.Views.Presenters
                 bool break2Overlaps = newShift.Overlaps(rosterDetail.Break2);
                 bool break3Overlaps = newShift.Overlaps(rosterDetail.Break3);
 
-                if (newShift.Overlaps(shiftTimes) || break1Overlaps || break2Overlaps)
+                if (newShift.Overlaps(shiftTimes) || break1Overlaps || break2Overlaps || break3Overlaps)
                 {
                     rosterDetail.StartTime = DateUtilities.Minimum(rosterDetail.StartTime, startTime);
                     rosterDetail.EndTime = DateUtilities.Maximum(rosterDetail.EndTime, endTime);
@@ -3158,6 +3159,8 @@ namespace Workforce.Views.Presenters
                     // Now clear the tracked items
                     m_adjustmentList.Clear();
                     m_updated.Clear();
+                    m_removed.Clear();
+                    m_addedLeave.Clear();
                     m_view.RequiresSave = false;
 
                     scope.Complete();
