@@ -506,6 +506,9 @@ namespace Workforce.Views.Presenters
             finally
             {
                 m_view.DetachPresenter();
+                m_searchMode = false;
+                m_filterStart = DateTime.MinValue;
+                m_filterEnd = DateTime.MinValue;
             }
             return Guid.Empty;
         }
@@ -534,7 +537,10 @@ namespace Workforce.Views.Presenters
 
                 m_currentSiteId = site.Id;
 
-                this.ChangeRosterStatus( mode );
+                if ( mode == m_mode )
+                    DoDisplay();
+                else
+                    this.ChangeRosterStatus( mode );
 
                 if ( m_view.Display() && m_view.SelectedRoster != null )
                     result = m_view.SelectedRoster.Id;
