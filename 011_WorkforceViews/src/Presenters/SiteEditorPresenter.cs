@@ -267,7 +267,7 @@ namespace Workforce.Views.Presenters
 
         private void DoChangeSite(Guid siteId)
         {
-            if (m_currentSite.Id == Guid.Empty || siteId == Guid.Empty)
+            if (siteId == Guid.Empty)
             {
                 Area firstSite = m_areaManager.RetrieveSiteList(
                     m_configuration.GetValue<Guid>(SiteSettingConfigSwitches.GroupId)
