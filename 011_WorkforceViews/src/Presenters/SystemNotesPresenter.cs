@@ -107,6 +107,7 @@ namespace Workforce.Views.Presenters
 		public void Display(Guid groupId, Guid rosterId)
 		{
 			m_rosterId = rosterId;
+			m_groupId = groupId;
 			m_view.AttachPresenter(this);
 			try
 			{
