@@ -169,17 +169,18 @@ namespace Workforce.Views.Presenters
                 return false;
             }
 
-            using (FileStream stream = new FileStream(m_exportFilename, FileMode.Create))
+            using (MemoryStream stream = new MemoryStream())
             {
                 if (!exporter.ExportPayroll(stream, exportRecords))
                 {
                     messages.AddRange(exporter.Messages);
                     return false;
                 }
+                File.WriteAllBytes(m_exportFilename, stream.ToArray());
             
-                var weeklyStatus = new WeeklyStatus(groupId, m_weekending);
+                var weeklyStatus = new WeeklyStatus(groupId, weekending);
                 weeklyStatus.WeeklyStatusCode = WeeklyStatusCode.SentToPayroll;
-                m_weeklyStatusManager.Update(m_weekending, groupId, weeklyStatus);
+                m_weeklyStatusManager.Update(weekending, groupId, weeklyStatus);
 
             }
 
