@@ -263,20 +263,21 @@ namespace Workforce.Views.Presenters
                 items.Add(newItem);
             }
 
-            var filestream = new FileStream(m_exportFilename, FileMode.Create);
+            var stream = new MemoryStream();
             try {
                 //if export returns false then return no further proccesing and return messages from exporter
-                if (!exporter.ExportPayroll(filestream, items)) {
+                if (!exporter.ExportPayroll(stream, items)) {
                     messages.AddRange(exporter.Messages);
 
                     return false;
                 }
+                File.WriteAllBytes(m_exportFilename, stream.ToArray());
 
-                var weeklyStatus = new WeeklyStatus(groupId, m_weekending);
+                var weeklyStatus = new WeeklyStatus(groupId, weekending);
                 weeklyStatus.WeeklyStatusCode = WeeklyStatusCode.Sent;
-                m_weeklyStatusManager.Update(m_weekending, groupId, weeklyStatus);
+                m_weeklyStatusManager.Update(weekending, groupId, weeklyStatus);
             } finally {
-                filestream.Dispose();
+                stream.Dispose();
             }
 
             //store the pay path
