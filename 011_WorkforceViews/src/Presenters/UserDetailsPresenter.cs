@@ -106,6 +106,8 @@ namespace Workforce.Views.Presenters
 
                     m_user = new SecurityUser();
                     m_user.IsActive = true;
+                    m_currentSelection.Clear();
+                    m_currentNotificationAreas.Clear();
 
                     PopulateUsers();
                     PopulateSiteFilter(Guid.Empty);
@@ -262,10 +264,10 @@ namespace Workforce.Views.Presenters
         {
             if (!m_updating)
             {
+                bool exists = false;
                 using (var mgr = TransactionScopeBuilder.CreateDefault())
                 {
                     SecurityUser user = GetValues();
-                    bool exists = false;
 
                     if (user.UserName != m_user.UserName)
                     {
@@ -300,6 +302,10 @@ namespace Workforce.Views.Presenters
 
                     mgr.Complete();
                 }                
+                if (exists && m_view.Display())
+                {
+                    Save();
+                }
             }
         }
 
