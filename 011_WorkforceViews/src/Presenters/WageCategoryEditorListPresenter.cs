@@ -117,7 +117,7 @@ namespace Workforce.Views.Presenters
 			m_view.AttachPresenter(this);
 			try
 			{
-				m_view.AttachPresenter(this); 
+				m_view.BeginUpdate();
 				try
 				{
 					m_view.Clear();
