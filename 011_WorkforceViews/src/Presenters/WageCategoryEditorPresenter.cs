@@ -56,7 +56,7 @@ namespace Workforce.Views.Presenters
 			m_removedWageClassifications.Clear();
 			m_addedWageClassifications.Clear();
 			m_salaryWageClassification = null;
-			m_view.RequiresSave = false;
+			RequiresSave = false;
 		}
 
 		public bool RequiresSave
