@@ -111,7 +111,7 @@ namespace Workforce.Views.Presenters
         public string ValidateDescription(string description)
         {
             string DescriptionValue = StringUtilities.Capitalise(description.Trim());
-            if (!StringUtilities.IsWithinLength(description, 1, 50))
+            if (!StringUtilities.IsWithinLength(DescriptionValue, 1, 50))
             {
                 return "Description is a required field\nMinimum 1 character maximum 50";
             }
