@@ -921,7 +921,7 @@ namespace Workforce.Views.Presenters
                             m_payrollInterface.GenerateAreaCodes(site, areas);
                             if (processHourlyRevenue)
                             {
-                                m_payrollInterface.ReloadPayRevenue(m_currentSite.Id, weekending);
+                                m_payrollInterface.ReloadPayRevenue(site.Id, weekending);
                             }
                         }
 
@@ -1039,7 +1039,7 @@ namespace Workforce.Views.Presenters
 
                             PayrollContainer container;
 
-                            container = m_rosterCalculator.CalculateContainer(SecurityUser.SupportUser.Id, m_weeklyStatus.Weekending, m_weeklyStatus.GroupId, CostType.Actual);
+                            container = m_rosterCalculator.CalculateContainer(SecurityUser.SupportUser.Id, m_currentWeekending, m_currentSite.GroupId, CostType.Actual);
 
                             m_rosterCalculator.RecalculateCosts(container);
                             scope.Complete();
