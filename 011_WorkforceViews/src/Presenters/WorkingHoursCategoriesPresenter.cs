@@ -303,6 +303,14 @@ namespace Workforce.Views.Presenters
         /// </summary>
         public void Save()
         {
+            foreach( var category in m_modificationList.UpdatedRecords )
+            {
+                if( category.Id == Guid.Empty && m_workingHoursManager.CategoryExists( category.Description ) )
+                {
+                    DisplayCategoryExistsError( category.Description );
+                    return;
+                }
+            }
             using( var  scope = TransactionScopeBuilder.CreateDefault() )
             {
                 foreach( var category in m_modificationList.UpdatedRecords )

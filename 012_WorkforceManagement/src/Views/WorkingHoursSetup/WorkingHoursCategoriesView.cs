@@ -92,7 +92,10 @@ namespace WorkforceManagement.Views.WorkingHoursSetup
                     presenter.Save();
                 }
 
-                DialogResult = DialogResult.OK;
+                if (!requiresSave)
+                {
+                    DialogResult = DialogResult.OK;
+                }
             };
             cancel.Click += (s, e) =>
             {
