@@ -228,7 +228,7 @@ namespace Workforce.Views.Presenters
                 AddWorkingHourCategories();
                 m_view.DefaultWeeklyHours   = m_workingHour.DefaultHoursPerWeek;
                 m_workingHours.AddRange( m_workingHour.Details.Where( o => o.RosterCycleId == m_currentRosterCycleId ) );
-                m_workingHours.AddRange( m_addedWorkingHours.FindAll( o => o.RosterCycleId == m_currentRosterCycleId ) );
+                m_workingHours.AddRange( m_addedWorkingHours.FindAll( o => o.RosterCycleId == m_currentRosterCycleId && !m_workingHours.Contains( o ) ) );
                 foreach( WorkingHoursDetail working in m_workingHours )
                 {
                     m_view.AddWorkingHour( working );
