@@ -173,6 +173,7 @@ namespace Workforce.Views.Presenters
                     m_workingHour.RemoveLimit( limit );
                 }
             }
+            m_updated.Clear();
         }
 
         #endregion
