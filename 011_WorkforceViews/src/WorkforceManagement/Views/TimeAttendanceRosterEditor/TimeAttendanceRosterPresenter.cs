@@ -363,7 +363,7 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
                 {
                     intervalRule.AddRule(new DateBetweenRule(String.Format("Break {0} start not in start/end time range", breakNumber), rosterDetail.Actual.Clock.Start, rosterDetail.Actual.Clock.End, breakTime.Start));
                     intervalRule.AddRule(new DateGreaterRule(string.Format("Break {0} start must be after the start of the shift", breakNumber), rosterDetail.Actual.Clock.Start, breakTime.Start));
-                    intervalRule.AddRule(new DateLessThanEqualRule(String.Format("Break {0} start {1} after area ending date {2}", breakNumber, rosterDetail.Actual.Clock.End, rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate)), rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate), breakTime.Start));
+                    intervalRule.AddRule(new DateLessThanEqualRule(String.Format("Break {0} start {1} after area ending date {2}", breakNumber, breakTime.Start, rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate)), rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate), breakTime.Start));
                 }
             }
             Boolean isBreakOK = intervalRule.Verify();
@@ -403,7 +403,7 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
             if (breakTime.Start != DateTime.MinValue)
             {
                 intervalRule.AddRule(new DateBetweenRule(String.Format("Break {0} end not in start/end time range", breakNumber), rosterDetail.Actual.Clock.Start, rosterDetail.Actual.Clock.End, breakTime.End));
-                intervalRule.AddRule(new DateLessThanEqualRule(String.Format("Break {0} end {1} after area ending date {2}", breakNumber, rosterDetail.Actual.Clock.End, rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate)), rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate), breakTime.End));
+                intervalRule.AddRule(new DateLessThanEqualRule(String.Format("Break {0} end {1} after area ending date {2}", breakNumber, breakTime.End, rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate)), rosterDetail.Area.EndOfDay(rosterDetail.RosterDetailDate), breakTime.End));
             }
             Boolean isBreakOK = intervalRule.Verify();
             foreach (Rule rule in intervalRule.FailedRules)
@@ -941,7 +941,7 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
         public bool ResetActuals(RosterDetail detail)
         {
             TimeAttendanceAdjustment adjustment = RetrieveAdjustmentReason(detail, TimeAttendanceAdjustmentType.Clock);
-            if (adjustment != null)
+            if (adjustment != null && adjustment != TimeAttendanceAdjustment.CancelAdjustment)
             {
                 detail.Actual = new RosterDateTime();
                 return true;
@@ -963,7 +963,7 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
                 if (reason == null)
                 {
                     m_view.DisplayWarning("A reason must be entered for this adjustment.", "Warning!");
-                    return adjustment;
+                    return TimeAttendanceAdjustment.CancelAdjustment;
                 }
                 else
                 {
@@ -1249,6 +1249,8 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
                     rosterDetail.Actual.Break1.AssertDurationGracePeriodRule(gracePeriod.TotalLength, gracePeriod.BreakLengthIncrement, gracePeriod.ClockOff);
                 if (rosterDetail.Actual.Break2.Start != DateTime.MinValue && rosterDetail.Actual.Break2.End != DateTime.MinValue)
                     rosterDetail.Actual.Break2.AssertDurationGracePeriodRule(gracePeriod.TotalLength, gracePeriod.BreakLengthIncrement, gracePeriod.ClockOff);
+                if (rosterDetail.Actual.Break3.Start != DateTime.MinValue && rosterDetail.Actual.Break3.End != DateTime.MinValue)
+                    rosterDetail.Actual.Break3.AssertDurationGracePeriodRule(gracePeriod.TotalLength, gracePeriod.BreakLengthIncrement, gracePeriod.ClockOff);
             }
         }
 
@@ -1581,7 +1583,7 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
             {
                 m_navigationDate = DateUtilities.Weekending(date, StartDayOfWeek);
                 rosterDetailList.AddRange(m_mngr.RetrieveList(m_siteId, m_securityManager.UserToken.Id, m_navigationDate));
-                m_rosterSundries.AddRange(m_mngr.RetrieveRecordsWithSundries(m_groupId, date.AddDays(-6), date));
+                m_rosterSundries.AddRange(m_mngr.RetrieveRecordsWithSundries(m_groupId, m_navigationDate.AddDays(-6), m_navigationDate));
             }
             else
             {
@@ -1935,9 +1937,10 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
         /// </summary>
         public void AutoApproveMatchingRecords()
         {
+            ProcessLockedRosters();
             foreach (RosterDetail detail in rosterDetailList)
             {
-                if (IsOverlapping(detail))
+                if (IsOverlapping(detail) || IsOverlappingLeave(detail))
                 {
                     continue;
                 }
