@@ -266,7 +266,7 @@ namespace Workforce.Views.XeroPayrollExport
                         {
                             mView.DisplayWarning(string.Format("Failed to retrieve Pay Slip Details for ID {0} from Xero.", id), "Error");
                             resultList.Clear();
-                            break;
+                            return result;
                         }
                     }
 
