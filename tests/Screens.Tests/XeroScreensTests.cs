@@ -281,7 +281,11 @@ namespace Screens.Tests
             Assert.Equal(annXero.ToString(), codes.EmployeeCode(ann.Id));
 
             // The Xero employee linked anew to Bob is no longer Ann's.
-            link = p => p.Link(xeroEmployees.Single(o => o.Id == annXero), employees.Single(o => o.Id == bob.Id));
+            link = p =>
+            {
+                p.Link(xeroEmployees.Single(o => o.Id == annXero), employees.Single(o => o.Id == bob.Id));
+                p.Save();
+            };
             using (var presenterOfLinks = session.Resolve<XeroPayrollLinkEmployeePresenter>())
             {
                 presenterOfLinks.Display();

@@ -83,6 +83,7 @@ namespace Workforce.Views.XeroPayrollExport
             foreach (Guid employeeId in mChanges.Keys)
             {
                 code = mChanges[employeeId];
+                mPayrollInterface.EmployeeCodeManager.Remove(code);
                 mPayrollInterface.EmployeeCodeManager.UpdateCode(employeeId, code);
             }
 
@@ -102,13 +103,12 @@ namespace Workforce.Views.XeroPayrollExport
                 {
                     // unlink original employee ready for new link
                     tempEmployee.PayrollCode = string.Empty;
+                    mChanges.Remove(tempEmployee.Id);
                 }
 
                 mChanges.Remove(workforce.Id);
                 mChanges.Add(workforce.Id, newCode);
                 workforce.PayrollCode = newCode;
-                mPayrollInterface.EmployeeCodeManager.Remove(newCode);
-                mPayrollInterface.EmployeeCodeManager.UpdateCode(workforce.Id, newCode);
                 workforce.PayrollCode = newCode;
             }
         }
