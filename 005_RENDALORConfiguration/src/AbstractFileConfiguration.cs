@@ -164,7 +164,7 @@ namespace RENDALOR.Configuration
 
         public void Load(string filename)
         {
-            using (var s = new FileStream(filename, FileMode.OpenOrCreate))
+            using (var s = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Read))
             {
                 Load(s);
             }
