@@ -2,6 +2,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Attache
 {
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.Globalization;
     using System.IO;
 
     public static class AttachePayrollCsvExporter
@@ -57,11 +58,11 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Attache
             fields.Add(string.Empty);
             fields.Add(LineType(record));
             fields.Add(record.ItemCode);
-            fields.Add(record.Quantity.ToString("0.####"));
+            fields.Add(record.Quantity.ToString("0.####", CultureInfo.InvariantCulture));
             fields.Add(string.Empty);
             fields.Add(string.Empty);
             fields.Add(string.Empty);
-            fields.Add(record.PeriodEnding.ToString(DateFormat));
+            fields.Add(record.PeriodEnding.ToString(DateFormat, CultureInfo.InvariantCulture));
             fields.Add(record.DepartmentCode);
             fields.Add(string.Empty);
             fields.Add(string.Empty);
