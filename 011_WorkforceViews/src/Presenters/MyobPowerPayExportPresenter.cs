@@ -246,10 +246,11 @@ namespace Workforce.Views.Presenters
                     return false;
                 }
 
-                using (FileStream exportStream = new FileStream(m_exportFileName, FileMode.Create))
+                using (MemoryStream exportStream = new MemoryStream())
                 {
                     if (PayrollExporter.ExportPayroll(exportStream, payrollExportRecords))
                     {
+                        File.WriteAllBytes(m_exportFileName, exportStream.ToArray());
                         // If success then update status
 
                         WeeklyStatus ws = new WeeklyStatus(groupId, m_weekending);

@@ -264,13 +264,14 @@ namespace Workforce.Views.Presenters
                     return false;
                 }
 
-                using (FileStream fileStream = new FileStream(m_exportFileName, FileMode.Create))
+                using (MemoryStream stream = new MemoryStream())
                 {
-                    if (!payrollExporter.ExportPayroll(fileStream, IncludeDepartmentCodes, copyRecords))
+                    if (!payrollExporter.ExportPayroll(stream, IncludeDepartmentCodes, copyRecords))
                     {
                         messages.AddRange(payrollExporter.Messages);
                         return false;
                     }
+                    File.WriteAllBytes(m_exportFileName, stream.ToArray());
 
                     WeeklyStatus status = new WeeklyStatus(groupId, m_weekending);
                     status.WeeklyStatusCode = WeeklyStatusCode.Exported;
