@@ -49,20 +49,19 @@ namespace Workforce.Views.Presenters
                 m_view.Description = string.Empty;
                 m_view.SetAccessKey(new byte[128]);
 
-                if (m_view.Display())
+                while (!add && m_view.Display())
                 {
                     SecurityGroup grp = GetValues();
 
                     if (!m_mgr.Exists(grp.Description))
                     {
                         m_mgr.Create(grp);
+                        add = true;
                     }
                     else
                     {
                         ShowGroupExistsError(grp.Description);
                     }
-
-                    add = true;
                 }
             }
             finally
@@ -85,7 +84,7 @@ namespace Workforce.Views.Presenters
                     var isAdminAccess = m_securityManager.HasAccessToAny(new []{91, 90});
                     m_view.IsEditEnabled = isAdminAccess;
 
-                    if (m_view.Display())
+                    while (m_view.Display())
                     {
                         if(isAdminAccess) 
                         {
@@ -102,8 +101,10 @@ namespace Workforce.Views.Presenters
                             else
                             {
                                 ShowGroupExistsError(newGroup.Description);
+                                continue;
                             }
                         }
+                        break;
                     }
                 }
                 finally
