@@ -154,8 +154,8 @@ namespace Workforce.REST
         Mapper.CreateMap<SecurityUser, SecurityUserDTO>();
 
         Mapper.CreateMap<DayType, DayTypeDTO>();
-        // This plain map replaces the earlier DayTypeDTO to DayType map, so IsActive is no longer
-        // copied to Active and UpdateNumber is no longer ignored.
+        // A second CreateMap for the same pair returns the map made above, so its rules stay: IsActive
+        // is copied to Active and UpdateNumber is ignored.
         Mapper.CreateMap<DayTypeDTO, DayType>();
 
         Mapper.CreateMap<EmployeeLeaveRequestDTO, EmployeeLeaveRequest>()
