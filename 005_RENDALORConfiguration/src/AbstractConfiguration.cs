@@ -66,7 +66,7 @@ namespace RENDALOR.Configuration
         /// PropertyConvertor.ToIterator instead of ListDelimiter. Copy always uses
         /// DISABLED_DELIMITER, whatever this flag holds.
         /// </summary>
-        private bool isDelimiterParsingDisbaled = false;
+        private bool isDelimiterParsingDisabled = false;
 
         /// <summary>
         /// Only GetString(key) reads this flag: when true a missing key throws
@@ -468,7 +468,7 @@ namespace RENDALOR.Configuration
             // AddPropertyValues may add several entries under the same key, and AddProperty
             // appends to whatever is already stored there. SetProperty clears the key first so
             // that the new value replaces the old one.
-            AddPropertyValues(key, value, this.IsDelimiterParsingDisblaed ? AbstractConfiguration.DISABLED_DELIMITER : this.ListDelimiter);
+            AddPropertyValues(key, value, this.IsDelimiterParsingDisabled ? AbstractConfiguration.DISABLED_DELIMITER : this.ListDelimiter);
 		}
 
 		/// <summary>
@@ -480,7 +480,7 @@ namespace RENDALOR.Configuration
 		{
             // Encoding happens before splitting, so the delimiter is applied to the encoded form
             // of the value, not to the original text.
-            AddPropertyValues(key, GetSecurityCodec().Encode(value), this.IsDelimiterParsingDisblaed ? DISABLED_DELIMITER : this.ListDelimiter);
+            AddPropertyValues(key, GetSecurityCodec().Encode(value), this.IsDelimiterParsingDisabled ? DISABLED_DELIMITER : this.ListDelimiter);
 		}
 
 		/// <summary>
@@ -578,7 +578,7 @@ namespace RENDALOR.Configuration
 
 			try
 			{
-				// 1,2 Fix,尝试匹配给定字符串
+				// 尝试匹配给定字符串
 				if (value is string)
 				{
 					// collect those string interpreted as bool values.
@@ -993,15 +993,15 @@ namespace RENDALOR.Configuration
 		/// <value>
 		/// if set to <c>true</c>, it means disbale parsing <see cref="IConfiguration.ListDelimiter"/>.
 		/// </value>
-        public virtual bool IsDelimiterParsingDisblaed
+        public virtual bool IsDelimiterParsingDisabled
         {
             get
             {
-                return this.isDelimiterParsingDisbaled;
+                return this.isDelimiterParsingDisabled;
             }
             set
             {
-                this.isDelimiterParsingDisbaled = value;
+                this.isDelimiterParsingDisabled = value;
             }
         }
 

@@ -79,14 +79,14 @@ namespace RENDALOR.Configuration
 			}
 		}
 
-		public override bool IsDelimiterParsingDisblaed
+		public override bool IsDelimiterParsingDisabled
 		{
-			get { return base.IsDelimiterParsingDisblaed; }
+			get { return base.IsDelimiterParsingDisabled; }
 			set
 			{
 				BaseConfiguration imConfig = imMemoryConfiguration as BaseConfiguration;
-				if (imConfig != null) imConfig.IsDelimiterParsingDisblaed = value;
-				base.IsDelimiterParsingDisblaed = value;
+				if (imConfig != null) imConfig.IsDelimiterParsingDisabled = value;
+				base.IsDelimiterParsingDisabled = value;
 			}
 		}
 
@@ -97,7 +97,7 @@ namespace RENDALOR.Configuration
 		/// <returns>IConfiguration at the position index.</returns>
 		public IConfiguration GetConfiguration(int index)
 		{
-			return (IConfiguration)configList[index];
+			return configList[index];
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace RENDALOR.Configuration
 			BaseConfiguration imConfig = new BaseConfiguration();
 			imConfig.IsThrowErrorOnMissing = IsThrowErrorOnMissing;
 			imConfig.ListDelimiter = ListDelimiter;
-			imConfig.IsDelimiterParsingDisblaed = IsDelimiterParsingDisblaed;
+			imConfig.IsDelimiterParsingDisabled = IsDelimiterParsingDisabled;
 
 			imMemoryConfiguration = imConfig;
 			
@@ -273,14 +273,14 @@ namespace RENDALOR.Configuration
 			IList list = new ArrayList();
 			foreach (IConfiguration conf in configList)
 			{
-				if (conf != (IConfiguration)InMemoryConfiguration && conf.ContainsKey(key))
+				if (conf != InMemoryConfiguration && conf.ContainsKey(key))
 				{
 					AppendListProperty(list, conf, key);
 				}
 			}
 
 			// add all elements from the in memory configuration
-			AppendListProperty(list, (IConfiguration) InMemoryConfiguration, key);
+			AppendListProperty(list, InMemoryConfiguration, key);
 
 			if (list.Count == 0)
 			{
@@ -336,7 +336,7 @@ namespace RENDALOR.Configuration
 				
 				foreach(IConfiguration conf in configList)
 				{
-					if (conf != (IConfiguration) InMemoryConfiguration) {
+					if (conf != InMemoryConfiguration) {
 						copy.AddConfiguration( (IConfiguration) ConfigurationUtils.Clone(conf) );
 					}
 				}

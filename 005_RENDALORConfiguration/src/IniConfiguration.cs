@@ -134,9 +134,7 @@ namespace RENDALOR.Configuration
 					}
 				}
 
-				IEnumerable<string> s2 = s1.OrderBy (o => o);
-
-				return s2;
+				return s1.OrderBy (o => o);
 			}
 		}
 

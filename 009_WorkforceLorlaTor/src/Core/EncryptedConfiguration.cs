@@ -18,7 +18,7 @@ namespace Workforce.LorlaTor.Core
             this.inner = inner;
             this.codec = new EncryptedPropertyCodec(key, initialisationVector);
             SetSecurityCodec(codec);
-            IsDelimiterParsingDisblaed = true;
+            IsDelimiterParsingDisabled = true;
         }
 
         protected override void AddPropertyDirect(string key, object value)

@@ -98,7 +98,7 @@ namespace Workforce.LorlaTor.Core
 			IConfiguration confConfiguration = new IniConfiguration(absoluteConnectionFilePath)
 			{
 				IsAutoSave = true,
-				IsDelimiterParsingDisblaed = true
+				IsDelimiterParsingDisabled = true
 			};
 
 

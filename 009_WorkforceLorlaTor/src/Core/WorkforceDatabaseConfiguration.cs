@@ -37,7 +37,7 @@ namespace Workforce.LorlaTor.Core
             m_dbManager = new BaseDBManager(connectionString);
             m_groupId = groupId;
             m_configName = configName;
-            IsDelimiterParsingDisblaed = true;
+            IsDelimiterParsingDisabled = true;
             Load();
         }
 

@@ -34,7 +34,7 @@ namespace Workforce.LorlaTor.Core
                 _inMemoryConfiguration = defaultConfiguration;
             else
                 _inMemoryConfiguration = new BaseConfiguration();
-            (_inMemoryConfiguration as BaseConfiguration).IsDelimiterParsingDisblaed = true;
+            (_inMemoryConfiguration as BaseConfiguration).IsDelimiterParsingDisabled = true;
         }
 
         public WorkforceWFMCConfiguration(string connectionString, IConfiguration defaultConfiguration)
