@@ -37,19 +37,19 @@ namespace RENDALOR.Common.Extensions
         public static string ToConcatenatedString<T>(this IEnumerable<T> source, Func<T, string> stringSelector, string separator)
         {
             StringBuilder sb = new StringBuilder();
-            // Despite its name, this flag becomes true after the first item, so the separator goes
+            // This flag becomes true after the first item, so the separator goes
             // between items and never before the first. An empty source gives an empty string.
-            bool first = false;
+            bool appendSeparator = false;
 
             foreach (T item in source)
             {
-                if(first)
+                if(appendSeparator)
                 {
                     sb.Append(separator);
                 }
 
                 sb.Append(stringSelector(item));
-                first = true;
+                appendSeparator = true;
             }
 
             return sb.ToString();

@@ -387,11 +387,11 @@ namespace RENDALOR.Database.Comparator.Core
 			}
 			try
 			{
-                string formatString = GlobalInstallProperties.Instance().Property("DataDir").Value + "plugins.xml";
-				log.InfoFormat("Importing plugins from {0}", formatString);
-				if (File.Exists(formatString))
+                string pluginsFileName = GlobalInstallProperties.Instance().Property("DataDir").Value + "plugins.xml";
+				log.InfoFormat("Importing plugins from {0}", pluginsFileName);
+				if (File.Exists(pluginsFileName))
 				{
-					m_plugins = m_pluginImporter.DoImport(formatString);
+					m_plugins = m_pluginImporter.DoImport(pluginsFileName);
 					foreach (SkeletonDbPlugin plugin in m_plugins)
 					{
 						log.DebugFormat("Configuring Plugin {0}", plugin.Name);

@@ -518,8 +518,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
       log.DebugFormat("Removing column {0} from table {1}", column.ColumnName, table.TableName);
       if (string.IsNullOrEmpty(column.ColumnName))
         return;
-      Collection<string> droppedColumns = this.m_droppedColumns;
-      if (droppedColumns.FirstOrDefault<string>(o => o.Equals(column.ColumnName, StringComparison.InvariantCultureIgnoreCase)) == null)
+      if (this.m_droppedColumns.FirstOrDefault<string>(o => o.Equals(column.ColumnName, StringComparison.InvariantCultureIgnoreCase)) == null)
         this.m_droppedColumns.Add(column.ColumnName);
       this.AddSql(table.FireBeforeColumnRemoveEvent(this, column));
       this.AddSql(this.m_generator.DropColumnDefinition(column));
@@ -531,8 +530,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
     {
       if (string.IsNullOrEmpty(column.ColumnName))
         return;
-      Collection<string> droppedColumns = this.m_droppedColumns;
-      if (droppedColumns.FirstOrDefault<string>(o => o.Equals(column.ColumnName, StringComparison.InvariantCultureIgnoreCase)) == null)
+      if (this.m_droppedColumns.FirstOrDefault<string>(o => o.Equals(column.ColumnName, StringComparison.InvariantCultureIgnoreCase)) == null)
         this.m_droppedColumns.Add(column.ColumnName);
       this.AddSql(column.FireBeforeColumnRemoveEvent(this));
       this.AddSql(this.m_generator.DropColumnDefinition(column));
@@ -563,10 +561,10 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
     private void DropLiveReferentialConstraints(string columnName, string tableName)
     {
       log.DebugFormat("Dropping FK constraints on column: {0} in table: {1}", columnName, tableName);
-      int num = this.m_importer.ColumnId(tableName, columnName);
-      if (num != 0)
+      int columnId = this.m_importer.ColumnId(tableName, columnName);
+      if (columnId != 0)
       {
-        Collection<ReferentialConstraint> referentialConstraintCollection = this.m_importer.ColumnForeignKeys(tableName, num);
+        Collection<ReferentialConstraint> referentialConstraintCollection = this.m_importer.ColumnForeignKeys(tableName, columnId);
         for (int index = 0; index < referentialConstraintCollection.Count; ++index)
         {
           ReferentialConstraint referentialConstraint = referentialConstraintCollection.ElementAt<ReferentialConstraint>(index);
@@ -604,7 +602,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
     {
       string str1 = string.Empty;
       string str2 = string.Empty;
-      string str3 = column.ParentTable;
+      string tableName = column.ParentTable;
       string columnName = column.ColumnName;
       string upper = column.DataType.ToUpper();
       if (upper.Equals("SMALLDATETIME"))
@@ -631,12 +629,12 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
       {
         int length = column.Length;
         str1 = length.ToString();
-        this.AddSql(string.Format("UPDATE {0} SET {1} = LEFT({2}, {3}) WHERE LEN({4}) > {5}", str3, columnName, columnName, str1, columnName, str1));
+        this.AddSql(string.Format("UPDATE {0} SET {1} = LEFT({2}, {3}) WHERE LEN({4}) > {5}", tableName, columnName, columnName, str1, columnName, str1));
       }
       if (str1.Length <= 0 || str2.Length <= 0)
         return;
-      this.AddSql(string.Format("UPDATE {0} SET {1} = {2} WHERE {3} < {4}", str3, columnName, str1, columnName, str1));
-      this.AddSql(string.Format("UPDATE {0} SET {1} = {2} WHERE {3} > {4}", str3, columnName, str2, columnName, str2));
+      this.AddSql(string.Format("UPDATE {0} SET {1} = {2} WHERE {3} < {4}", tableName, columnName, str1, columnName, str1));
+      this.AddSql(string.Format("UPDATE {0} SET {1} = {2} WHERE {3} > {4}", tableName, columnName, str2, columnName, str2));
     }
 
     //MSSQLComparisonProducer.ProcessRemoveIdentity
@@ -1161,8 +1159,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
             ExtendedProperty prop = oldColumn.ExtendedProperties.ElementAt<ExtendedProperty>(index2);
             if (newColumn.ExtendedProperties.FirstOrDefault<ExtendedProperty>(o => o.Name.Equals(prop.Name, StringComparison.InvariantCultureIgnoreCase)) == null)
             {
-              Collection<string> droppedColumns = this.m_droppedColumns;
-              if (droppedColumns.FirstOrDefault<string>(o => o.Equals(oldColumn.ColumnName, StringComparison.InvariantCultureIgnoreCase)) == null)
+              if (this.m_droppedColumns.FirstOrDefault<string>(o => o.Equals(oldColumn.ColumnName, StringComparison.InvariantCultureIgnoreCase)) == null)
               {
                 ++num;
                 this.AddSql(this.m_generator.DropExtendedProperty(newColumn, prop));

@@ -275,7 +275,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
             if (constraint == null)
                 return add;
 
-            string foriegnColumns = string.Empty;
+            string foreignColumns = string.Empty;
             string primaryColumns = string.Empty;
 
             for (int i = 0; i < constraint.PrimaryColumns.Count; i++)
@@ -291,21 +291,21 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
             for (int i = 0; i < constraint.ForeignColumns.Count; i++)
             {
                 DbColumn c = constraint.ForeignColumns.Column(i);
-                foriegnColumns += "[" + c.ColumnName + "]";
+                foreignColumns += "[" + c.ColumnName + "]";
                 if (c.IsAscending == false)
-                    foriegnColumns += " DESC";
+                    foreignColumns += " DESC";
                 if (i < constraint.ForeignColumns.Count - 1)
-                    foriegnColumns += ",";
+                    foreignColumns += ",";
             }
 
-            string tables = string.Empty;
+            string tableCheck = string.Empty;
 
             if (constraint.EnforceExistingCheck)
-                tables = "CHECK";
+                tableCheck = "CHECK";
             else
-                tables = "NOCHECK";
+                tableCheck = "NOCHECK";
             
-            add = string.Format("ALTER TABLE [{0}] WITH {1} ADD CONSTRAINT {2} FOREIGN KEY ({3}) REFERENCES [{4}]({5})", constraint.ForeignKeyTable, tables, constraint.ConstraintName, foriegnColumns, constraint.PrimaryKeyTable, primaryColumns);
+            add = string.Format("ALTER TABLE [{0}] WITH {1} ADD CONSTRAINT {2} FOREIGN KEY ({3}) REFERENCES [{4}]({5})", constraint.ForeignKeyTable, tableCheck, constraint.ConstraintName, foreignColumns, constraint.PrimaryKeyTable, primaryColumns);
             if (constraint.UpdateRule == DbConstraintRule.Cascade)
             {
                 add += " ON UPDATE CASCADE";
@@ -420,8 +420,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
                 // Include length information where applicable
                 if (DbDictionaryFactory.Dictionary().RequiresLength(dataType))
                 {
-                    var colLen = column.Length;
-                    var stringLen = colLen.ToString();
+                    var stringLen = column.Length.ToString();
                     if (column.Length == 0)
                         stringLen = DbDictionaryFactory.Dictionary().DefaultLength(dataType).ToString();
                     else if (column.Length == int.MaxValue)
