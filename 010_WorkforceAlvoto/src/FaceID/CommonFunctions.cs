@@ -29,9 +29,9 @@ namespace Workforce.Alvoto.FaceID
 	    public static String getHWDeviceTime(string resultStr)
         { 
 		    int beginIndex = resultStr.IndexOf("time=\"");
-		    string year = resultStr.Substring(beginIndex+6);
-		    int endIndex = year.IndexOf("\"");
-		    return year.Substring(0, endIndex);
+		    string rest = resultStr.Substring(beginIndex+6);
+		    int endIndex = rest.IndexOf("\"");
+		    return rest.Substring(0, endIndex);
 	    }
 	    
 	    public static String getDayLightStartTime(string resultStr)

@@ -411,15 +411,15 @@ namespace Workforce.Alvoto.FaceID
         /// <summary>
         /// Poll an FaceID device
         /// </summary>
-        private void PollFaceIDDevice(Kiosk kiosk, FaceIDDevice faceId, BackgroundWorker worker, int currentKioskNumber)
+        private void PollFaceIDDevice(Kiosk kiosk, FaceIDDevice device, BackgroundWorker worker, int currentKioskNumber)
         {
-            log.DebugFormat("Polling FaceID device at IPAddress {0}", faceId.IPAddress.ToString());
+            log.DebugFormat("Polling FaceID device at IPAddress {0}", device.IPAddress.ToString());
 
             DateTime startdate = kiosk.LastPoll.Date;
             DateTime enddate = DateTime.Today.AddDays(1);
 
             string cmd = CommandBuilder.DeviceRecordByDateRangeCommand(startdate, enddate);
-            string response = faceId.SendCommand(cmd, false);
+            string response = device.SendCommand(cmd, false);
             var recordList = ResponseParser.ParseDeviceRecordByDateRangeResponse(response);
 
             int count = m_faceIdList.Count();          // to get total number of kiosks
