@@ -17,8 +17,7 @@ namespace Workforce.Google
 
         public static void RemoveCalendar(IConfiguration configuration, SecurityUser user, CalendarEmployee calendar)
         {
-            var _email = user.Email;
-            log.DebugFormat("Sending Calendar Removal Request for email {0} and calendar {1}", _email, calendar.Id);
+            log.DebugFormat("Sending Calendar Removal Request for email {0} and calendar {1}", user.Email, calendar.Id);
 
             var sender_email = configuration.GetString(SiteSettingConfigSwitches.GoogleCalendarApiSenderEmail, string.Empty);
 
@@ -52,8 +51,7 @@ namespace Workforce.Google
 
         public static void SendCalendar(IConfiguration configuration, SecurityUser user, CalendarEmployee calendar, int days)
         {
-            var _email = user.Email;
-            log.DebugFormat("Sending Calendar Addition Request for email {0} and calendar {1}", _email, calendar.Id);
+            log.DebugFormat("Sending Calendar Addition Request for email {0} and calendar {1}", user.Email, calendar.Id);
 
             // Only Create Events for Leave Types
             if (!calendar.NotAvailable.DayType.IsLeave)

@@ -41,9 +41,7 @@ namespace Workforce.REST
             
             WorkforceApi api = new WorkforceApi();
             List<BreakTimeSetupDTO> list = api.Execute<List<BreakTimeSetupDTO>>(request);
-            IEnumerable<BreakTimeSetup> results = Mapper.Map<IEnumerable<BreakTimeSetup>>(list);
-
-            return results;
+            return Mapper.Map<IEnumerable<BreakTimeSetup>>(list);
         }
 
         /// <summary>
