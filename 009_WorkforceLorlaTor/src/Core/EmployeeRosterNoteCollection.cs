@@ -10,7 +10,7 @@ namespace Workforce.LorlaTor.Core
             mDetails.Clear();
         }
 
-        public EmployeeRosterNote Retreive(Guid employeeId)
+        public EmployeeRosterNote Retrieve(Guid employeeId)
         {
             if (mDetails.ContainsKey(employeeId))
                 return mDetails[employeeId];

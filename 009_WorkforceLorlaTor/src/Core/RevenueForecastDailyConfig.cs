@@ -322,8 +322,7 @@ namespace Workforce.LorlaTor.Core
         /// </summary>
         public bool IsForecastedForDayofWeek(DayOfWeek dayOfWeek)
         {
-            bool isForecastable = daysWorking[(int)dayOfWeek];
-            return isForecastable;
+            return daysWorking[(int)dayOfWeek];
         }
 
         public void SetIsWorkingOnDayOfWeek(DayOfWeek dayOfWeek, bool isForecasted)

@@ -45,8 +45,7 @@ namespace Workforce.LorlaTor.Core
 
 		public bool IsWorkingOnDayOfWeek(DayOfWeek dayOfWeek)
 		{
-			bool ret = daysWorking[(int)dayOfWeek];
-			return ret;
+			return daysWorking[(int)dayOfWeek];
 		}
 
 		public ReadOnlyCollection<System.DayOfWeek> DaysWorking

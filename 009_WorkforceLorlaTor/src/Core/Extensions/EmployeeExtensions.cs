@@ -90,13 +90,13 @@ namespace Workforce.LorlaTor.Core.Extensions
             if (!string.IsNullOrEmpty(employee.TaxFileNumber))
             {
                 xeroEmployee.TaxDeclaration = new TaxDeclaration() { TaxFileNumber = employee.TaxFileNumber };
-                if (employee.WorkType.Id == 0 )
+                if (employee.WorkType.Id == (int)WorkTypeCode.Casual )
                     xeroEmployee.TaxDeclaration.EmploymentBasis = EmploymentBasis.CASUAL;
-                else if (employee.WorkType.Id == 3)
+                else if (employee.WorkType.Id == (int)WorkTypeCode.Fulltime)
                     xeroEmployee.TaxDeclaration.EmploymentBasis = EmploymentBasis.FULLTIME;
-                else if (employee.WorkType.Id == 2)
+                else if (employee.WorkType.Id == (int)WorkTypeCode.PartTime)
                     xeroEmployee.TaxDeclaration.EmploymentBasis = EmploymentBasis.PARTTIME;
-                else if (employee.WorkType.Id == 1)
+                else if (employee.WorkType.Id == (int)WorkTypeCode.Salary)
                     xeroEmployee.TaxDeclaration.EmploymentBasis = EmploymentBasis.FULLTIME;
                 else
                     xeroEmployee.TaxDeclaration.EmploymentBasis = EmploymentBasis.LABOURHIRE;

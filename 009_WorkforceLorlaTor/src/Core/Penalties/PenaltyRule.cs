@@ -9,7 +9,7 @@ namespace Workforce.LorlaTor.Core.Penalties
         private double loading;
         private PenaltyRuleProcessingInstruction processingInstruction;
         private double duration;
-        private bool adf;
+        private bool isLoadingFixedAmount;
 
         #endregion
 
@@ -39,8 +39,8 @@ namespace Workforce.LorlaTor.Core.Penalties
 
         public bool IsLoadingFixedAmount
         {
-            get { return adf; }
-            set { adf = value; }
+            get { return isLoadingFixedAmount; }
+            set { isLoadingFixedAmount = value; }
         }
 
         public bool IsOvertime

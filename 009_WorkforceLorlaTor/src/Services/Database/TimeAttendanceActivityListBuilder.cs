@@ -183,8 +183,7 @@ namespace Workforce.LorlaTor.Services.Database
             }
 
             // Order the list so it is sorted in Roster Detail ascending order then by the latest activity
-            IEnumerable<TimeAttendanceActivityTime> result = retrievedActivities.OrderBy(o => o.RosterDetailId).ThenByDescending(o => o.ActualTime);
-            return result;
+            return retrievedActivities.OrderBy(o => o.RosterDetailId).ThenByDescending(o => o.ActualTime);
         }
 
         /// <summary>

@@ -151,29 +151,29 @@ namespace Workforce.LorlaTor.Services.Database
         // Create or update an award with the reference key provided
         public WageEasyAward MapWageEasyAward(string wageEasyAwardKey, Guid employeeTypeId, Guid workingHoursId, string description)
         {
-            WageEasyAward tmp = this.Retrieve(wageEasyAwardKey);
+            WageEasyAward award = this.Retrieve(wageEasyAwardKey);
 
-            if(tmp != null)
+            if(award != null)
             {
-                this.DbDelete(tmp.Id);
+                this.DbDelete(award.Id);
             }
             else
             {
-                tmp = new WageEasyAward();
+                award = new WageEasyAward();
             }
 
-            tmp.WageEasyAwardKey = wageEasyAwardKey;
-            tmp.EmployeeTypeId = employeeTypeId;
-            tmp.WorkingHoursId = workingHoursId;
-            tmp.Description = description;
+            award.WageEasyAwardKey = wageEasyAwardKey;
+            award.EmployeeTypeId = employeeTypeId;
+            award.WorkingHoursId = workingHoursId;
+            award.Description = description;
 
             using (var scope = TransactionScopeBuilder.CreateDefault())
             {
-                this.DbCreate(tmp);
+                this.DbCreate(award);
 
                 scope.Complete();
             }
-            return tmp;
+            return award;
         }
         private void DbCreate(WageEasyAward wageEasyAward)
         {
@@ -312,12 +312,12 @@ namespace Workforce.LorlaTor.Services.Database
             {
                 foreach (WageEasyAward wageEasyAward in wageEasyAwards)
                 {
-                    WageEasyAward tmp = this.Retrieve(wageEasyAward.WageEasyAwardKey);
-                    if(tmp != null)
+                    WageEasyAward existing = this.Retrieve(wageEasyAward.WageEasyAwardKey);
+                    if(existing != null)
                     {
-                        wageEasyAward.Id = tmp.Id;
-                        wageEasyAward.EmployeeTypeId = tmp.EmployeeTypeId;
-                        wageEasyAward.WorkingHoursId = tmp.WorkingHoursId;
+                        wageEasyAward.Id = existing.Id;
+                        wageEasyAward.EmployeeTypeId = existing.EmployeeTypeId;
+                        wageEasyAward.WorkingHoursId = existing.WorkingHoursId;
                     }
                 }
             }

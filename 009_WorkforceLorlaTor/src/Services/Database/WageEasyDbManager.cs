@@ -140,8 +140,7 @@ namespace Workforce.LorlaTor.Services.Database
         /// <returns></returns>
         public string ConnectionString()
         {
-            string connString = _provider + _dataSource + "Persist Security Info=False;" + _databasePassword;
-            return connString;
+            return _provider + _dataSource + "Persist Security Info=False;" + _databasePassword;
         }
         /// <summary>
         /// Retrieves a list of all WageEasy awards currently recorded in the database

@@ -33,8 +33,7 @@ namespace Workforce.LorlaTor.Services.Imports
 
             using (var jsonMs = new MemoryStream(Encoding.UTF8.GetBytes(jsonString)))
             {
-                T obj = (T)ds.ReadObject(jsonMs);
-                return obj;
+                return (T)ds.ReadObject(jsonMs);
             }
 
         }

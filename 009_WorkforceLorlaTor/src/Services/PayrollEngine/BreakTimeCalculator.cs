@@ -60,41 +60,41 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         public IEnumerable<PayrollActivity> Calculate(PayrollDate payrollDate, Penalty penalty)
         {
             var activities = new List<PayrollActivity>();
-            var pentayBreakTime = new BreakTimePenalty(penalty);
+            var breakTimePenalty = new BreakTimePenalty(penalty);
             var breakdown = payrollDate.WorktimeBreakdown(m_minimumBreakMinutes);
             var shift = breakdown.First(); //only interested where the break time should start or where the end time is.
             decimal workingHours = (decimal)shift.Duration.TotalHours;
             var detail = payrollDate.RetrievePayrollDetailAtTime(shift.End);
-            if (detail != null && workingHours > (decimal)pentayBreakTime.AllowanceAppliesAfterHours)
+            if (detail != null && workingHours > (decimal)breakTimePenalty.AllowanceAppliesAfterHours)
             { 
                 var pa = BasePayrollActivity(detail);
                 pa.PenaltyId = penalty.Id;
-                pa.ApplicableFrom = shift.Start.AddHours(pentayBreakTime.AllowanceAppliesAfterHours);
+                pa.ApplicableFrom = shift.Start.AddHours(breakTimePenalty.AllowanceAppliesAfterHours);
                 decimal hours = 0;
-                if (pentayBreakTime.ForMethod == BreakTimeForMethod.TimeUntilBreakStartsOrEndOfShift)
+                if (breakTimePenalty.ForMethod == BreakTimeForMethod.TimeUntilBreakStartsOrEndOfShift)
                 {
-                    hours = workingHours - (decimal)pentayBreakTime.AllowanceAppliesAfterHours;
+                    hours = workingHours - (decimal)breakTimePenalty.AllowanceAppliesAfterHours;
                     pa.ApplicableTo = shift.End;
                 }
                 else
                 {
-                    hours = (decimal)(pentayBreakTime.ForValue/60);
+                    hours = (decimal)(breakTimePenalty.ForValue/60);
                     pa.ApplicableTo = pa.ApplicableFrom;
                 }
                 pa.PayItemUnits = hours;
                 decimal rate = 0;
-                if (pentayBreakTime.BasedOnMethod == BreakTimeBasedOnMethod.DollarPerHourOfPartTherof)
+                if (breakTimePenalty.BasedOnMethod == BreakTimeBasedOnMethod.DollarPerHourOfPartTherof)
                 {
-                    rate = (decimal)pentayBreakTime.BasedOnValue;
+                    rate = (decimal)breakTimePenalty.BasedOnValue;
                 }
-                else if (pentayBreakTime.BasedOnMethod == BreakTimeBasedOnMethod.FixedAmount)
+                else if (breakTimePenalty.BasedOnMethod == BreakTimeBasedOnMethod.FixedAmount)
                 {
-                    rate = (decimal)pentayBreakTime.BasedOnValue;
+                    rate = (decimal)breakTimePenalty.BasedOnValue;
                     pa.PayItemUnits = 1;
                 }
                 else
                 {
-                    rate = ((decimal)pentayBreakTime.BasedOnValue) * (detail.BaseHourlyRate / 100);
+                    rate = ((decimal)breakTimePenalty.BasedOnValue) * (detail.BaseHourlyRate / 100);
                 }
                 pa.PayItemRate = System.Math.Round(rate,2);
                 pa.ProcessRecord = (int)HandleActivity.Process;

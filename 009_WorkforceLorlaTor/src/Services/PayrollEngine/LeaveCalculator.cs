@@ -89,7 +89,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                             //Generate an Leave record
                             leave.AddPayroll(pa);
                             results.Add(pa);
-                            if (employee.Employee.WorkType.Id == 2)
+                            if (employee.Employee.WorkType.Id == (int)WorkTypeCode.PartTime)
                                 container.AddPayrollNote(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Part Time Employee {0}: allocated {1:0.00} hours for the Public Holiday, if this is not sufficient, please make applicable adjustment in Payroll",
                                     employee.Employee, leave.TotalHours));
 

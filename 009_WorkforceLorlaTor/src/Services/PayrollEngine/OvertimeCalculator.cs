@@ -382,9 +382,9 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
 
 
                     if (state.ProcessingInstruction == PenaltyRuleProcessingInstruction.WorkingNormalHours)
-                        pa.PayItemType.Id = 0;
+                        pa.PayItemType.Id = PayItemType.Normal;
                     else
-                        pa.PayItemType.Id = 1;
+                        pa.PayItemType.Id = PayItemType.Overtime;
 
                     if (state.ExtraIndicator)
                     {
@@ -397,7 +397,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
 
                     pa.ApplicableFrom = state.OvertimeStart;
                     pa.ApplicableTo = state.OvertimeEnd;
-                    pa.PayItemUnits = PenaltyUtilities.CalculateHoursWorkedExclduingBreaks(state.OvertimeStart, state.OvertimeEnd,
+                    pa.PayItemUnits = PenaltyUtilities.CalculateHoursWorkedExcludingBreaks(state.OvertimeStart, state.OvertimeEnd,
                         payrollDetail.Break1, payrollDetail.Break2, payrollDetail.Break3);
 
                     if (rule.IsLoadingFixedAmount)

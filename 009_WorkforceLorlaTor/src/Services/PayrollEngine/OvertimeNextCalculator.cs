@@ -150,7 +150,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 if (range.Rule.IsLoadingFixedAmount)
                     payroll.PayItemRate = detail.BaseHourlyRate + (decimal)range.Rule.Loading;
                 else
-                    payroll.PayItemRate = detail.BaseHourlyRate * (decimal)((double)range.Rule.Loading / 100);
+                    payroll.PayItemRate = detail.BaseHourlyRate * (decimal)(range.Rule.Loading / 100);
 
                 payroll.ProcessRecord = (int)HandleActivity.Process;
                 payroll.ExtraIndicator = isOvertime;
@@ -359,7 +359,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
             otRange.BreakHours = breakHours;
 			if (breakHours != new decimal())
 			{
-				range.End = range.End.AddHours((double)((double)breakHours));
+				range.End = range.End.AddHours((double)breakHours);
 			}
 
 			if (DateUtilities.Between(range.End, detail.Break1.Start, detail.Break1.End))
@@ -406,14 +406,14 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                     }
                     else
                     {
-                        var isStandardExcess = standardHours;
+                        var standardExcess = standardHours;
                         if (workedHours != new decimal())
                         {
-                            isStandardExcess -= workedHours;
+                            standardExcess -= workedHours;
                         }
-                        if (isStandardExcess > new decimal())
+                        if (standardExcess > new decimal())
                         {
-                            duration = (double)isStandardExcess;
+                            duration = (double)standardExcess;
                         }
                     }
                 }

@@ -1049,7 +1049,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                 RetrieveSiteTargets(container.GroupId);
                 RetrieveEmployees(container.GroupId, weekending);
 
-                foreach (Employee e in m_employees.Where(o => o.WorkType.Id == 1))
+                foreach (Employee e in m_employees.Where(o => o.WorkType.Id == (int)WorkTypeCode.Salary))
                 {
                     if(e.StartDate <= weekending)
                     {

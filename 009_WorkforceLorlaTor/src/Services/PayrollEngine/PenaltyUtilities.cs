@@ -39,7 +39,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
         /// <summary>
         /// Hours from start to end less the unpaid breaks inside them.
         /// </summary>
-        public static decimal CalculateHoursWorkedExclduingBreaks(DateTime start, DateTime end, RosterTimeSpan break1, RosterTimeSpan break2, RosterTimeSpan break3)
+        public static decimal CalculateHoursWorkedExcludingBreaks(DateTime start, DateTime end, RosterTimeSpan break1, RosterTimeSpan break2, RosterTimeSpan break3)
         {
             return (decimal)(end - start).TotalHours - BreakHoursTaken(new RosterTimeSpan(start, end), break1, break2, break3);
         }

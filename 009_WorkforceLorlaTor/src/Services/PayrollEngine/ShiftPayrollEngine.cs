@@ -217,7 +217,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
                             }
                             Attach(detail, activities);
                         }
-                        previousHours += PenaltyUtilities.CalculateHoursWorkedExclduingBreaks(parts[i].Start, parts[i].End, detail.Break1, detail.Break2, detail.Break3);
+                        previousHours += PenaltyUtilities.CalculateHoursWorkedExcludingBreaks(parts[i].Start, parts[i].End, detail.Break1, detail.Break2, detail.Break3);
                     }
                     calculator.PreviousShiftState.ShiftHours = 0;
                 }
@@ -305,7 +305,7 @@ namespace Workforce.LorlaTor.Services.PayrollEngine
             activity.PayItemType.Id = PayItemType.Normal;
             activity.ApplicableFrom = part.Start;
             activity.ApplicableTo = part.End;
-            activity.PayItemUnits = PenaltyUtilities.CalculateHoursWorkedExclduingBreaks(part.Start, part.End, detail.Break1, detail.Break2, detail.Break3);
+            activity.PayItemUnits = PenaltyUtilities.CalculateHoursWorkedExcludingBreaks(part.Start, part.End, detail.Break1, detail.Break2, detail.Break3);
             activity.PayItemRate = detail.AppliedHourlyRate;
             activity.BaseHourlyRate = detail.BaseHourlyRate;
             activity.Classification = PenaltyClassification.None;

@@ -58,7 +58,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces
 			// output into nice list
 			var l = new List<PayrollExportRecord>();
 			foreach (var g in items) {
-				var tmp = new PayrollExportRecord {
+				var record = new PayrollExportRecord {
 					Amount = g.Amount,
 					Quantity = g.Quantity,
 					Rate = g.Key.Rate,
@@ -80,12 +80,11 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces
 					ApplicableTo = g.Key.ApplicableTo,
 					IsSalary = g.Key.IsSalary
 				};
-				l.Add(tmp);
+				l.Add(record);
 			}
 
 			// finally sort by employee code
-			var res = l.OrderBy(o => o.EmployeeCode).ThenBy(o => o.ApplicableFrom);
-			return res;
+			return l.OrderBy(o => o.EmployeeCode).ThenBy(o => o.ApplicableFrom);
 		}
 	}
 }

@@ -213,14 +213,14 @@ namespace Workforce.LorlaTor.Services.Imports.Employees
 				i = mapping.GetColumnOrdinal("WAGERATES");
 				if (i >= 0) {
 					// wage rates are seperate by comma as "1.00,2.15,3.10"
-					var tmp = DBUtilities.ValueAs<string>(reader, i, String.Empty);
-					if (!String.IsNullOrEmpty(tmp)) {
-						var tmp2 = tmp.Split(',');
-						var list = new System.Collections.Generic.List<decimal>(tmp2.Count());
-						foreach (var t in tmp2) {
-							decimal tmp3;
-							if (Decimal.TryParse(t, out tmp3))
-								list.Add(tmp3);
+					var strWageRates = DBUtilities.ValueAs<string>(reader, i, String.Empty);
+					if (!String.IsNullOrEmpty(strWageRates)) {
+						var split = strWageRates.Split(',');
+						var list = new System.Collections.Generic.List<decimal>(split.Count());
+						foreach (var t in split) {
+							decimal rate;
+							if (Decimal.TryParse(t, out rate))
+								list.Add(rate);
 						}
 						
 						rec.WageRates = list;

@@ -26,7 +26,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Attache
             var nameLength = MaximumEmployeeCodeLength - 2 * FirstNameSuffixLength - surnameBit.Length;
             var forenameBit = StringUtilities.Left(forename, nameLength);
             var basestr = string.Format("{0}{1}", surnameBit, forenameBit);
-            return GenerateCode(basestr, 8, level);
+            return GenerateCode(basestr, MaximumEmployeeCodeLength, level);
         }
 
         public override string GenerateCode(string input, int maximumLength, int level)

@@ -123,8 +123,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(DateTime.Now.ToString(MeridianPayrollExporter.TimeFormat));
             parts.Add(MeridianPayrollExporter.HoursFormat);
-            var result = string.Join(Separator, parts);
-            return result;
+            return string.Join(Separator, parts);
         }
 
         /// <summary>
@@ -194,8 +193,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(MeridianPayrollExporter.BlankField);
 
-            var result = string.Join(Separator, parts);
-            return result;
+            return string.Join(Separator, parts);
         }
 
         /// <summary>
@@ -215,8 +213,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(MeridianPayrollExporter.BlankField);
-            var result = string.Join(Separator, parts);
-            return result;
+            return string.Join(Separator, parts);
         }
 
         /// <summary>
@@ -274,9 +271,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
 
             parts.Add(MeridianPayrollExporter.BlankField);
 
-            var result = string.Join(Separator, parts);
-
-            return result;
+            return string.Join(Separator, parts);
         }
 
         /// <summary>
@@ -298,8 +293,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(MeridianPayrollExporter.BlankField);
 
-            var result = string.Join(Separator, parts);
-            return result;
+            return string.Join(Separator, parts);
         }
 
         private static string WriteRDOTransaction(PayrollExportRecord @record)
@@ -330,8 +324,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(@record.ApplicableFrom.ToString(MeridianPayrollExporter.DateFormat));
             parts.Add(MeridianPayrollExporter.BlankField);
 
-            string result = string.Join(Separator, parts);
-            return result;
+            return string.Join(Separator, parts);
         }
 
         private static string WriteOtherLeaveTransaction(PayrollExportRecord @record)
@@ -348,8 +341,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Meridian
             parts.Add(MeridianPayrollExporter.BlankField);
             parts.Add(MeridianPayrollExporter.BlankField);
 
-            var result = string.Join(Separator, parts);
-            return result;
+            return string.Join(Separator, parts);
         }
     }
 }

@@ -67,12 +67,12 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.MyobAccountRight
         #region Import Payroll
         public IEnumerable<PayrollExportRecord> ImportPayrollForMyobAccountRight(Guid groupId, DateTime weekending, PayrollCycle payCycle)
         {
-            PayrollCycle paycycle = (PayrollCycle)m_configuration.GetInt( SiteSettingConfigSwitches.PayrollCycle );
-            bool isDefault = payCycle == paycycle;
+            PayrollCycle defaultCycle = (PayrollCycle)m_configuration.GetInt( SiteSettingConfigSwitches.PayrollCycle );
+            bool isDefault = payCycle == defaultCycle;
             
             DateTime startDate = DateUtilities.PayrollCycleStartDate(weekending, m_configuration.GetValue<DateTime>(SiteSettingConfigSwitches.RosterCycleStartDate), payCycle);
             DateTime endDate = weekending;
-            int standardWeekNumber = (int)DateUtilities.StandardWeekNumber(weekending, 
+            int standardWeekNumber = DateUtilities.StandardWeekNumber(weekending, 
                                                              m_configuration.GetValue<DateTime>(SiteSettingConfigSwitches.RosterCycleStartDate,
                                                                                                 new DateTime(1950,1,1)),
                                                              m_configuration.GetInt(SiteSettingConfigSwitches.StandardWorkingWeekCount, 1),
@@ -104,7 +104,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.MyobAccountRight
                     DBUtilities.CreateParameter(cmd, "@StartDate", DbType.Date, startDate.Date);
                     DBUtilities.CreateParameter(cmd, "@EndDate", DbType.Date, endDate.Date);
                     DBUtilities.CreateParameter(cmd, "@CycleId", DbType.Int32, payCycle);
-                    DBUtilities.CreateParameter(cmd, "@DefaultCycleId", DbType.Int32, paycycle);
+                    DBUtilities.CreateParameter(cmd, "@DefaultCycleId", DbType.Int32, defaultCycle);
                     DBUtilities.CreateParameter(cmd, "@IsDefault", DbType.Boolean, isDefault);
                     DBUtilities.CreateParameter(cmd, "@ApplicationId", DbType.Int32, m_payrollInterface.Identification.ApplicationId);
 
@@ -154,7 +154,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.MyobAccountRight
 
             // select employees who are MYOB employees
             IEnumerable<Employee> employees = m_employeeManager.RetrieveSummaryList(groupId, false)
-                .Where(o => o.WorkType.Id == 1 && o.PayrollReporting == PayrollReporting.Normal); // MYOB employees only
+                .Where(o => o.WorkType.Id == (int)WorkTypeCode.Salary && o.PayrollReporting == PayrollReporting.Normal); // MYOB employees only
 
             Collection<EmployeeType> employeeTypes = m_employeeTypeManager.RetrieveList();
             Collection<WageClassification> wageClassifications = m_wageRateManager.RetrieveWageClassificationList();

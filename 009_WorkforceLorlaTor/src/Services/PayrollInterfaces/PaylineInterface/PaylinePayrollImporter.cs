@@ -163,7 +163,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.PaylineInterface
                         }
                     }
 
-                    if (pa.Employee.WorkTypeId != (int)WorkTypeCode.Casual && (pa.PayItemType.Id == (int)PayItemType.Normal || pa.PayItemType.Id == (int)PayItemType.Overtime || pa.PayItemType.Id == (int)PayItemType.HoursUnder || pa.PayItemType.Id == (int)PayItemType.RosterPattern))
+                    if (pa.Employee.WorkTypeId != (int)WorkTypeCode.Casual && (pa.PayItemType.Id == PayItemType.Normal || pa.PayItemType.Id == PayItemType.Overtime || pa.PayItemType.Id == PayItemType.HoursUnder || pa.PayItemType.Id == PayItemType.RosterPattern))
                     {
                         var payElement = new PayElement
                         {
@@ -188,7 +188,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.PaylineInterface
 
                 foreach (var emp in employeeList)
                 {
-                    var casualTime = casualActivities.Where(o => o.Employee.Id == emp.Id && o.PayItemType.Id == (int)PayItemType.RosterPattern);
+                    var casualTime = casualActivities.Where(o => o.Employee.Id == emp.Id && o.PayItemType.Id == PayItemType.RosterPattern);
 
                     decimal rosteredHours = casualTime.Sum(o => o.PayItemUnits);
 

@@ -118,7 +118,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.WageEasyPayroll
 
                 timeCard.AddPublicHoliday(calendarDates);
 
-                if (payrollEmployee.Employee.WorkType.Id == 1)
+                if (payrollEmployee.Employee.WorkType.Id == (int)WorkTypeCode.Salary)
                 {
                     if (workingHoursLookup.ContainsKey(payrollEmployee.Employee.WorkingHours.Id))
                     {

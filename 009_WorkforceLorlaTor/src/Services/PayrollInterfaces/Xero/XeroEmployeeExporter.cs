@@ -183,19 +183,19 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
         {
             IXPathNavigable tax = CreateElement("TaxDeclaration");
             string employmentType = string.Empty;
-            if (employee.WorkType.Id == 0)
+            if (employee.WorkType.Id == (int)WorkTypeCode.Casual)
             {
                 employmentType = "CASUAL";
             }
-            else if(employee.WorkType.Id == 3)
+            else if(employee.WorkType.Id == (int)WorkTypeCode.Fulltime)
             {
                 employmentType = "FULLTIME";
             }
-            else if (employee.WorkType.Id == 2)
+            else if (employee.WorkType.Id == (int)WorkTypeCode.PartTime)
             {
                 employmentType = "PARTTIME";
             }
-            else if (employee.WorkType.Id == 1)
+            else if (employee.WorkType.Id == (int)WorkTypeCode.Salary)
             {
                 employmentType = "FULLTIME";
             }
@@ -238,8 +238,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
 
         private IXPathNavigable SuperMembershipsNode(Employee employee)
         {
-            IXPathNavigable node = CreateElement("SuperMemberships");
-            return node;
+            return CreateElement("SuperMemberships");
         }
     }
 }

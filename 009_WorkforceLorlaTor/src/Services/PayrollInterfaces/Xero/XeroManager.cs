@@ -232,7 +232,7 @@ namespace Workforce.LorlaTor.Services.PayrollInterfaces.Xero
                 string lastName = string.Empty;
                 if (lName != null) lastName = lName.Value;
 
-                var xmlEmployee = employees.FirstOrDefault(xems => xems.FirstName == firstName && xems.LastName == lastName);
+                var xmlEmployee = employees.FirstOrDefault(o => o.FirstName == firstName && o.LastName == lastName);
                 if (xmlEmployee == null) continue;
                 if (xmlEmployee.PayrollCode == code) continue;
 

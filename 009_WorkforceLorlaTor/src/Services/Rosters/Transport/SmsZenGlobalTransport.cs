@@ -76,9 +76,9 @@ namespace Workforce.LorlaTor.Services.Rosters.Transport
                 webclient.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(new ASCIIEncoding().GetBytes(line)));
                 try
                 {
-                    byte[] equisource = webclient.UploadValues(m_uploadUri, "POST", nameedValueCollection);
-                    string upresults = Encoding.ASCII.GetString(equisource);
-                    if (!upresults.Left(1).Equals("0", StringComparison.OrdinalIgnoreCase))
+                    byte[] responseBytes = webclient.UploadValues(m_uploadUri, "POST", nameedValueCollection);
+                    string response = Encoding.ASCII.GetString(responseBytes);
+                    if (!response.Left(1).Equals("0", StringComparison.OrdinalIgnoreCase))
                     {
                         throw new TransportException("Zen Global SMS Failed");
                     }
