@@ -79,9 +79,9 @@ namespace Workforce.Views.EmployeeImporter
 			var sex = ParseString(input);
 
 			if (sex.Equals("Male", StringComparison.InvariantCultureIgnoreCase))
-				return 1;
+				return EmployeeSexType.Male;
 
-			return 0;
+			return EmployeeSexType.Female;
 		}
 
 		private static int ParseInt(string input, int defaultValue)

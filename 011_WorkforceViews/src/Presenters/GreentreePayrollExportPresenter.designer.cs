@@ -146,7 +146,7 @@ namespace Workforce.Views.Presenters
             }
 
             IEmployeeManager employeeManager = IoC.Resolve<IEmployeeManager>();
-            IEnumerable<Employee> employees = employeeManager.RetrieveList( groupId, weekending ).Where( o => o.WorkType.Id == 1 );
+            IEnumerable<Employee> employees = employeeManager.RetrieveList( groupId, weekending ).Where( o => o.WorkType.Id == (int)WorkTypeCode.Salary );
 
             m_payrollInterface.EmployeeCodeManager.AssignCurrentEmployeeCodes( employees );
 

@@ -566,7 +566,7 @@ namespace Workforce.Views.Presenters
 
     public bool IsCasualPaidLeave()
     {
-      if (m_employee.WorkType.Id == 0)
+      if (m_employee.WorkType.Id == (int)WorkTypeCode.Casual)
       {
         if (m_leave.IsPaid)
           return true;

@@ -428,8 +428,8 @@ namespace Workforce.Views.Presenters
             {
                 // Editing and import depend on the same access check; import also needs both
                 // configuration switches to be on.
-                m_view.IsEditEnabled = m_securityManager.HasAccessTo(139);
-                m_view.IsRevenueImportEnabled = m_securityManager.HasAccessTo( 139 ) && 
+                m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.RevenueEntryEdit);
+                m_view.IsRevenueImportEnabled = m_securityManager.HasAccessTo( SecurityFlag.RevenueEntryEdit ) && 
                     m_configuration.GetBoolean( SiteSettingConfigSwitches.GarlaZaIntegration ) &&
                     m_configuration.GetBoolean( SiteSettingConfigSwitches.GarlaZaManualRevenueLoad );
                 // Resets the view's flag and drops the pending list m_updatedRevenue, whose rows

@@ -77,9 +77,9 @@ namespace Workforce.Views.Presenters
 
                 // Each action has its own access check, so a user may be able to add templates but
                 // not delete them.
-                m_view.IsEditEnabled = m_securityManager.HasAccessTo(213);
-                m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(211);
-                m_view.IsAddEnabled = m_securityManager.HasAccessTo(210);
+                m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.RevenueForecastConfigEdit);
+                m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(SecurityFlag.RevenueForecastConfigDelete);
+                m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.RevenueForecastConfigAdd);
 
                 Refresh();
 

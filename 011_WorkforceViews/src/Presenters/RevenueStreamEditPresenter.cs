@@ -440,9 +440,9 @@ namespace Workforce.Views.Presenters
 					m_solvevioIntegrated = m_configuration.GetBoolean(SiteSettingConfigSwitches.GarlaZaIntegration, false);
 					m_view.IsIntegratedToSolvevio = m_solvevioIntegrated;
 					m_view.IsAutoGenerateVisible = m_solvevioIntegrated && m_securityManager.UserToken.Id == SecurityUser.SupportUser.Id;
-                    m_view.IsAddEnabled = m_securityManager.HasAccessTo(171);
-                    m_view.IsEditEnabled = m_securityManager.HasAccessToAny(new int[] { 172, 171 });
-                    m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(174);
+                    m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.RevenueStreamsAdd);
+                    m_view.IsEditEnabled = m_securityManager.HasAccessToAny(new int[] { SecurityFlag.RevenueStreamsEdit, SecurityFlag.RevenueStreamsAdd });
+                    m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(SecurityFlag.RevenueStreamsDelete);
 
 					PopulateSiteFilter();
 					ChangeSite(m_currentSite.Id);

@@ -646,10 +646,10 @@ namespace Workforce.Views.Presenters
 
         private bool HasAccessToAnySource()
         {
-            if (m_securityManager.HasAccessTo(8) ||
-                 m_securityManager.HasAccessTo(11)
-                  || m_securityManager.HasAccessTo(9)
-                   || m_securityManager.HasAccessTo(10))
+            if (m_securityManager.HasAccessTo(SecurityFlag.SourceNew) ||
+                 m_securityManager.HasAccessTo(SecurityFlag.SourceExisting)
+                  || m_securityManager.HasAccessTo(SecurityFlag.SourceShift)
+                   || m_securityManager.HasAccessTo(SecurityFlag.SourceTemplate))
             {
                 return true;
             }

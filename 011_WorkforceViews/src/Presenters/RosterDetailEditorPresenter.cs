@@ -484,7 +484,7 @@ namespace Workforce.Views.Presenters
         {
             if (type == null || type.Id == Guid.Empty)
                 return new List<WageClassification>();
-            if (type.WorkType.Id == 1)
+            if (type.WorkType.Id == (int)WorkType.WorkTypeClassification.Business)
                 return new List<WageClassification>();
             
             return m_wageRateManager.RetrieveWageClassificationList(type.WageRate.ActualWageRate.Id);

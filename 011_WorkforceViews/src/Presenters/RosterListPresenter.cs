@@ -444,7 +444,7 @@ namespace Workforce.Views.Presenters
             try
             {
                 m_view.Clear();
-                m_view.CanUnlockRosters = m_securityManager.HasAccessTo( 48 );
+                m_view.CanUnlockRosters = m_securityManager.HasAccessTo( SecurityFlag.RosterUnlockExecute );
                 this.AddSites();
                 this.AddAreas( this.m_currentSiteId );
                 this.AddRosters( m_configuration.GetValue<Guid>( SiteSettingConfigSwitches.GroupId ), this.m_currentSiteId );

@@ -142,9 +142,9 @@ namespace Workforce.Views.Presenters
                 m_view.BeginUpdate();
                 try
                 {
-                    m_view.IsAddEnabled = m_securityManager.HasAccessTo(155);
-                    m_view.IsEditEnabled = m_securityManager.HasAccessTo(154);
-                    m_view.IsRetractEnabled = m_securityManager.HasAccessTo(156);
+                    m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeMessagesAdd);
+                    m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeMessagesEdit);
+                    m_view.IsRetractEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeMessagesDelete);
                     
                     InitialiseUsers();
                     InitialiseMessageList(false);

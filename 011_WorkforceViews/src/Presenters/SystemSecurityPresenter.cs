@@ -32,9 +32,9 @@ namespace Workforce.Views.Presenters
             m_view.AttachPresenter(this);
             try
             {
-                m_view.IsAddEnabled = m_securityManager.HasAccessTo(90);
-                m_view.IsEditEnabled = m_securityManager.HasAccessTo(91);
-                m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(93);
+                m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.SecurityAdd);
+                m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.SecurityEdit);
+                m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(SecurityFlag.SecurityDelete);
 
                 DisplayUserGroup(0);
                 m_view.Display();

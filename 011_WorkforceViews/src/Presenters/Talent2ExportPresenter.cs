@@ -179,7 +179,7 @@ namespace Workforce.Views.Presenters
             // select staff, a case statement must exist within the partner payroll module to ensure that this does not
             //include agency staff.
             var employeeManager = Workforce.LorlaTor.Services.IoC.Resolve<IEmployeeManager>();
-            var employees = employeeManager.RetrieveList(groupId, weekending).Where(o => o.WorkType.Id == 1);
+            var employees = employeeManager.RetrieveList(groupId, weekending).Where(o => o.WorkType.Id == (int)Workforce.LorlaTor.Core.WorkTypeCode.Salary);
 
             // importer will have assigned standard employee code.
             //we need to update here in case employee code has been changed.

@@ -157,7 +157,7 @@ namespace Workforce.Views.Presenters
                     BeginUpdate();
                     m_user = user;
                     m_view.Caption = "Edit User";
-                    m_view.IsEditEnabled = m_securityManager.HasAccessToAny(new int[] { 90, 91});
+                    m_view.IsEditEnabled = m_securityManager.HasAccessToAny(new int[] { SecurityFlag.SecurityAdd, SecurityFlag.SecurityEdit});
 
                     if (user.UserName == SecurityUser.SupportUser.UserName)
                     {

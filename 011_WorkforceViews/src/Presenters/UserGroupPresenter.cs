@@ -81,7 +81,7 @@ namespace Workforce.Views.Presenters
                 {
                     m_view.SetAccessKey(grp.AccessKey);
                     m_view.Description = grp.Description;
-                    var isAdminAccess = m_securityManager.HasAccessToAny(new []{91, 90});
+                    var isAdminAccess = m_securityManager.HasAccessToAny(new []{SecurityFlag.SecurityEdit, SecurityFlag.SecurityAdd});
                     m_view.IsEditEnabled = isAdminAccess;
 
                     while (m_view.Display())

@@ -53,9 +53,9 @@ namespace Workforce.Views.Presenters
 			mView.AttachPresenter(this);
 			try
 			{
-				mView.IsAddEnabled = mSecurityManager.HasAccessTo(230);
-				mView.IsDeleteEnabled = mSecurityManager.HasAccessTo(231);
-				mView.IsEditEnabled = mSecurityManager.HasAccessTo(233);
+				mView.IsAddEnabled = mSecurityManager.HasAccessTo(SecurityFlag.VisaEditorAdd);
+				mView.IsDeleteEnabled = mSecurityManager.HasAccessTo(SecurityFlag.VisaEditorDelete);
+				mView.IsEditEnabled = mSecurityManager.HasAccessTo(SecurityFlag.VisaEditorEdit);
 				DisplayItems();
 				mView.Display();
 			}

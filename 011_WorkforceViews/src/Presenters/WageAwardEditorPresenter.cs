@@ -30,9 +30,9 @@ namespace Workforce.Views.Presenters
 			try
 			{
 				RefreshView();
-				m_view.IsAddEnabled = m_securityManager.HasAccessTo(177);
-				m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(180);
-				m_view.IsEditEnabled = m_securityManager.HasAccessTo(178);
+				m_view.IsAddEnabled = m_securityManager.HasAccessTo(Workforce.LorlaTor.Core.SecurityFlag.WageAwardAdd);
+				m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(Workforce.LorlaTor.Core.SecurityFlag.WageAwardDelete);
+				m_view.IsEditEnabled = m_securityManager.HasAccessTo(Workforce.LorlaTor.Core.SecurityFlag.WageAwardEdit);
 
 				m_view.Display();
 			}

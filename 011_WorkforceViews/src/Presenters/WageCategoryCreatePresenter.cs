@@ -41,7 +41,7 @@ namespace Workforce.Views.Presenters
 					case (int)LorlaTor.Core.WorkTypeCode.Full:
 						AddFullTimeBaseWageCategories();
 						break;
-					case 1:
+					case (int)LorlaTor.Core.WorkTypeCode.Salary:
 						m_view.ClearWageCategory();
 						break;
 					default:

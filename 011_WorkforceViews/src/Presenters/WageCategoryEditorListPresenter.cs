@@ -96,7 +96,7 @@ namespace Workforce.Views.Presenters
 
 		public void AddWageCategory(WageRate wageRate)
 		{
-			if (!m_securityManager.HasAccessTo(161)) throw new AccessDeniedException("User does not have priviliges to add wage categories");
+			if (!m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesAdd)) throw new AccessDeniedException("User does not have priviliges to add wage categories");
 			if (wageRate != null)
 			{
 				m_view.AddWageCategory(wageRate, GetDerivationMethod(wageRate), 0);
@@ -105,7 +105,7 @@ namespace Workforce.Views.Presenters
 
 		public void UpdateWageRate(WageRate wageRate)
 		{
-			if (!m_securityManager.HasAccessTo(162)) throw new AccessDeniedException("User does not have priviliges to update wage categories");
+			if (!m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesEdit)) throw new AccessDeniedException("User does not have priviliges to update wage categories");
 			if (wageRate != null)
 			{
 				m_view.UpdateWageCategory(wageRate);
@@ -121,9 +121,9 @@ namespace Workforce.Views.Presenters
 				try
 				{
 					m_view.Clear();
-					m_view.IsEditEnabled = m_securityManager.HasAccessTo(162);
-					m_view.IsAddEnabled = m_securityManager.HasAccessTo(161);
-					m_view.IsRemoveEnabled = m_securityManager.HasAccessTo(164);
+					m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesEdit);
+					m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesAdd);
+					m_view.IsRemoveEnabled = m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesDelete);
 
 					var wageRates = m_wageRateManager.RetrieveList().OrderBy(o => o.Description);
 					m_wageCategoryCounts = m_wageRateManager.RetrieveEmployeeCounts();
@@ -150,7 +150,7 @@ namespace Workforce.Views.Presenters
 
 		public void Remove(WageRate wageRate)
 		{
-			if (!m_securityManager.HasAccessTo(164)) throw new AccessDeniedException("User does not have priviliges to remove wage categories");
+			if (!m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesDelete)) throw new AccessDeniedException("User does not have priviliges to remove wage categories");
 			if (wageRate != null)
 			{
 				if (GetWageCategoryCount(wageRate) != 0)

@@ -180,9 +180,9 @@ namespace WorkforceManagement.Views.EmployeeTypeEditor
                 {
                     m_employeeTypeCounts.Clear();
                     m_view.Clear();
-                    m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(169);
-                    m_view.IsAddEnabled = m_securityManager.HasAccessTo(166);
-                    m_view.IsEditEnabled = m_securityManager.HasAccessTo(167);
+                    m_view.IsDeleteEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeTypesDelete);
+                    m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeTypesAdd);
+                    m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeTypesEdit);
                     Collection<EmployeeType> list = m_employeeTypeManager.RetrieveList();
                     m_employeeTypeCounts = m_employeeTypeManager.RetrieveEmployeeCounts();
                     foreach (EmployeeType employeeType in list)

@@ -1452,12 +1452,12 @@ namespace WorkforceManagement.Views.TimeAttendanceRosterEditor
             m_view.Clear();
             m_view.Setup();
             m_view.SetSaveButtonEnabled(false);
-            m_view.IsRosterEditorNavigable = m_securityManager.HasAccessTo(203);
+            m_view.IsRosterEditorNavigable = m_securityManager.HasAccessTo(SecurityFlag.RosterEditorActualsView);
 
             if (m_requireFilterData) SetupFilterItems();
             m_requireFilterData = false;
 
-            if (!m_securityManager.HasAccessTo(53))
+            if (!m_securityManager.HasAccessTo(SecurityFlag.TimeAttendanceRosterEditorEdit))
             {
                 m_view.ReadOnly = true;
                 m_view.IsEditEnabled = false;
