@@ -168,7 +168,7 @@ namespace Screens.Tests
                 p.SetWorkingWeekday(true);
                 p.SetSpecialStartTime(1900);
                 p.SetSpecialEndTime(2400);
-                p.SetSepcialTimeHourlyRate(2.5m);
+                p.SetSpecialTimeHourlyRate(2.5m);
                 p.SetSpecialTimePaymentMethod(BreakTimeBasedOnMethod.PercentOfBaseHourlyRateOrPartTherof);
                 p.SetIsRoundupEnabled(false);
                 p.SetAddsToOrdinaryTimes(true);

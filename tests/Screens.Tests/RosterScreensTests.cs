@@ -331,7 +331,7 @@ namespace Screens.Tests
                 Shift(editor, site.Ann, site.Casual, tuesday, 12, 16);
                 PayrollDetail removed = Shift(editor, site.Bob, site.Casual, tuesday, 13, 17);
                 editor.ChangeDate(monday);
-                editor.MoveWorkedTimedOut(moved, editor.RosterPayIncrement);
+                editor.MoveWorkedTimeOut(moved, editor.RosterPayIncrement);
                 editor.ChangeDate(tuesday);
                 editor.RemovePayroll(removed);
                 costAfterEdits = editor.Container.RosterPayrollAmount(roster.Id);

@@ -263,8 +263,8 @@ namespace Screens.Tests
                 .On("Display", a =>
                 {
                     presenter.SelectArea(department);
-                    answers.Add(presenter.IsValidDepartmentCode("KITCHEN"));
-                    answers.Add(presenter.IsValidDepartmentCode("KITCH"));
+                    answers.Add(presenter.ValidateDepartmentCode("KITCHEN"));
+                    answers.Add(presenter.ValidateDepartmentCode("KITCH"));
                     presenter.NewRevenueStream();
                     rows.Last().Id = siteStream.Id;
                     presenter.UpdateRevenueStreamPercentage(rows.Last(), 0.5m);

@@ -83,15 +83,15 @@ namespace Workforce.Views.EmployeeEditor
 			selectModel.Fields.Add(filter);
 
             // Id
-            SQLFilterField filter3 = new SQLFilterField();
-            filter3.Id = 2;
-            filter3.Name = "Id";
-            filter3.Visible = false;
-            filter3.FieldType = DbType.Int32;
-            filter3.DbField = "Id";
-            filter3.DbTable = "EmployeeType";
-            filter3.IsDefaultField = true;
-            selectModel.Fields.Add(filter3);
+            SQLFilterField idFilter = new SQLFilterField();
+            idFilter.Id = 2;
+            idFilter.Name = "Id";
+            idFilter.Visible = false;
+            idFilter.FieldType = DbType.Int32;
+            idFilter.DbField = "Id";
+            idFilter.DbTable = "EmployeeType";
+            idFilter.IsDefaultField = true;
+            selectModel.Fields.Add(idFilter);
 
 			selectModel.WhereClause.Add("EmployeeType.IsActive=1 AND WageRate.IsActive=1");
 
@@ -120,9 +120,7 @@ namespace Workforce.Views.EmployeeEditor
 					SQLFilterResult r = selectModel.SelectedRecords[0];
 
 					Guid etypeId = (Guid)r.FieldByName("Id").Value;
-                    EmployeeType et2 = et_mngr.Retrieve(etypeId);
-
-					return new CommandResult(new Status(Severity.OK), et2); 
+					return new CommandResult(new Status(Severity.OK), et_mngr.Retrieve(etypeId)); 
 				}
 			}
 

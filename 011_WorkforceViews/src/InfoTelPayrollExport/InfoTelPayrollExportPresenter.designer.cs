@@ -132,8 +132,7 @@ namespace Workforce.Views.InfoTelPayrollExport
 		{
 			get 
 			{
-				String fn = GenerateFileName(this.mWeekEnding, this.mCurrentExport);
-				return fn;
+				return GenerateFileName(this.mWeekEnding, this.mCurrentExport);
 			}
             set
             {

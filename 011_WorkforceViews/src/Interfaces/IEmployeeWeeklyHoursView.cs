@@ -10,7 +10,7 @@ namespace Workforce.Views.Interfaces
     public interface IEmployeeWeeklyHoursView : IDisposable
     {
         void AddWeeklyHours(EmployeeWeeklyHoursRecord record);
-        void AttachPresneter(EmployeeWeeklyHoursPresenter presenter);
+        void AttachPresenter(EmployeeWeeklyHoursPresenter presenter);
         void BeginUpdate();
         void Clear();
         void ClearPayroll();

@@ -209,8 +209,8 @@ namespace Workforce.Views.Presenters
 			}
 
 			IEmployeeManager employeeManager = IoC.Resolve<IEmployeeManager>();
-			IEnumerable<Employee> fort = employeeManager.RetrieveList(groupId, weekending).Where(o => o.WorkType.Id == 1);
-			m_payrollInterface.EmployeeCodeManager.AssignCurrentEmployeeCodes(fort);
+			IEnumerable<Employee> employees = employeeManager.RetrieveList(groupId, weekending).Where(o => o.WorkType.Id == (int)WorkTypeCode.Salary);
+			m_payrollInterface.EmployeeCodeManager.AssignCurrentEmployeeCodes(employees);
 			// Find the list of records to be actually export
 			List<Chris21ExportRecord> records = new List<Chris21ExportRecord>();
 			List<string> salaryEmployees = new List<string>();
@@ -228,7 +228,7 @@ namespace Workforce.Views.Presenters
 					if (salaryEmployees.Contains(record.EmployeeCode))
 						continue;
 
-					Employee emp = fort.FirstOrDefault(o => o.PayrollCode == record.EmployeeCode);
+					Employee emp = employees.FirstOrDefault(o => o.PayrollCode == record.EmployeeCode);
 					if (emp != null)
 					{
 						if (emp.WorkingHours.DefaultHoursPerWeek > 0)

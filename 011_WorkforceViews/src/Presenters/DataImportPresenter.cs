@@ -358,8 +358,7 @@ namespace Workforce.Views.Presenters
                             mCalendarManager.InitialiseStandardWorkingWeek(employee, standardWeekCount);
                             foreach (Guid area in employee.EmployeeArea)
                             {
-                                Guid areaId = area;
-                                mEmployeeManager.AddEmployeeArea(employee.Id, areaId);
+                                mEmployeeManager.AddEmployeeArea(employee.Id, area);
                             }
                             mEmployeeCodeManager.UpdateCode(employee.Id, employee.PayrollCode);
                             numInserted++;
@@ -372,8 +371,7 @@ namespace Workforce.Views.Presenters
                             mEmployeeManager.DeleteEmployeeAreas(employee.Id);
                             foreach (Guid area in employee.EmployeeArea)
                             {
-                                Guid areaId = area;
-                                mEmployeeManager.AddEmployeeArea(employee.Id, areaId);
+                                mEmployeeManager.AddEmployeeArea(employee.Id, area);
                             }
                             numUpdated++;
                         }
@@ -445,8 +443,7 @@ namespace Workforce.Views.Presenters
             List<EmployeeTypeClassification> removedClassifications = new List<EmployeeTypeClassification>();  // to prevent future rounds of insertion
             foreach (EmployeeTypeClassification classification in classifications)
             {
-                EmployeeTypeClassification classification1 = classification;
-                EmployeeTypeClassification match = employee.EmployeeTypeClassification.FirstOrDefault(o => o.WageClassification.Id == classification1.WageClassification.Id);
+                EmployeeTypeClassification match = employee.EmployeeTypeClassification.FirstOrDefault(o => o.WageClassification.Id == classification.WageClassification.Id);
                 if (match == null)
                 {
                     mEmployeeManager.RemoveEmployeeClassification(employee.Id, classification);
@@ -458,8 +455,7 @@ namespace Workforce.Views.Presenters
             // inserts additional employee classifications
             foreach (EmployeeTypeClassification classification in employee.EmployeeTypeClassification)
             {
-                EmployeeTypeClassification classification1 = classification;
-                EmployeeTypeClassification match = classifications.FirstOrDefault(o => o.WageClassification.Id == classification1.WageClassification.Id);
+                EmployeeTypeClassification match = classifications.FirstOrDefault(o => o.WageClassification.Id == classification.WageClassification.Id);
                 if (match == null)
                 {
                     if (!mEmployeeManager.HasClassification(employee.Id, classification)) mEmployeeManager.AddEmployeeClassification(employee.Id, classification);

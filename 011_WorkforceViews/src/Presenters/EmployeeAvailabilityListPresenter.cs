@@ -220,7 +220,7 @@ namespace Workforce.Views.Presenters
                 Area = m_areaManager.Retrieve(roster.Area.Id);
                 if(Area.IsSpecificEmployeeType)
                 {
-                    Area.AddEmployeeType((IEnumerable<EmployeeType>)m_areaManager.RetrieveEmployeeTypes(roster.Area.Id));
+                    Area.AddEmployeeType(m_areaManager.RetrieveEmployeeTypes(roster.Area.Id));
                 }
                 m_view.BeginUpdate();
                 try
@@ -276,8 +276,7 @@ namespace Workforce.Views.Presenters
                 }
             }
 
-            string res = sb.ToString();
-            return res;
+            return sb.ToString();
         }
         #region FILTERING
         /// <summary>

@@ -159,7 +159,7 @@ namespace Workforce.Views.Presenters
         {
             m_employee = e;
             m_employee.GroupId = m_configuration.GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
-            m_employee.Sex = 1;
+            m_employee.Sex = EmployeeSexType.Male;
             m_employee.DateOfBirth = new DateTime(1985, 1, 1);
 
             m_employee.StartDate = DateTime.Now;
@@ -427,42 +427,42 @@ namespace Workforce.Views.Presenters
                 m_view.AddPayrollCycle(PayrollCycle.TwiceWeekly, m_employee.PayrollCycle == PayrollCycle.TwiceWeekly);
                 m_view.AddPayrollCycle(PayrollCycle.TwiceMonthly, m_employee.PayrollCycle == PayrollCycle.TwiceMonthly);
 
-                if (!m_securityManager.HasAccessTo(16))
+                if (!m_securityManager.HasAccessTo(SecurityFlag.EmployeeDetailsView))
                 {
                     m_view.HideEmployeeDetails();
                 }
 
-                m_view.IsEmployeeDetailsEditEnabled = m_securityManager.HasAccessTo(15);
+                m_view.IsEmployeeDetailsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeDetailsEdit);
                 
 
-                if (!m_securityManager.HasAccessTo(19))
+                if (!m_securityManager.HasAccessTo(SecurityFlag.EmployeeLimitByAreaView))
                 {
                     m_view.HideLimitByArea();
                 }
 
-                m_view.IsLimitByAreaEditEnabled = m_securityManager.HasAccessTo(18);
+                m_view.IsLimitByAreaEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeLimitByAreaEdit);
 
-                if (!m_securityManager.HasAccessTo(22))
+                if (!m_securityManager.HasAccessTo(SecurityFlag.EmployeeEntitlementsView))
                 {
                     m_view.HideEntitlements();
                 }
 
-                m_view.IsEntitlementsEditEnabled = m_securityManager.HasAccessTo(21);
+                m_view.IsEntitlementsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeEntitlementsEdit);
 
-                if (!m_securityManager.HasAccessTo(37))
+                if (!m_securityManager.HasAccessTo(SecurityFlag.EmployeeCommentsView))
                 {
                     m_view.HideComments();
                 }
 
-                m_view.IsCommentsEditEnabled = m_securityManager.HasAccessTo(36);
+                m_view.IsCommentsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeCommentsEdit);
 
-                if (!m_securityManager.HasAccessTo(31))
+                if (!m_securityManager.HasAccessTo(SecurityFlag.EmployeeTimeAttendanceView))
                 {
                     m_view.HideTimeAndAttendance();
                 }
 
-                m_view.IsTimeAttendanceEditEnabled = m_securityManager.HasAccessTo(30);
-                m_view.IsAdditionalDetailsEditEnabled = m_securityManager.HasAccessTo(224);
+                m_view.IsTimeAttendanceEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeTimeAttendanceEdit);
+                m_view.IsAdditionalDetailsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeAditionalDetailsEdit);
             }
             finally
             {
@@ -949,7 +949,7 @@ namespace Workforce.Views.Presenters
                 {
                     classification.Employee = m_employee;
                     m_empMgr.AddEmployeeClassification(m_employee.Id, classification);
-                    if (m_employee.WorkType.Id == 1) classification.WageClassification.Description = string.Empty;
+                    if (m_employee.WorkType.Id == (int)WorkTypeCode.Salary) classification.WageClassification.Description = string.Empty;
                     m_view.AddEmployeeTypeClassification(classification);
                 }
             }

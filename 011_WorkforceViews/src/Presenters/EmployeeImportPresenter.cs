@@ -174,7 +174,7 @@ namespace Workforce.Views.Presenters
             return "Invalid Employeetype";
         }
 
-        private string ValidateClassificationCateogry(Employee employee)
+        private string ValidateClassificationCategory(Employee employee)
         {
             List<WageClassification> classifications = new List<WageClassification>();
             if (employee.DefaultClassification.EmployeeType.WageRate.BaseWageRate != null)
@@ -232,7 +232,7 @@ namespace Workforce.Views.Presenters
 
         private string ValidateSalaryAmount(Employee employee)
         {
-            if (employee.WorkType.Id == 1 && employee.SalaryWeeklyAmount == 0) return "Salary employees require a weekly pay amount";
+            if (employee.WorkType.Id == (int)WorkTypeCode.Salary && employee.SalaryWeeklyAmount == 0) return "Salary employees require a weekly pay amount";
             return string.Empty;
         }
 
@@ -285,7 +285,7 @@ namespace Workforce.Views.Presenters
             records.Add(new EmployeeImportRecord(employee.Salutation.Description, ValidateSalutation(employee)));
             records.Add(new EmployeeImportRecord(employee.FirstName, ValidateRequiredField(employee.FirstName, "Firstname")));
             records.Add(new EmployeeImportRecord(employee.LastName, ValidateRequiredField(employee.LastName, "Lastname")));
-            records.Add(new EmployeeImportRecord((employee.Sex == 1 ? "Male" : "Female")));
+            records.Add(new EmployeeImportRecord((employee.Sex == EmployeeSexType.Male ? "Male" : "Female")));
 
             StringBuilder dobValidation = new StringBuilder();
             string temp = ValidateRequiredField(employee.DateOfBirth, "DateOfBirth");
@@ -304,7 +304,7 @@ namespace Workforce.Views.Presenters
             records.Add(new EmployeeImportRecord(employee.EmployeeStatusCode.ToString()));
             records.Add(new EmployeeImportRecord(employee.DefaultClassification.EmployeeType.Description, ValidateEmployeeType(employee)));
             records.Add(new EmployeeImportRecord(employee.WageAward.Description, ValidateWageAward(employee)));
-            records.Add(new EmployeeImportRecord(employee.DefaultClassification.WageClassification.Category.ToString(), ValidateClassificationCateogry(employee)));
+            records.Add(new EmployeeImportRecord(employee.DefaultClassification.WageClassification.Category.ToString(), ValidateClassificationCategory(employee)));
             records.Add(new EmployeeImportRecord(employee.DefaultArea.RevenueSite.Description, ValidateSite(employee)));
             records.Add(new EmployeeImportRecord(employee.DefaultArea.Description, ValidateArea(employee)));
             records.Add(new EmployeeImportRecord(employee.Address1, ValidateRequiredField(employee.Address1, "Address1")));

@@ -77,9 +77,9 @@ namespace Workforce.Views.Presenters
 
 		public string ValidateDescription( string description )
 		{
-			string description1 = StringUtilities.Capitalise(description.Trim());
-			if( !StringUtilities.IsWithinLength( description1, 1, EmployeeType.MaximumDescriptionLength ) ) { return string.Format( "Description is a required field.\nPlease provide some text, no longer than {0} characters.", EmployeeType.MaximumDescriptionLength ); }
-			if( description1.ToLowerInvariant() != m_employeeType.Description.ToLowerInvariant() && m_empTypeManager.IsDescriptionUsed( description1 ) ) { return string.Format( "Description is already in use.\nPlease make the description unique" ); }
+			string capitalisedDescription = StringUtilities.Capitalise(description.Trim());
+			if( !StringUtilities.IsWithinLength( capitalisedDescription, 1, EmployeeType.MaximumDescriptionLength ) ) { return string.Format( "Description is a required field.\nPlease provide some text, no longer than {0} characters.", EmployeeType.MaximumDescriptionLength ); }
+			if( capitalisedDescription.ToLowerInvariant() != m_employeeType.Description.ToLowerInvariant() && m_empTypeManager.IsDescriptionUsed( capitalisedDescription ) ) { return string.Format( "Description is already in use.\nPlease make the description unique" ); }
 			return string.Empty;
 		}
 
@@ -165,11 +165,11 @@ namespace Workforce.Views.Presenters
 
 					if( m_employeeType.Id == Guid.Empty )
 					{
-						m_view.IsEditEnabled = m_securityManager.HasAccessTo(166);
+						m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeTypesAdd);
                     }
 					else
 					{
-                        m_view.IsEditEnabled = m_securityManager.HasAccessTo(167);
+                        m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.EmployeeTypesEdit);
                         var wageRates = m_wageRateManager.RetrieveList( m_employeeType.WorkType, m_employeeType.WageRate.WageAward );
 						foreach( var wageRate in wageRates.OrderBy( o => o.Description ) )
 						{

@@ -16,7 +16,7 @@ namespace Workforce.Views.Presenters
         private IKioskDetailView m_view;
         private Kiosk m_kiosk;
         private Guid m_groupId;
-        private IConfiguration m_kioskConfiguraiton;
+        private IConfiguration m_kioskConfiguration;
 
         public KioskDetailPresenter
         (
@@ -69,7 +69,7 @@ namespace Workforce.Views.Presenters
             if( m_kiosk != null )
             {
                 m_view.IsPromptForBreakTypesEnabled = isEnabled;
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.PromptForBreakType, isEnabled );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.PromptForBreakType, isEnabled );
             }
         }
 
@@ -78,7 +78,7 @@ namespace Workforce.Views.Presenters
             if( m_kiosk != null )
             {
                 m_view.ExternalReferenceCode = code;
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.ExternalReferenceCode, code );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.ExternalReferenceCode, code );
             }
         }
 
@@ -87,7 +87,7 @@ namespace Workforce.Views.Presenters
             if( m_kiosk != null )
             {
                 m_view.ConnectionType = connectionType;
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.ConnectionType, connectionType );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.ConnectionType, connectionType );
             }
         }
 
@@ -96,7 +96,7 @@ namespace Workforce.Views.Presenters
             if( m_kiosk != null )
             {
                 m_view.IsEarlyStartPromptEnabled = isEnabled;
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.IsEarlyStartPromptEnabled, isEnabled );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.IsEarlyStartPromptEnabled, isEnabled );
             }
         }
 
@@ -105,7 +105,7 @@ namespace Workforce.Views.Presenters
             if( m_kiosk != null )
             {
                 m_view.IsLateFinishPromptEnabled = isEnabled;
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.IsLateFinishPromptEnabled, isEnabled );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.IsLateFinishPromptEnabled, isEnabled );
             }
         }
 
@@ -114,7 +114,7 @@ namespace Workforce.Views.Presenters
             if( m_kiosk != null )
             {
                 m_view.IsBreakTakenPromptEnabled = isEnabled;
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.IsBreakTakenPromptEnabled, isEnabled );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.IsBreakTakenPromptEnabled, isEnabled );
             }
         }
 
@@ -243,9 +243,9 @@ namespace Workforce.Views.Presenters
                 if(bCanSetIPAddress)
                 {
                     if( string.IsNullOrEmpty( ipAddress ) )
-                        m_kioskConfiguraiton.ClearProperty( KioskConfigurationSwitches.IPAddress );
+                        m_kioskConfiguration.ClearProperty( KioskConfigurationSwitches.IPAddress );
                     else
-                        m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.IPAddress, ipAddress );
+                        m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.IPAddress, ipAddress );
                 }
             }
         }
@@ -438,7 +438,7 @@ namespace Workforce.Views.Presenters
         {
             if( m_kiosk != null )
             {
-                m_kioskConfiguraiton.SetProperty( KioskConfigurationSwitches.EnableOngoingAvailabilityFunctions, value );
+                m_kioskConfiguration.SetProperty( KioskConfigurationSwitches.EnableOngoingAvailabilityFunctions, value );
                 m_view.EnableOngoingAvailabilityFunctions = value;
             }
         }
@@ -600,7 +600,7 @@ namespace Workforce.Views.Presenters
                 try
                 {
                     m_kiosk = kiosk;
-                    m_kioskConfiguraiton = m_mngr.RetrieveKioskConfiguration( m_kiosk );
+                    m_kioskConfiguration = m_mngr.RetrieveKioskConfiguration( m_kiosk );
 
                     SetView();
 
@@ -614,7 +614,7 @@ namespace Workforce.Views.Presenters
                             m_mngr.Update( m_kiosk.Id, m_kiosk );
                         }
 
-                       m_mngr.ConfigureKiosk( m_kioskConfiguraiton, m_kiosk.ConfigurationName, m_groupId );
+                       m_mngr.ConfigureKiosk( m_kioskConfiguration, m_kiosk.ConfigurationName, m_groupId );
                         return true;
                     }
                 }

@@ -31,7 +31,7 @@ namespace Workforce.Views.Presenters
 
         private DateTime m_weekending;
         private bool m_displayAll;
-        private bool m_exportTermianted;
+        private bool m_exportTerminated;
 
         private IConfiguration m_payollConfig = new RegistryConfiguration(Microsoft.Win32.Registry.CurrentUser, @"Software\LorlaTor\InterfacePlugins\MYOBPayrollExport");
 
@@ -137,7 +137,7 @@ namespace Workforce.Views.Presenters
 
         public void IsExportingTerminatedEmployees(bool value)
         {
-            m_exportTermianted = value;
+            m_exportTerminated = value;
         }
 
         public string GenerateFileName(DateTime weekending, ExportType exportType)
@@ -191,7 +191,7 @@ namespace Workforce.Views.Presenters
             if (exportType == ExportType.Payroll)
                 m_view.SetIsProcessedPayrollDisplayed(m_displayAll);
             else if(exportType == ExportType.Employee)
-                m_view.SetIsTerminatedEmployeeDisplayed(m_exportTermianted);
+                m_view.SetIsTerminatedEmployeeDisplayed(m_exportTerminated);
 
             GenerateFileName();
         }
@@ -273,7 +273,7 @@ namespace Workforce.Views.Presenters
                 IEnumerable<Employee> employeeCollection = m_employeeManager.RetrieveList(groupId);
                 employeeCollection = employeeCollection.Where(o => o.PayrollReporting != PayrollReporting.CannotBeReported);
 
-                if (!m_exportTermianted)
+                if (!m_exportTerminated)
                     employeeCollection = employeeCollection.Where(o => o.EmployeeStatusCode != EmploymentStatus.Terminated);
 
                 foreach (Employee emp in employeeCollection)

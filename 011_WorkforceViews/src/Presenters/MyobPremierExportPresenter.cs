@@ -29,7 +29,7 @@ namespace Workforce.Views.Presenters
         private ExportType m_currentExport = default(ExportType);
         private bool m_displayAll = false;
         private IConfiguration m_payollConfig = (new RegistryConfiguration(Registry.CurrentUser, @"Software\LorlaTor\InterfacePlugins\MYOBPREMPAYROLLEXPORT"));
-        private bool m_exportTermianted = false;
+        private bool m_exportTerminated = false;
 
         public MyobPremierExportPresenter(IMyobPremierExportView view, MyobAccountRightPayrollImporter payrollImporter, IWeeklyStatusManager weeklyStatusManager, IConfiguration configuration, 
              IPayrollInterface payrollInterface, IEmployeeManager employeeManager, IAreaManager areaManager)
@@ -116,7 +116,7 @@ namespace Workforce.Views.Presenters
             if (exportType == ExportType.PAYROLL)
                 m_view.SetIsProcessedPayrollDisplayed(m_displayAll);
             else if (exportType == ExportType.EMPLOYEES)
-                m_view.SetIsTerminatedEmployeeDisplayed(m_exportTermianted);
+                m_view.SetIsTerminatedEmployeeDisplayed(m_exportTerminated);
 
             GenerateFileName();
         }
@@ -133,7 +133,7 @@ namespace Workforce.Views.Presenters
 
         public void IsExportingTerminatedEmployees(bool value)
         {
-            m_exportTermianted = value;
+            m_exportTerminated = value;
         }
 
         public void SetExportFileName(string filename)
@@ -292,7 +292,7 @@ namespace Workforce.Views.Presenters
 
                 var employees = m_employeeManager.RetrieveList(groupId).Where(o => o.PayrollReporting != PayrollReporting.Excluded);
 
-                if(! m_exportTermianted)
+                if(! m_exportTerminated)
                     employees = employees.Where(o => o.EmployeeStatusCode != EmploymentStatus.Terminated); 
 
                 foreach (var employee in employees)

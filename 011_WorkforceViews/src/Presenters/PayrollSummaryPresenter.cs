@@ -177,7 +177,7 @@ namespace Workforce.Views.Presenters
                     m_view.ClearGrid();
                     RetrievePaySummary();
                     DisplayRevenueTotal();
-                    m_view.IsEditingEnabled = m_securityManager.HasAccessTo(142) && area != AllArea;
+                    m_view.IsEditingEnabled = m_securityManager.HasAccessTo(SecurityFlag.PayrollSummaryEdit) && area != AllArea;
 
                 }
                 finally
@@ -252,10 +252,10 @@ namespace Workforce.Views.Presenters
                                           CalculatedHours =
                                           paySumList.Where(p => p.Category.Id == cat.Key).Select(
                                               p => p.CalculatedHours).Sum(),
-                                          CalulatedAmount =
+                                          CalculatedAmount =
                                           paySumList.Where(p => p.Category.Id == cat.Key).Select(
                                               p => p.CalculatedAmount).Sum(),
-                                          AcutalHours =
+                                          ActualHours =
                                           paySumList.Where(p => p.Category.Id == cat.Key).Select(
                                               p => p.ActualHours).Sum(),
                                           ActualAmount =
@@ -269,9 +269,9 @@ namespace Workforce.Views.Presenters
                     {
                         var newGroup = new PayrollSummary();
                         newGroup.ActualAmount = cat.ActualAmount;
-                        newGroup.ActualHours = cat.AcutalHours;
+                        newGroup.ActualHours = cat.ActualHours;
                         newGroup.CalculatedHours = cat.CalculatedHours;
-                        newGroup.CalculatedAmount = cat.CalulatedAmount;
+                        newGroup.CalculatedAmount = cat.CalculatedAmount;
                         newGroup.Category = cat.Category.Clone() as PayItemCategory;
                         result.Add(newGroup);
                     }

@@ -533,7 +533,7 @@ namespace Workforce.Views.Presenters
             m_view.SpecialTimePenaltyEditor.AppliesTo = penalty.EncodeEndTime(DateTime.Today);
         }
 
-        public void SetSepcialTimeHourlyRate(decimal newRate)
+        public void SetSpecialTimeHourlyRate(decimal newRate)
         {
             SpecialTimePenalty penalty = new SpecialTimePenalty(m_current);
             if (penalty.HourAllowance != newRate)
@@ -886,12 +886,12 @@ namespace Workforce.Views.Presenters
         private bool IsHoursPerWeekContiguous()
         {
             HoursPerWeekPenalty penalty = new HoursPerWeekPenalty(m_current);
-            HoursPerWeekRange result1 = GetHoursRange(1, penalty);
-            HoursPerWeekRange result2 = GetHoursRange(2, penalty);
+            HoursPerWeekRange firstRange = GetHoursRange(1, penalty);
+            HoursPerWeekRange secondRange = GetHoursRange(2, penalty);
 
-            if (!result2.IsDefined || !result1.IsDefined) return false; // must have 2 ranges and both must be configured
-            else if (result2.IsDefined && !result1.IsDefined) return false;
-            else return (((result1.HoursTo == result2.HoursFrom)) || (result2.HoursFrom == 0.0));
+            if (!secondRange.IsDefined || !firstRange.IsDefined) return false; // must have 2 ranges and both must be configured
+            else if (secondRange.IsDefined && !firstRange.IsDefined) return false;
+            else return (((firstRange.HoursTo == secondRange.HoursFrom)) || (secondRange.HoursFrom == 0.0));
 
         }
 

@@ -75,7 +75,7 @@ namespace Workforce.Views.Presenters
             normalDayColor = Color.FromArgb(m_config.GetInt(SiteSettingConfigSwitches.AvailableColour, unchecked((int)0xffd5ffd5)));
 
             m_groupId = m_config.GetValue<Guid>(SiteSettingConfigSwitches.GroupId);
-            m_startDayOfWeek = (DayOfWeek)m_config.GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek);
+            m_startDayOfWeek = m_config.GetValue<DayOfWeek>(SiteSettingConfigSwitches.StartDayOfWeek);
         }
 
         #endregion

@@ -177,7 +177,7 @@ namespace Workforce.Views.Presenters
             }
 
             IEmployeeManager employeeManager = IoC.Resolve<IEmployeeManager>();
-            var employees = employeeManager.RetrieveList(groupId, weekending).Where(o => o.WorkType.Id == 1);
+            var employees = employeeManager.RetrieveList(groupId, weekending).Where(o => o.WorkType.Id == (int)WorkTypeCode.Salary);
             m_payrollInterface.EmployeeCodeManager.AssignCurrentEmployeeCodes(employees);
 
             var timeActivities = new System.Collections.Generic.List<ReckonExportRecord>();
@@ -196,7 +196,7 @@ namespace Workforce.Views.Presenters
                     if (empDetail != null)
                     {
                         if (empDetail.WorkingHours.DefaultHoursPerWeek > 0)
-                            quantity = (double)empDetail.WorkingHours.DefaultHoursPerWeek;
+                            quantity = empDetail.WorkingHours.DefaultHoursPerWeek;
 
                         //deduct leave
                         var leaveAmount = payroll.Where(o => o.EmployeeCode == item.EmployeeCode && o.IsLeave).Sum(o => o.Quantity);

@@ -129,8 +129,7 @@ namespace Workforce.Views.Presenters
                 // sorted
                 foreach (RecurringPenalty rp in orderedPenalties)
                 {
-                    RecurringPenalty rp2 = rp;
-                    m_view.AddRecurringPenalty(rp2);
+                    m_view.AddRecurringPenalty(rp);
                 }
             }
             else
@@ -144,8 +143,7 @@ namespace Workforce.Views.Presenters
                 // show all penalties
                 foreach (RecurringPenalty rp in orderedPenalties)
                 {
-                    RecurringPenalty rp2 = rp;
-                    m_view.AddRecurringPenalty(rp2);
+                    m_view.AddRecurringPenalty(rp);
                 }
             }
         }

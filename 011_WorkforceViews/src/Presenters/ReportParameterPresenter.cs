@@ -362,18 +362,18 @@ namespace Workforce.Views.Presenters
                 }
 
                 // Do we have anything selected ?
-                IReportFilter f1 = m_view.SelectedFilter;
-                if (f1 != null)
+                IReportFilter selectedFilter = m_view.SelectedFilter;
+                if (selectedFilter != null)
                 {
-                    ExecuteFilter(f1);
+                    ExecuteFilter(selectedFilter);
                 }
 
                 m_view.Explanation = GenerateExplanation();
 
-                IReportFilter f2 = m_view.SelectedSubFilter;
-                if (f2 != null)
+                IReportFilter selectedSubFilter = m_view.SelectedSubFilter;
+                if (selectedSubFilter != null)
                 {
-                    ExecuteSubFilter(f2);
+                    ExecuteSubFilter(selectedSubFilter);
                 }
 
                 m_view.EndUpdate(); // now we can start showing everything

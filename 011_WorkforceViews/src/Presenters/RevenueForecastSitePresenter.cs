@@ -102,8 +102,7 @@ namespace Workforce.Views.Presenters
                     streams.Add(stream);
                 }
             }
-            IEnumerable<RevenueStream> list = streams;
-            return list;
+            return streams;
         }
         public RevenueForecastSitePresenter(IRevenueForecastSiteView forecastView, SecurityUser user, IConfiguration configuration, IRevenueForecastManager forecastManager, IRevenueStreamManager revenueStreamManager)
         {

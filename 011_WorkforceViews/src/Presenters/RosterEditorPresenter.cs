@@ -104,7 +104,7 @@ namespace Workforce.Views.Presenters
         /// <summary>
         /// Holds a record of the revenue
         /// </summary>
-        private IEnumerable<Revenue> m_revene = new Collection<Revenue>();
+        private IEnumerable<Revenue> m_revenue = new Collection<Revenue>();
 
         /// <summary>
         /// Holds a record of what changes were made 
@@ -500,16 +500,16 @@ namespace Workforce.Views.Presenters
 
         private void LoadRevenue()
         {
-            m_revene = m_revenueManager.RetrieveRosterRevenueList(m_roster);
+            m_revenue = m_revenueManager.RetrieveRosterRevenueList(m_roster);
             decimal weekAmount = 0;
 
             if (UseActualRevenue)
             {
-                weekAmount = m_revene.Sum(o => o.ActualRevenueAmount);
+                weekAmount = m_revenue.Sum(o => o.ActualRevenueAmount);
             }
             else
             {
-                weekAmount = m_revene.Sum(o => o.EstimatedRevenueAmount);
+                weekAmount = m_revenue.Sum(o => o.EstimatedRevenueAmount);
             }
 
             m_view.SetRevenueWeek(weekAmount);
@@ -1062,20 +1062,20 @@ namespace Workforce.Views.Presenters
 
                 if (UseActualRevenue)
                 {
-                    totalRevenue = m_revene.Sum(o => o.ActualRevenueAmount);
-                    dayRevenue = m_revene.Where(o => o.RevenueDate.Date == date).Sum(o => o.ActualRevenueAmount);
+                    totalRevenue = m_revenue.Sum(o => o.ActualRevenueAmount);
+                    dayRevenue = m_revenue.Where(o => o.RevenueDate.Date == date).Sum(o => o.ActualRevenueAmount);
                 }
                 else
                 {
-                    totalRevenue = m_revene.Sum(o => o.EstimatedRevenueAmount);
-                    dayRevenue = m_revene.Where(o => o.RevenueDate.Date == date).Sum(o => o.EstimatedRevenueAmount);
+                    totalRevenue = m_revenue.Sum(o => o.EstimatedRevenueAmount);
+                    dayRevenue = m_revenue.Where(o => o.RevenueDate.Date == date).Sum(o => o.EstimatedRevenueAmount);
                 }
 
                 m_view.SetRevenueDay(dayRevenue);
 
                 if (totalRevenue != 0)
                 {
-                    m_view.SetWageCostPercentWeek((decimal) ((rosterWage * oncostPercent) / totalRevenue));
+                    m_view.SetWageCostPercentWeek((rosterWage * oncostPercent) / totalRevenue);
                 }
                 else
                 {
@@ -1084,7 +1084,7 @@ namespace Workforce.Views.Presenters
 
                 if (dayRevenue != 0)
                 {
-                    m_view.SetWageCostPercentDay((decimal)((dayWage * oncostPercent) / dayRevenue));
+                    m_view.SetWageCostPercentDay((dayWage * oncostPercent) / dayRevenue);
                 }
                 else
                 {
@@ -1116,11 +1116,11 @@ namespace Workforce.Views.Presenters
 
                     if (UseActualRevenue)
                     {
-                        totalRevenue = m_revene.Sum(o => o.ActualRevenueAmount) * m_roster.TargetWageCostPercent;
+                        totalRevenue = m_revenue.Sum(o => o.ActualRevenueAmount) * m_roster.TargetWageCostPercent;
                     }
                     else
                     {
-                        totalRevenue = m_revene.Sum(o => o.EstimatedRevenueAmount) * m_roster.TargetWageCostPercent;
+                        totalRevenue = m_revenue.Sum(o => o.EstimatedRevenueAmount) * m_roster.TargetWageCostPercent;
                     }
 
                     if (totalRevenue <= 0)
@@ -2382,7 +2382,7 @@ namespace Workforce.Views.Presenters
         /// Move timings forward
         /// </summary>
         /// <param name="detail">detail for which to move the times</param>
-        public bool MoveWorkedTimedOut(PayrollDetail rosterDetail, int numberOfMinutes)
+        public bool MoveWorkedTimeOut(PayrollDetail rosterDetail, int numberOfMinutes)
         {
             if (rosterDetail == null)
                 return false;
@@ -3642,9 +3642,7 @@ namespace Workforce.Views.Presenters
                             IoC.Resolve<IAreaManager>().RetrieveEmployeeTypes(roster.Area.Id));
                     }
 
-                    var calculator = m_rosterCalculator;
-
-                    var container = calculator.CalculateContainer(
+                    var container = m_rosterCalculator.CalculateContainer(
                         user.Id, roster.Weekending, roster.Area.GroupId, CostType.Scheduled);
 
                     var generator = IoC.Resolve<EmployeeAvailabilityGenerator>();

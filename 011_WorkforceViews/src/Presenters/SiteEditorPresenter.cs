@@ -83,7 +83,7 @@ namespace Workforce.Views.Presenters
             m_maxSiteCount = m_configuration.GetInt(SiteSettingConfigSwitches.RegistrationMaxSiteCount, 0);
         }
 
-        public string IsValidDepartmentCode(string payrollCode)
+        public string ValidateDepartmentCode(string payrollCode)
         {
             if (!m_payrollInterface.Validator.IsValidDepartmentCode(payrollCode))
                 return m_payrollInterface.Validator.LastError;

@@ -226,7 +226,7 @@ namespace Workforce.Views.Presenters
 			var wageClassificationsForWageRate = m_wageRateManager.RetrieveWageClassificationList(m_wageRate.ActualWageRate.Id).OrderBy(o => o.Category);
 			foreach (var wageClassification in wageClassificationsForWageRate)
 			{
-				if (m_wageRate.WorkType.Id == 1)
+				if (m_wageRate.WorkType.Id == (int)WorkTypeCode.Salary)
 				{
 					m_salaryWageClassification = wageClassification;
 				}
@@ -241,7 +241,7 @@ namespace Workforce.Views.Presenters
 		private void SetupRateLoading()
 		{
 			if (m_wageRate.DerivationMethodCode == LorlaTor.Core.WageRateDerivationMethod.Specialist && 
-				(m_wageRate.WorkType.Id == 0 || m_wageRate.WorkType.Id == 2))
+				(m_wageRate.WorkType.Id == (int)WorkTypeCode.Casual || m_wageRate.WorkType.Id == (int)WorkTypeCode.PartTime))
 			{
 				m_view.IsRateLoadingPercentageVisible = true;
 				m_view.RateLoadingPercentage = m_wageRate.DerivedBaseLevelLoading;
@@ -299,7 +299,7 @@ namespace Workforce.Views.Presenters
 
 		private void SetupForSalary()
 		{
-			if (m_wageRate.WorkType.Id == 1)
+			if (m_wageRate.WorkType.Id == (int)WorkTypeCode.Salary)
 			{
 				m_view.HideClassifications();
 			}
@@ -318,8 +318,7 @@ namespace Workforce.Views.Presenters
 
 				foreach(var item in m_removedWageClassifications)
 				{
-					var removedItem = item;
-					m_wageRateManager.RemoveWageClassification(removedItem.Id);
+					m_wageRateManager.RemoveWageClassification(item.Id);
 				}
 
 				foreach (var item in m_addedWageClassifications)
@@ -374,9 +373,9 @@ namespace Workforce.Views.Presenters
 						m_view.EndUpdate();
 					}
 
-					m_view.IsEditEnabled = m_securityManager.HasAccessTo(162);
-					m_view.IsAddEnabled = m_securityManager.HasAccessTo(161);
-					m_view.IsRemoveEnabled = m_securityManager.HasAccessTo(164);
+					m_view.IsEditEnabled = m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesEdit);
+					m_view.IsAddEnabled = m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesAdd);
+					m_view.IsRemoveEnabled = m_securityManager.HasAccessTo(SecurityFlag.WageCategoriesDelete);
 
 					if (m_view.Display())
 					{

@@ -823,7 +823,7 @@ namespace Workforce.Views.Presenters
 
         #region Finalise Methods
 
-        private bool IsUnAllocatted()
+        private bool IsUnallocated()
         {
             IEnumerable<PayrollActivity> unallocated = m_payroll.Where(pa => pa.ProcessRecord == (int)Workforce.LorlaTor.Services.PayrollEngine.HandleActivity.Process && pa.Area.Id == Guid.Empty);
             foreach (PayrollActivity unallocatted in unallocated)
@@ -831,9 +831,7 @@ namespace Workforce.Views.Presenters
                 m_view.HighLight(unallocatted);
                 
             }
-            bool isUnAllattocated = m_payrollManager.IsAnyUnallocated(m_weeklyStatus);
-
-            return isUnAllattocated;
+            return m_payrollManager.IsAnyUnallocated(m_weeklyStatus);
         }
 
         private bool IsAnySalaryAdjustmentsNotApproved()
@@ -872,7 +870,7 @@ namespace Workforce.Views.Presenters
 
                 String cycle = GetCycleString(m_cycle);
 
-                if (IsUnAllocatted())
+                if (IsUnallocated())
                 {
                     m_view.DisplayError(String.Format("All approved Financial Activity must be allocated to an area before finalising the {0}.", cycle), String.Format("Finalise {0}", StringUtilities.Capitalise(cycle)));
                 }

@@ -352,9 +352,7 @@ namespace Workforce.Views.XeroPayrollExport
         private IToken GenerateXeroAccessToken(XeroApiPublicSession session, string authorisationEndpointSuffix)
         {
             mAuthenticationView.VerificationCode = string.Empty;
-            IToken lToken = mAuthenticationView.GenerateXeroAccessToken(session, authorisationEndpointSuffix);
-
-            return lToken;
+            return mAuthenticationView.GenerateXeroAccessToken(session, authorisationEndpointSuffix);
         }
 
         private bool ExportToXero(XeroApiPublicSession session, IToken accessToken, string xml, string endpoint, out string response)

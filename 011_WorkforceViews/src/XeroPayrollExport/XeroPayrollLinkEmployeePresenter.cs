@@ -109,7 +109,6 @@ namespace Workforce.Views.XeroPayrollExport
                 mChanges.Remove(workforce.Id);
                 mChanges.Add(workforce.Id, newCode);
                 workforce.PayrollCode = newCode;
-                workforce.PayrollCode = newCode;
             }
         }
 

@@ -65,7 +65,7 @@ namespace WorkforceManagement.Presenters
 
         public bool IsValidHoursOfOperation()
         {
-            decimal h = (decimal)m_view.HoursOfOperation;
+            decimal h = m_view.HoursOfOperation;
 
             return h >= (decimal)Area.MinWorkingHours && h <= (decimal)Area.MaxWorkingHours;
         }

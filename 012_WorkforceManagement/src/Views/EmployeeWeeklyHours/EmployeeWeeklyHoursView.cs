@@ -40,7 +40,7 @@ namespace WorkforceManagement.Views.EmployeeWeeklyHours
 
         public Color HighlightColour { get; set; }
 
-        public void AttachPresneter(EmployeeWeeklyHoursPresenter presenter)
+        public void AttachPresenter(EmployeeWeeklyHoursPresenter presenter)
         {
             this.presenter = presenter;
         }

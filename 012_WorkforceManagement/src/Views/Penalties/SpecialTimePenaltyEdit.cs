@@ -52,7 +52,7 @@ namespace WorkforceManagement.Views.Penalties
             everyDay.CheckedChanged += (s, e) => Call(p => p.SetWorkingAll(everyDay.Checked));
             appliesFrom.ValueChanged += (s, e) => Call(p => p.SetSpecialStartTime(PenaltyEditView.TimeCode(appliesFrom)));
             appliesTo.ValueChanged += (s, e) => Call(p => p.SetSpecialEndTime(PenaltyEditView.TimeCode(appliesTo)));
-            allowancePerHour.ValueChanged += (s, e) => Call(p => p.SetSepcialTimeHourlyRate(allowancePerHour.Value));
+            allowancePerHour.ValueChanged += (s, e) => Call(p => p.SetSpecialTimeHourlyRate(allowancePerHour.Value));
             paymentMethod.SelectedIndexChanged += (s, e) => Call(p => p.SetSpecialTimePaymentMethod(PenaltyEditView.Selected<BreakTimeBasedOnMethod>(paymentMethod)));
             minimumIfShiftWorked.ValueChanged += (s, e) => Call(p => p.SetMinimumAllowanceIfShiftWorked((double)minimumIfShiftWorked.Value));
             minimumIfShiftNotWorked.ValueChanged += (s, e) => Call(p => p.SetMinimumAllowanceIfShiftNotWorked((double)minimumIfShiftNotWorked.Value));

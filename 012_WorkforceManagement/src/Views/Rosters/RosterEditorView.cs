@@ -175,7 +175,7 @@ namespace WorkforceManagement.Views.Rosters
                 Command("Break", d => presenter.ScheduleAsBreak(d, From, To, false)),
                 Command("Paid Break", d => presenter.ScheduleAsBreak(d, From, To, true)),
                 Command("Earlier", d => presenter.MoveWorkedTimeIn(d, presenter.RosterPayIncrement)),
-                Command("Later", d => presenter.MoveWorkedTimedOut(d, presenter.RosterPayIncrement)),
+                Command("Later", d => presenter.MoveWorkedTimeOut(d, presenter.RosterPayIncrement)),
                 Command("Clear", d => presenter.ClearDay(d)),
                 Command("Until Required", d => presenter.ToggleUntilRequired(d)),
                 Command("Approve", d => presenter.ToggleDetailRecordApproval(d)),

@@ -458,7 +458,7 @@ namespace WorkforceManagement.Views.Sites
             Area area = SelectedArea;
             if (area != null && area.AreaType != AreaType.Site && payrollCode.Text.Length != 0)
             {
-                string message = presenter.IsValidDepartmentCode(payrollCode.Text);
+                string message = presenter.ValidateDepartmentCode(payrollCode.Text);
                 if (message.Length != 0)
                 {
                     MessageBox.Show(this, message, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);

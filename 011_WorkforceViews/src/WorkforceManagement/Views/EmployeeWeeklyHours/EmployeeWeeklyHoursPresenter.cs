@@ -96,7 +96,7 @@ namespace WorkforceManagement.Views.EmployeeWeeklyHours
         public void Display(DateTime weekEnding)
         {
             m_currentWeekEnding = weekEnding;
-            m_view.AttachPresneter(this);
+            m_view.AttachPresenter(this);
             DoPayroll();
             try
             {

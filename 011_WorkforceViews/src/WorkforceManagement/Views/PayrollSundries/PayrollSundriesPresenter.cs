@@ -56,32 +56,30 @@ namespace WorkforceManagement.Views.PayrollSundries
 
         private void DisplaySundries()
         {
-            var q1 = from e in m_container.Employees
-                     from pd in e.PayrollDates
-                     let a = new { e = e, pd = pd }
-                     from rd in (from o in a.pd.RosteredRecords where (o.RosterId == m_roster.Id) select o)
-                     let a_1 = new { a = a, rd = rd }
-                     from pa in (from o in a_1.rd.Payroll where (o.Classification == PenaltyClassification.Sundry) select o)
-                     select (pa);
+            var sundryActivities = from e in m_container.Employees
+                                   from pd in e.PayrollDates
+                                   let a = new { e = e, pd = pd }
+                                   from rd in (from o in a.pd.RosteredRecords where (o.RosterId == m_roster.Id) select o)
+                                   let a_1 = new { a = a, rd = rd }
+                                   from pa in (from o in a_1.rd.Payroll where (o.Classification == PenaltyClassification.Sundry) select o)
+                                   select (pa);
 
-            foreach (var pa in q1)
+            foreach (var pa in sundryActivities)
             {
-                var payrollActivity = pa;
-                m_view.AddPayrollSundry(payrollActivity);
+                m_view.AddPayrollSundry(pa);
             }
 
-            var q2 = from e in m_container.Employees
-                     from pd in e.PayrollDates
-                     let a = new { e = e, pd = pd }
-                     from rd in (from o in a.pd.LeaveRecords where (o.RosterId == m_roster.Id) select o)
-                     let a_1 = new {a = a, rd = rd}
-                     from pa in a_1.rd.Payroll
-                     select (pa);
+            var leaveActivities = from e in m_container.Employees
+                                  from pd in e.PayrollDates
+                                  let a = new { e = e, pd = pd }
+                                  from rd in (from o in a.pd.LeaveRecords where (o.RosterId == m_roster.Id) select o)
+                                  let a_1 = new {a = a, rd = rd}
+                                  from pa in a_1.rd.Payroll
+                                  select (pa);
 
-            foreach (var pa in q2)
+            foreach (var pa in leaveActivities)
             {
-                var payrollActivity = pa;
-                m_view.AddPayrollSundry(payrollActivity);
+                m_view.AddPayrollSundry(pa);
             }
         }
 
