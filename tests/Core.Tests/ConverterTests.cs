@@ -36,6 +36,8 @@ namespace Core.Tests
 
             Assert.Equal("Being Worked", Text(RosterStatus.BeingWorked));
             Assert.Equal("Start Break 1", Text(ClockType.Break1On));
+            Assert.Equal("End Break 3", Text(ClockType.Break3Off));
+            Assert.Equal("Manual Break 2", Text(ClockType.Break2Manual));
             Assert.Equal("General Public Holiday", Text(PublicDayType.GeneralPublicHoliday));
             Assert.Equal("Working Normal Hours", Text(PenaltyRuleProcessingInstruction.WorkingNormalHours));
             Assert.Equal("N/A", Text(RosterExportStatus.NotConfigured));

@@ -27,6 +27,16 @@ namespace Workforce.LorlaTor.Core
                         return "Start Break 2";
                     case ClockType.Break2Off:
                         return "End Break 2";
+                    case ClockType.Break3On:
+                        return "Start Break 3";
+                    case ClockType.Break3Off:
+                        return "End Break 3";
+                    case ClockType.Break1Manual:
+                        return "Manual Break 1";
+                    case ClockType.Break2Manual:
+                        return "Manual Break 2";
+                    case ClockType.Break3Manual:
+                        return "Manual Break 3";
                     default:
                         return "None";
                 }
