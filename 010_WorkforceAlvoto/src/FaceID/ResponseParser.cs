@@ -1,7 +1,7 @@
 /*
  * Turns the key="value" text of terminal replies into booleans, DeviceInfo, User objects, record
  * lists and id-to-name dictionaries. Most structured parsers first cut the reply at its first ')'
- * with TakeOutTheGarbage. They then ask CommonFunctions.IsCmdExecSuccess whether the command
+ * outside a quoted value with TakeOutTheGarbage. They then ask CommonFunctions.IsCmdExecSuccess whether the command
  * worked, and on failure throw a DeviceException whose message quotes FailureReason. Each field is
  * found by searching for its key and reading up to the next double quote. List replies are first
  * split on a repeating key so that each search stays inside one entry. The bool parsers pass the
@@ -34,7 +34,7 @@ namespace Workforce.Alvoto.FaceID
         /// </summary>
         public static DeviceInfo ParseDeviceInfoResponse(string response)
         {
-            // Everything after the first ')' is dropped before any field is read, so keys that
+            // Everything after the first unquoted ')' is dropped before any field is read, so keys that
             // appear later in the reply are never found.
             response = TakeOutTheGarbage(response);
 
@@ -855,13 +855,21 @@ namespace Workforce.Alvoto.FaceID
         }
 
         /// <summary>
-        /// Keeps only the text before the first ')', so abc)def becomes abc, while a reply with no
-        /// ')' is returned unchanged. A ')' inside a quoted value also cuts the reply at that
-        /// point.
+        /// Keeps only the text before the first ')' outside a quoted value, so abc)def becomes abc,
+        /// while a reply with no such ')' is returned unchanged. A ')' inside a quoted value, such
+        /// as a name, is kept.
         /// </summary>
         private static string TakeOutTheGarbage(string response)
         {
-            int closePtr = response.IndexOf(')');
+            int closePtr = -1;
+            bool quoted = false;
+            for (int index = 0; index < response.Length && closePtr == -1; index++)
+            {
+                if (response[index] == '"')
+                    quoted = !quoted;
+                else if (response[index] == ')' && !quoted)
+                    closePtr = index;
+            }
 
             if (closePtr != -1)
                 response = response.Substring(0, closePtr);
