@@ -321,10 +321,10 @@ namespace Screens.Tests
             Assert.Equal(RosterStatus.BeingWorked, StatusOf(processed.BarRosterId));
             Assert.Equal((int)WeeklyStatusCode.SalesLocked, Convert.ToInt32(Sql.Scalar("SELECT WeeklyStatusId FROM WeeklyStatus WHERE GroupId=@p0 AND WeekendingDate=@p1", processed.GroupId, processed.Weekending)));
 
-            // A week with no weekly status yet: the roster stays completed and the screen open.
+            // A week with no weekly status yet is reactivated and the screen closed.
             SiteWeek unprocessed = Week(RosterStatus.Completed);
-            Assert.False(Reactivate(unprocessed.BarRosterId, true).Item2);
-            Assert.Equal(RosterStatus.Completed, StatusOf(unprocessed.BarRosterId));
+            Assert.True(Reactivate(unprocessed.BarRosterId, true).Item2);
+            Assert.Equal(RosterStatus.BeingWorked, StatusOf(unprocessed.BarRosterId));
         }
 
         #endregion

@@ -92,11 +92,10 @@ namespace Workforce.Views.Presenters
                                 return;
                             }
                         }
-
-                        m_rosterManager.Activate(m_current);
-                        m_view.CloseView();
                     }
-                    
+
+                    m_rosterManager.Activate(m_current);
+                    m_view.CloseView();
                 }          
             }
         }
