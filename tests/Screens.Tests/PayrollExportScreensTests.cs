@@ -127,6 +127,25 @@ namespace Screens.Tests
             Assert.Equal(WeeklyStatusCode.Finalised, IoCManager<IWeeklyStatusManager>().Retrieve(Weekending, week.GroupId).WeeklyStatusCode);
         }
 
+        /// <summary>
+        /// An hourly employee's ordinary lines at two rates are both written, not only the first.
+        /// </summary>
+        [Fact]
+        public void Talent2ExportsEveryOrdinaryLineOfAnHourlyEmployee()
+        {
+            var week = new PayrollWeekRows(PayrollInterfaceType.Talent2, WeeklyStatusCode.Finalised);
+            week.Shift(week.Ann, Weekending.AddDays(-4), 18, 22, 30m, false);
+            string folder = NewFolder();
+            var offered = new List<WeeklyStatus>();
+
+            Assert.True(Display(week, typeof(Talent2ExportPresenter), typeof(ITalent2PayrollExportView), offered, folder, () => offered.Single()));
+
+            string text = File.ReadAllText(Assert.Single(Directory.GetFiles(folder, "*", SearchOption.AllDirectories)));
+            Assert.Contains("BONDI,,ANN01,1,ORD,7.50,24.00,", text);
+            Assert.Contains("BONDI,,ANN01,1,ORD,4.00,30.00,", text);
+            Directory.Delete(folder, true);
+        }
+
         private T IoCManager<T>()
         {
             return m_program.Container.Resolve<T>();
@@ -271,6 +290,8 @@ namespace Screens.Tests
             private readonly Guid m_ann;
             private readonly Guid m_bob;
 
+            public Guid Ann { get { return m_ann; } }
+
             public PayrollWeekRows(PayrollInterfaceType product, WeeklyStatusCode status, decimal maxTargetPayAmount = 10000m)
             {
                 var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, GroupId);
@@ -320,7 +341,7 @@ namespace Screens.Tests
                 return id;
             }
 
-            private void Shift(Guid employeeId, DateTime day, int start, int end, decimal rate, bool halfHourBreak)
+            public void Shift(Guid employeeId, DateTime day, int start, int end, decimal rate, bool halfHourBreak)
             {
                 Guid detailId = Guid.NewGuid();
                 DateTime from = day.AddHours(start);

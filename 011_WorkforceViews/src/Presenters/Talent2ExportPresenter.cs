@@ -212,9 +212,9 @@ namespace Workforce.Views.Presenters
 
                             if (hours < 0.0M) hours = 0.0M; // hours never go below zero
                         }
-                    }
 
-                    exportedEmployees.Add(item.EmployeeCode);
+                        exportedEmployees.Add(item.EmployeeCode);
+                    }
                 }
 
                 var newItem = new Talent2ExportRecord
