@@ -73,6 +73,11 @@ namespace Base.Tests
                 "\r\n\r\n" +
                 "\r\n" + "! U1 SETLP 3 1 1\r\n",
                 PrintKitchenDocket(new ZebraCPCLProtocol()));
+
+            // The Epson style reset and feed count are bytes, not digits.
+            string epson = PrintKitchenDocket(new EpsonProtocol());
+            Assert.Contains("TRAINING" + Esc + "!\x01", epson);
+            Assert.Contains(Esc + "d\x02" + "\x1DV\x00", epson);
         }
 
         [Fact]

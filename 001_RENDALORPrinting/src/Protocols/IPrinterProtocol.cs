@@ -118,17 +118,17 @@ namespace RENDALOR.Printing.Protocols
 		static int FontB = 0x01;
 
 		/// <summary>
-		/// The int overload writes the count as decimal text after the "d" letter; the string
-		/// overload below appends caller-formatted text the same way.
+		/// The int overload writes the count as one byte after the "d" letter; the string
+		/// overload below appends caller-formatted text instead.
 		/// </summary>
 		public string Feed(int numberOfLines)
 		{
-			return Esc + "d" + numberOfLines.ToString();
+			return Esc + "d" + ((char)numberOfLines);
 		}
 
 		private string Reset() 
 		{
-			return Esc + "!" + FontB;
+			return Esc + "!" + ((char)FontB);
 		}
 
 		/// <summary>
