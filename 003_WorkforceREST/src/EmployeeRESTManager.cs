@@ -175,10 +175,6 @@ namespace Workforce.REST
             return RetrieveSummaryList(groupId, Guid.Empty, includeTerminated);
         }
 
-        /// <summary>
-        /// includeTerminated is not sent with the request, so callers get whatever the service
-        /// returns for a "summary" search whatever value they pass.
-        /// </summary>
         public IEnumerable<Employee> RetrieveSummaryList(Guid groupId, Guid userId, bool includeTerminated)
         {
             RestRequest request = new RestRequest { RequestFormat = DataFormat.Json };
@@ -188,6 +184,7 @@ namespace Workforce.REST
             // The two shorter overloads pass Guid.Empty here, and it is still sent as a query
             // value rather than being left out.
             request.AddParameter("userId", userId, ParameterType.QueryString);
+            request.AddParameter("includeTerminated", includeTerminated, ParameterType.QueryString);
             WorkforceApi api = new WorkforceApi();
             var result = api.Execute<List<EmployeeDTO>>(request);
             return Mapper.Map<IEnumerable<Employee>>(result);
@@ -195,7 +192,6 @@ namespace Workforce.REST
 
         /// <summary>
         /// This has the same summary search as the overload above, narrowed by siteId.
-        /// includeTerminated is not sent here either.
         /// </summary>
         public IEnumerable<Employee> RetrieveSummaryList(Guid groupId, Guid siteId, Guid userId, bool includeTerminated)
         {
@@ -205,6 +201,7 @@ namespace Workforce.REST
             request.AddParameter("search", "summary", ParameterType.QueryString);
             request.AddParameter("userId", userId, ParameterType.QueryString);
             request.AddParameter("siteId", siteId, ParameterType.QueryString);
+            request.AddParameter("includeTerminated", includeTerminated, ParameterType.QueryString);
             WorkforceApi api = new WorkforceApi();
             var result = api.Execute<List<EmployeeDTO>>(request);
             return Mapper.Map<IEnumerable<Employee>>(result);
