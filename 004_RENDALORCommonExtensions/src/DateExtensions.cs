@@ -477,11 +477,11 @@ namespace RENDALOR.Common.Extensions
         public static string DisplayHoursAndMinutes(decimal time)
         {
             // The whole part is hours and the fraction is part of an hour. 7.5 gives "7:30".
-            // Fractions of a minute are dropped and minutes are not zero-padded, so 7.05 gives
-            // "7:3".
+            // Fractions of a minute are dropped and minutes are zero-padded, so 7.05 gives
+            // "7:03".
             int hours = (int)time;
             int minutes = (int)((time - hours) * 60);
-            return string.Format(CultureInfo.CurrentCulture, "{0}:{1}", hours, minutes);
+            return string.Format(CultureInfo.CurrentCulture, "{0}:{1:00}", hours, minutes);
         }
 
         /// <summary>

@@ -21,6 +21,7 @@ namespace Base.Tests
             Assert.False(new DateTime(2024, 3, 5, 17, 31, 0).Between(day, 900, 1730));
             Assert.Equal("-01:30", (-90).MinutesToDuration());
             Assert.Equal("7:30", DateExtensions.DisplayHoursAndMinutes(7.5m));
+            Assert.Equal("7:03", DateExtensions.DisplayHoursAndMinutes(7.05m));
 
             Assert.Equal(DateTime.Today.AddHours(21).AddMinutes(30), DateExtensions.ParseDateTime("9:30p"));
             Assert.Equal(DateTime.Today, DateExtensions.ParseDateTime("12a"));
