@@ -275,6 +275,21 @@ namespace Comparator.Tests
         }
 
         [Fact]
+        public void CheckConstraintOnAnAlteredColumnIsAddedAgain()
+        {
+            DbTable target = Staff();
+            AddColumn(target, "Max_Hours", "bigint", 8, false);
+            target.AddCheckConstraint("CK_Staff_Max_Hours").CheckClause = "([Max_Hours]>=(0))";
+            DbTable live = Staff();
+            AddColumn(live, "Max_Hours", "int", 4, false);
+            live.AddCheckConstraint("CK_Staff_Max_Hours").CheckClause = "([Max_Hours]>=(0))";
+
+            List<string> sql = Compare(target, live);
+
+            Assert.Equal("ALTER TABLE [Staff] WITH NOCHECK ADD CONSTRAINT CK_Staff_Max_Hours CHECK ([Max_Hours]>=(0))", sql.Last());
+        }
+
+        [Fact]
         public void ExtendedPropertiesAreAddedUpdatedAndDropped()
         {
             DbTable target = Staff();

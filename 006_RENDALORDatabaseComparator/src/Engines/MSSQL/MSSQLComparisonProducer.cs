@@ -788,7 +788,7 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
       string str = string.Empty;
       foreach (char c in constraint.CheckClause.ToCharArray())
       {
-        if (char.IsLetterOrDigit(c))
+        if (char.IsLetterOrDigit(c) || c == '_')
         {
           str += c.ToString();
         }
@@ -799,6 +799,8 @@ namespace RENDALOR.Database.Comparator.Engines.MSSQL
           str = string.Empty;
         }
       }
+      if (str.Length != 0)
+        supVars.Add(str);
       for (int index = 0; index < supVars.Count; ++index)
       {
         if (this.HasAlteredColumn(supVars.ElementAt<string>(index)))
