@@ -8,8 +8,8 @@ keeps what it receives and sends nothing on.
     python3 zen_services.py [--port N] [--dir FOLDER] [--stop-on-stdin-eof]
 
 - Requests: a POST of form fields (application/x-www-form-urlencoded) to any path. Each is kept
-  as FOLDER/<n>.json (n = 1, 2, ... in the order received): {"path", "user" (the user name of
-  the Basic Authorization header), "fields" (name -> value)}. FOLDER defaults to a new folder in
+  as FOLDER/<n>.json (n = 1, 2, ... in the order received): {"path", "user" and "password"
+  (those of the Basic Authorization header), "fields" (name -> value)}. FOLDER defaults to a new folder in
   the temp folder.
 - Answers: Command=RequestData with dataType=SENDSMS (an SMS; its dataUnit is
   "time|mobile|text|first name|last name|...") and Command=CommitFileAndProcess (a file; its
@@ -46,15 +46,15 @@ class Handler(BaseHTTPRequestHandler):
         length = int(self.headers.get("Content-Length") or 0)
         body = self.rfile.read(length).decode("latin-1")
         fields = dict(parse_qsl(body, keep_blank_values=True, encoding="latin-1"))
-        user = ""
+        user = password = ""
         auth = self.headers.get("Authorization") or ""
         if auth.startswith("Basic "):
-            user = base64.b64decode(auth[6:]).decode("latin-1").split(":", 1)[0]
+            user, _, password = base64.b64decode(auth[6:]).decode("latin-1").partition(":")
         with counter_lock:
             n = next(counter)
         path = os.path.join(self.folder, "%d.json" % n)
         with open(path + ".part", "w", encoding="utf-8") as f:
-            json.dump({"path": self.path, "user": user, "fields": fields}, f, indent=1)
+            json.dump({"path": self.path, "user": user, "password": password, "fields": fields}, f, indent=1)
         os.replace(path + ".part", path)
 
         command = fields.get("Command", "")

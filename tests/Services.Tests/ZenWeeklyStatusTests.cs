@@ -32,6 +32,7 @@ namespace Services.Tests
             {
                 var config = new BaseConfiguration();
                 config.SetProperty(SiteSettingConfigSwitches.ZenUploadUrl, zen.Address + "/upload");
+                config.SetPropertySecure(SiteSettingConfigSwitches.ZenUploadPassword, "upload-secret");
                 var sender = new ZenHttpSender(config);
                 foreach (ZenGlobalIdentifier site in wages.Keys)
                 {
@@ -47,6 +48,7 @@ namespace Services.Tests
                 JObject[] posts = zen.Received("*.json").Select(o => JObject.Parse(File.ReadAllText(o))).ToArray();
                 Assert.Equal(2, posts.Length);
                 Assert.All(posts, o => Assert.Equal("RemoteSystemAccess", (string)o["user"]));
+                Assert.All(posts, o => Assert.Equal("upload-secret", (string)o["password"]));
                 JToken first = posts[0]["fields"];
                 Assert.Equal("CommitFileAndProcess", (string)first["Command"]);
                 Assert.Equal("ZEN-0042", (string)first["SerialNumber"]);

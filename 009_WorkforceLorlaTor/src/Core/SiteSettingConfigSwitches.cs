@@ -178,13 +178,15 @@ namespace Workforce.LorlaTor.Core
 
         /// <summary>
         /// SmsProvider defaults to 0, SmsShiftAuctions to false and ZenUploadUrl to empty.
-        /// ZenSmsUrl, the two Zen numbers, SmsDomain, SmsEmailAddress and SmsPassword have no
-        /// default.
+        /// ZenSmsUrl, the two Zen numbers, the two Zen upload passwords, SmsDomain, SmsEmailAddress
+        /// and SmsPassword have no default.
         /// </summary>
         public static readonly string SmsShiftAuctions = "Sms.ShiftAuctions.Enabled";
         public static readonly string SmsProvider = "Sms.Provider";
         public static readonly string ZenSmsUrl = "Zen.Sms.Url";
         public static readonly string ZenUploadUrl = "Zen.Upload.Url";
+        public static readonly string ZenUploadPassword = "Zen.Upload.Password";
+        public static readonly string ZenUploadReadPassword = "Zen.Upload.ReadPassword";
         public static readonly string ZenGlobalSerialNumber = "Zen.GlobalSerialNumber";
         public static readonly string ZenGlobalSiteNumber = "Zen.GlobalSiteNumber";
         public static readonly string SmsDomain = "SmsDomain";

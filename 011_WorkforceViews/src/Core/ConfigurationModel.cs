@@ -124,6 +124,8 @@ namespace Workforce.Views.Core {
             sms.AddProperty(new Property("Offer auctioned shifts by SMS", SiteSettingConfigSwitches.SmsShiftAuctions, PropertyEditorType.Boolean));
             sms.AddProperty(new Property("Zen Global SMS address", SiteSettingConfigSwitches.ZenSmsUrl, PropertyEditorType.String));
             sms.AddProperty(new Property("Zen Global upload address", SiteSettingConfigSwitches.ZenUploadUrl, PropertyEditorType.String));
+            sms.AddProperty(new Property("Zen Global upload password", SiteSettingConfigSwitches.ZenUploadPassword, PropertyEditorType.String) { IsSecured = true, PasswordChar = '*' });
+            sms.AddProperty(new Property("Zen Global upload read password", SiteSettingConfigSwitches.ZenUploadReadPassword, PropertyEditorType.String) { IsSecured = true, PasswordChar = '*' });
             sms.AddProperty(new Property("Zen Global serial number", SiteSettingConfigSwitches.ZenGlobalSerialNumber, PropertyEditorType.String));
             sms.AddProperty(new Property("Zen Global site number", SiteSettingConfigSwitches.ZenGlobalSiteNumber, PropertyEditorType.Integer));
             sms.AddProperty(new Property("E-mail gateway domain", SiteSettingConfigSwitches.SmsDomain, PropertyEditorType.String));

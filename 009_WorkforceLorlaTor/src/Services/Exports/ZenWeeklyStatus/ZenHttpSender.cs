@@ -13,11 +13,15 @@ namespace Workforce.LorlaTor.Services.Exports.ZenWeeklyStatus
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(ZenHttpSender));
         private Uri m_uploadUri;
+        private string m_password;
+        private string m_readPassword;
 
         public ZenHttpSender(IConfiguration config)
         {
             var builder = new UriBuilder(config.GetString(SiteSettingConfigSwitches.ZenUploadUrl));
             m_uploadUri = builder.Uri;
+            m_password = config.GetStringSecure(SiteSettingConfigSwitches.ZenUploadPassword, String.Empty);
+            m_readPassword = config.GetStringSecure(SiteSettingConfigSwitches.ZenUploadReadPassword, String.Empty);
         }
 
         public void Send(String filename, ZenGlobalIdentifier identifier, byte[] data)
@@ -43,8 +47,8 @@ namespace Workforce.LorlaTor.Services.Exports.ZenWeeklyStatus
             {
                 client.Encoding = Encoding.ASCII;
 
-                const string username = "RemoteSystemAccess:WritePassword";
-                client.Credentials = new NetworkCredential("RemoteSystemAccess", "ReadPassword");
+                string username = "RemoteSystemAccess:" + m_password;
+                client.Credentials = new NetworkCredential("RemoteSystemAccess", m_readPassword);
                 client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(new ASCIIEncoding().GetBytes(username)));
 
                 log.DebugFormat("SENDING: {0}", Encoding.ASCII.GetString(data));
