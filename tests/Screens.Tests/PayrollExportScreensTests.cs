@@ -292,11 +292,14 @@ namespace Screens.Tests
 
             public Guid Ann { get { return m_ann; } }
 
-            public PayrollWeekRows(PayrollInterfaceType product, WeeklyStatusCode status, decimal maxTargetPayAmount = 10000m)
+            public PayrollWeekRows(PayrollInterfaceType product, WeeklyStatusCode status, decimal? maxTargetPayAmount = null)
             {
                 var settings = new WorkforceDatabaseConfiguration(BaseDBManager.GlobalConnectionString, GroupId);
                 settings.SetProperty(SiteSettingConfigSwitches.InterfaceApplicationId, (int)product);
-                settings.SetProperty(SiteSettingConfigSwitches.MaxTargetPayAmount, maxTargetPayAmount);
+                if (maxTargetPayAmount.HasValue)
+                {
+                    settings.SetProperty(SiteSettingConfigSwitches.MaxTargetPayAmount, maxTargetPayAmount.Value);
+                }
                 settings.Save();
 
                 int applicationId = (int)product;

@@ -148,7 +148,7 @@ namespace Screens.Tests
                 Property maxTargetPay = Setting(SiteSettingConfigSwitches.MaxTargetPayAmount);
                 Property onCost = Setting(SiteSettingConfigSwitches.OnCostPercentage);
 
-                Assert.Equal("0", presenter.SetPropertyValue(maxTargetPay, "abc"));
+                Assert.Equal(Convert.ToString(decimal.MaxValue), presenter.SetPropertyValue(maxTargetPay, "abc"));
                 Assert.Equal("0", presenter.SetPropertyValue(onCost, "12%"));
                 Assert.Equal(new[] { "The maximum target pay amount must be a number", "The on-cost percentage must be a number" }, m_errors);
 

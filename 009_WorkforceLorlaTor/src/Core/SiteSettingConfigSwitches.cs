@@ -96,7 +96,8 @@ namespace Workforce.LorlaTor.Core
         public static readonly string AuctionedColour = "AuctionedColour";
 
         /// <summary>
-        /// MaxTargetPayAmount and OnCostPercentage both default to the int 0.
+        /// MaxTargetPayAmount defaults to decimal.MaxValue (no maximum, as the payroll exports read a
+        /// missing value) and OnCostPercentage to the int 0.
         /// </summary>
         public static readonly string MaxTargetPayAmount = "MaxTargetPayAmount";
         public static readonly string OnCostPercentage = "OnCostPercentage";

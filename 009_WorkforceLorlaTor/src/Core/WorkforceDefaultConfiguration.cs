@@ -86,7 +86,7 @@ namespace Workforce.LorlaTor.Core
             c.AddProperty(SiteSettingConfigSwitches.PayrollCycle, 1);
             c.AddProperty(SiteSettingConfigSwitches.StandardWorkingWeekCount, 1);
             c.AddProperty(SiteSettingConfigSwitches.StandardWorkingWeekEnforceLimits, true);
-            c.AddProperty(SiteSettingConfigSwitches.MaxTargetPayAmount, 0);
+            c.AddProperty(SiteSettingConfigSwitches.MaxTargetPayAmount, decimal.MaxValue);
             c.AddProperty(SiteSettingConfigSwitches.OnCostPercentage, 0);
 
             c.AddProperty(SiteSettingConfigSwitches.ActualAuditEnabled, false);
